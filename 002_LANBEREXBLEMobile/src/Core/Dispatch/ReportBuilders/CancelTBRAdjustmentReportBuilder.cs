@@ -1,0 +1,19 @@
+using System;
+using LANBEREX.BLE.Mobile.Core.Dispatch.Reports;
+using LANBEREX.BLE.Mobile.Core.Services;
+using LANBEREX.BLE.Mobile.Devices.IDD.Configuration;
+
+namespace LANBEREX.BLE.Mobile.Core.Dispatch.ReportBuilders
+{
+    public class CancelTBRAdjustmentReportBuilder : CommandWithResponseReportBuilder
+    {  
+        /// <summary>
+        /// The expected response equals the error code, so completion is decided only by a Success
+        /// response code for 0x1111.
+        /// </summary>
+        public CancelTBRAdjustmentReportBuilder(IInsulinServiceUtil serviceUtil, IddConfiguration config) : base(serviceUtil, config, config.CharacteristicOptions.IddCommandControlPointId, 0x1111, 0x0F55, 0x0F55)
+        {
+            Console.WriteLine($"{this}: CancelTBRAdjustmentReportBuilder");
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using System;
+using LANBEREX.BLE.Mobile.Core.Services;
+using LANBEREX.BLE.Mobile.Devices.IDD.Configuration;
+
+namespace LANBEREX.BLE.Mobile.Core.Dispatch.ReportBuilders
+{
+    public class DeactivateDeviceReportBuilder : CommandWithResponseReportBuilder
+    {
+        /// <summary>
+        /// Completion is signalled only by a Success response code whose request opcode is 0x150E.
+        /// </summary>
+        public DeactivateDeviceReportBuilder(IInsulinServiceUtil serviceUtil, IddConfiguration config) : base(serviceUtil, config, config.CharacteristicOptions.IddCommandControlPointId, 0x150E, 0x0F55, 0x0F55)
+        {
+            Console.WriteLine($"{this}: DeactivateDeviceReportBuilder");
+        }
+    }
+}

@@ -1,0 +1,23 @@
+using System;
+using System.Linq;
+
+namespace LANBEREX.BLE.Mobile.Devices.IDD.Payload
+{
+    /// <inheritdoc/>
+    public class FillReservoirPayloadBuilder : IFillReservoirPayloadBuilder
+    {
+        /// <inheritdoc/>
+        public byte[] BuildFillDevicePayload(ushort units)
+        {
+            var i = BitConverter.GetBytes((UInt16)0x128B);
+            // Units are sent unscaled, unlike the low reservoir and bolus amounts.
+            var u = BitConverter.GetBytes(units);
+
+
+            var p = i.Concat((u.ToArray()))
+                .ToArray();
+
+            return p;
+        }
+    }
+}

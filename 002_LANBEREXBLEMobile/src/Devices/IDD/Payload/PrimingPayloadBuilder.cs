@@ -1,0 +1,30 @@
+using System;
+using System.Linq;
+
+namespace LANBEREX.BLE.Mobile.Devices.IDD.Payload
+{
+    /// <inheritdoc/>
+    public class PrimingPayloadBuilder : IPrimingPayloadBuilder
+    {
+        /// <inheritdoc/>
+        public byte[] BuildStartPrimingPayload(UInt16 units)
+        {
+            var i = BitConverter.GetBytes((UInt16)0x127B);
+            // The priming amount is sent as given, without the unit multiplier.
+            var u = BitConverter.GetBytes(units);
+
+            var p = i.Concat(u.ToArray())
+                .ToArray();
+
+            return p;
+        }
+
+        /// <inheritdoc/>
+        public byte[] BuildStopPrimingPayload()
+        {
+            var i = BitConverter.GetBytes((UInt16)0x1284);
+
+            return i;
+        }
+    }
+}

@@ -1,0 +1,32 @@
+using LANBEREX.BLE.Mobile.Devices.IDD.Configuration;
+using System;
+using System.Linq;
+
+namespace LANBEREX.BLE.Mobile.Devices.IDD.Payload
+{
+    /// <inheritdoc/>
+    public class SetLowReservoirPayloadBuilder : ISetLowReservoirPayloadBuilder
+    {
+        private readonly IddConfiguration _config;
+
+        public SetLowReservoirPayloadBuilder(IddConfiguration config)
+        {
+            _config = config;
+        }
+        /// <inheritdoc/>
+        public byte[] BuildSetLowReservoirPayload(ushort units)
+        {
+            // Scaled to device units, e.g. 10 units × 20 = 200; results above 65535 wrap on the
+            // ushort cast.
+            var amount = (ushort)(units * _config.UnitMultiplier);
+
+            var i = BitConverter.GetBytes((UInt16)0x1717);
+            var u = BitConverter.GetBytes(amount);
+
+            var p = i.Concat(u.ToArray())
+                .ToArray();
+
+            return p;
+        }
+    }
+}

@@ -1,0 +1,94 @@
+using LANBEREX.BLE.Mobile.Core;
+using LANBEREX.BLE.Mobile.Core.Services.InsulinDeliveryDevice.Enums;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace LANBEREX.BLE.Mobile.Devices.IDD.Payload
+{
+    /// <inheritdoc/>
+    public class StatusReaderPayloadBuilder : IStatusReaderPayloadBuilder
+    {
+        public StatusReaderPayloadBuilder()
+        {
+
+        }
+
+        public byte[] BuildGetActiveBolusIds()
+        {
+            var opcode = BitConverter.GetBytes((UInt16)0x330);
+
+            return opcode;
+        }
+
+        public byte[] BuildGetActiveBolusDelivery(int id, BolusValueSelection valueSelection)
+        {
+            var opcode = BitConverter.GetBytes((UInt16)0x356);
+            // The id is truncated to 16 bits before being sent.
+            var idBdt = BitConverter.GetBytes((UInt16)id);
+
+            var i = opcode.Concat(idBdt)
+                .Concat(new byte[] { (byte)valueSelection })
+                .ToArray();
+
+            return i;
+        }
+
+        public byte[] BuildGetActiveBasalRateDelivery()
+        {
+            var opcode = BitConverter.GetBytes((UInt16)0x365);
+
+            return opcode;
+        }
+
+        public byte[] BuildGetTotalDailyInsulinStatus()
+        {
+            var opcode = BitConverter.GetBytes((UInt16)0x395);
+
+            return opcode;
+        }
+
+        public byte[] BuildGetCounter(CounterType counterType, CounterValueSelection valueSelection)
+        {
+            var opcode = BitConverter.GetBytes((UInt16)0x3A6);
+            var counter = new byte[] { (byte)counterType };
+            var selector = new byte[] { (byte)valueSelection };
+
+            return opcode.Concat(counter).Concat(selector).ToArray();
+        }
+
+        public byte[] BuildGetDeliveredInsulin()
+        {
+            var opcode = BitConverter.GetBytes((UInt16)0x3C0);
+
+            return opcode;
+        }
+
+        public byte[] BuildResetStatusPayload(StatusChangedBit bit)
+        {
+            var opcode = BitConverter.GetBytes((UInt16)0x30C);
+            // The status mask is sent as two bytes in BitConverter order.
+            var statusOption = BitConverter.GetBytes((UInt16)bit);
+
+            var p = opcode
+                .Concat(statusOption)
+                .ToArray();
+
+            return p;
+        }
+
+        public byte[] BuildResetStatusPayload(IEnumerable<StatusChangedBit> bits)
+        {
+            var opcode = BitConverter.GetBytes((UInt16)0x30C);
+            // Bits are summed, which equals a bitwise OR only when each bit appears once; a
+            // duplicate adds its value twice and corrupts the mask. An empty list yields zero.
+            var statusOption = BitConverter.GetBytes(bits.Aggregate((ushort)0, (ushort current, StatusChangedBit option) => (ushort)(current + (ushort)option)));
+
+            var p = opcode
+                .Concat(statusOption)
+                .ToArray();
+
+            return p;
+        }
+    }
+}

@@ -1,0 +1,44 @@
+using System;
+using System.Linq;
+
+namespace LANBEREX.BLE.Mobile.Devices.IDD.Payload
+{
+    /// <inheritdoc/>
+    public class SystemPayloadBuilder : ISystemPayloadBuilder
+    {
+        /// <inheritdoc/>
+        public byte[] BuildConfirmAnnunciationPayload(ushort instanceId)
+        {
+            var opcode = BitConverter.GetBytes((UInt16)0xF99);
+            // The annunciation instance id is appended as two bytes after the opcode.
+            var buildInstanceId = BitConverter.GetBytes(instanceId);
+
+            var p = opcode
+                .Concat(buildInstanceId)
+                .ToArray();
+
+            return p;
+        }
+
+        /// <inheritdoc/>
+        public byte[] BuildSnoozeAnnunciationPayload(ushort instanceId)
+        {
+            var opcode = BitConverter.GetBytes((UInt16)0xF69);
+            var buildInstanceId = BitConverter.GetBytes(instanceId);
+
+            var p = opcode
+                .Concat(buildInstanceId)
+                .ToArray();
+
+            return p;
+        }
+
+        /// <inheritdoc/>
+        public byte[] BuildDeactivateDevicePayload()
+        {
+            var opcode = BitConverter.GetBytes((UInt16)0x150E);
+
+            return opcode;
+        }
+    }
+}

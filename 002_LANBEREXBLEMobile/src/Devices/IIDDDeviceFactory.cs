@@ -1,0 +1,19 @@
+using LANBEREX.BLE.Mobile.Core.Services;
+using LANBEREX.BLE.Mobile.Core.Services.DeviceInformationService;
+using LANBEREX.BLE.Mobile.Core.Services.DeviceInformationService.Interfaces;
+using LANBEREX.BLE.Mobile.Core.Services.InsulinDeliveryDevice.ActivityLogging;
+
+namespace LANBEREX.BLE.Mobile.Devices
+{
+	public interface IIDDDeviceFactory
+	{
+		/// <summary>
+		/// Returns the device currently in use.
+		/// </summary>
+		IIDDDevice GetCurrentDevice ();
+		/// <summary>
+		/// Creates a new current time accessor.
+		/// </summary>
+		ICTSCurrentTime CreateCurrentTime ();
+	}
+}

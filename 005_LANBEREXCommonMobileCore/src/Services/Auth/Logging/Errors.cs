@@ -1,0 +1,39 @@
+using System.ComponentModel;
+
+namespace LANBEREX.Common.Mobile.Core.Services.Auth.Logging
+{
+    /// <summary>
+    /// Contains all errorCodes that this Namespace uses.
+    /// </summary>
+    public static class Errors
+    {
+        /// <summary>
+        /// Auth related errors
+        /// </summary>
+        public enum Auth
+        {
+
+            /// <summary>
+            /// The descriptions are the logged messages; the members are the error codes used by
+            /// the auth service.
+            /// </summary>
+            [Description("Error deserializing the cached AuthToken")]
+            DeserializeAuthTokenFailure,
+            [Description("Error getting existing locale from Auth0 Metadata")]
+            DeserializeAuthTokenLocaleFailure,
+            [Description("Failure parsing json in auth jwt")]
+            DeserializeJWTFailure,
+            [Description("Error during AuthenticationService login")]
+            LoginFailure,
+            [Description("Error during AuthenticationService logout")]
+            LogoutFailure,
+            [Description("Invalid access/refresh token")]
+            ForbiddenFailure,
+            [Description("Error during AuthenticationService refreshToken")]
+            RefreshTokenFailure,
+
+        }
+        
+    }
+
+}

@@ -1,0 +1,37 @@
+namespace LANBEREX.Docstore.Models
+{
+    public enum EnumMessageType
+    {
+        /// <summary>
+        /// Conversation is 0 and is the default.
+        /// </summary>
+        Conversation,
+        Tip
+    }
+
+    public enum enumAttachmentType
+    {
+        Text,
+        Choice,
+        ConversationWorkflow,
+        Debug
+    }
+
+    public enum enumBindingFields
+    {
+        /// <summary>
+        /// These names serve as binding field keys; renaming one changes the key.
+        /// </summary>
+        BindDataType,
+        ContentId,
+        ContentType,
+        DynamicChoiceId,
+        WorkflowContentId,
+        JSONWorkflow,
+        JSONData,
+        JSONWorkflowSubstitutionData,
+        HeroImageUrl,
+        WorkflowNodeId,
+        RootWorkflowId
+    }
+}

@@ -1,0 +1,10 @@
+namespace LANBEREX.IDM.Mobile.Messages
+{
+    /// <summary>
+    /// Whether a message adds or removes something.
+    /// </summary>
+    public enum ActionType
+    {
+        ADD, REMOVE
+    }
+}

@@ -1,0 +1,13 @@
+using System;
+namespace LANBEREX.IDM.Mobile.Messages
+{
+    /// <summary>
+    /// Reports slim-sync completion and when the in-progress indicator was first shown.
+    /// </summary>
+    public class SyncMessage
+    {
+        public bool IsSlimSyncComplete { get; set; }
+
+        public DateTimeOffset SyncInProgressDisplayedStart { get; set; }
+    }
+}

@@ -1,0 +1,74 @@
+using LANBEREX.Common.Mobile.Core.Services.Factories;
+using LANBEREX.Common.Mobile.Core.Services.SystemService;
+using System;
+using System.Net.Http;
+
+namespace LANBEREX.IDM.Mobile.Services.Content
+{
+    /// <summary>
+    /// CSV service.
+    /// </summary>
+    public class CSVService : ServiceBase, ICSVService
+    {
+        /// <summary>
+        /// The http client factory.
+        /// </summary>
+        private IHttpClientFactory httpClientFactory;
+        
+        /// <summary>
+        /// The storage service.
+        /// </summary>
+        private IInternalStorageService storageService;
+
+        /// <summary>
+        /// The PDFFILENAME constant.
+        /// </summary>
+        private const string PDFFILENAME = "bd_foo.csv";
+
+        // The HTTP client.
+        private HttpClient HttpClient { get; set; }
+
+        /// <summary>
+        /// Constructor.
+        /// </summary>
+        /// <param name="httpClientFactory">Injected instance of IHttpClientFactory.</param>
+        /// <param name="storageService">Injected instance of IInternalStorageService.</param>
+        /// <param name="errorHandler">Error handler.</param>
+        public CSVService(IHttpClientFactory httpClientFactory, IInternalStorageService storageService, SystemService.IErrorHandler errorHandler) : base(errorHandler)
+        {
+            this.httpClientFactory = httpClientFactory;
+            this.storageService = storageService;
+
+            // The client is created once per service instance. If the factory is null, HttpClient
+            // stays null and every SaveDocument call fails and returns an empty string.
+            HttpClient = httpClientFactory?.GetHttpClient();
+        }
+
+        /// <summary>
+        /// Gets a CSV file and saves it to the application cache folder.
+        /// </summary>
+        /// <param name="uri">The URI of the file to retrieve.</param>
+        /// <returns>Returns the local file path.</returns>
+        public string SaveDocument(string uri) {
+            string localFilePath = string.Empty;
+
+            try
+            {
+                // This blocks the calling thread on the asynchronous download. The HTTP status is
+                // not checked, so an error response body is saved as if it were the file.
+                var result = HttpClient.GetAsync(uri).Result.Content.ReadAsByteArrayAsync();
+                // Every call writes to the same file name, so each download overwrites the
+                // previous one.
+                localFilePath = storageService.DownloadPdfFile(result.Result, PDFFILENAME);
+            }
+            catch (Exception exception)
+            {
+                LogError("[CSVService] Cannot save csv document", exception);
+            }
+
+            // The result is an empty string on any failure and never null, so callers should test
+            // for empty.
+            return localFilePath;
+        }
+    }
+}

@@ -1,0 +1,15 @@
+namespace Pelnoro.Branding.Styles {
+    using Xamarin.Forms;
+    using Xamarin.Forms.Xaml;
+
+
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    [Xamarin.Forms.Xaml.XamlFilePath("Branding/Styles/BaseStyles.xaml")]
+    public partial class BaseStyles : ResourceDictionary {
+
+        public BaseStyles() {
+            // Loads the compiled XAML styles; without it the dictionary stays empty.
+            this.InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,75 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+using LANBEREX.IDM.Mobile.ViewModel;
+using LANBEREX.IDM.Mobile.Model;
+using Pelnoro.Pages.Cagey;
+using Pelnoro.PromoStarter;
+using Pelnoro.Pages.Popups;
+using Pelnoro.Pages.Log.Insulin;
+using Pelnoro.Pages.Menu;
+using Pelnoro.Pages.Log.BG;
+using LANBEREX.IDM.Mobile.V1;
+using LANBEREX.IDM.Model;
+using Xamarin.Essentials;
+using Pelnoro.Components;
+using LANBEREX.Common.Mobile.Core;
+using Pelnoro.Pages.Timing;
+using Pelnoro.PromoStarter.Components;
+using Pelnoro.Components.Scanner;
+using Lottie.Forms;
+using LANBEREX.BLE.Mobile;
+using Pelnoro.Utils.Conversions;
+
+namespace Pelnoro.Pages
+{
+		[XamlCompilation(XamlCompilationOptions.Compile)]
+		public partial class DashboardHome : BDContentPage<DashboardHomeViewModel>
+		{
+				/// <summary>
+				/// Builds the page and routes view-model property changes to the matching widgets.
+				/// The handler is attached once here and never detached, so it lives as long as the
+				/// view model does.
+				/// </summary>
+				public DashboardHome()
+				{
+						InitializeComponent();
+
+						CleanToolbar();
+
+						// Each case reads the current view-model values when it runs, not values
+						// captured at subscription time.
+						ViewModel.PropertyChanged += (sender, e) =>
+						{
+								switch (e.PropertyName)
+								{
+                    case nameof(ViewModel.Promo):
+                        RenderPromoStarter();
+                        break;
+                    // Migration status always overwrites the cleanup view; the final true argument
+                    // sets it apart from plain cleanup updates.
+                    case nameof(ViewModel.FhirR4MigrationStatus):
+                    BGCleanupInProgressView?.UpdateStatus(ViewModel.FhirR4MigrationStatus, ViewModel.MigrationStatusInPercentage, true);
+							break;
+								case nameof(ViewModel.BGStatus):
+								    // While a FHIR migration runs, cleanup status is dropped so it
+								    // cannot hide migration progress.
+								    if (!ViewModel.IsFhirMigrationInProgress)
+									BGCleanupInProgressView?.UpdateStatus(ViewModel.BGStatus, ViewModel.MigrationStatusInPercentage, false);
+										break;
+								case nameof(ViewModel.IsPromoVisible):
+										TopTitleView.IsPromoVisible = ViewModel.IsPromoVisible;
+										break;
+								case nameof(ViewModel.RecentInsulinData):
+										RenderInjectionTrackingShortcut(); break;
+								case nameof(ViewModel.IsDataLoadingCompleted):
+									// The spinner is the inverse of loading completion, so it
+									// shows until data has finished loading.
+									IsSpinnerShowing = !ViewModel.IsDataLoadingCompleted; break;
+								default:
+										break;
+						}
+				};
+				                    }
+		}
+}

@@ -1,0 +1,34 @@
+#region Using
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using LANBEREX.IDM.SharedMobileClient;
+using LANBEREX.IDM.Mobile.ViewModel;
+using Pelnoro.Components;
+using Pelnoro.Components.Buttons;
+using static LANBEREX.IDM.Mobile.ViewModel.WelcomePageViewModel;
+using LANBEREX.IDM.Mobile.Common;
+
+#endregion
+
+namespace Pelnoro.Pages
+{
+    public partial class WelcomePage : BDContentPage<WelcomePageViewModel>
+	{
+        #region Lifecycle
+        /// <summary>
+        /// The base gets white background, with the button shown and not laid out horizontally.
+        /// </summary>
+        public WelcomePage()
+            : base(noButton: false, backgroundColor: Color.White, horizontalButtonAlignment: false)
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// Returning true marks the back press as handled, so the user cannot leave this page with
+        /// the back button.
+        /// </summary>
+        protected override bool OnBackButtonPressed() => true;
+        #endregion
+    }
+}
