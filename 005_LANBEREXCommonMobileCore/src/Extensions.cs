@@ -400,4 +400,15 @@ namespace LANBEREX.Common.Mobile.Core
             return false;
         }
     }
+
+    public static class EpochTimeExtensions
+    {
+        /// <summary>
+        /// Seconds since the Unix epoch (a JWT "exp" claim) as a UTC time.
+        /// </summary>
+        public static DateTimeOffset ConvertEpochTime(this long epochSeconds)
+        {
+            return DateTimeOffset.FromUnixTimeSeconds(epochSeconds);
+        }
+    }
 }

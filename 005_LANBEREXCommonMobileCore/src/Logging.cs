@@ -6,7 +6,7 @@ using System.Runtime.CompilerServices;
 using Newtonsoft.Json;
 using Microsoft.Extensions.Logging;
 using LANBEREX.Common.Mobile.Core.Utilities;
-using LANBEREX.Common.Mobile.Core.Logging.Errors;
+using static LANBEREX.Common.Mobile.Core.Logging.Errors;
 using LANBEREX.Common.Mobile.Services;
 using System.Linq;
 using System.Globalization;
@@ -628,6 +628,44 @@ namespace LANBEREX.Common.Mobile.Core
 
                 Writeline(error, extras);
             }
+        }
+
+        /// <summary>
+        /// Logs an error when the condition does not hold and returns the condition, so callers
+        /// can guard with it.
+        /// </summary>
+        public static bool Assert(bool condition,
+                                  string message,
+                                  [CallerMemberName] string memberName = "",
+                                  [CallerFilePath] string sourceFilePath = "",
+                                  [CallerLineNumber] int sourceLineNumber = 0)
+        {
+            if (!condition)
+            {
+                Error("Assertion failed: " + message, null, memberName, sourceFilePath, sourceLineNumber);
+            }
+
+            return condition;
+        }
+
+        /// <summary>
+        /// Logs the exception as an error; the sinks (Raygun among them) take it from there.
+        /// </summary>
+        public static void LogExceptionAndUploadToRaygun(string message,
+                                                         Exception e,
+                                                         [CallerMemberName] string memberName = "",
+                                                         [CallerFilePath] string sourceFilePath = "",
+                                                         [CallerLineNumber] int sourceLineNumber = 0)
+        {
+            Error(message, e, null, memberName, sourceFilePath, sourceLineNumber);
+        }
+
+        /// <summary>
+        /// The newest in-memory entries, newest first.
+        /// </summary>
+        public static List<LogEntry> GetLastMessages(int count = 500)
+        {
+            return Instance.GetLogEntries(count);
         }
         #endregion
 

@@ -14,6 +14,8 @@ using System.Collections.Generic;
 using System.IdentityModel.Tokens.Jwt;
 using System.Linq;
 using System.Threading.Tasks;
+using ClientOptions = LANBEREX.Common.Mobile.Core.Services.Auth.ClientOptions;
+using IFeatureFlagService = LANBEREX.Common.Mobile.Core.Services.FeatureFlag.IFeatureFlagService;
 
 namespace LANBEREX.Common.Mobile.Services.Auth
 {
@@ -361,7 +363,7 @@ namespace LANBEREX.Common.Mobile.Services.Auth
             ex.Data.Add("value", value);
             ex.Data.Add("key", key);
           }
-          Logger.Error(Errors.Auth.IdJwt2TryParseJsonValue, ex: ex);
+          Logger.Error(Errors.Auth.IdJwt2TryParseJsonValue, e: ex);
           throw;
         }
       }

@@ -23,7 +23,7 @@ namespace LANBEREX.Common.Mobile.Core.Services.Auth
 		/// Login with the specified browser.
 		/// </summary>
 		/// <param name="browser">Browser.</param>
-		Task<AuthToken> Login(IBrowser browser, IFeatureFlagService appConfig, Dictionary<string,string> extras, IList<string> scope);
+		Task<AuthToken> Login(IBrowser browser, FeatureFlag.IFeatureFlagService appConfig, Dictionary<string,string> extras, IList<string> scope);
 
 		/// <summary>
 		/// Refreshes the token.

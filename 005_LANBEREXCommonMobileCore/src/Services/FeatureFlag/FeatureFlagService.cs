@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using LANBEREX.Common.Mobile.Core.Logging.Errors;
+using static LANBEREX.Common.Mobile.Core.Logging.Errors;
 using LaunchDarkly.Sdk;
 using Polly;
 

@@ -31,6 +31,22 @@ namespace LANBEREX.Common.Mobile.Core.Services.Auth.Logging
             ForbiddenFailure,
             [Description("Error during AuthenticationService refreshToken")]
             RefreshTokenFailure,
+            [Description("Refresh token refused by the authority")]
+            RefreshTokenForbidden,
+            [Description("Refresh token request failed")]
+            RefreshTokenFailed,
+            [Description("Malformed access token")]
+            MalformedAccessToken,
+            [Description("Failure parsing a json value of the id token")]
+            IdJwt2TryParseJsonValue,
+            [Description("Failure clearing the stored token")]
+            TokenClearFailed,
+            [Description("Authentication failed")]
+            AuthenticationFailed,
+            [Description("Authentication error")]
+            AuthenticationGenericError,
+            [Description("Unknown authentication error")]
+            Unknown,
 
         }
         
