@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
-using static LANBEREX.Docstore.Logging.DocstoreLogger;
+using static LANBEREX.Docstore.DocstoreLogger;
 
 namespace LANBEREX.Docstore.Mobile
 {
@@ -49,7 +49,7 @@ namespace LANBEREX.Docstore.Mobile
                         }
                     case Couchbase.Lite.Logging.LogLevel.Warning:
                         {
-                            Warn(message);
+                            Warn(message, null);
 
                             break;
                         }

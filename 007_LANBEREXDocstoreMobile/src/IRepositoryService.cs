@@ -10,6 +10,7 @@ using LANBEREX.Docstore.Fhir;
 using Couchbase.Lite;
 
 using Hl7.Fhir.Model;
+using Task = System.Threading.Tasks.Task;
 
 namespace LANBEREX.Docstore.Mobile
 {

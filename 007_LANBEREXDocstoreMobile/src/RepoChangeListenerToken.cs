@@ -63,7 +63,7 @@ namespace LANBEREX.Docstore.Mobile
                 }
                 catch (Exception ex)
                 {
-                    DocstoreLogger.Error(Errors.Database.DeactivateListenerFailed, null, ex);
+                    DocstoreLogger.Error(Errors.Database.DisposeListenerTokenFailed, null, ex);
                 }
 
                 CblQuery?.Dispose();
@@ -92,7 +92,7 @@ namespace LANBEREX.Docstore.Mobile
                 }
                 catch (Exception ex)
                 {
-                    DocstoreLogger.Error(Errors.Database.PauseListenerFailed, null, ex);
+                    DocstoreLogger.Error(Errors.Database.PauseListenerTokenFailed, null, ex);
                 }
             }
         }
@@ -142,7 +142,7 @@ namespace LANBEREX.Docstore.Mobile
                 }
                 catch (Exception ex)
                 {
-                    DocstoreLogger.Error(Errors.Database.ResumeListenerFailed, null, ex);
+                    DocstoreLogger.Error(Errors.Database.StartListenerTokenFailed, null, ex);
                 }
             }
         }

@@ -1,4 +1,3 @@
-using LANBEREX.Docstore.Infrastructure;
 using System;
 
 namespace LANBEREX.Docstore.Mobile
