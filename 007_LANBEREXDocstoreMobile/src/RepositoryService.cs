@@ -820,7 +820,7 @@ namespace LANBEREX.Docstore.Mobile
         {
             var where = ids == null
                 ? BdExpression.DocTypeEqualTo<T>()
-                : BdExpression.DocTypeEqualTo<T>().And(BdExpression.DocIdContainedIn(ids));
+                : BdExpression.DocTypeEqualTo<T>().And(Meta.ID.In(BdExpression.ToExpressionArray(ids)));
             return AddListener(() => CreateQuery(where), eventHandler, !createdByServer);
         }
 

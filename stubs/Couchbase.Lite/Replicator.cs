@@ -267,7 +267,7 @@ namespace Couchbase.Lite.Sync
             var url = ((URLEndpoint)Config.Target).Url;
             if (!url.IsFile || !Directory.Exists(url.LocalPath))
             {
-                throw new CouchbaseLiteException(CouchbaseLiteError.HostUnreachable, $"Cannot reach the sync server {url}");
+                throw new CouchbaseLiteException(CouchbaseLiteError.HostUnreachable, "Cannot reach the sync server");
             }
             return url.LocalPath;
         }
