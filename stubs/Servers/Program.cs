@@ -1,0 +1,82 @@
+// Stand-in for the app's servers, run on this machine (not their code): one ASP.NET Core program
+// on 127.0.0.1 that answers the calls the app makes to its backend (user profile and service
+// manager calls, coach chat, voice intents; Backend.cs) and to its OIDC sign-in authority
+// (Authority.cs). The flags file (flags.json) points every server setting of the app here.
+//   dotnet run --project stubs/Servers -- --urls http://127.0.0.1:5080 [--flags FILE] [--sync FOLDER] [--region US]
+// --flags: the LaunchDarkly stand-in's flags file, served as the flag defaults (default: flags.json
+//   in the content root, which is stubs/Servers under dotnet run);
+// --sync: the folder standing for the sync server, where documents are counted (default:
+//   pelnoro/sync in the temp folder, as flags.json's sync-gateway-options url says);
+// --region: the country answered for the caller's IP (there is no geo-IP lookup on loopback).
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Security.Cryptography;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.Extensions.Logging;
+
+namespace Pelnoro.Servers
+{
+    public static class ServersProgram
+    {
+        public static void Main(string[] args)
+        {
+            Build(args).Run();
+        }
+
+        /// <summary>Builds the program with its endpoints; the caller starts it.</summary>
+        public static WebApplication Build(string[] args)
+        {
+            var builder = WebApplication.CreateBuilder(args);
+            var config = builder.Configuration;
+            builder.Logging.AddFilter("Microsoft.AspNetCore", LogLevel.Warning);
+            var app = builder.Build();
+
+            var flagsFile = Path.GetFullPath(config["flags"] ?? "flags.json", builder.Environment.ContentRootPath);
+            var syncFolder = config["sync"] ?? Path.Combine(Path.GetTempPath(), "pelnoro", "sync");
+            var sessions = new SyncSessions();
+
+            new Authority(sessions, app.Logger).Map(app);
+            new Backend(sessions, flagsFile, syncFolder, config["region"] ?? "US", app.Logger).Map(app);
+            return app;
+        }
+    }
+
+    /// <summary>
+    /// Sync sessions started for signed-in users. A session is known to others only by its id
+    /// string, which the app hands to the sync stand-in's replicator as its session cookie.
+    /// </summary>
+    public sealed class SyncSessions
+    {
+        public const string CookieName = "SyncGatewaySession";
+
+        static readonly TimeSpan Ttl = TimeSpan.FromHours(24);
+
+        readonly ConcurrentDictionary<string, string> live = new ConcurrentDictionary<string, string>();
+
+        /// <summary>Starts a session and answers it in the app's SyncSessionCookie JSON shape.</summary>
+        public Dictionary<string, object> Start(string userLookupId)
+        {
+            var sessionId = RandomNumberGenerator.GetHexString(40, true);
+            live[sessionId] = userLookupId;
+            return new Dictionary<string, object>
+            {
+                ["cookie_name"] = CookieName,
+                ["expires"] = DateTimeOffset.UtcNow + Ttl,
+                ["session_id"] = sessionId,
+                ["userlookup_id"] = userLookupId,
+                ["is_anon"] = false
+            };
+        }
+
+        /// <summary>Ends every session of the user; answers how many were ended.</summary>
+        public int End(string userLookupId)
+        {
+            var ended = live.Where(s => s.Value == userLookupId).Select(s => s.Key).ToList();
+            ended.ForEach(id => live.TryRemove(id, out _));
+            return ended.Count;
+        }
+    }
+}
