@@ -33,9 +33,10 @@ namespace Pelnoro.Tests.Common
                 Logger.Error(Failure.ReadFailure, new Dictionary<string, string> { { "{id}", "42" } });
                 Assert.False(Logger.Assert(false, "value was null"));
 
-                Assert.Equal(new[] { "ReadFailure | Reading 42 failed", "Assertion failed: value was null" }, sink.Entries.Select(e => e.Message));
-                Assert.Equal(nameof(EntriesAtOrAboveTheSinkLevelReachItWithTheirCaller), sink.Entries[0].MethodName);
-                Assert.Equal("Assertion failed: value was null", Logger.GetLastMessages(1).Single().Message);
+                // Other tests log at the same time: only this test's entries are looked at.
+                var mine = sink.Entries.Where(e => e.MethodName == nameof(EntriesAtOrAboveTheSinkLevelReachItWithTheirCaller));
+                Assert.Equal(new[] { "ReadFailure | Reading 42 failed", "Assertion failed: value was null" }, mine.Select(e => e.Message));
+                Assert.Contains(Logger.GetLastMessages(), e => e.Message == "Assertion failed: value was null");
             }
             finally
             {
