@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
-using LANBEREX.Docstore.Logging.Errors;
+using static LANBEREX.Docstore.Logging.Errors;
 using LANBEREX.Docstore.Utilities;
 using Microsoft.Extensions.Logging;
 

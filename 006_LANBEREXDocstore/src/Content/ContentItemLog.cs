@@ -71,13 +71,13 @@ namespace LANBEREX.Docstore.Content
         /// </summary>
         public void LikeContent(ContentItem contentItem, bool like, DateTimeOffset? timestamp = null)
         { 
-            var interaction = (like) ? ContentInteraction.ContentInteractionType.Liked : ContentInteraction.ContentInteractionType.Unliked; 
+            var interaction = (like) ? ContentInteraction.ContentInteractionType.Liked : ContentInteraction.ContentInteractionType.RemoveLikeInteraction; 
             InteractWithContent(contentItem, interaction, timestamp).IsLiked = like; 
         }
 
         public void DislikeContent(ContentItem contentItem, bool dislike, DateTimeOffset? timestamp = null)
         {
-            var iActionType = (dislike) ? ContentInteraction.ContentInteractionType.Disliked : ContentInteraction.ContentInteractionType.Undisliked;
+            var iActionType = (dislike) ? ContentInteraction.ContentInteractionType.Disliked : ContentInteraction.ContentInteractionType.RemoveDislikeInteraction;
             InteractWithContent(contentItem, iActionType, timestamp).IsDisliked = dislike;    
         }
         

@@ -113,8 +113,8 @@ namespace LANBEREX.Docstore.Content
                 // change.
                 DocstoreLogger.Error(
                     Errors.Database.AddContentItemToPoolFailed,
-                    exception: ex,
-                    data: new Dictionary<string, string>
+                    e: ex,
+                    extras: new Dictionary<string, string>
                     {
                         {"item.ContentId", item?.ContentId},
                         {nameof(modInfo), modInfo?.ToString()},

@@ -247,7 +247,7 @@ namespace LANBEREX.Docstore.Content
             var activeGoals = this.AllHistory().Where(x => x.EndUTC > DateTimeOffset.UtcNow).ToList();
             if (activeGoals.Count > 1)
             {
-                DocstoreLogger.Warn("More than one active goal.  This should not happen. ");
+                DocstoreLogger.Warn("More than one active goal.  This should not happen. ", null);
             }
 
             return activeGoals.FirstOrDefault();

@@ -1,6 +1,5 @@
 using System;
 using LANBEREX.Docstore.Logging;
-using LANBEREX.Docstore.Serialization.Attributes;
 using Hl7.Fhir.Model;
 using Hl7.Fhir.Serialization;
 using Newtonsoft.Json;
@@ -48,7 +47,7 @@ namespace LANBEREX.Docstore.Fhir
                     // A resource without Meta is touched so that it has metadata before it is
                     // stored.
                     if (_wrapper.GetWrapped().Meta == null)
-                        _wrapper.GetWrapped().Touch();
+                        _wrapper.GetWrapped().Touch(false);
 
                     var resource = _wrapper.GetWrapped();
                     if (resource != null)
@@ -86,8 +85,8 @@ namespace LANBEREX.Docstore.Fhir
         {
             base.Modify(modifier);
 
-            // The base modification runs first, then the resource is touched with updateId: true.
-            _wrapper.o.Touch(updateId: true);
+            // The base modification runs first, then the resource is touched with upVersion: true.
+            _wrapper.o.Touch(upVersion: true);
         }
 
         /// <summary>

@@ -260,7 +260,7 @@ namespace LANBEREX.Docstore.Fhir
         {
             var i = res.GetExtensionValue<FhirDateTime>(url);
             // Null only when the extension is absent.
-            return i?.ToDateTimeOffset();
+            return i?.ToDateTimeOffset(TimeZoneInfo.Local.GetUtcOffset(DateTime.UtcNow));
         }
 
 

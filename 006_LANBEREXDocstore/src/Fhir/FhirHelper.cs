@@ -30,7 +30,7 @@ namespace LANBEREX.Docstore.Fhir
             };
         }
 
-        public static Period TimeStampToPeriod(DateTimeOffset? startTime, DateTimeOffset? endTime)
+        public static Period TimeStampToPeriod(this DateTimeOffset? startTime, DateTimeOffset? endTime)
         {
             if (!startTime.HasValue && !endTime.HasValue) { return null; }
 

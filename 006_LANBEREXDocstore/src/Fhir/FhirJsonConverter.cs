@@ -110,7 +110,7 @@ namespace LANBEREX.Docstore.Fhir
                     {
                         // The FHIR parser consumes the whole object from the reader, leaving it
                         // positioned for Newtonsoft to continue.
-                        fhirObject = FhirParser.Parse<Resource>(reader);
+                        fhirObject = FhirParser.Parse<Resource>(Newtonsoft.Json.Linq.JObject.Load(reader).ToString());
                     }
                     catch (StructuralTypeException e) // docstore-305
                     {
@@ -178,7 +178,7 @@ namespace LANBEREX.Docstore.Fhir
         {
             // where is the nosave converter?
             var asEmbedded = value as IFhirEmbeddedWrapper;
-            var hasNoSaver = serializer.Converters.Contains(Models.NoSaveConverter.NoSaveInstance);
+            var hasNoSaver = serializer.Converters.Contains(NoSaveConverter.NoSaveInstance);
             // Only FhirWrapper subclasses are written; for any other value nothing is written at
             // all.
             if (value.GetType().IsAssignableToGenericType(typeof(FhirWrapper<>)))

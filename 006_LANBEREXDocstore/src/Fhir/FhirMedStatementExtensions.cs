@@ -34,7 +34,7 @@ namespace LANBEREX.Docstore.Fhir
             {
                 return null;
             }
-            return fdt.ToDateTimeOffset();
+            return fdt.ToDateTimeOffset(TimeZoneInfo.Local.GetUtcOffset(DateTime.UtcNow));
         }
     }
 }

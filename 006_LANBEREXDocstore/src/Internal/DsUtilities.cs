@@ -34,6 +34,14 @@ namespace LANBEREX.Docstore.Internal
                 dt.Offset);
         }
 
+        /// <summary>
+        /// Maps a value through f, keeping null as null.
+        /// </summary>
+        public static TOut? LetAs<TIn, TOut>(this TIn? value, Func<TIn, TOut> f) where TIn : struct where TOut : struct
+        {
+            return value.HasValue ? f(value.Value) : (TOut?)null;
+        }
+
         public static DateTimeOffset TrimMilliseconds(this DateTimeOffset dt)
         {
             return new DateTimeOffset(dt.Year, dt.Month, dt.Day, dt.Hour, dt.Minute, dt.Second, 0, dt.Offset);

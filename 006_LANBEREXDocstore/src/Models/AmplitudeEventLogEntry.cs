@@ -106,7 +106,7 @@ namespace LANBEREX.Docstore.Models
             { // this should never happen
                 if (!this.UserProperties["Support Identifier"].Equals(supportIdentifier))
                 {
-                    DocstoreLogger.Warn("This is odd... the support identifier on the amp event doesn't match the user provided support id.  Overwriting.");
+                    DocstoreLogger.Warn("This is odd... the support identifier on the amp event doesn't match the user provided support id.  Overwriting.", null);
                 }
             }
 

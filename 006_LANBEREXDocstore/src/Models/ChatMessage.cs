@@ -203,7 +203,7 @@ namespace LANBEREX.Docstore.Models
             {
                 // Null when no sent time is stored, which the sorter and display formatting both
                 // treat as a valid state.
-                return FhirResource.SentElement?.ToDateTimeOffset();
+                return FhirResource.SentElement?.ToDateTimeOffset(TimeZoneInfo.Local.GetUtcOffset(DateTime.UtcNow));
             }
             private set
             {

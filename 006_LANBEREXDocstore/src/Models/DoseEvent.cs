@@ -182,7 +182,7 @@ namespace LANBEREX.Docstore.Models
 	            // other value is converted at the machine's current UTC offset.
 	            if(FhirResource?.DateAssertedElement == new FhirDateTime(DateTimeOffset.MinValue))
 	            {
-	                return FhirResource?.DateAssertedElement?.ToDateTimeOffset();
+	                return FhirResource?.DateAssertedElement?.ToDateTimeOffset(TimeSpan.Zero);
 	            }
 
 	            return FhirResource?.DateAssertedElement?.ToDateTimeOffset(TimeZoneInfo.Local.GetUtcOffset(DateTime.UtcNow));
@@ -202,7 +202,7 @@ namespace LANBEREX.Docstore.Models
 	                // so both values are compared on the same offset.
 	                if ((FhirResource.Effective as Period)?.EndElement == new FhirDateTime(DateTimeOffset.MinValue))
 	                {
-	                    existingEnd = (FhirResource.Effective as Period)?.EndElement?.ToDateTimeOffset();
+	                    existingEnd = (FhirResource.Effective as Period)?.EndElement?.ToDateTimeOffset(TimeSpan.Zero);
 	                }
 	                else
 	                {
@@ -234,7 +234,7 @@ namespace LANBEREX.Docstore.Models
         {
             // Unlike TimeStamp, the end is converted with no MinValue or local-offset handling.
             // FhirResource is not null-checked, so a resource-less event throws here.
-            get { return ((FhirResource.Effective as Period)?.EndElement?.ToDateTimeOffset()); }
+            get { return ((FhirResource.Effective as Period)?.EndElement?.ToDateTimeOffset(TimeZoneInfo.Local.GetUtcOffset(DateTime.UtcNow))); }
             set
             {
                 DateTimeOffset? utcEnd = null;

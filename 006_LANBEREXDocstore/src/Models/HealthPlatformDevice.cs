@@ -5,6 +5,7 @@ using Hl7.Fhir.Model;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using LANBEREX.Docstore.Fhir;
+using LANBEREX.Docstore.Internal;
 
 namespace LANBEREX.Docstore.Models
 {

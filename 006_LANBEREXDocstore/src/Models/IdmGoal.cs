@@ -3,6 +3,7 @@ using Hl7.Fhir.Model;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Range = Hl7.Fhir.Model.Range;
 
 namespace LANBEREX.Docstore.Models
 {

@@ -60,8 +60,8 @@ namespace LANBEREX.Docstore.Models
                 var period = repeat.Bounds as Period;
                 if(period != null)
                 {
-                    e.PeriodStart = period.StartElement?.ToDateTimeOffset();
-                    e.PeriodEnd = period.EndElement?.ToDateTimeOffset();
+                    e.PeriodStart = period.StartElement?.ToDateTimeOffset(TimeZoneInfo.Local.GetUtcOffset(DateTime.UtcNow));
+                    e.PeriodEnd = period.EndElement?.ToDateTimeOffset(TimeZoneInfo.Local.GetUtcOffset(DateTime.UtcNow));
                 }
             }
             var events = di.Timing?.EventElement;
@@ -72,7 +72,7 @@ namespace LANBEREX.Docstore.Models
                 {
                     // Null events are skipped, so Dates can be shorter than the event list.
                     if(evt != null)
-                        e.Dates.Add(evt.ToDateTimeOffset());
+                        e.Dates.Add(evt.ToDateTimeOffset(TimeZoneInfo.Local.GetUtcOffset(DateTime.UtcNow)));
                 }
             }
 
@@ -87,7 +87,7 @@ namespace LANBEREX.Docstore.Models
         {
             get
             {
-                return this.FhirResource?.AuthoredOnElement?.ToDateTimeOffset();
+                return this.FhirResource?.AuthoredOnElement?.ToDateTimeOffset(TimeZoneInfo.Local.GetUtcOffset(DateTime.UtcNow));
             }
             set
             {

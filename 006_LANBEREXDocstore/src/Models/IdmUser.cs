@@ -1,4 +1,3 @@
-using LANBEREX.Docstore.Extensions;
 using LANBEREX.Docstore.Fhir;
 using Hl7.Fhir.Introspection;
 using Hl7.Fhir.Model;
@@ -498,7 +497,7 @@ namespace LANBEREX.Docstore.Models
                         // priority is tried. The end is read as a DateTimeOffset and its DateTime
                         // part is compared with UtcNow.
                         if (hName.Period != null && hName.Period.EndElement != null &&
-                            hName.Period.EndElement.ToDateTimeOffset(null).DateTime < DateTime.UtcNow)
+                            hName.Period.EndElement.ToDateTimeOffset(TimeSpan.Zero).DateTime < DateTime.UtcNow)
                         {
                             continue; // this name has been used and now expired. Let's move to the next
                         }
@@ -521,7 +520,7 @@ namespace LANBEREX.Docstore.Models
                         // The expiry rule is the same as for the given name, so the family part
                         // also skips ended names.
                         if (hName.Period != null && hName.Period.EndElement != null &&
-                            hName.Period.EndElement.ToDateTimeOffset(null).DateTime < DateTime.UtcNow)
+                            hName.Period.EndElement.ToDateTimeOffset(TimeSpan.Zero).DateTime < DateTime.UtcNow)
                         {
                             continue; // this name has been used and now expired. Let's move to the next
                         }

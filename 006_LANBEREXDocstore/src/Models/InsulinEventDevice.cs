@@ -69,7 +69,7 @@ namespace LANBEREX.Docstore.Models
             }
             set
             {
-                FhirResource?.SetBoolExtension(UriIsUnlockKey, value);
+                FhirResource?.SetBoolExtension(UriIsUnlockKey, (bool?)value);
             }
         }
 

@@ -57,7 +57,7 @@ namespace LANBEREX.Docstore.Models
                 new Identifier()
                 {
                     Value = uniqueSwId,
-                    Use = Identifier.IdentifierUse.Official
+                    Use = Hl7.Fhir.Model.Identifier.IdentifierUse.Official
                 }
             };
             device.Type = FhirHelperDevice.Type.ThirdPartyApp;

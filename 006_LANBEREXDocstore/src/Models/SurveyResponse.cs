@@ -108,7 +108,7 @@ namespace LANBEREX.Docstore.Models
             get
             {
                 var authored = FhirResource?.AuthoredElement;
-                return authored?.ToDateTimeOffset();
+                return authored?.ToDateTimeOffset(TimeZoneInfo.Local.GetUtcOffset(DateTime.UtcNow));
             }
             set
             {

@@ -9,7 +9,6 @@ using Newtonsoft.Json.Serialization;
 using LANBEREX.Docstore.Fhir;
 using LANBEREX.Docstore.Internal;
 using LANBEREX.Docstore.Logging;
-using LANBEREX.Docstore.Logging.Errors;
 using LANBEREX.Docstore.Serialization.Json;
 using LANBEREX.Docstore.Models;
 

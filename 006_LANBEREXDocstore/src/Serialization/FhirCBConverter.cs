@@ -61,7 +61,7 @@ namespace LANBEREX.Docstore.Serialization
                     {
                         // A failure is logged rather than thrown, and the method then returns
                         // false so that another path can handle the value.
-                        DocstoreLogger.Error(Errors.Database.SerializeDeserializeFhirCBFailed, exception:ex);
+                        DocstoreLogger.Error(Errors.Database.SerializeDeserializeFhirCBFailed, e:ex);
                     }
                     
                 }
@@ -80,7 +80,7 @@ namespace LANBEREX.Docstore.Serialization
                     }
                     catch (Exception ex)
                     {
-                        DocstoreLogger.Error(Errors.Database.SerializeDeserializeFhirCBFailed, exception: ex);
+                        DocstoreLogger.Error(Errors.Database.SerializeDeserializeFhirCBFailed, e: ex);
                     }
 
                 }

@@ -1,5 +1,3 @@
-using LANBEREX.Docstore.Models.Zodiac.Notification.Genre;
-using LANBEREX.Docstore.Models.Zodiac.Notification.SubGenre;
 
 namespace LANBEREX.Docstore.Models.Notification
 {

@@ -1,5 +1,3 @@
-using LANBEREX.Docstore.Interfaces;
-using LANBEREX.Docstore.Interfaces.v2;
 using LANBEREX.Docstore.Models.Zodiac.EventLogs;
 using Hl7.Fhir.Model;
 using System;

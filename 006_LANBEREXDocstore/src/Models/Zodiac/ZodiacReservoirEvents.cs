@@ -1,5 +1,3 @@
-using LANBEREX.Docstore.Interfaces;
-using LANBEREX.Docstore.Interfaces.v2;
 using Hl7.Fhir.Model;
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using LANBEREX.Docstore.Models.Zodiac.Pump;
 using Newtonsoft.Json;
 
 namespace LANBEREX.Docstore.Models.Zodiac.Activity
