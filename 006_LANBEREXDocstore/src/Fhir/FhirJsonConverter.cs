@@ -31,7 +31,7 @@ namespace LANBEREX.Docstore.Fhir
                 if (_fhirJsonParser != null) {
                     return _fhirJsonParser;
                 }
-                _fhirJsonParser = new  FhirJsonParser();
+                _fhirJsonParser = new  FhirJsonParser(new ParserSettings { PermissiveParsing = true });
                 return _fhirJsonParser;
             }
         }
@@ -190,7 +190,7 @@ namespace LANBEREX.Docstore.Fhir
                 if (asEmbedded != null && assWrap.GetWrapped() != null)
                 {
                     // SummaryType.False writes the full resource, not a summary.
-                    new FhirJsonSerializer().Serialize(assWrap.GetWrapped(), writer, Hl7.Fhir.Rest.SummaryType.False);
+                    writer.WriteRawValue(new FhirJsonSerializer().SerializeToString(assWrap.GetWrapped(), Hl7.Fhir.Rest.SummaryType.False));
                 }
             }
         }

@@ -72,7 +72,7 @@ namespace LANBEREX.Docstore.Fhir
         {
             // Builds the reference from the resource's type and Id, for example "Observation/abc",
             // and shows the Id unless displayId is given.
-            var identity = res.ResourceIdentity(null);
+            var identity = res.ResourceIdentity();
             string refString = $"{identity.ResourceType}/{identity.Id}";
             return new ResourceReference()
             {
