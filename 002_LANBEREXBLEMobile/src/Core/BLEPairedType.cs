@@ -7,6 +7,8 @@ namespace LANBEREX.BLE.Mobile.Core
     {
         Paired=0,
         NotPaired=1,
-        Unknown=2
+        Unknown=2,
+        Unpaired=NotPaired,
+        Failed=NotPaired
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 
-using LANBEREX.BLE.Mobile.Exceptions;
 using LANBEREX.BLE.Mobile.Internal;
 using LANBEREX.BLE.Mobile.Logging;
 using LANBEREX.BLE.Mobile.Util;
@@ -417,6 +416,14 @@ namespace LANBEREX.BLE.Mobile.Core
         public bool RequestMTU(int mtu)
         {
             return _nativePeripheral.RequestMTU(mtu);
+        }
+
+        /// <summary>
+        /// The native peripheral reads no descriptors.
+        /// </summary>
+        public Task<IBleEvent> ReadDescriptor(Guid descriptorUuid, int timeoutMs)
+        {
+            throw new NotSupportedException();
         }
     }
 }

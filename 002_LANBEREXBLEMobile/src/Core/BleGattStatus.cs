@@ -31,6 +31,23 @@ namespace LANBEREX.BLE.Mobile.Core
         DBFull = 0x83,
         Busy = 0x84,
         /// <summary>
+        /// The names the platform layer uses for the codes above, and the stack's error and
+        /// authentication codes.
+        /// </summary>
+        ReadNotPermit = ReadNotPermitted,
+        WriteNotPermit = WriteNotPermitted,
+        InvalidPdu = InvalidPDU,
+        NotFound = AttributeNotFound,
+        NotLong = AttributeNotLong,
+        InsufficientKeySize = InsufficientEncryptionKeySize,
+        InvalidAttributeLength = InvalidAttributeValueLength,
+        DatabaseOutOfSync = DBOutOfSync,
+        ConnectionTerminatedPeerUser = 0x13,
+        Internal = InternalError,
+        DatabaseFull = DBFull,
+        Error = 0x85,
+        AuthFail = AuthenticationFailed,
+        /// <summary>
         /// 0x85 is used both for connection timeouts and for miscellaneous errors, so it cannot
         /// tell the two apart.
         /// </summary>

@@ -52,6 +52,36 @@ namespace LANBEREX.BLE.Mobile.Core
         GattUnavailable,
         NotifyIndicateEnableFailure,
         GattDBError,
-        GattTimeout
+        GattTimeout,
+        /// <summary>
+        /// Results that the platform layer reports.
+        /// </summary>
+        AlreadyInRequestedState,
+        AlreadyScanning,
+        AuthenticationFailed,
+        BluetoothRadioDisabled,
+        Busy,
+        ConnectionFailed,
+        DatabaseError,
+        DeviceBusy,
+        DeviceConnected,
+        EncryptionFailed,
+        GeneralUnspecifiedError,
+        HardwareUnsupported,
+        InsufficientResources,
+        InvalidAttribute,
+        InvalidData,
+        MissingAppIdentifier,
+        NotFound,
+        NotReady,
+        PersmissionsDenied,
+        QueueFull,
+        ServiceDiscoveryFailed,
+        Stop,
+        Throttled,
+        Unauthorized,
+        UnlikelyError,
+        UnsupportedOperation,
+        WrongParameter
     }
 }

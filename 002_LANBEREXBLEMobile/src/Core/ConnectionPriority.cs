@@ -7,6 +7,8 @@ namespace LANBEREX.BLE.Mobile.Core
     {
         LowPower,
         High,
-        Balanced
+        Balanced,
+        Low = LowPower,
+        Medium = Balanced
     }
 }

@@ -532,6 +532,23 @@ namespace LANBEREX.BLE.Mobile.Core
 
         #endregion
 
+        #region Power Mode
+
+        /// <summary>
+        /// Platforms without power mode changes have nothing to listen to.
+        /// </summary>
+        public virtual Task AddPowerModeChangeListener()
+        {
+            return Task.CompletedTask;
+        }
+
+        public virtual Task<bool> PowerModeChange()
+        {
+            return Task.FromResult(false);
+        }
+
+        #endregion
+
     }
 
 }

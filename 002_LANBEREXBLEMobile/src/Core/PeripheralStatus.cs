@@ -11,6 +11,7 @@ namespace LANBEREX.BLE.Mobile.Core
         Connected,
         Disconnected,
         Disconnecting,
-        Unknown
+        Unknown,
+        Undefined = Null
     }
 }

@@ -13,7 +13,9 @@ namespace LANBEREX.BLE.Mobile.Core
         /// ignored.
         /// </summary>
         Permissions,
-        Bluetooth
+        Bluetooth,
+        BluetoothSettings = Bluetooth,
+        AppSettings
     }
 
 }

@@ -65,9 +65,9 @@ namespace LANBEREX.BLE.Mobile.Devices
             // Events after deregistration, or without the run-mode flag, are ignored; IsTBRActive
             // is only refreshed here.
             if (IsMonitorActive &&
-                    eventArgs.StateChanged.Contains(IDDStatusStateChangedFlags.BasalRateRunMode))
+                    eventArgs.StateChanged.Contains(IDDStatusStateChangedFlags.ActiveBasalRateStatusChanged))
             {
-                IsTBRActive = eventArgs.StateChanged.Contains(IDDStatusStateChangedFlags.BasalRateTherapyControlStateTBR);
+                IsTBRActive = eventArgs.StateChanged.Contains(IDDStatusStateChangedFlags.IsTBRActive);
                 OnActiveBasalRateStatusChanged();
             }
         }

@@ -13,7 +13,7 @@ namespace LANBEREX.BLE.Mobile.Devices
 		/// </summary>
 		bool IsMonitorActive { get; }
 
-		event EventHandler<EventArgs> BasalRateChangeEvent;
+		event EventHandler<IDDEventArgsBase> BasalRateChangeEvent;
 
 		/// <summary>
 		/// Both calls report their outcome as an IDDControllerStatus rather than throwing.

@@ -347,11 +347,11 @@ namespace LANBEREX.BLE.Mobile.Devices
             switch (eventArgs.Command)
             {
                 case CCPOpCode.SetBolus:
-                    OnWriteSetBolus(eventArgs.Data.OpCode, eventArgs.Data.Operand);
+                    OnWriteSetBolus((CCPOpCode)eventArgs.Data.OpCode, eventArgs.Data.Operand);
                     break;
 
                 case CCPOpCode.CancelBolus:
-                    OnWriteCancelBolus(eventArgs.Data.OpCode, eventArgs.Data.Operand);
+                    OnWriteCancelBolus((CCPOpCode)eventArgs.Data.OpCode, eventArgs.Data.Operand);
                     break;
 
                 default:

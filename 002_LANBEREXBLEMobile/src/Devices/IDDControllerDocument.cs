@@ -1,27 +1,11 @@
 using System;
+using LANBEREX.BLE.Mobile.Core.Services;
 using LANBEREX.BLE.Mobile.Internal;
 using LANBEREX.BLE.Mobile.Util;
 using Newtonsoft.Json;
 
 namespace LANBEREX.BLE.Mobile.Devices
 {
-    public interface IIDDControllerDocument{
-        string Command { get; }
-        string CommandState { get; }
-        string CCPOpCode { get; }
-        bool IsPrimed { get; }
-        int LastBolusId { get; }
-        string LastBolusUniqueId { get; }
-        double UnitsRemainingInReservoir { get; }
-        string SystemFaultType { get; }
-        string FaultCommand { get; }
-        string FaultCCPOpCode { get; }
-        string FaultCommandState { get; }
-        int AnnunciationType { get; }
-        int AnnunciationInstanceId { get; }
-        bool HasActiveBasal { get; set; }
-    }
-
     /// <summary>
     /// Document to store state of current iddcontroller operation.
     /// This can be serialized into json and written to disk for recovery.

@@ -57,10 +57,9 @@ namespace LANBEREX.BLE.Mobile.Devices
 
         public override bool IsPaired { get; set; }
         /// <summary>
-        /// Counts as connected only once service discovery has finished, not at the moment of the
-        /// link.
+        /// Counts as connected from the moment of the link, so MakeReady can discover the services.
         /// </summary>
-        public override bool IsConnected { get => PeripheralStatus.ConnectedAndDiscovered == Peripheral?.CurrentStatus; }
+        public override bool IsConnected { get => PeripheralStatus.Connected == Peripheral?.CurrentStatus; }
 
 
         /// <summary>
@@ -78,16 +77,16 @@ namespace LANBEREX.BLE.Mobile.Devices
 
 				// Services have to be discovered before the post-connection setup can reach any
 				// characteristics. A failed discovery throws instead of returning false.
-				BleServiceDiscoveryEvent discoveryEvt = await DiscoverServices();
+				var discoveryEvt = await DiscoverServices();
 
 				if (discoveryEvt.Status == BleStatus.Success)
 				{
 					BleLogger.Debug(string.Format("{0}| Service Discovery complete at {1}", this, DbgUtil.Now()));
-					return await SetupPostConnection();
+					return await SetupPostConnection(true);
 				}
 				else
 				{
-					throw new BleServiceDiscoveryException(discoveryEvt);
+					throw new BleServiceDiscoveryException(discoveryEvt as BleServiceDiscoveryEvent);
 				}
 			}
 			else
@@ -193,6 +192,35 @@ namespace LANBEREX.BLE.Mobile.Devices
 			ServiceTemplate.AddService(service);
 		}
 
+
+		/// <summary>
+		/// Adds the started bolus to the active device document.
+		/// </summary>
+		public void AddDoseEvent(double amount, string id)
+		{
+			_iddDataService.GetActiveIDDDeviceDoc()?.AddDoseEvent(new IDDBolusDose(amount, DateTimeOffset.Now, id));
+		}
+
+		/// <summary>
+		/// Closes the bolus in the active device document, saves the document and the dose as an
+		/// insulin event.
+		/// </summary>
+		public async Task FinalizeDose(string id, IDDBolusDoseStatus.CompleteStatus status, double amountDelivered, Exception exception, string errorMessage, int errorCode)
+		{
+			var deviceDocument = _iddDataService.GetActiveIDDDeviceDoc();
+			if (deviceDocument == null)
+			{
+				return;
+			}
+			deviceDocument.UpdateBolusEndTime(id, DateTime.Now);
+			deviceDocument.UpdateDoseStatus(id, status, amountDelivered, exception, errorMessage, errorCode);
+			await _iddDataService.SaveIddDeviceDocument(deviceDocument, deviceDocument.OsIdentifier);
+			var dose = deviceDocument.GetBolusById(id);
+			if (dose != null)
+			{
+				await _iddDataService.SaveInsulinEventsAsync(_iddDataService.GetActiveDeviceId(), new[] { dose });
+			}
+		}
 
 		/// <summary>
 		/// Logs IDD activity to IDD specific log

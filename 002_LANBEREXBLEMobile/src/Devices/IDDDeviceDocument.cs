@@ -3,7 +3,7 @@ using LANBEREX.BLE.Mobile.Core.Services;
 using LANBEREX.BLE.Mobile.Core.Services.DeviceInformationService;
 using LANBEREX.BLE.Mobile.Core.Services.InsulinDeliveryDevice.ActivityLogging;
 using LANBEREX.BLE.Mobile.Internal;
-using LANBEREX.BLE.Mobile.Logging.Errors;
+using static LANBEREX.BLE.Mobile.Logging.Errors;
 using Newtonsoft.Json;
 using System;
 

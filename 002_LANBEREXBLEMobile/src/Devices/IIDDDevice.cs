@@ -3,6 +3,7 @@ using LANBEREX.BLE.Mobile.Core.Services;
 using LANBEREX.BLE.Mobile.Core.Services.InsulinDeliveryDevice.ActivityLogging;
 using LANBEREX.BLE.Mobile.Devices.IDD;
 using System;
+using System.Threading.Tasks;
 
 namespace LANBEREX.BLE.Mobile.Devices
 {
@@ -26,6 +27,14 @@ namespace LANBEREX.BLE.Mobile.Devices
 		void PopulatePeripheralAndEvents (IBLEPeripheral peripheral, BLEAdvertisementData data);
 		void BuildTemplate();
 		void LogActivity (IDDOperationLog iddOperation);
+		/// <summary>
+		/// Records a bolus that the pump has started.
+		/// </summary>
+		void AddDoseEvent (double amount, string id);
+		/// <summary>
+		/// Records how a bolus ended and saves it.
+		/// </summary>
+		Task FinalizeDose (string id, IDDBolusDoseStatus.CompleteStatus status, double amountDelivered, Exception exception, string errorMessage, int errorCode);
 
 	}
 }

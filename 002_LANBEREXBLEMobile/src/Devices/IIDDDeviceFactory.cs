@@ -15,5 +15,15 @@ namespace LANBEREX.BLE.Mobile.Devices
 		/// Creates a new current time accessor.
 		/// </summary>
 		ICTSCurrentTime CreateCurrentTime ();
+		/// <summary>
+		/// The device's IDD characteristics. Each call gives the same object for the same
+		/// peripheral, and null while the device has no peripheral.
+		/// </summary>
+		IIDDCommandControlPoint CreateCommandControlPoint ();
+		IIDDCommandData CreateCommandData ();
+		IIDDStatus CreateIddStatus ();
+		IIDDAnnunciationStatus CreateAnnuciationStatus ();
+		IIDDStatusStateChanged CreateStatusChanged ();
+		IIDDStatusReaderControlPoint CreateStatusReaderControlPoint ();
 	}
 }

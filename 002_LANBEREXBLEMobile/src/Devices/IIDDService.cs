@@ -16,7 +16,7 @@ namespace LANBEREX.BLE.Mobile.Devices {
 
 		Task<bool> UpdateBasalTemplateActiveStatus(IDDTemplate activeTemplates, bool isActive);
 
-		Task<bool> SaveActiveTemporaryBasal(ITBRAdjustment adjustment, string programId);
+		Task<bool> SaveActiveTemporaryBasal(ITBRAdjustment adjustment, string programId = null);
 
 		Task<bool> ClearActiveTemporaryBasal();
 
@@ -79,5 +79,11 @@ namespace LANBEREX.BLE.Mobile.Devices {
 		int GetTherapyState(string deviceId);
 		bool ClearDeviceInfo(string deviceId);
 		string GetFirmwareVersion(string deviceId);
+		/// <summary>
+		/// Stores the controller state, so it can be restored after a restart.
+		/// </summary>
+		bool StoreIddDeviceState(IIDDControllerDocument controllerDocument);
+		IDDDeviceDocument GetActiveIDDDeviceDoc();
+		Task<bool> SaveIddDeviceDocument(IDDDeviceDocument deviceDocument, string osIdentifier);
 	}
 }

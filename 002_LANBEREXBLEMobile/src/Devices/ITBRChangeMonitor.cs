@@ -13,7 +13,7 @@ namespace LANBEREX.BLE.Mobile.Devices
 		/// </summary>
 		bool IsMonitorActive { get; }
 
-		event EventHandler<EventArgs> TBRChangeEvent;
+		event EventHandler<IDDEventArgsBase> TBRChangeEvent;
 
 		/// <summary>
 		/// Both calls report their outcome as an IDDControllerStatus.

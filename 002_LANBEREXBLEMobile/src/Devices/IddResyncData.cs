@@ -24,7 +24,7 @@ namespace LANBEREX.BLE.Mobile.Devices
             Counter = new IddCounter();
             // The default status is therapy Stopped and operational state Ready, with both numeric
             // fields at zero.
-            StatusUpdate = new IddStatusUpdate(IDDTherapyControlState.Stopped,
+            StatusUpdate = new IddStatusUpdate(IDDTherapyControlState.Stop,
                 IddOperationalState.Ready, 0, 0);
         }
 

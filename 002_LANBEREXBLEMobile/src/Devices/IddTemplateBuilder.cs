@@ -82,7 +82,7 @@ namespace LANBEREX.BLE.Mobile.Devices
             {
                 // The rate is scaled by UnitMultiplier before validation; the BasalTimeBlock
                 // constructor may throw on out-of-range values, which returns Invalid.
-                var newBlock = new BasalTimeBlock(duration, rate * config.UnitMultiplier, basalConfiguration.GetMaxBasalRate(), basalConfiguration.GetMinBasalRate(),
+                var newBlock = new BasalTimeBlock(duration, rate * config.UnitMultiplier, (double)basalConfiguration.GetMaxBasalRate(), (double)basalConfiguration.GetMinBasalRate(),
                     (int)basalConfiguration.GetMinBasalDuration().TotalMinutes, (int)basalConfiguration.GetMaxBasalDuration().TotalMinutes);
                 var statusCheck = BuilderStatusCheck(newBlock);
                 if (statusCheck == IddBasalTemplateStatus.Success)

@@ -4,7 +4,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using LANBEREX.BLE.Mobile.Logging;
-using LANBEREX.BLE.Mobile.Util.Enum;
+using LANBEREX.Common.Mobile.Core;
+using LANBEREX.Common.Mobile.Core.Utilities;
 using System.Runtime.CompilerServices;
 
 namespace LANBEREX.BLE.Mobile.Internal
@@ -12,7 +13,7 @@ namespace LANBEREX.BLE.Mobile.Internal
     /// <summary>
     /// Static Like functional wrapper for library specific logging
     /// </summary>
-    internal class BleLogger
+    public class BleLogger
     {
         /// <summary>
         /// Specifier for any library information placed within the "Data" Dictionary of an Exception, specifically when logged through this library 

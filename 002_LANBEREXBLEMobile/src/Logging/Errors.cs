@@ -44,6 +44,8 @@ namespace LANBEREX.BLE.Mobile.Logging
             GetDeviceServicesFailure,
             [Description("Failure to remove bonded device")]
             RemoveBondedDeviceFailure,
+            [Description("Failure to remove device bond")]
+            DeviceBond,
         }
         public enum Logger
         {

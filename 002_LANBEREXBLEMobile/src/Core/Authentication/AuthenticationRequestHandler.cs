@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using LANBEREX.BLE.Mobile.Configuration.IDD;
 using LANBEREX.BLE.Mobile.Core.Authentication.Enums;
 using LANBEREX.BLE.Mobile.Devices.IDD.Configuration;
 using LANBEREX.BLE.Mobile.Devices.IDD.Payload.Authentication;

@@ -1,5 +1,4 @@
 using System.Threading.Tasks;
-using LANBEREX.BLE.Mobile.Configuration.IDD;
 using LANBEREX.BLE.Mobile.Core.Authentication.Enums;
 using LANBEREX.BLE.Mobile.Devices.IDD.RequestHandlers;
 

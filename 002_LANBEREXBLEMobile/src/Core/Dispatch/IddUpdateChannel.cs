@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using LANBEREX.BLE.Mobile.Core.Logging;
 using LANBEREX.BLE.Mobile.Internal;
 using LANBEREX.BLE.Mobile.Logging;
 using Errors = LANBEREX.BLE.Mobile.Logging.Errors;
@@ -47,7 +46,7 @@ namespace LANBEREX.BLE.Mobile.Core.Dispatch
                 }
                 catch (Exception ex)
                 {
-                    BleLogger.Error(Errors.Services.BroadcastNotificationToObserversFailure, ex: ex);
+                    BleLogger.Error(Errors.Services.BroadcastNotificationToObserversFailure, e: ex);
                     observer.OnError(ex);
                 }
             }

@@ -11,5 +11,6 @@ namespace LANBEREX.BLE.Mobile.Core.Enums
         None=0,
         Bonding,
         Bonded,
+        NotBonded = None,
     }
 }

@@ -119,5 +119,10 @@ namespace LANBEREX.BLE.Mobile.Core.Services
 		SetLowReservoirLevel = 0x1717, // 5911
 		DeactivateBasal = 0x14B1, // 5297
 		DeactivateDevice = 0x150E, //5390
+		/// <summary>
+		/// Deactivating the device and acknowledging an alarm share the deactivate opcode; the
+		/// selector byte after it tells them apart.
+		/// </summary>
+		AcknowledgeOrDeactivate = DeactivateDevice,
 	}
 }

@@ -38,7 +38,7 @@ namespace LANBEREX.BLE.Mobile.Core.Services
                 // The client characteristic configuration descriptor is passed because enabling
                 // notify or indicate is done by writing that descriptor.
                 _peripheral.RegisterForNotifications(Guid.Parse(CTS_CURRENT_TIME),
-                    Guid.Parse(BLECore.GATT_CLIENT_CHARACTERISTIC_CONFIGURATION), true, _deviceParameters.NotifyIndicateTimeout);
+                    Guid.Parse(BLEDescriptor.CLIENT_CHARACTERISTIC_CONFIG), true, _deviceParameters.NotifyIndicateTimeout);
                 isSuccess = true;
             }
 
@@ -58,11 +58,26 @@ namespace LANBEREX.BLE.Mobile.Core.Services
                 BleLogger.Debug($"{TAG} " + "DeRegisterForNotify OK");
                 IsRegisteredForNotify = false;
                 _peripheral.DeregisterNotification(Guid.Parse(CTS_CURRENT_TIME),
-                    Guid.Parse(BLECore.GATT_CLIENT_CHARACTERISTIC_CONFIGURATION), _deviceParameters.NotifyIndicateTimeout);
+                    Guid.Parse(BLEDescriptor.CLIENT_CHARACTERISTIC_CONFIG), _deviceParameters.NotifyIndicateTimeout);
                 isSuccess = true;
             }
 
             return isSuccess;
+        }
+
+        /// <summary>
+        /// Reads the time the device shows, waiting for the read; MinValue when the read fails.
+        /// </summary>
+        public DateTimeOffset ReadCurrentTime()
+        {
+            BleLogger.Debug($"{TAG} ReadCurrentTime");
+            var result = _peripheral.ReadCharacteristic(Guid.Parse(CTS_CURRENT_TIME), _deviceParameters.CommandResponseTimeout).Result;
+            if (result is BleReadEvent readEvent && readEvent.Status == BleStatus.Success && readEvent.Data?.Length >= 7)
+            {
+                var data = readEvent.Data;
+                return new DateTimeOffset(new DateTime(BitConverter.ToUInt16(data, 0), data[2], data[3], data[4], data[5], data[6]));
+            }
+            return DateTimeOffset.MinValue;
         }
 
         /// <summary>

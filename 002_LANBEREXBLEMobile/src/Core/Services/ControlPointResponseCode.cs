@@ -19,6 +19,10 @@ namespace LANBEREX.BLE.Mobile.Core.Services
 		ParameterOutOfRange = 0x73,
 		ProcedureNotApplicable = 0x74,
 		PlausibilityCheckFailed = 0x75,
-		MaxBolusNumberReached = 0x76
+		MaxBolusNumberReached = 0x76,
+		/// <summary>
+		/// The answer to a request for a bolus id that is not active.
+		/// </summary>
+		NoActiveBolusForBolusId = ParameterOutOfRange
 	}
 }

@@ -53,7 +53,7 @@ namespace LANBEREX.BLE.Mobile.Core.Services
             if (IsRegisteredForIndicators == false) {
                 BleLogger.Debug(TAG + " RegisterForIndications OK");
                 IsRegisteredForIndicators = true;
-                _peripheral.RegisterForNotifications(Guid.Parse(IDD_COMMAND_CONTROL_POINT), Guid.Parse(BLEGattIdentifiers.CLIENT_CHARACTERISTIC_CONFIGURATION_DESCRIPTOR), true, _deviceParameters.NotifyIndicateTimeout);
+                _peripheral.RegisterForNotifications(Guid.Parse(IDD_COMMAND_CONTROL_POINT), Guid.Parse(BLEDescriptor.CLIENT_CHARACTERISTIC_CONFIG), true, _deviceParameters.NotifyIndicateTimeout);
                 result = true;
             }
             return result;
@@ -68,7 +68,7 @@ namespace LANBEREX.BLE.Mobile.Core.Services
             if (IsRegisteredForIndicators == true) {
                 BleLogger.Debug(TAG + " DeRegisterForIndications OK");
                 IsRegisteredForIndicators = false;
-                _peripheral.DeregisterNotification(Guid.Parse(IDD_COMMAND_CONTROL_POINT), Guid.Parse(BLEGattIdentifiers.CLIENT_CHARACTERISTIC_CONFIGURATION_DESCRIPTOR), _deviceParameters.NotifyIndicateTimeout);
+                _peripheral.DeregisterNotification(Guid.Parse(IDD_COMMAND_CONTROL_POINT), Guid.Parse(BLEDescriptor.CLIENT_CHARACTERISTIC_CONFIG), _deviceParameters.NotifyIndicateTimeout);
                 result = true;
             }
             return result;

@@ -38,7 +38,7 @@ namespace LANBEREX.BLE.Mobile.Core.Services
             if (IsRegisteredForNotifications == false) {
                 BleLogger.Debug("IDDCommandData RegisterForNotifications OK");
                 IsRegisteredForNotifications = true;
-                _peripheral.RegisterForNotifications(Guid.Parse(IDD_COMMAND_DATA), Guid.Parse(BLEGattIdentifiers.CLIENT_CHARACTERISTIC_CONFIGURATION_DESCRIPTOR), false, _deviceParameters.NotifyIndicateTimeout);
+                _peripheral.RegisterForNotifications(Guid.Parse(IDD_COMMAND_DATA), Guid.Parse(BLEDescriptor.CLIENT_CHARACTERISTIC_CONFIG), false, _deviceParameters.NotifyIndicateTimeout);
                 return true;
             }
             return false;
@@ -52,7 +52,7 @@ namespace LANBEREX.BLE.Mobile.Core.Services
             if (IsRegisteredForNotifications == true) {
                 BleLogger.Debug("IDDCommandData DeRegisterForNotifications OK");
                 IsRegisteredForNotifications = false;
-                _peripheral.DeregisterNotification(Guid.Parse(IDD_COMMAND_DATA), Guid.Parse(BLEGattIdentifiers.CLIENT_CHARACTERISTIC_CONFIGURATION_DESCRIPTOR), _deviceParameters.NotifyIndicateTimeout);
+                _peripheral.DeregisterNotification(Guid.Parse(IDD_COMMAND_DATA), Guid.Parse(BLEDescriptor.CLIENT_CHARACTERISTIC_CONFIG), _deviceParameters.NotifyIndicateTimeout);
                 return true;
             }
             return false;

@@ -48,9 +48,9 @@ namespace LANBEREX.BLE.Mobile.Core.Services
                 return false;
             }
             byte[] packedDate = BLEUtilities.PackDateTimeIntoBluetoothDateTime(date);
-            byte[] racpRecordRequest = new byte[] { (byte)RACPOpcode.ReportStoredRecords,       // Opcode is 1 = Reported Records
-                                              (byte)RACPOperator.GreaterThanOrEqualTo,       // Operator is 3 = Records greater than or equal to, use the filter parameter to specify the oldest records
-                                              (byte)RACPFilterType.UserFacingTime      // Filter type is 2 = PEDT = User Facing Date Time OR 1 = Sequence Number
+            byte[] racpRecordRequest = new byte[] { (byte)IDDDeviceRACPOpCode.ReportStoredRecords,       // Opcode is 1 = Reported Records
+                                              (byte)IDDDeviceRACPOperator.GreaterThanOrEqualTo,       // Operator is 3 = Records greater than or equal to, use the filter parameter to specify the oldest records
+                                              (byte)IDDDeviceRACPFilterTypes.UserFacingTime      // Filter type is 2 = PEDT = User Facing Date Time OR 1 = Sequence Number
                                              }
                                              .Concat(packedDate).ToArray();                       // Cannot transmit DateTime - must be converted into Bluetooth DateTime bytes
             _peripheral.WriteCharacteristic(Guid.Parse(IDD_RECORD_ACCESS_CONTROL_POINT), racpRecordRequest.ToArray(), _deviceParameters.CommandResponseTimeout);
@@ -69,11 +69,11 @@ namespace LANBEREX.BLE.Mobile.Core.Services
                 throw new Exception("Unexpected Response Code Length: " + value);
             }
 
-            if (value[0] == (byte)RACPOpcode.NumberOfRecordsReported) {
+            if (value[0] == (byte)IDDDeviceRACPOpCode.NumberOfStoredRecordsResponse) {
                 // The count is read as a little-endian ushort from bytes 2 and 3.
                 NumberOfRecordsReportedFromDevice(BitConverter.ToUInt16(value, 2));
 
-            } else if (value[0] == (byte)RACPOpcode.ResponseCode) {
+            } else if (value[0] == (byte)IDDDeviceRACPOpCode.ResponseCode) {
                 await RACPResponseCodeReceived(value[2], value[3]);
 
             } else {
@@ -111,28 +111,28 @@ namespace LANBEREX.BLE.Mobile.Core.Services
                 //  0x07 Abort Unsuccessful Normal response if Abort Operation cannot be completed
                 //  0x08 Procedure not Completed Normal response if unable to complete a procedure for any reason
                 //  0x09-0xFF Reserved for Future Use
-                case ((byte)RACPResponseCode.Success):
+                case ((byte)IDDRACPResponseCodes.Success):
                     _synchroInProgress = false;
                     break;
-                case ((byte)RACPResponseCode.OpCodeNotSupported):
+                case ((byte)IDDRACPResponseCodes.OpCodeNotSupported):
                     _synchroInProgress = false;
                     throw new Exception("Invalid Racp: " + opcode + " = " + response);
-                case ((byte)RACPResponseCode.InvalidOperator):
+                case ((byte)IDDRACPResponseCodes.InvalidOperator):
                     _synchroInProgress = false;
                     throw new Exception("Invalid Racp: " + opcode + " = " + response);
-                case ((byte)RACPResponseCode.InvalidOperand):
+                case ((byte)IDDRACPResponseCodes.InvalidOperand):
                     _synchroInProgress = false;
                     throw new Exception("Invalid Racp: " + opcode + " = " + response);
-                case ((byte)RACPResponseCode.OperatorNotSupported):
+                case ((byte)IDDRACPResponseCodes.OperatorNotSupported):
                     _synchroInProgress = false;
                     throw new Exception("Invalid Racp: " + opcode + " = " + response);
-                case ((byte)RACPResponseCode.ProcedureNotCompleted):
+                case ((byte)IDDRACPResponseCodes.ProcedureNotCompleted):
                     _synchroInProgress = false;
                     throw new Exception("Invalid Racp: " + opcode + " = " + response);
-                case ((byte)RACPResponseCode.NoRecordsFound):
+                case ((byte)IDDRACPResponseCodes.NoRecordsFound):
                     _synchroInProgress = false;
                     break;
-                case ((byte)RACPResponseCode.AbortUnsuccessful):
+                case ((byte)IDDRACPResponseCodes.AbortUnsuccessful):
                     _synchroInProgress = false;
                     break;
             }

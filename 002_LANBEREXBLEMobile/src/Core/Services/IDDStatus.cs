@@ -38,7 +38,7 @@ namespace LANBEREX.BLE.Mobile.Core.Services
                 BleLogger.Debug("IDDStatus RegisterForIndications OK");
                 IsRegisteredForIndicators = true;
                 // Tell the central to set the indicate bit on the status characteristic - preprogrammed IDs so we don't need to look it up
-                _peripheral.RegisterForNotifications(Guid.Parse(IDD_STATUS), Guid.Parse(BLEGattIdentifiers.CLIENT_CHARACTERISTIC_CONFIGURATION_DESCRIPTOR), true, _deviceParameters.NotifyIndicateTimeout);
+                _peripheral.RegisterForNotifications(Guid.Parse(IDD_STATUS), Guid.Parse(BLEDescriptor.CLIENT_CHARACTERISTIC_CONFIG), true, _deviceParameters.NotifyIndicateTimeout);
                 return true;
             }
             return false;
@@ -53,7 +53,7 @@ namespace LANBEREX.BLE.Mobile.Core.Services
                 BleLogger.Debug("IDDStatus DeRegisterForIndications OK");
                 IsRegisteredForIndicators = false;
                 // Tell the central to unset the indicate bit on the status characteristic - preprogrammed IDs so we don't need to look it up
-                _peripheral.DeregisterNotification(Guid.Parse(IDD_STATUS), Guid.Parse(BLEGattIdentifiers.CLIENT_CHARACTERISTIC_CONFIGURATION_DESCRIPTOR), _deviceParameters.NotifyIndicateTimeout);
+                _peripheral.DeregisterNotification(Guid.Parse(IDD_STATUS), Guid.Parse(BLEDescriptor.CLIENT_CHARACTERISTIC_CONFIG), _deviceParameters.NotifyIndicateTimeout);
                 return true;
             }
 
@@ -71,7 +71,7 @@ namespace LANBEREX.BLE.Mobile.Core.Services
                 IDDStatusUpdateEventArgs enumResult = this.DecodeStatusUpdate(data);
                 OnIDDStatusUpdate?.Invoke(this, enumResult);
             } else {
-                throw new BLEException(BLEExceptionType.GattSizeCheckFailed, IDD_STATUS);
+                throw new BLEException(BleStatus.GattSizeCheckFailed, IDD_STATUS);
             }
         }
         /*

@@ -1,6 +1,5 @@
 using System;
 
-using LANBEREX.BLE.Mobile.Core.Helpers;
 using LANBEREX.BLE.Mobile.Internal;
 using LANBEREX.BLE.Mobile.Logging;
 using System.Linq;

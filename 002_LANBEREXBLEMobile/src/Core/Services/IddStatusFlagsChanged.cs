@@ -113,28 +113,28 @@ namespace LANBEREX.BLE.Mobile.Core.Services
             List<(IddStatusStateChangedBitPos, bool)> FlagList = new List<(IddStatusStateChangedBitPos, bool)>();
 
             flagValue = 1 << 0;
-            FlagList.Add((IddStatusStateChangedBitPos.TherapyControlStateBitSet, ((flags & flagValue) > 0)));
+            FlagList.Add((IddStatusStateChangedBitPos.TherapyControlStateChanged, ((flags & flagValue) > 0)));
 
             flagValue = 1 << 1;
-            FlagList.Add((IddStatusStateChangedBitPos.OperationalStateBitSet, ((flags & flagValue) > 0)));
+            FlagList.Add((IddStatusStateChangedBitPos.OperationalStateChanged, ((flags & flagValue) > 0)));
 
             flagValue = 1 << 2;
-            FlagList.Add((IddStatusStateChangedBitPos.ReservoirStatusBitSet, ((flags & flagValue) > 0)));
+            FlagList.Add((IddStatusStateChangedBitPos.ReservoirStatusChanged, ((flags & flagValue) > 0)));
 
             flagValue = 1 << 3;
-            FlagList.Add((IddStatusStateChangedBitPos.AnnunciationStatusBitSet, ((flags & flagValue) > 0)));
+            FlagList.Add((IddStatusStateChangedBitPos.AnnunciationStatusChanged, ((flags & flagValue) > 0)));
 
             flagValue = 1 << 4;
-            FlagList.Add((IddStatusStateChangedBitPos.TotalDailyInsulinStatusBitSet, ((flags & flagValue) > 0)));
+            FlagList.Add((IddStatusStateChangedBitPos.TotalDailyInsulinStatusChanged, ((flags & flagValue) > 0)));
 
             flagValue = 1 << 5;
-            FlagList.Add((IddStatusStateChangedBitPos.ActiveBasalDeliveryStatusBitSet, ((flags & flagValue) > 0)));
+            FlagList.Add((IddStatusStateChangedBitPos.ActiveBasalRateStatusChanged, ((flags & flagValue) > 0)));
 
             flagValue = 1 << 6;
-            FlagList.Add((IddStatusStateChangedBitPos.ActiveBolusDeliveryStatusBitSet, ((flags & flagValue) > 0)));
+            FlagList.Add((IddStatusStateChangedBitPos.ActiveBolusStatusChanged, ((flags & flagValue) > 0)));
 
             flagValue = 1 << 7;
-            FlagList.Add((IddStatusStateChangedBitPos.HistoryRecordedEventBitSet, ((flags & flagValue) > 0)));
+            FlagList.Add((IddStatusStateChangedBitPos.HistoryEventRecorded, ((flags & flagValue) > 0)));
 
             foreach (var flag in FlagList)
             {

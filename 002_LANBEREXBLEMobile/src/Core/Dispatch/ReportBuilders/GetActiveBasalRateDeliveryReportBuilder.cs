@@ -17,8 +17,8 @@ namespace LANBEREX.BLE.Mobile.Core.Dispatch.ReportBuilders
         public GetActiveBasalRateDeliveryReportBuilder(IInsulinServiceUtil serviceUtil, IddConfiguration config)
             : base(serviceUtil, config,
                 config.CharacteristicOptions.IddStatusReaderControlPointId,
-                (int)CCPOpCode.GetActiveBasalRateDelivery,
-                (int)CCPOpCode.GetActiveBasalRateDeliveryRsp, StatusReaderResponseCode)
+                (int)SRCPOpCode.GetActiveBasalRateDelivery,
+                (int)SRCPOpCode.GetActiveBasalRateDeliveryRsp, StatusReaderResponseCode)
             { Console.WriteLine($"{this}: GetActiveBasalRateDeliveryReportBuilder");
             }
 

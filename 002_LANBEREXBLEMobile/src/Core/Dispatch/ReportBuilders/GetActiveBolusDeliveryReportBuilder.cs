@@ -17,8 +17,8 @@ namespace LANBEREX.BLE.Mobile.Core.Dispatch.ReportBuilders
         public GetActiveBolusDeliveryReportBuilder(IInsulinServiceUtil serviceUtil, IddConfiguration config)
             : base(serviceUtil, config,
                 config.CharacteristicOptions.IddStatusReaderControlPointId,
-                (int)CCPOpCode.GetActiveBolusDelivery,
-                (int)CCPOpCode.GetActiveBolusDeliveryRsp, StatusReaderResponseCode)
+                (int)SRCPOpCode.GetActiveBolusDelivery,
+                (int)SRCPOpCode.GetActiveBolusDeliveryRsp, StatusReaderResponseCode)
         {
             Console.WriteLine($"{this}: GetActiveBolusIdsReportBuilder");
         }
@@ -35,7 +35,7 @@ namespace LANBEREX.BLE.Mobile.Core.Dispatch.ReportBuilders
 
                 //Missing Isif 6.3, MIL devices report bolus doesn't exist with wrong operation Id. have to rebuild the report
                 var reqCode = _serviceUtil.DecodeResponseCode(controlPointData.Operand)?.Value;
-                if (reqCode == (int)IDDResponse.NoActiveBolusForBolusId)
+                if (reqCode == (int)ControlPointResponseCode.NoActiveBolusForBolusId)
                 {
                     // This branch is given the full reply bytes rather than just the operand, so
                     // the response parses the whole frame.

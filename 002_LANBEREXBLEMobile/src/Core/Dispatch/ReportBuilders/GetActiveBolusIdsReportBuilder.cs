@@ -17,8 +17,8 @@ namespace LANBEREX.BLE.Mobile.Core.Dispatch.ReportBuilders
         public GetActiveBolusIdsReportBuilder(IInsulinServiceUtil serviceUtil, IddConfiguration config)
             : base(serviceUtil, config,
                 config.CharacteristicOptions.IddStatusReaderControlPointId,
-                (int)CCPOpCode.GetActiveBolusIds,
-                (int)CCPOpCode.GetActiveBolusIdsRsp, StatusReaderResponseCode)
+                (int)SRCPOpCode.GetActiveBolusIds,
+                (int)SRCPOpCode.GetActiveBolusIdsRsp, StatusReaderResponseCode)
         { Console.WriteLine($"{this}: GetActiveBolusIdsReportBuilder");
         }
 

@@ -17,8 +17,8 @@ namespace LANBEREX.BLE.Mobile.Core.Dispatch.ReportBuilders
         public GetCounterReportBuilder(IInsulinServiceUtil serviceUtil, IddConfiguration config)
             : base(serviceUtil, config,
                 config.CharacteristicOptions.IddStatusReaderControlPointId,
-                (int)CCPOpCode.GetCounter,
-                (int)CCPOpCode.GetCounterRsp, StatusReaderResponseCode)
+                (int)SRCPOpCode.GetCounter,
+                (int)SRCPOpCode.GetCounterRsp, StatusReaderResponseCode)
         {
             Console.WriteLine($"{this}: GetCounterReportBuilder");
         }

@@ -17,8 +17,8 @@ namespace LANBEREX.BLE.Mobile.Core.Dispatch.ReportBuilders
         public GetDeliveredInsulinReportBuilder(IInsulinServiceUtil serviceUtil, IddConfiguration config)
             : base(serviceUtil, config,
                 config.CharacteristicOptions.IddStatusReaderControlPointId,
-                (int)CCPOpCode.GetDeliveredInsulin,
-                (int)CCPOpCode.GetDeliveredInsulinRsp, StatusReaderResponseCode)
+                (int)SRCPOpCode.GetDeliveredInsulin,
+                (int)SRCPOpCode.GetDeliveredInsulinRsp, StatusReaderResponseCode)
             { Console.WriteLine($"{this}: GetDeliveredInsulinReportBuilder");
             }
 

@@ -17,8 +17,8 @@ namespace LANBEREX.BLE.Mobile.Core.Dispatch.ReportBuilders
         public GetTotalDailyInsulinStatusReportBuilder(IInsulinServiceUtil serviceUtil, IddConfiguration config)
             : base(serviceUtil, config,
                 config.CharacteristicOptions.IddStatusReaderControlPointId,
-                (int)CCPOpCode.GetTotalDailyInsulinStatus,
-                (int)CCPOpCode.GetTotalDailyInsulinStatusRsp, StatusReaderResponseCode)
+                (int)SRCPOpCode.GetTotalDailyInsulinStatus,
+                (int)SRCPOpCode.GetTotalDailyInsulinStatusRsp, StatusReaderResponseCode)
             { Console.WriteLine($"{this}: GetTotalDailyInsulinStatusReportBuilder");
             }
 

@@ -15,7 +15,7 @@ namespace LANBEREX.BLE.Mobile.Core.Dispatch.ReportBuilders
                 serviceUtil, config,
                 config.CharacteristicOptions.IddCommandControlPointId,
                 (int)CCPOpCode.SetLowReservoirLevel,
-                (int)CCPOpCode.CCP_ResponseCode, (int)CCPOpCode.CCP_ResponseCode)
+                (int)CCPOpCode.ResponseCode, (int)CCPOpCode.ResponseCode)
         {
             BleLogger.Debug($"{this}: SetLowReservoirLevelCallBackReportBuilder");
         }

@@ -13,8 +13,8 @@ namespace LANBEREX.BLE.Mobile.Core.Dispatch.ReportBuilders
         public SetTBRAdjustmentReportBuilder(IInsulinServiceUtil serviceUtil, IddConfiguration config)
             : base(serviceUtil, config,
                 config.CharacteristicOptions.IddCommandControlPointId,
-                (int)CCPOpCode.SetTBRAdjustment,
-                (int)CCPOpCode.CCP_ResponseCode, (int)CCPOpCode.CCP_ResponseCode)
+                (int)CCPOpCode.SetTbrAdjustment,
+                (int)CCPOpCode.ResponseCode, (int)CCPOpCode.ResponseCode)
             { Console.WriteLine($"{this}: SetTBRAdjustmentReportBuilder");
             }
     }

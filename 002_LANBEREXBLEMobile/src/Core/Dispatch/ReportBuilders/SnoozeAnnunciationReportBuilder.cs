@@ -23,7 +23,7 @@ namespace LANBEREX.BLE.Mobile.Core.Dispatch.ReportBuilders
                 serviceUtil, config,
                 config.CharacteristicOptions.IddCommandControlPointId,
                 (int)CCPOpCode.SnoozeAnnunciation,
-                (int)CCPOpCode.CCP_SnoozeAnnunciationRsp, (int)CCPOpCode.CCP_ResponseCode)
+                (int)CCPOpCode.SnoozeAnnunciationRsp, (int)CCPOpCode.ResponseCode)
         {
             BleLogger.Debug($"{this}: SnoozeAnnunciationReportBuilder");
         }
@@ -51,13 +51,13 @@ namespace LANBEREX.BLE.Mobile.Core.Dispatch.ReportBuilders
                     }
                     else
                     {
-                        report = new IddErrorReport(IddOperationStatus.OperationError, requestReport.Data);
+                        report = new IddErrorReport(IddOperationStatus.OperationError, requestReport.Data, ex: null);
                     }
                 }
             }
             catch (Exception ex)
             {
-                report = new IddErrorReport(IddOperationStatus.OperationError, callback.Data, innerException: ex);
+                report = new IddErrorReport(IddOperationStatus.OperationError, callback.Data, ex: ex);
             }
             return report;
         }

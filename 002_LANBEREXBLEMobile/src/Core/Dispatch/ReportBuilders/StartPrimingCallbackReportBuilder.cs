@@ -51,9 +51,9 @@ namespace LANBEREX.BLE.Mobile.Core.Dispatch.ReportBuilders
             IIddRequestReport report = null;
             // Only a general response code that answers StartPriming with Success counts; any
             // other reply, including a success for another opcode, is an error.
-            if (controlData.OpCode == (ushort)CCPOpCode.CCP_ResponseCode
+            if (controlData.OpCode == (ushort)CCPOpCode.ResponseCode
                 && res.RequestOpCode == (ushort)CCPOpCode.StartPriming
-                && res.Value == (Byte)IDDResponse.Success)
+                && res.Value == (Byte)ControlPointResponseCode.Success)
             {
                 report = new IddRequestReport(IddOperationStatus.OperationOnGoing, data);
             }

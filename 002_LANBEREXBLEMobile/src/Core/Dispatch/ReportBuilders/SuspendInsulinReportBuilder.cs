@@ -14,8 +14,8 @@ namespace LANBEREX.BLE.Mobile.Core.Dispatch.ReportBuilders
             : base(
                 serviceUtil, config,
                 config.CharacteristicOptions.IddCommandControlPointId,
-                (int)CCPOpCode.SuspendInsulin,
-                (int)CCPOpCode.CCP_ResponseCode, (int)CCPOpCode.CCP_ResponseCode)
+                (int)CCPOpCode.SetTherapyControlState,
+                (int)CCPOpCode.ResponseCode, (int)CCPOpCode.ResponseCode)
             { Console.WriteLine($"{this}: SuspendInsulinReportBuilder");
             }
     }

@@ -40,12 +40,12 @@ namespace LANBEREX.BLE.Mobile.Core.Dispatch.ReportBuilders
             IIddRequestReport report = null;
             // A basal delivery reply counts as complete only when its transaction-completed flag
             // is set; a reply with that flag clear is reported as an error.
-            if (cpData.OpCode == (int)CCPOpCode.CCP_BasalDeliveryRsp)
+            if (cpData.OpCode == (int)CCPOpCode.WriteBasalRateProfileTemplateRsp)
             {
                 var writeBasalTemplateRsp = new IddBasalWriteResponse(cpData.Operand);
                 report = new IddRequestReport(writeBasalTemplateRsp.IsTransactionCompleted ? IddOperationStatus.OperationComplete : IddOperationStatus.OperationError, data);
             }
-            else if (cpData.OpCode == (int)CCPOpCode.CCP_ResponseCode)
+            else if (cpData.OpCode == (int)CCPOpCode.ResponseCode)
             {
                 var resp = _serviceUtil.DecodeResponseCode(cpData.Operand);
                 var ex = new Exception($"WriteBasalTemplate failed: {(CCPOpCode)cpData.OpCode} | {cpData.Operand} | {resp.RequestOpCode} | {resp.Value}");

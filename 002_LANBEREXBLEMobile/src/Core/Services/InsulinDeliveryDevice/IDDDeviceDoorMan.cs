@@ -3,11 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using LANBEREX.BLE.Mobile.Core.Dispatch;
 using LANBEREX.BLE.Mobile.Core.Interfaces;
-using LANBEREX.BLE.Mobile.Core.Logging.DeviceEvents;
 using LANBEREX.BLE.Mobile.Core.Services;
 using LANBEREX.BLE.Mobile.Core.Services.InsulinDeliveryDevice;
 using LANBEREX.BLE.Mobile.Internal;
-using LANBEREX.BLE.Mobile.Interfaces;
 using LANBEREX.BLE.Mobile.Logging;
 using Newtonsoft.Json;
 using Errors = LANBEREX.BLE.Mobile.Logging.Errors;
@@ -90,7 +88,7 @@ namespace LANBEREX.BLE.Mobile.Core.Services.InsulinDeliveryDevice
             }
             catch (Exception ex)
             {
-                BleLogger.Error(Errors.Services.GetDenyListFailure, ex: ex);
+                BleLogger.Error(Errors.Services.GetDenyListFailure, e: ex);
                 return list;
             }
 
@@ -102,12 +100,12 @@ namespace LANBEREX.BLE.Mobile.Core.Services.InsulinDeliveryDevice
             }
             catch (JsonException jex)
             {
-                BleLogger.Error(Errors.Services.DeserializeDenyListWithJsonExceptionFailure, ex: jex);
+                BleLogger.Error(Errors.Services.DeserializeDenyListWithJsonExceptionFailure, e: jex);
                 list = new List<string>();
             }
             catch (Exception ex)
             {
-                BleLogger.Error(Errors.Services.DeserializeDenyListWithGeneralExceptionFailure, ex: ex);
+                BleLogger.Error(Errors.Services.DeserializeDenyListWithGeneralExceptionFailure, e: ex);
                 list = new List<string>();
             }
 
@@ -131,13 +129,13 @@ namespace LANBEREX.BLE.Mobile.Core.Services.InsulinDeliveryDevice
             }
             catch (JsonException jex)
             {
-                BleLogger.Error(Errors.Services.SerializeDenyListWithJsonExceptionFailure, ex: jex);
+                BleLogger.Error(Errors.Services.SerializeDenyListWithJsonExceptionFailure, e: jex);
                 // Rethrowing with throw ex resets the stack trace to this method.
                 throw jex;
             }
             catch (Exception ex)
             {
-                BleLogger.Error(Errors.Services.SerializeDenyListWithGeneralExceptionFailure, ex: ex);
+                BleLogger.Error(Errors.Services.SerializeDenyListWithGeneralExceptionFailure, e: ex);
                 throw ex;
             }
 
@@ -147,7 +145,7 @@ namespace LANBEREX.BLE.Mobile.Core.Services.InsulinDeliveryDevice
             }
             catch (Exception ex)
             {
-                BleLogger.Error(Errors.Services.SaveDenyListFailure, ex: ex);
+                BleLogger.Error(Errors.Services.SaveDenyListFailure, e: ex);
                 throw ex;
             }
         }

@@ -46,7 +46,7 @@ namespace LANBEREX.BLE.Mobile.Devices.IDD.RequestHandlers
             catch (Exception exc)
             {
                 // Errors are logged and returned in the response, never rethrown to the caller.
-                BleLogger.Error(Errors.Services.GetAnnunciationStatus, exec: exc);
+                BleLogger.Error(Errors.Services.GetAnnunciationStatus, e: exc);
                 returnValue.WasSuccessful = false;
                 returnValue.Exception = exc;
                 return returnValue;

@@ -37,7 +37,7 @@ namespace LANBEREX.BLE.Mobile.Devices.IDD.RequestHandlers
             }
             catch (Exception e)
             {
-                BleLogger.Error(Errors.Services.GetDeviceCurrentTime, exception: e);
+                BleLogger.Error(Errors.Services.GetDeviceCurrentTime, e: e);
                 response.WasSuccessful = false;
                 response.Exception = e;
                 return response;
@@ -45,7 +45,7 @@ namespace LANBEREX.BLE.Mobile.Devices.IDD.RequestHandlers
 
             // A read that fails or returns another event type leaves WasSuccessful false with no
             // exception.
-            if (result.Status == BleEventStatus.Success)
+            if (result.Status == BleStatus.Success)
             {
                 if (result is BleReadEvent readEvent)
                 {
@@ -90,7 +90,7 @@ namespace LANBEREX.BLE.Mobile.Devices.IDD.RequestHandlers
                     {
                         { "{exception stack}", e.StackTrace },
                     },
-                    exception: e);
+                    e: e);
 
                 response.Exception = e;
                 response.WasSuccessful = false;

@@ -47,7 +47,7 @@ namespace LANBEREX.BLE.Mobile.Core.Services.InsulinDeliveryDevice.ActivityLoggin
             }
             catch (System.Exception ex)
             {
-                BleLogger.Error(Errors.Services.SaveActivityLogEventFailure, ex: ex);
+                BleLogger.Error(Errors.Services.SaveActivityLogEventFailure, e: ex);
                 return Task.FromResult(false);
             }
 

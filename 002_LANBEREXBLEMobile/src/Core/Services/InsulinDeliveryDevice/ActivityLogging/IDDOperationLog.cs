@@ -1,5 +1,4 @@
 using System;
-using LANBEREX.BLE.Mobile.Core.Logging;
 using LANBEREX.BLE.Mobile.Devices;
 
 namespace LANBEREX.BLE.Mobile.Core.Services.InsulinDeliveryDevice.ActivityLogging
