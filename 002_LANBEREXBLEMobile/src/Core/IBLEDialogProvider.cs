@@ -10,7 +10,13 @@ namespace LANBEREX.BLE.Mobile.Core
     {
         Positive,
         Negative,
-        Neutral
+        Neutral,
+        /// <summary>
+        /// The names the app's dialogs use; Error means no button was chosen.
+        /// </summary>
+        Ok = Positive,
+        Cancel = Negative,
+        Error
     }
 
     /// <summary>

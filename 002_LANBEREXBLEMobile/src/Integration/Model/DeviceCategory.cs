@@ -7,6 +7,16 @@ namespace LANBEREX.BLE.Mobile.Integration.Model
 		/// </summary>
 		BloodGlucoseMeter,
 		InsulinPump,
-		App
+		App,
+		/// <summary>
+		/// The names the app uses for these groups; None is a device of no group.
+		/// </summary>
+		BGM = BloodGlucoseMeter,
+		BLEBloodGlucoseMeter = BloodGlucoseMeter,
+		MEASUREMENT = BloodGlucoseMeter,
+		Device = BloodGlucoseMeter,
+		BLEInsulinPump = InsulinPump,
+		Provider = App,
+		None
 	}
 }
