@@ -36,28 +36,28 @@ namespace LANBEREX.BLE.Mobile.Devices
             _isStarted = true;
         }
 
-        public IDDBasalTemplateStatus AddTimeBlock(BasalTimeBlock block)
+        public IddBasalTemplateStatus AddTimeBlock(BasalTimeBlock block)
         {
-            IDDBasalTemplateStatus status;
+            IddBasalTemplateStatus status;
             if (block != null)
             {
                 // A rejected block is not added and the status says why, so callers must check it
                 // rather than assume the block was kept.
                 status = BuilderStatusCheck(block);
 
-                if (status == IDDBasalTemplateStatus.Success)
+                if (status == IddBasalTemplateStatus.Success)
                     Blocks.Add(block);
             }
             else
             {
-                status = IDDBasalTemplateStatus.Null;
+                status = IddBasalTemplateStatus.Null;
             }
             return status;
         }
 
-        public IDDBasalTemplateStatus AddTimeBlock(double duration, decimal rate)
+        public IddBasalTemplateStatus AddTimeBlock(double duration, decimal rate)
         {
-            IDDBasalTemplateStatus status;
+            IddBasalTemplateStatus status;
 
             try
             {
@@ -65,7 +65,7 @@ namespace LANBEREX.BLE.Mobile.Devices
                 // as Invalid instead of escaping.
                 var block = new BasalTimeBlock(duration, rate);
                 status = BuilderStatusCheck(block);
-                if (status == IDDBasalTemplateStatus.Success)
+                if (status == IddBasalTemplateStatus.Success)
                 {
                     Blocks.Add(block);
                 }
@@ -73,21 +73,21 @@ namespace LANBEREX.BLE.Mobile.Devices
             catch (Exception e)
             {
                 BleLogger.Debug($"AddTimeBlock {e.Message}");
-                status = IDDBasalTemplateStatus.Invalid;
+                status = IddBasalTemplateStatus.Invalid;
             }
 
             return status;
         }
 
-        private IDDBasalTemplateStatus BuilderStatusCheck(BasalTimeBlock block)
+        private IddBasalTemplateStatus BuilderStatusCheck(BasalTimeBlock block)
         {
-            IDDBasalTemplateStatus status;
+            IddBasalTemplateStatus status;
             if (!_isStarted)
-                status = IDDBasalTemplateStatus.InitError;
+                status = IddBasalTemplateStatus.InitError;
             else if (_templateNumber + 1 > MaxTemplates)
-                status = IDDBasalTemplateStatus.TemplateMaxExceeded;
+                status = IddBasalTemplateStatus.TemplateMaxExceeded;
             else if (Blocks.Count + 1 > MaxTimeBlocks)
-                status = IDDBasalTemplateStatus.TimeBlockMaxExceeded;
+                status = IddBasalTemplateStatus.TimeBlockMaxExceeded;
             else
             {
                 try
@@ -95,14 +95,14 @@ namespace LANBEREX.BLE.Mobile.Devices
                     // Only compares the duration with DurationRemaining; nothing here subtracts an
                     // accepted block from it.
                     if (Durationcheck(block.Duration))
-                        status = IDDBasalTemplateStatus.Success;
+                        status = IddBasalTemplateStatus.Success;
                     else
-                        status = IDDBasalTemplateStatus.DurationExceeded;
+                        status = IddBasalTemplateStatus.DurationExceeded;
                 }
                 catch (Exception e)
                 {
                     BleLogger.Debug($"BuilderStatusCheck {e.Message}");
-                    status = IDDBasalTemplateStatus.Invalid;
+                    status = IddBasalTemplateStatus.Invalid;
                 }     
             }         
             return status;
