@@ -1,0 +1,272 @@
+// Stand-in for Xamarin.Forms.Platform.Android's start: Forms.Init runs Forms (the served
+// Xamarin.Forms package) on a headless platform: main-thread calls and timers on the main loop,
+// Android's named font sizes, RuntimePlatform Android; FormsAppCompatActivity.LoadApplication keeps
+// the Application, starts it and shows its pages (Appearing/Disappearing as pages are shown,
+// pushed, popped and presented modally). Nothing is drawn.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Reflection;
+using System.Security.Cryptography;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using Android.Content;
+using Android.OS;
+using Xamarin.Forms.Internals;
+using Xamarin.Forms.Platform.Android;
+
+namespace Xamarin.Forms
+{
+    public static class Forms
+    {
+        public static Context Context { get; private set; }
+
+        public static bool IsInitialized { get; private set; }
+
+        public static void Init(Context activity, Bundle bundle)
+        {
+            Context = activity;
+            if (IsInitialized)
+                return;
+            Device.PlatformServices = new HeadlessPlatformServices();
+            Device.Info = new HeadlessDeviceInfo();
+            Device.SetIdiom(TargetIdiom.Phone);
+            DependencyService.Register<ISystemResourcesProvider, HeadlessSystemResourcesProvider>();
+            Registrar.RegisterAll(new[] { typeof(ExportRendererAttribute) });
+            IsInitialized = true;
+        }
+    }
+
+    [AttributeUsage(AttributeTargets.Assembly, AllowMultiple = true)]
+    public sealed class ExportRendererAttribute : HandlerAttribute
+    {
+        public ExportRendererAttribute(Type handler, Type target)
+            : base(handler, target)
+        {
+        }
+    }
+}
+
+namespace Xamarin.Forms.Platform.Android
+{
+    public class FormsAppCompatActivity : AndroidX.AppCompat.App.AppCompatActivity
+    {
+        HeadlessPlatform _platform;
+
+        protected override void OnCreate(Bundle savedInstanceState)
+        {
+            base.OnCreate(savedInstanceState);
+        }
+
+        /// <summary>Keeps the application, starts it and shows its main page.</summary>
+        protected void LoadApplication(Application application)
+        {
+            Xamarin.Forms.Application.Current = application;
+            application.SendStart();
+            _platform = new HeadlessPlatform(application);
+        }
+    }
+
+    sealed class HeadlessPlatformServices : IPlatformServices
+    {
+        public bool IsInvokeRequired => !Looper.MainLooper.IsCurrentThread;
+
+        public OSAppTheme RequestedTheme => OSAppTheme.Light;
+
+        public string RuntimePlatform => Device.Android;
+
+        public void BeginInvokeOnMainThread(Action action) => Looper.MainLooper.Post(action);
+
+        public Ticker CreateTicker() => new HeadlessTicker();
+
+        public Assembly[] GetAssemblies() => AppDomain.CurrentDomain.GetAssemblies();
+
+        public string GetHash(string input) => GetMD5Hash(input);
+
+        public string GetMD5Hash(string input) =>
+            Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes(input))).ToLowerInvariant();
+
+        /// <summary>Android's text sizes, in dp.</summary>
+        public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes) => size switch
+        {
+            NamedSize.Micro => 10,
+            NamedSize.Small => 14,
+            NamedSize.Medium => 17,
+            NamedSize.Large => 22,
+            NamedSize.Body => 16,
+            NamedSize.Caption => 12,
+            NamedSize.Header => 96,
+            NamedSize.Subtitle => 16,
+            NamedSize.Title => 24,
+            _ => 14
+        };
+
+        public Color GetNamedColor(string name) => Color.Default;
+
+        public async Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken)
+        {
+            using var client = new HttpClient();
+            var response = await client.GetAsync(uri, cancellationToken).ConfigureAwait(false);
+            return response.IsSuccessStatusCode ? await response.Content.ReadAsStreamAsync(cancellationToken).ConfigureAwait(false) : null;
+        }
+
+        /// <summary>Only image renderers cache here, and nothing is rendered.</summary>
+        public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException("no isolated storage on the headless platform");
+
+        public void OpenUriAction(Uri uri) => global::Android.Util.Log.Info("Forms", $"open {uri}");
+
+        public void StartTimer(TimeSpan interval, Func<bool> callback)
+        {
+            void Tick()
+            {
+                if (callback())
+                    Looper.MainLooper.PostDelayed(Tick, (long)interval.TotalMilliseconds);
+            }
+            Looper.MainLooper.PostDelayed(Tick, (long)interval.TotalMilliseconds);
+        }
+
+        public void QuitApplication()
+        {
+        }
+
+        /// <summary>No native views: a view measures as empty.</summary>
+        public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => new SizeRequest(Size.Zero);
+    }
+
+    /// <summary>Animation frames every 16 ms on the main loop.</summary>
+    sealed class HeadlessTicker : Ticker
+    {
+        Timer _timer;
+
+        protected override void EnableTimer() =>
+            _timer = new Timer(_ => Looper.MainLooper.Post(() => SendSignals()), null, 0, 16);
+
+        protected override void DisableTimer()
+        {
+            _timer?.Dispose();
+            _timer = null;
+        }
+    }
+
+    /// <summary>A 1080x1920 phone at 420 dpi.</summary>
+    sealed class HeadlessDeviceInfo : DeviceInfo
+    {
+        public override Size PixelScreenSize => new Size(1080, 1920);
+
+        public override Size ScaledScreenSize => new Size(1080 / ScalingFactor, 1920 / ScalingFactor);
+
+        public override double ScalingFactor => 2.625;
+    }
+
+    sealed class HeadlessSystemResourcesProvider : ISystemResourcesProvider
+    {
+        public IResourceDictionary GetSystemResources() => new ResourceDictionary();
+    }
+
+    /// <summary>
+    /// Plays the platform's part in showing pages: the main page, the modal stack and the pages of
+    /// each NavigationPage appear and disappear as they are shown and covered.
+    /// </summary>
+    sealed class HeadlessPlatform : INavigation
+    {
+        readonly Application _application;
+        readonly List<Page> _modalStack = new List<Page>();
+        Page _mainPage;
+
+        public HeadlessPlatform(Application application)
+        {
+            _application = application;
+            application.NavigationProxy.Inner = this;
+            application.PropertyChanged += (s, e) =>
+            {
+                if (e.PropertyName == nameof(Application.MainPage))
+                    ShowMainPage();
+            };
+            application.DescendantAdded += (s, e) => Track(e.Element);
+            ShowMainPage();
+        }
+
+        Page Top => _modalStack.Count > 0 ? _modalStack[_modalStack.Count - 1] : _mainPage;
+
+        void ShowMainPage()
+        {
+            _mainPage?.SendDisappearing();
+            _mainPage = _application.MainPage;
+            if (_mainPage == null)
+                return;
+            Track(_mainPage);
+            if (_modalStack.Count == 0)
+                _mainPage.SendAppearing();
+        }
+
+        void Track(Element element)
+        {
+            if (element is NavigationPage navigationPage)
+            {
+                navigationPage.Pushed -= OnPushed;
+                navigationPage.Pushed += OnPushed;
+                navigationPage.Popped -= OnPopped;
+                navigationPage.Popped += OnPopped;
+                navigationPage.PoppedToRoot -= OnPopped;
+                navigationPage.PoppedToRoot += OnPopped;
+            }
+            foreach (var child in ((IElementController)element).LogicalChildren.ToList())
+                Track(child);
+        }
+
+        static void OnPushed(object sender, NavigationEventArgs e)
+        {
+            var stack = ((NavigationPage)sender).Navigation.NavigationStack;
+            if (stack.Count > 1)
+                stack[stack.Count - 2].SendDisappearing();
+            e.Page.SendAppearing();
+        }
+
+        static void OnPopped(object sender, NavigationEventArgs e)
+        {
+            e.Page.SendDisappearing();
+            ((NavigationPage)sender).CurrentPage?.SendAppearing();
+        }
+
+        public IReadOnlyList<Page> ModalStack => _modalStack;
+
+        public IReadOnlyList<Page> NavigationStack => new List<Page>();
+
+        public Task PushModalAsync(Page page) => PushModalAsync(page, true);
+
+        public Task PushModalAsync(Page page, bool animated)
+        {
+            Top?.SendDisappearing();
+            _modalStack.Add(page);
+            Track(page);
+            page.SendAppearing();
+            return Task.CompletedTask;
+        }
+
+        public Task<Page> PopModalAsync() => PopModalAsync(true);
+
+        public Task<Page> PopModalAsync(bool animated)
+        {
+            var page = _modalStack[_modalStack.Count - 1];
+            _modalStack.RemoveAt(_modalStack.Count - 1);
+            page.SendDisappearing();
+            Top?.SendAppearing();
+            return Task.FromResult(page);
+        }
+
+        public void InsertPageBefore(Page page, Page before) => throw NotGlobal();
+        public Task<Page> PopAsync() => throw NotGlobal();
+        public Task<Page> PopAsync(bool animated) => throw NotGlobal();
+        public Task PopToRootAsync() => throw NotGlobal();
+        public Task PopToRootAsync(bool animated) => throw NotGlobal();
+        public Task PushAsync(Page page) => throw NotGlobal();
+        public Task PushAsync(Page page, bool animated) => throw NotGlobal();
+        public void RemovePage(Page page) => throw NotGlobal();
+
+        static Exception NotGlobal() =>
+            new InvalidOperationException("This navigation is not supported globally on Android, please use a NavigationPage.");
+    }
+}
