@@ -27,7 +27,7 @@ namespace LANBEREX.Docstore.Mobile
     {
         private const string AttachmentsPropertyName = "_attachments";
         private const string CreatedOnPath = "createdOn";
-        private const string GoalStartDatePath = "fhirobject.startDate";
+        private const string GoalStartDatePath = "fhirobject.startDateTime";
         private const string SyncStatusFileName = "sync-status";
 
         private readonly object _lock = new object();
