@@ -31,7 +31,7 @@ namespace LANBEREX.Docstore.Fhir
                 if (_fhirJsonParser != null) {
                     return _fhirJsonParser;
                 }
-                _fhirJsonParser = new  FhirJsonParser();
+                _fhirJsonParser = new  FhirJsonParser(new ParserSettings { PermissiveParsing = true });
                 return _fhirJsonParser;
             }
         }
@@ -110,7 +110,7 @@ namespace LANBEREX.Docstore.Fhir
                     {
                         // The FHIR parser consumes the whole object from the reader, leaving it
                         // positioned for Newtonsoft to continue.
-                        fhirObject = FhirParser.Parse<Resource>(reader);
+                        fhirObject = FhirParser.Parse<Resource>(Newtonsoft.Json.Linq.JObject.Load(reader).ToString());
                     }
                     catch (StructuralTypeException e) // docstore-305
                     {
@@ -178,7 +178,7 @@ namespace LANBEREX.Docstore.Fhir
         {
             // where is the nosave converter?
             var asEmbedded = value as IFhirEmbeddedWrapper;
-            var hasNoSaver = serializer.Converters.Contains(Models.NoSaveConverter.NoSaveInstance);
+            var hasNoSaver = serializer.Converters.Contains(NoSaveConverter.NoSaveInstance);
             // Only FhirWrapper subclasses are written; for any other value nothing is written at
             // all.
             if (value.GetType().IsAssignableToGenericType(typeof(FhirWrapper<>)))
@@ -190,7 +190,7 @@ namespace LANBEREX.Docstore.Fhir
                 if (asEmbedded != null && assWrap.GetWrapped() != null)
                 {
                     // SummaryType.False writes the full resource, not a summary.
-                    new FhirJsonSerializer().Serialize(assWrap.GetWrapped(), writer, Hl7.Fhir.Rest.SummaryType.False);
+                    writer.WriteRawValue(new FhirJsonSerializer().SerializeToString(assWrap.GetWrapped(), Hl7.Fhir.Rest.SummaryType.False));
                 }
             }
         }
