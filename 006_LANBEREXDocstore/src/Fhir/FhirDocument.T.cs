@@ -20,7 +20,7 @@ namespace LANBEREX.Docstore.Fhir
         {
             // The resource is wrapped as the base Resource type, and setting it runs the Wrapper
             // setter on FhirDocument, which copies Id and FhirType.
-            get { return (T)Wrapper?.GetWrapped(); }
+            get { return Wrapper?.GetWrapped() as T; }
             set { Wrapper = new FhirEmbedOnlyWrapper<Resource>(value); }
         }
 

@@ -28,7 +28,7 @@ namespace LANBEREX.Docstore.Models
                 {
                     new DocumentReference.ContentComponent
                     {
-                        Attachment = new Attachment { Title = filename, ContentType = contentType, Language = language, Size = dataSize, Hash = hash }
+                        Attachment = new Attachment { Title = filename, ContentType = contentType, Language = language, SizeUnsignedInt = dataSize, Hash = hash }
                     }
                 }
             })
@@ -51,7 +51,7 @@ namespace LANBEREX.Docstore.Models
                 data.CopyTo(buffer);
                 var bytes = buffer.ToArray();
                 AttachmentMetaData.Data = bytes;
-                AttachmentMetaData.Size = bytes.Length;
+                AttachmentMetaData.SizeUnsignedInt = bytes.Length;
                 AttachmentMetaData.Hash = SHA1.HashData(bytes);
             }
             return await store.SaveAsync(this);

@@ -167,6 +167,8 @@ namespace LANBEREX.Docstore.Serialization
 
             var dict = new Dictionary<string, object>();
             var properties = docBaseModel.GetType().GetRuntimeProperties();
+            var jsonClass = docBaseModel.GetType().GetCustomAttribute<JsonObjectAttribute>();
+            var usesCamelCase = jsonClass != null && jsonClass.NamingStrategyType == typeof(CamelCaseNamingStrategy);
 
             object currentValue = null;
             var cblJsonSettings = FhirJsonConverter.CreateFhirJsonSerializerSettingsWrite();
@@ -185,6 +187,8 @@ namespace LANBEREX.Docstore.Serialization
                 // name. Two properties that map to the same key make Dictionary.Add throw.
                 if (jsonPropertyAttr != null && jsonPropertyAttr.PropertyName != null)
                     propertyName = jsonPropertyAttr.PropertyName;
+                else if (usesCamelCase)
+                    propertyName = $"{char.ToLowerInvariant(property.Name[0])}{property.Name.Substring(1)}";
                 else
                     propertyName = property.Name;
 
