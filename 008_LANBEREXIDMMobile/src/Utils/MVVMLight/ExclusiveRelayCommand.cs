@@ -43,4 +43,38 @@ namespace LANBEREX.IDM.Mobile.Utils.MVVMLight
             }
         }
     }
+
+    /// <summary>
+    /// Implements an exclusive relay command without a parameter, with the same Lock as
+    /// <see cref="ExclusiveRelayCommand{T}"/>.
+    /// </summary>
+    public class ExclusiveRelayCommand : RelayCommand
+    {
+        /// <summary>
+        /// Lock
+        /// </summary>
+        public bool Lock
+        {
+            get;
+            private set;
+        }
+
+        /// <summary>
+        /// Constructor without canExecute.
+        /// </summary>
+        public ExclusiveRelayCommand(Action action) : base(action, false) { }
+
+        /// <summary>
+        /// Override to execute the action as an exclusive command.
+        /// </summary>
+        public override void Execute(object parameter)
+        {
+            if (!Lock)
+            {
+                Lock = true;
+                base.Execute(parameter);
+                Lock = false;
+            }
+        }
+    }
 }

@@ -122,22 +122,31 @@ namespace LANBEREX.IDM.Mobile.Utils.MVVMLight
 
         /// <summary>
         /// With register set, an unregistered concrete T is registered on the spot before lookup.
+        /// ignoreException, bestEffort, isOptional and throwOnError: false each return null instead
+        /// of throwing; logOnError logs a failure that is not thrown; resolveNewInstance builds a
+        /// new instance instead of returning the cached one.
         /// </summary>
-        public static T Locate<T>(bool throwExceptionIfNotFound = true, bool register = false) where T : class
+        public static T Locate<T>(bool throwExceptionIfNotFound = true, bool register = false, bool ignoreException = false,
+            bool throwOnError = true, bool bestEffort = false, bool isOptional = false, bool logOnError = false,
+            bool resolveNewInstance = false) where T : class
         {
+            throwExceptionIfNotFound &= throwOnError && !ignoreException && !bestEffort && !isOptional;
             if (register && !SimpleIoc.Default.IsRegistered<T>()) Register<T>();
 
             try
             {
-                return SimpleIoc.Default.GetInstance<T>();
+                return resolveNewInstance ? SimpleIoc.Default.GetInstanceWithoutCaching<T>() : SimpleIoc.Default.GetInstance<T>();
             }
             catch (Exception e)
             {
                 // When throwExceptionIfNotFound is false, lookup failures are swallowed and null
                 // is returned.
-                if (throwExceptionIfNotFound)
+                if (throwExceptionIfNotFound || logOnError)
                 {
                     Logging.Error("Could not retrieve type from IoC [" + typeof(T).Name + "]", e);
+                }
+                if (throwExceptionIfNotFound)
+                {
                     throw e;
                 }
             }
