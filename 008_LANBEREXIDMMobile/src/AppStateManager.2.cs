@@ -8,7 +8,6 @@ using LANBEREX.IDM.Mobile.Services.AsyncInitialization;
 using LANBEREX.IDM.Mobile.Services.Auth;
 using LANBEREX.IDM.Mobile.Services.Camera;
 using LANBEREX.IDM.Mobile.Services.Content;
-using LANBEREX.IDM.Mobile.Services.TimeTravel;
 using GalaSoft.MvvmLight.Ioc;
 using Microsoft.Extensions.Logging;
 using static LANBEREX.Common.Mobile.Core.Services.Utilities.NetworkStatusService;

@@ -14,7 +14,6 @@ using LANBEREX.IDM.Mobile.Services;
 using LANBEREX.IDM.Mobile.Services.Auth;
 using LANBEREX.IDM.Mobile.Services.Data;
 using LANBEREX.IDM.Mobile.Services.Docstore;
-using LANBEREX.IDM.Mobile.Services.Ota;
 using LANBEREX.IDM.Mobile.Utils;
 using LANBEREX.IDM.Mobile.Utils.MVVMLight;
 using LANBEREX.Docstore.Mobile;
@@ -22,8 +21,6 @@ using Xamarin.Forms;
 using GalaSoft.MvvmLight.Ioc;
 using LANBEREX.IDM.Mobile.Resources;
 using LANBEREX.IDM.Mobile.Managers.Reminders;
-using LANBEREX.IDM.Mobile.Database.Connectors;
-using LANBEREX.IDM.Mobile.Services.Utils;
 
 namespace LANBEREX.IDM.Mobile
 {

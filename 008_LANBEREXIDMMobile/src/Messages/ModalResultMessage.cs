@@ -1,4 +1,3 @@
-using LANBEREX.IDM.Mobile.Abstractions.ViewModels;
 
 namespace LANBEREX.IDM.Mobile.Messages
 {

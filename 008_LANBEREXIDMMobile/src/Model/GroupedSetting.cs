@@ -1,4 +1,3 @@
-using LANBEREX.IDM.Mobile.Properties;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 

@@ -1,4 +1,3 @@
-using LANBEREX.IDM.Mobile.Properties;
 
 namespace LANBEREX.IDM.Mobile.Model
 {

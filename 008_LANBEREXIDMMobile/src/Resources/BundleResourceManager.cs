@@ -4,7 +4,6 @@ using System.Resources;
 using LANBEREX.Common.Mobile.Core;
 using LANBEREX.Docstore;
 using LANBEREX.Docstore.Content;
-using LANBEREX.IDM.Mobile.Extensions;
 using LANBEREX.IDM.Mobile.Utils.MVVMLight;
 
 namespace LANBEREX.IDM.Mobile.Resources

@@ -1,5 +1,4 @@
 using System;
-using LANBEREX.Common.Mobile.Core.Services.Common.DeepLink;
 using LANBEREX.IDM.Mobile.ViewModel;
 
 namespace LANBEREX.IDM.Mobile.Services

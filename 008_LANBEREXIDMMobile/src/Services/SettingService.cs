@@ -5,21 +5,18 @@ using System.Linq;
 using System.Threading.Tasks;
 using LANBEREX.Common.Mobile.Core;
 using LANBEREX.Docstore.Auth;
-using LANBEREX.Docstore.CoreTypes;
 using LANBEREX.Docstore.Fhir;
 using LANBEREX.Docstore.Models;
 using LANBEREX.IDM.Mobile.Model;
 using LANBEREX.IDM.Mobile.Model.Content;
 using LANBEREX.IDM.Mobile.Resources.Bundles;
 using LANBEREX.IDM.Mobile.Services.Content;
-using LANBEREX.IDM.Mobile.Services.Content.Gallery;
 using LANBEREX.IDM.Mobile.Services.SystemService;
 using LANBEREX.IDM.Mobile.Services.Users;
 using LANBEREX.IDM.Mobile.Utils;
 using LANBEREX.IDM.Mobile.Utils.MVVMLight;
 
 using LANBEREX.BLE.Mobile.Integration.Devices;
-using LANBEREX.BLE.Mobile.Integration.Services;
 
 using Newtonsoft.Json;
 

@@ -11,7 +11,6 @@ using LANBEREX.IDM.Mobile.Resources.Bundles;
 using LANBEREX.IDM.Mobile.Services;
 using LANBEREX.IDM.Mobile.Services.Auth;
 using LANBEREX.IDM.Mobile.Services.Docstore;
-using LANBEREX.IDM.Mobile.Services.Preferences;
 using LANBEREX.IDM.Mobile.Services.ThirdParties.HealthKit;
 using LANBEREX.IDM.Mobile.Utils.MVVMLight;
 using Newtonsoft.Json;

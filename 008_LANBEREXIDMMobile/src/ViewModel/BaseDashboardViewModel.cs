@@ -1,6 +1,5 @@
 using System;
 using LANBEREX.IDM.Mobile.ViewModel.Content.Extensions;
-using LANBEREX.IDM.Mobile.ViewModel.Content.NodeViews;
 using Xamarin.Forms;
 using LANBEREX.IDM.Mobile.Services;
 using LANBEREX.IDM.Mobile.Utils.MVVMLight;

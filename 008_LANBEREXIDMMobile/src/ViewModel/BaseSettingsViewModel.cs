@@ -2,7 +2,6 @@ using System;
 using LANBEREX.IDM.Mobile.Services;
 using LANBEREX.IDM.Mobile.Resources;
 using LANBEREX.IDM.Mobile.Utils.MVVMLight;
-using LANBEREX.IDM.Mobile.ViewModel.App;
 
 namespace LANBEREX.IDM.Mobile.ViewModel
 {

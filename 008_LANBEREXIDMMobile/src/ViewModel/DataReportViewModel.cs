@@ -12,7 +12,6 @@ using LANBEREX.IDM.Mobile.Model;
 using LANBEREX.IDM.Mobile.Resources.Bundles;
 using LANBEREX.IDM.Mobile.Utils;
 using LANBEREX.IDM.Mobile.Utils.MVVMLight;
-using LANBEREX.IDM.Mobile.Utils.Text;
 using CsvHelper;
 using CsvHelper.Configuration;
 

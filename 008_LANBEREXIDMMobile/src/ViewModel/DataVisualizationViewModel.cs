@@ -7,15 +7,11 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using LANBEREX.Common.Mobile.Core;
-using LANBEREX.Common.Mobile.Core.Model;
 using LANBEREX.Common.Mobile.Core.Services.Alerts;
 using LANBEREX.Docstore;
-using LANBEREX.Docstore.Extensions;
-using LANBEREX.Docstore.ExtMedication;
 using LANBEREX.Docstore.Fhir;
 using LANBEREX.Docstore.Models;
 using LANBEREX.Docstore.Mobile;
-using LANBEREX.IDM.Mobile.Bundles;
 using LANBEREX.IDM.Mobile.Collections.ObjectModel;
 using LANBEREX.IDM.Mobile.Enums;
 using LANBEREX.IDM.Mobile.Messages;
@@ -28,7 +24,6 @@ using LANBEREX.IDM.Mobile.Services.Data;
 using LANBEREX.IDM.Mobile.Services.DoseCapture;
 using LANBEREX.IDM.Mobile.Utils;
 using LANBEREX.IDM.Mobile.Utils.MVVMLight;
-using LANBEREX.IDM.Mobile.Utils.Raygun;
 using Xamarin.Forms;
 
 namespace LANBEREX.IDM.Mobile.ViewModel

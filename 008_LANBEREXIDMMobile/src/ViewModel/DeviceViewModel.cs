@@ -10,14 +10,11 @@ using LANBEREX.IDM.Mobile.Collections.ObjectModel;
 using LANBEREX.IDM.Mobile.Messages;
 using LANBEREX.IDM.Mobile.Resources;
 using LANBEREX.IDM.Mobile.Resources.Bundles;
-using LANBEREX.IDM.Mobile.Services.BLE;
 using LANBEREX.IDM.Mobile.Utils.MVVMLight;
 using LANBEREX.Common.Mobile.Core;
 using LANBEREX.Common.Mobile.Core.Services.SystemService;
 
 using System.Linq;
-using LANBEREX.IDM.Mobile.Context;
-using LANBEREX.IDM.Mobile.Logging;
 using System.Collections.Specialized;
 
 namespace LANBEREX.IDM.Mobile.ViewModel

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using LANBEREX.Docstore.Content;
 using LANBEREX.Docstore.Models;
 using LANBEREX.IDM.Mobile.Utils.MVVMLight;
-using LANBEREX.IDM.Mobile.Views;
 
 namespace LANBEREX.IDM.Mobile.ViewModel
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using LANBEREX.Docstore.Content;
 using LANBEREX.IDM.Mobile.Model.Content;
-using LANBEREX.IDM.Mobile.Model.Curriculum;
 using LANBEREX.IDM.Mobile.Resources.Bundles;
 using LANBEREX.IDM.Mobile.Services.Content;
 using LANBEREX.IDM.Mobile.Services.Data;

@@ -18,7 +18,6 @@ using LANBEREX.IDM.Mobile.Utils;
 using LANBEREX.IDM.Mobile.Utils.MVVMLight;
 using LANBEREX.IDM.Mobile.ViewModel.Data;
 using LANBEREX.IDM.Mobile.ViewModel.Popup;
-using LANBEREX.IDM.Mobile.ViewModel.Popup.ListModalViewModel;
 
 namespace LANBEREX.IDM.Mobile.ViewModel
 {

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using LANBEREX.Docstore.Models.ReferenceLookup;
+using static LANBEREX.Docstore.Models.ReferenceLookup;
 using LANBEREX.IDM.Mobile.Enums;
 using LANBEREX.IDM.Mobile.Messages;
 using LANBEREX.IDM.Mobile.Model.Content;

@@ -1,6 +1,4 @@
 using System;
-using LANBEREX.Common.Mobile.Model.Progress;
-using LANBEREX.Common.Mobile.Services.DataTracking;
 using LANBEREX.Docstore.Content;
 using LANBEREX.IDM.Mobile.Resources.Bundles;
 using LANBEREX.IDM.Mobile.Services.Content;

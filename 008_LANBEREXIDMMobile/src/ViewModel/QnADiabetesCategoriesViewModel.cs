@@ -4,10 +4,8 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using LANBEREX.Common.Mobile.Core;
-using LANBEREX.Common.Mobile.Services.Connectivity;
-using LANBEREX.Common.Mobile.Services.DataTracking;
 using LANBEREX.Docstore.Models;
-using LANBEREX.Docstore.Models.ReferenceLookup;
+using static LANBEREX.Docstore.Models.ReferenceLookup;
 using LANBEREX.IDM.Mobile.Services.Content;
 using LANBEREX.IDM.Mobile.Utils.MVVMLight;
 

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using LANBEREX.Common.Mobile.Core;
-using LANBEREX.Common.Mobile.Services.Connectivity;
-using LANBEREX.Common.Mobile.Services.DataTracking;
 using LANBEREX.Docstore.Content;
 using LANBEREX.IDM.Mobile.Services.Content;
 using LANBEREX.IDM.Mobile.Utils.MVVMLight;

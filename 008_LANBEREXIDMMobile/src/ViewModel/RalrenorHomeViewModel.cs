@@ -10,14 +10,11 @@ using LANBEREX.IDM.Mobile.Resources.Bundles;
 using LANBEREX.IDM.Mobile.Services;
 using LANBEREX.IDM.Mobile.Services.Chat;
 using LANBEREX.IDM.Mobile.Services.Content;
-using LANBEREX.Docstore.Models.ReferenceLookup;
-using LANBEREX.IDM.Mobile.Constants;
+using static LANBEREX.Docstore.Models.ReferenceLookup;
 using LANBEREX.IDM.Mobile.Model;
 using LANBEREX.IDM.Mobile.Model.Content;
 using LANBEREX.IDM.Mobile.Utils.MVVMLight;
 using LANBEREX.IDM.Mobile.Messages;
-using LANBEREX.IDM.Mobile.Properties;
-using LANBEREX.IDM.Mobile.Services.AppConfig;
 
 namespace LANBEREX.IDM.Mobile.ViewModel
 {

@@ -1,5 +1,5 @@
 using LANBEREX.Docstore.Models;
-using LANBEREX.Docstore.Models.ReferenceLookup;
+using static LANBEREX.Docstore.Models.ReferenceLookup;
 using LANBEREX.IDM.Mobile.Resources.Bundles;
 using LANBEREX.IDM.Mobile.Services;
 using LANBEREX.IDM.Mobile.Utils.MVVMLight;

@@ -1,8 +1,5 @@
-using LANBEREX.IDM.Mobile.Model.Common;
 using LANBEREX.IDM.Mobile.Model.DataVis;
 using LANBEREX.IDM.Mobile.Model.Engagement;
-using LANBEREX.IDM.Mobile.Model.MasterData;
-using LANBEREX.IDM.Mobile.Model.Trial;
 using LANBEREX.IDM.Mobile.Resources.Bundles;
 using System;
 using System.Collections.Generic;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using LANBEREX.Common.Mobile.Core.Services.Alerts;
-using LANBEREX.IDM.Mobile.Manager;
 using LANBEREX.IDM.Mobile.Messages;
 using LANBEREX.IDM.Mobile.Model;
 using LANBEREX.IDM.Mobile.Model.Settings;

@@ -1,9 +1,8 @@
 using LANBEREX.Docstore.Content;
-using LANBEREX.Docstore.Models.IdmUser;
+using static LANBEREX.Docstore.Models.IdmUser;
 using LANBEREX.IDM.Mobile.Model.Content;
 using LANBEREX.IDM.Mobile.Messages;
 using LANBEREX.IDM.Mobile.Resources.Bundles;
-using LANBEREX.IDM.Mobile.Service.UserProfile;
 using LANBEREX.IDM.Mobile.Utils.MVVMLight;
 using GalaSoft.MvvmLight.Messaging;
 using System;

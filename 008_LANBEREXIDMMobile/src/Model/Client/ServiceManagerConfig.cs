@@ -1,4 +1,3 @@
-using LANBEREX.Common.Mobile.Net;
 
 namespace LANBEREX.IDM.Mobile.Model.Client
 {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using LANBEREX.Docstore;
 using LANBEREX.Docstore.Models;
-using LANBEREX.Docstore.Models.FhirEventObservation;
+using static LANBEREX.Docstore.Models.FhirEventObservation;
 using Hl7.Fhir.Model;
 
 namespace LANBEREX.IDM.Mobile.Model.Engagement

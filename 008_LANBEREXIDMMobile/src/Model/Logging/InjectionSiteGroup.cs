@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-using LANBEREX.Docstore.Models.InjectionSite;
+using static LANBEREX.Docstore.Models.InjectionSite;
 using LANBEREX.IDM.Mobile.Utils.MVVMLight;
 
 using GalaSoft.MvvmLight;

@@ -1,4 +1,4 @@
-using LANBEREX.Docstore.Models.InjectionSite;
+using static LANBEREX.Docstore.Models.InjectionSite;
 using LANBEREX.IDM.Mobile.Utils.MVVMLight;
 
 namespace LANBEREX.IDM.Mobile.Model.Logging

@@ -1,4 +1,3 @@
-using LANBEREX.IDM.Mobile.Properties;
 using System;
 
 namespace LANBEREX.IDM.Mobile.Model.Notifications

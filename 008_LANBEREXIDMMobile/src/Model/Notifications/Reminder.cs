@@ -1,4 +1,3 @@
-using LANBEREX.IDM.Mobile.Properties;
 using System;
 using System.Collections.Generic;
 using static LANBEREX.IDM.Mobile.Services.Notifications.LocalNotificationService;

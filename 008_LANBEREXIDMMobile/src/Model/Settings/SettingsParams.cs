@@ -1,5 +1,3 @@
-using LANBEREX.IDM.Model.Settings;
-using LANBEREX.Docstore.Models.Constants.Settings;
 
 namespace LANBEREX.IDM.Mobile.Model.Settings
 {

@@ -3,7 +3,6 @@ using LANBEREX.Common.Mobile.Core.Services;
 using LANBEREX.Common.Mobile.Core.Services.Auth;
 using LANBEREX.Common.Mobile.Core.Services.SystemService;
 using LANBEREX.Docstore.Models;
-using LANBEREX.Docstore.Models.Constants.Core;
 using LANBEREX.IDM.Mobile.Services.Docstore;
 using LANBEREX.IDM.Mobile.Services.EventLogService;
 using LANBEREX.IDM.Mobile.Services.SystemService;

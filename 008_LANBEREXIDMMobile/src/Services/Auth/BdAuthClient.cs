@@ -9,7 +9,6 @@ using LANBEREX.Common.Mobile.Core.Services.Alerts;
 using LANBEREX.Common.Mobile.Core.Services.Auth;
 using LANBEREX.Common.Mobile.Core.Services.Auth.Exceptions;
 using LANBEREX.Common.Mobile.Core.Services.Auth.Logging;
-using LANBEREX.Common.Mobile.Core.Services.Configuration;
 using LANBEREX.Common.Mobile.Core.Services.FeatureFlag;
 using LANBEREX.Common.Mobile.Core.Services.SystemService;
 using LANBEREX.Common.Mobile.Core.Utilities;

@@ -1,6 +1,5 @@
 using System.Threading.Tasks;
 using LANBEREX.Common.Mobile.Core.Services.Auth;
-using LANBEREX.Common.Mobile.Core.Services.Cloud;
 using LANBEREX.Docstore.Models;
 
 namespace LANBEREX.IDM.Mobile.Services.Auth

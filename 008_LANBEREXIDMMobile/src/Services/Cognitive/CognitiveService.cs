@@ -1,5 +1,4 @@
 using LANBEREX.Common.Mobile.Core.Services.Net;
-using LANBEREX.IDM.Mobile.SharedResources.ServiceResources;
 using System;
 using Newtonsoft.Json;
 using System.Net.Http;

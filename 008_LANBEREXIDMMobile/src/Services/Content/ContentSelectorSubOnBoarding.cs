@@ -8,7 +8,6 @@ using LANBEREX.Docstore;
 using LANBEREX.Docstore.Content;
 using LANBEREX.Docstore.Models;
 using LANBEREX.Docstore.Mobile;
-using LANBEREX.IDM.Mobile.Extensions;
 using LANBEREX.IDM.Mobile.Model.Content;
 using LANBEREX.IDM.Mobile.Services.SystemService;
 

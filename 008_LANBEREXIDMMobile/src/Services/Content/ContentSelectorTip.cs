@@ -12,7 +12,6 @@ using LANBEREX.IDM.Mobile.Model;
 using LANBEREX.IDM.Mobile.Model.Engagement;
 using LANBEREX.IDM.Mobile.Services.SystemService;
 using LANBEREX.IDM.Mobile.Utils;
-using LANBEREX.Common.Mobile.Core.Utils;
 
 namespace LANBEREX.IDM.Mobile.Services.Content
 {

@@ -1,16 +1,12 @@
 using LANBEREX.IDM.Mobile.ViewModel;
 using LANBEREX.IDM.Mobile.ViewModel.Popup;
-using Docstore;
-using LANBEREX.Common.Mobile.Core.Services.Common;
 using LANBEREX.Docstore;
 using LANBEREX.Docstore.Content;
 using LANBEREX.Docstore.Mobile;
-using LANBEREX.Docstore.Services.Common;
 using GalaSoft.MvvmLight.Ioc;
 using System.Threading.Tasks;
 using LANBEREX.Common.Mobile.Core.Services.Auth;
 using LANBEREX.IDM.Mobile.Model.Content;
-using Docstore.Utility;
 
 namespace LANBEREX.IDM.Mobile.Services.Content
 {

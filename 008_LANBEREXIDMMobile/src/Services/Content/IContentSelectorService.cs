@@ -1,14 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using LANBEREX.Common.Mobile.Core.Services.AppFlow;
 using LANBEREX.Common.Mobile.Core.Services.Auth;
 using LANBEREX.Docstore;
 using LANBEREX.Docstore.Content;
 using LANBEREX.IDM.Mobile.Config;
 using LANBEREX.IDM.Mobile.Model.Content;
-using LANBEREX.IDM.Mobile.ViewModel.Detail;
-using LANBEREX.IDM.Mobile.ViewModel.Detail.Quiz;
 using LANBEREX.IDM.Mobile.ViewModel.Popup;
 using Newtonsoft.Json;
 using ArticleDetailPageViewModel = LANBEREX.IDM.Mobile.ViewModel.Detail.ArticleDetailPageViewModel;

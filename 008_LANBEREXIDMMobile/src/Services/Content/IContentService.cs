@@ -1,17 +1,14 @@
 using System.Threading.Tasks;
 using LANBEREX.Common.Mobile.Core.Services.Auth;
-using LANBEREX.Common.Mobile.Core.Services.Common;
 using LANBEREX.Docstore;
 using LANBEREX.Docstore.Content;
 using System.Collections.Generic;
 using System.Linq;
 using LANBEREX.Docstore.Models;
 using LANBEREX.IDM.Mobile.Services.AsyncInitialization;
-using LANBEREX.Docstore.Models.ReferenceLookup;
+using static LANBEREX.Docstore.Models.ReferenceLookup;
 using static LANBEREX.Docstore.Utility.GuideTypeUtil;
-using Docstore.Utility;
 using System.Net.Http;
-using Docstore.Models;
 
 namespace LANBEREX.IDM.Mobile.Services.Content
 {

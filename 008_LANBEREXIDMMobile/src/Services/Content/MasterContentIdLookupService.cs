@@ -5,7 +5,6 @@ using LANBEREX.Docstore.Models;
 using LANBEREX.IDM.Mobile.Services.Docstore;
 using LANBEREX.IDM.Mobile.Utils.MVVMLight;
 using LANBEREX.Docstore.Mobile;
-using LANBEREX.IDM.Mobile.SharedResources.ServiceResources;
 using System.Collections.Generic;
 using System.Linq;
 

@@ -1,5 +1,4 @@
 using LANBEREX.IDM.Mobile.Model.Content;
-using LANBEREX.IDM.Mobile.Services.Repository;
 using System;
 using System.Collections.Generic;
 using System.Linq;

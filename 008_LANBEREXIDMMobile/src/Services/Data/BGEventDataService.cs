@@ -1,4 +1,3 @@
-using LANBEREX.Common.Services;
 using LANBEREX.Docstore;
 using LANBEREX.Docstore.Auth;
 using LANBEREX.Docstore.Fhir;

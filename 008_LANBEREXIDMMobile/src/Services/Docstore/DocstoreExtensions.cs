@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using CommonServiceLocator;
 
-using LANBEREX.Common.Mobile.Core.MVVMLight;
 using LANBEREX.Common.Mobile.Core.Services.SystemService;
 
 using LANBEREX.Docstore;
@@ -15,7 +14,6 @@ using LANBEREX.IDM.Mobile.Utils.MVVMLight;
 using System.Linq;
 
 using Newtonsoft.Json;
-using LANBEREX.IDM.Mobile.Sevices;
 
 namespace LANBEREX.IDM.Mobile.Services.Docstore
 {

@@ -19,7 +19,6 @@ using LANBEREX.Common.Mobile.Core;
 // IDM
 using LANBEREX.IDM.Mobile.Utils;
 using LANBEREX.IDM.Mobile.Model.Engagement;
-using LANBEREX.IDM.Mobile.Services.Integration;
 using System.Linq;
 using LANBEREX.IDM.Mobile.Services.Docstore;
 

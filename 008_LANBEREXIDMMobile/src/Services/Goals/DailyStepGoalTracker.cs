@@ -1,11 +1,9 @@
 using LANBEREX.Common.Mobile.Core;
 using LANBEREX.Docstore.Content;
-using LANBEREX.Docstore.Management;
 using LANBEREX.Docstore.Mobile;
 using LANBEREX.Docstore.Models;
 using LANBEREX.IDM.Mobile.Resources.Bundles;
 using LANBEREX.IDM.Mobile.Services.Data;
-using LANBEREX.IDM.Mobile.Services.System;
 using LANBEREX.IDM.Mobile.Services.Users;
 using LANBEREX.IDM.Mobile.Utils;
 using LANBEREX.IDM.Mobile.Utils.MVVMLight;

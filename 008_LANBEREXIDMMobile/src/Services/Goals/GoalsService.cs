@@ -1,5 +1,4 @@
 using LANBEREX.Docstore.Content;
-using LANBEREX.Docstore.Management;
 using LANBEREX.Docstore.Models;
 using LANBEREX.IDM.Mobile.Services.Content;
 using LANBEREX.IDM.Mobile.Services.Users;

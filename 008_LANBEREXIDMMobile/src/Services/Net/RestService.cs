@@ -8,7 +8,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using LANBEREX.Common.Mobile.Core.Exceptions;
 using LANBEREX.IDM.Mobile.Exceptions;
-using LANBEREX.IDM.Mobile.Resx;
 using LANBEREX.IDM.Mobile.Utils;
 using LANBEREX.IDM.Mobile.Utils.MVVMLight;
 using Newtonsoft.Json;

@@ -1,12 +1,10 @@
 using System;
 using System.Threading.Tasks;
 using LANBEREX.Common.Mobile.Core.Services.Alerts;
-using LANBEREX.Common.Mobile.Core.Models.Errors;
 using LANBEREX.IDM.Mobile.Resources.Bundles;
 using LANBEREX.IDM.Mobile.Services.SystemService;
 using LANBEREX.IDM.Mobile.Services.Users;
-using LANBEREX.Docstore.Models.IdmUser;
-using LANBEREX.IDM.Mobile.Services.Storage;
+using static LANBEREX.Docstore.Models.IdmUser;
 using LANBEREX.IDM.Mobile.Utils.MVVMLight;
 
 namespace LANBEREX.IDM.Mobile.Services.QrCode

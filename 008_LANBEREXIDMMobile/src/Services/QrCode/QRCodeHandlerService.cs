@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using LANBEREX.Common.Mobile.Core.Models.Errors;
 using LANBEREX.IDM.Mobile.Model.Content;
 using LANBEREX.IDM.Mobile.Model.Engagement;
 using LANBEREX.IDM.Mobile.Resources.Bundles;
@@ -12,7 +11,6 @@ using LANBEREX.IDM.Mobile.Utils;
 using LANBEREX.IDM.Mobile.Services.SystemService;
 using LANBEREX.IDM.Mobile.Utils.MVVMLight;
 using LANBEREX.IDM.Mobile.Services.Net;
-using LANBEREX.IDM.Mobile.Services.Storage;
 using LANBEREX.IDM.Mobile.ViewModel;
 
 namespace LANBEREX.IDM.Mobile.Services.QrCode

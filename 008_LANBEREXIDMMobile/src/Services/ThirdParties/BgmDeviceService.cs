@@ -5,10 +5,7 @@ using System.Threading.Tasks;
 using LANBEREX.BLE.Mobile.Integration;
 using LANBEREX.BLE.Mobile.Integration.Devices;
 using LANBEREX.BLE.Mobile.Integration.Model;
-using LANBEREX.Common.Mobile.Core.Services.Configuration;
 using LANBEREX.Docstore.Auth;
-using LANBEREX.Docstore.Services.DataCache;
-using LANBEREX.IDM.Mobile.Data.PersistentData;
 using LANBEREX.IDM.Mobile.Resources.Bundles;
 using LANBEREX.IDM.Mobile.ViewModel;
 

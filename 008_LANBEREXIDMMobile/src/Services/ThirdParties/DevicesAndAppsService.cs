@@ -1,16 +1,11 @@
 using LANBEREX.BLE.Mobile.Integration.Devices;
 using LANBEREX.Common.Mobile.Core;
-using LANBEREX.Common.Mobile.Core.ViewModels;
 using LANBEREX.Docstore.Models;
-using LANBEREX.Docstore.Models.Contracts;
 using LANBEREX.Docstore.Models.ThirdParties;
-using LANBEREX.Docstore.Repositories;
-using LANBEREX.IDM.Mobile.Model.Contracts;
 using LANBEREX.IDM.Mobile.Resources.Bundles;
 using LANBEREX.IDM.Mobile.Services.SystemService;
 using LANBEREX.IDM.Mobile.Utils;
 using LANBEREX.IDM.Mobile.Utils.MVVMLight;
-using LANBEREX.IDM.Mobile.ViewModels.Pages.Integration;
 using GalaSoft.MvvmLight.Ioc;
 using System;
 using System.Collections.Generic;

@@ -7,7 +7,6 @@ using LANBEREX.IDM.Mobile.Enums;
 using LANBEREX.IDM.Mobile.Messages;
 using LANBEREX.IDM.Mobile.Model.Engagement;
 using LANBEREX.IDM.Mobile.Services.Data;
-using LANBEREX.IDM.Mobile.Services.ExportData;
 using LANBEREX.IDM.Mobile.Services.SystemService;
 using LANBEREX.IDM.Mobile.Utils.MVVMLight;
 using Contentful.Core.Models;

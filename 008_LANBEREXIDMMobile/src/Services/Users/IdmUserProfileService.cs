@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using GalaSoft.MvvmLight.Ioc;
-using LANBEREX.Java.Common.Mobile.Service;
 using LANBEREX.Common.Mobile.Services;
 using LANBEREX.Docstore.Mobile;
 using LANBEREX.Docstore;

@@ -1,6 +1,5 @@
 using LANBEREX.Docstore.Fhir;
 using LANBEREX.Docstore.Models;
-using LANBEREX.IDM.Mobile.Model.BGRange;
 
 namespace LANBEREX.IDM.Mobile.ViewModel.BGRange
 {

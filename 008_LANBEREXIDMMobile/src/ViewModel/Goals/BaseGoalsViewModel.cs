@@ -6,15 +6,12 @@ using LANBEREX.Docstore.Mobile;
 using LANBEREX.IDM.Mobile.Config;
 using LANBEREX.IDM.Mobile.Resources.Bundles;
 using LANBEREX.IDM.Mobile.Services.Goals;
-using LANBEREX.IDM.Mobile.Model.Goals;
 using LANBEREX.IDM.Mobile.Utils;
 using LANBEREX.IDM.Mobile.Services.Content;
 using LANBEREX.IDM.Mobile.Utils.MVVMLight;
 using GalaSoft.MvvmLight.Messaging;
 using LANBEREX.IDM.Mobile.Messages;
 using GalaSoft.MvvmLight;
-using LANBEREX.Common.Mobile.Core.Device;
-using LANBEREX.Common.Mobile.Core.Extension;
 using Xamarin.Forms;
 
 namespace LANBEREX.IDM.Mobile.ViewModel.Goals

@@ -8,7 +8,6 @@ using LANBEREX.IDM.Mobile.Services.Content;
 using LANBEREX.IDM.Mobile.Utils.MVVMLight;
 using LANBEREX.Docstore.Mobile;
 using LANBEREX.Common.Mobile.Core;
-using LANBEREX.Common.Mobile.Core.Extension;
 using GalaSoft.MvvmLight.Messaging;
 using LANBEREX.IDM.Mobile.Messages;
 

@@ -3,7 +3,6 @@ using LANBEREX.Docstore.Mobile;
 using LANBEREX.IDM.Mobile.Config;
 using LANBEREX.IDM.Mobile.Resources.Bundles;
 using LANBEREX.IDM.Mobile.Services.Goals;
-using LANBEREX.IDM.Mobile.Model.Goals;
 using LANBEREX.IDM.Mobile.Utils;
 using LANBEREX.IDM.Mobile.Services.Content;
 using LANBEREX.IDM.Mobile.Utils.MVVMLight;
@@ -13,7 +12,6 @@ using System.Collections.Generic;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Messaging;
 using LANBEREX.IDM.Mobile.Messages;
-using LANBEREX.Common.Mobile.Core.Extension;
 using System;
 
 namespace LANBEREX.IDM.Mobile.ViewModel.Goals

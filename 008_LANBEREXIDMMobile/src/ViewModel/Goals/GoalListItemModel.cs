@@ -2,7 +2,6 @@ using System;
 using System.Windows.Input;
 using LANBEREX.Docstore.Content;
 using GalaSoft.MvvmLight;
-using LANBEREX.IDM.Mobile.Model.Goals;
 
 namespace LANBEREX.IDM.Mobile.ViewModel.Goals
 {

@@ -1,17 +1,12 @@
 using LANBEREX.BLE.Mobile.Core;
-using LANBEREX.BLE.Mobile.Core.DataService;
 using LANBEREX.Common.Mobile.Core;
-using LANBEREX.Common.Mobile.Core.Extension;
 using LANBEREX.Common.Mobile.Core.Services.Alerts;
 using LANBEREX.Common.Mobile.Core.Services.Analytics;
-using LANBEREX.Common.Mobile.Core.Services.Navigation;
 using LANBEREX.Common.Mobile.Core.Services.SystemService;
 using LANBEREX.Docstore.Mobile;
-using LANBEREX.Docstore.Mobile.Core;
 using LANBEREX.IDM.Mobile.Config;
 using LANBEREX.IDM.Mobile.Messages;
 using LANBEREX.IDM.Mobile.Model.Landing;
-using LANBEREX.IDM.Mobile.Platform;
 using LANBEREX.IDM.Mobile.Resources;
 using LANBEREX.IDM.Mobile.Resources.Bundles;
 using LANBEREX.IDM.Mobile.Services.Content;

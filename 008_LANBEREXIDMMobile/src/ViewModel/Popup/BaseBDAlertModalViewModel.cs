@@ -1,18 +1,11 @@
 using System.Diagnostics.CodeAnalysis;
 using LANBEREX.IDM.Mobile.Utils.MVVMLight;
-using LANBEREX.Common.Mobile.Core.Services.NavigationService;
 using GalaSoft.MvvmLight.Messaging;
 using LANBEREX.IDM.Mobile.Messages;
-using LANBEREX.Common.Mobile.Core.ViewModel;
 using LANBEREX.IDM.Mobile.Model;
-using LANBEREX.IDM.Mobile.ReadingExchange;
-using LANBEREX.IDM.Mobile.ReadingExchange.RE2E;
 using LANBEREX.IDM.Mobile.Resources.Bundles;
-using LANBEREX.Common.Mobile.Core.Services.ResourceService;
 using LANBEREX.Common.Mobile.Core.Services.SystemService;
 using LANBEREX.Common.Mobile.Core;
-using LANBEREX.IDM.Mobile.Service.LogEventService;
-using LANBEREX.IDM.Mobile.Service;
 using LANBEREX.BLE.Mobile.Core;
 
 namespace LANBEREX.IDM.Mobile.ViewModel.Popup

@@ -1,6 +1,6 @@
 using LANBEREX.Docstore;
 using LANBEREX.Docstore.Models;
-using LANBEREX.Docstore.Models.FhirEventObservation;
+using static LANBEREX.Docstore.Models.FhirEventObservation;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -10,8 +10,6 @@ using LANBEREX.Common.Mobile.Core;
 using LANBEREX.IDM.Mobile.Services.Users;
 using LANBEREX.IDM.Mobile.Utils.MVVMLight;
 using LANBEREX.Common.Mobile;
-using LANBEREX.Common.Mobile.Platform;
-using LANBEREX.IDM.Mobile.Utils.MVVMLight.Messenger;
 
 namespace LANBEREX.IDM.Mobile.Services.ThirdParties.Common
 {

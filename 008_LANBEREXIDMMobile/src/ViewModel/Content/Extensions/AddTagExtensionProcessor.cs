@@ -2,9 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using LANBEREX.Common.Mobile.BeyondDiscovery;
 using LANBEREX.Docstore.Content;
-using LANBEREX.Docstore.Models.IdmUser;
+using static LANBEREX.Docstore.Models.IdmUser;
 
 using Newtonsoft.Json.Linq;
 

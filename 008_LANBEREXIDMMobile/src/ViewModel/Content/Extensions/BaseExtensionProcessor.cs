@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using LANBEREX.Common.Mobile.BeyondDiscovery;
 using LANBEREX.Docstore.Content;
 using LANBEREX.Docstore.Content.Helpers;
 using LANBEREX.Docstore.Mobile;

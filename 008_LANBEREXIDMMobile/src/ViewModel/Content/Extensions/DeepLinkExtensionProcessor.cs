@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using LANBEREX.Common.Mobile.BeyondDiscovery;
 using LANBEREX.Docstore.Content;
 using LANBEREX.Docstore.Content.Helpers;
 using LANBEREX.IDM.Mobile.Services;

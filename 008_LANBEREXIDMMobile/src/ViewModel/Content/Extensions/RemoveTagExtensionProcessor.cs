@@ -1,7 +1,7 @@
 using System.Linq;
 using System.Threading.Tasks;
 using LANBEREX.Docstore.Content;
-using LANBEREX.Docstore.Models.IdmUser;
+using static LANBEREX.Docstore.Models.IdmUser;
 
 namespace LANBEREX.IDM.Mobile.ViewModel.Content.Extensions
 {
