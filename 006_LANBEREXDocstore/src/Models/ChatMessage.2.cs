@@ -14,7 +14,10 @@ namespace LANBEREX.Docstore.Models
         Text,
         Choice,
         ConversationWorkflow,
-        Debug
+        Debug,
+        Link,
+        Postback,
+        Selection
     }
 
     public enum enumBindingFields
@@ -32,6 +35,10 @@ namespace LANBEREX.Docstore.Models
         JSONWorkflowSubstitutionData,
         HeroImageUrl,
         WorkflowNodeId,
-        RootWorkflowId
+        RootWorkflowId,
+        ChoiceId,
+        ContentSlug,
+        DynamicWorkflowData,
+        SerializedDynamicWorkflow
     }
 }

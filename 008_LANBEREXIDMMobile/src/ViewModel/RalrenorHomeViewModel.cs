@@ -333,7 +333,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
                 {
                     new MessageAttachment
                     {
-                        Type = enumAttachmentType.TEXT,
+                        Type = enumAttachmentType.Text,
                         Text = AppResources.RalrenorToolSearchLearnForceCommand
                     }
                 }
@@ -358,7 +358,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
                 {
                     new MessageAttachment
                     {
-                        Type = enumAttachmentType.TEXT,
+                        Type = enumAttachmentType.Text,
                         Text = AppResources.RalrenorToolNutritionForceCommand
                     }
                 }
