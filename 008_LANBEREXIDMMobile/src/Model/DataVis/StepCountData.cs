@@ -60,7 +60,7 @@ namespace LANBEREX.IDM.Mobile.Model.DataVis
 
                 // A daily range shows the plain total, since averaging one day would give the same
                 // figure.
-                if (selectedDateRange.SpecialDateRange == SpecialDateRanges.Daily)
+                if (selectedDateRange.SpecialDateRange == DateRange.DateRangeType.Daily)
                 {
                     stepCountData.TotalStepsAvg = stepCounts;
                 }

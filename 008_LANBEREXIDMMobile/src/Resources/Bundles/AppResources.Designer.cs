@@ -1340,6 +1340,24 @@ namespace LANBEREX.IDM.Mobile.Resources.Bundles {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Last 14 days.
+        /// </summary>
+        public static string DateRangeLast14Days {
+            get {
+                return ResourceManager.GetString("DateRangeLast14Days", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Last 7 days.
+        /// </summary>
+        public static string DateRangeLast7Days {
+            get {
+                return ResourceManager.GetString("DateRangeLast7Days", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Today.
         /// </summary>
         public static string DateRangeToday {

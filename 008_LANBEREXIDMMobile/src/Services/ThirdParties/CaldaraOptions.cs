@@ -1,0 +1,18 @@
+using System.Collections.Generic;
+
+namespace LANBEREX.IDM.Mobile.Services.ThirdParties
+{
+    /// <summary>
+    /// Settings of the Caldara meter account service (flag "appconfiguration-caldara-options").
+    /// </summary>
+    public class CaldaraOptions
+    {
+        public string Api { get; set; }
+
+        public string OrgId { get; set; }
+
+        public string AccessToken { get; set; }
+
+        public List<string> SupportedDeviceIds { get; set; }
+    }
+}
