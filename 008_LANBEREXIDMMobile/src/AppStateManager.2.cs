@@ -10,7 +10,6 @@ using LANBEREX.IDM.Mobile.Services.Camera;
 using LANBEREX.IDM.Mobile.Services.Content;
 using GalaSoft.MvvmLight.Ioc;
 using Microsoft.Extensions.Logging;
-using static LANBEREX.Common.Mobile.Core.Services.Utilities.NetworkStatusService;
 
 namespace LANBEREX.IDM.Mobile
 {

@@ -1,7 +1,7 @@
 // Stand-in for Contentful.Core's ContentfulClient and QueryBuilder: entries are read from a local
 // content folder instead of Contentful's delivery API. The folder is named by
 // ContentfulClient.ContentFolder (default: the CONTENTFUL_CONTENT_DIR environment variable) and holds
-// one folder per space id, with one file per entry, <entry id>.json, in the API's entry form:
+// the space's entries, one file per entry, <entry id>.json, in the API's entry form:
 // {"sys": {"contentType": {"sys": {"id": "legaldoc"}}}, "fields": {...}}. Not Contentful's code.
 using System;
 using System.Collections.Generic;
@@ -25,7 +25,7 @@ namespace Contentful.Core
             // Like the API, a request without an access token is refused.
             if (string.IsNullOrEmpty(usePreviewApi ? previewApiKey : deliveryApiKey))
                 throw new HttpRequestException("401 Unauthorized: no access token for space " + spaceId);
-            spaceFolder = Path.Combine(ContentFolder ?? "", spaceId);
+            spaceFolder = ContentFolder ?? "";
         }
 
         public Task<T> GetEntry<T>(string entryId)

@@ -21,6 +21,7 @@ using LANBEREX.BLE.Mobile.Integration.Devices;
 using Newtonsoft.Json;
 
 using Tag = LANBEREX.Docstore.Models.IdmUser.Tag;
+using ProfileQuestion = LANBEREX.IDM.Mobile.Model.ProfileQuestion;
 
 namespace LANBEREX.IDM.Mobile.Services
 {

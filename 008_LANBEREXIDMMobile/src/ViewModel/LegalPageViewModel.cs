@@ -7,7 +7,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Xamarin.Forms;
-using Contentful.Core.Configuration;
 using System.Net.Http;
 using System.Text;
 using Contentful.Core.Models;

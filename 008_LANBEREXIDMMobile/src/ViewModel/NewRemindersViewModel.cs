@@ -8,7 +8,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
-using static LANBEREX.IDM.Mobile.Utils.Logging;
 
 namespace LANBEREX.IDM.Mobile.ViewModel
 {

@@ -1402,6 +1402,8 @@ namespace LANBEREX.IDM.Mobile.ViewModel
 	}
 
 
+	// A repeat of ChatEventArgs in RalrenorHomeViewModel.cs, which has the EventType that the chat page reads.
+#if CHAT_EVENT_ARGS_REPEAT
 	/// <summary>
 	/// Payload for RaiseChatEvent. Index is the position in Conversation.Messages that the event
 	/// refers to, and it is -1 for ConversationRefreshed. Message is null for refreshes and
@@ -1422,6 +1424,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
 			this.ShouldRefreshLayout = refresh;
 		}
 	}
+#endif
 
 	public enum ChatEventType
 	{

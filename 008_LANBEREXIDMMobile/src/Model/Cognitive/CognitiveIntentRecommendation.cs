@@ -8,7 +8,7 @@ namespace LANBEREX.IDM.Mobile.Model.Cognitive
     /// Result of a language-understanding query: the ranked intents, the plain entities and the
     /// entities grouped under a parent type.
     /// </summary>
-    [System.Serializable]
+    [Serializable]
     public class CognitiveIntentRecommendation
     {
         public IEnumerable<Intent> Intents { get; set; }

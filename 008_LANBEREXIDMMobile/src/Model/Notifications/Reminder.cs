@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using static LANBEREX.IDM.Mobile.Services.Notifications.LocalNotificationService;
 
 namespace LANBEREX.IDM.Mobile.Model.Notifications
 {

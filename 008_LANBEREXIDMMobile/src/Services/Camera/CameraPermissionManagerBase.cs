@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using LANBEREX.BLE.Mobile.Core;
 using LANBEREX.Common.Mobile.Core.Services.Alerts;
 using LANBEREX.IDM.Mobile.Resources.Bundles;
@@ -6,7 +7,7 @@ using LANBEREX.IDM.Mobile.Utils.MVVMLight;
 namespace LANBEREX.IDM.Mobile.Services.Camera
 {
     /// <inheritdoc cref="ICameraPermissionManager"/>
-    public partial class CameraPermissionManagerBase : ICameraPermissionManager
+    public abstract partial class CameraPermissionManagerBase : ICameraPermissionManager
     {
         /// <summary>
         /// The service is looked up on every access rather than held, so it is resolved from the
@@ -20,6 +21,9 @@ namespace LANBEREX.IDM.Mobile.Services.Camera
         public CameraPermissionManagerBase()
         {
         }
+
+        /// <inheritdoc/>
+        public abstract Task<bool> RequestCameraPermissionAsync();
 
         /// <summary>
         /// In the case that the user wants to access the camera, tell them to go to settings if we cant

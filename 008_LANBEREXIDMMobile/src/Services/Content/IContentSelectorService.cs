@@ -8,7 +8,6 @@ using LANBEREX.IDM.Mobile.Config;
 using LANBEREX.IDM.Mobile.Model.Content;
 using LANBEREX.IDM.Mobile.ViewModel.Popup;
 using Newtonsoft.Json;
-using ArticleDetailPageViewModel = LANBEREX.IDM.Mobile.ViewModel.Detail.ArticleDetailPageViewModel;
 
 namespace LANBEREX.IDM.Mobile.Services.Content
 {

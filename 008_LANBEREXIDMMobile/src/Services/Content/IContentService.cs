@@ -7,7 +7,6 @@ using System.Linq;
 using LANBEREX.Docstore.Models;
 using LANBEREX.IDM.Mobile.Services.AsyncInitialization;
 using static LANBEREX.Docstore.Models.ReferenceLookup;
-using static LANBEREX.Docstore.Utility.GuideTypeUtil;
 using System.Net.Http;
 
 namespace LANBEREX.IDM.Mobile.Services.Content

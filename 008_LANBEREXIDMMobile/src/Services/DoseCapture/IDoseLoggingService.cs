@@ -56,7 +56,7 @@ namespace LANBEREX.IDM.Mobile.Services.DoseCapture
         /// Returns per-day summaries and the raw dose list from one query, so both describe the
         /// same range.
         /// </summary>
-        Task<ValueTuple<IList<Model.Engagement.DailyInsulinLoggingSummary>, List<IDoseEvent>>> GetInsulinHistory(
+        Task<(IList<Model.Engagement.DailyInsulinLoggingSummary> dailyLoggingSummaries, List<IDoseEvent> doseHistory)> GetInsulinHistory(
             DateTimeOffset startAll, DateTimeOffset endAll);
 
         Task<IDoseEvent> GetLatestDose();
