@@ -15,7 +15,7 @@ namespace Pelnoro.Tests.Docstore
         [Fact]
         public void GoalContent_PublishedFromEntry_SavedAndLoaded_KeepsFieldsAndReferencedTags()
         {
-            var entry = new Contentful
+            var entry = new LANBEREX.Content.Models.Contentful
             {
                 Locale = "de",
                 Tags = new List<ContentTag> { new ContentTag("t1", "3_walk", "plan"), new ContentTag("t2", "other_tag", "plan") },
