@@ -742,7 +742,7 @@ namespace LANBEREX.IDM.Mobile
             try
             {
                 AnalyticsService?
-                    .CreateSession(AnalyticsSessionType.Start, _state.GetEnumDescriptionValue())
+                    .CreateSession(AnalyticsSessionType.ApplicationLaunch, _state.GetEnumDescriptionValue())
                     .ContinueWithExceptionLogging($"Error creating analytics session");
             }
             catch (Exception ex)
@@ -759,7 +759,7 @@ namespace LANBEREX.IDM.Mobile
 
             try
             {
-                AnalyticsService.CreateSession(AnalyticsSessionType.Pause, _state.GetEnumDescriptionValue())
+                AnalyticsService.CreateSession(AnalyticsSessionType.ApplicationBackground, _state.GetEnumDescriptionValue())
                     .ContinueWithExceptionLogging($"Error stopping analytics");
             }
             catch (Exception ex)

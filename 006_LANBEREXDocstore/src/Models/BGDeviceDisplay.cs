@@ -11,5 +11,7 @@ namespace LANBEREX.Docstore.Models
         Android = 3,
         HealthKit = 4,
         Legacy = 5,
+        Blood = 6,
+        MMOL = 7,
     }
 }

@@ -8,7 +8,7 @@ namespace LANBEREX.Docstore.Models
         /// Serialized by Json.NET's defaults unless the caller configures otherwise, so this enum
         /// is written as a number.
         /// </summary>
-        public enum EnvironmentPlatform {iOS, Android, Test}
+        public enum EnvironmentPlatform {iOS, Android, Test, Unknown}
 
         public EnvironmentPlatform Platform { get; set; }
 

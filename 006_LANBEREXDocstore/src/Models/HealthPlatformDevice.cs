@@ -44,7 +44,8 @@ namespace LANBEREX.Docstore.Models
         {
             [EnumMember(Value = "NotStarted")] NotStarted,
             [EnumMember(Value = "Connected")] Connected,
-            [EnumMember(Value = "Disconnected")] Disconnected
+            [EnumMember(Value = "Disconnected")] Disconnected,
+            [EnumMember(Value = "Syncing")] Syncing
         }
         
         public HealthPlatformDevice()

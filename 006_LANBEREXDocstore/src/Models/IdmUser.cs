@@ -34,7 +34,7 @@ namespace LANBEREX.Docstore.Models
         }
         public enum IdmUserType
         {
-            Default, Debug
+            Default, Debug, PatientCotrolled
         }
         public enum IdmAuthType
         {

@@ -37,7 +37,7 @@ namespace LANBEREX.Docstore.Models
 
         /// <summary>
         /// The integer values are what is stored, so existing members must keep their numbers and
-        /// new ones must be appended after 82.
+        /// new ones must be appended after 134.
         /// </summary>
         public enum InjectionSites
         {
@@ -306,6 +306,172 @@ namespace LANBEREX.Docstore.Models
 
             // =================================
             // END v2 InjectionSite
+            // =================================
+
+            // =================================
+            // BEGIN v3 InjectionSites: thigh and arm regions split into inner and outer, stomach
+            // regions into inner, outer, upper and lower sides.
+            // Values 83 thru 134.
+            // =================================
+
+            // Right thigh top inner
+            RightThighTopInner = 83,
+
+            // Right thigh top outer
+            RightThighTopOuter = 84,
+
+            // Right thigh middle inner
+            RightThighMiddleInner = 85,
+
+            // Right thigh middle outer
+            RightThighMiddleOuter = 86,
+
+            // Right thigh bottom inner
+            RightThighBottomInner = 87,
+
+            // Right thigh bottom outer
+            RightThighBottomOuter = 88,
+
+            // Left thigh top inner
+            LeftThighTopInner = 89,
+
+            // Left thigh top outer
+            LeftThighTopOuter = 90,
+
+            // Left thigh middle inner
+            LeftThighMiddleInner = 91,
+
+            // Left thigh middle outer
+            LeftThighMiddleOuter = 92,
+
+            // Left thigh bottom inner
+            LeftThighBottomInner = 93,
+
+            // Left thigh bottom outer
+            LeftThighBottomOuter = 94,
+
+            // Left stomach top inner
+            LeftStomachTopInner = 95,
+
+            // Left stomach top outer
+            LeftStomachTopOuter = 96,
+
+            // Left stomach top upper
+            LeftStomachTopUpper = 97,
+
+            // Left stomach top lower
+            LeftStomachTopLower = 98,
+
+            // Left stomach middle inner
+            LeftStomachMiddleInner = 99,
+
+            // Left stomach middle outer
+            LeftStomachMiddleOuter = 100,
+
+            // Left stomach middle upper
+            LeftStomachMiddleUpper = 101,
+
+            // Left stomach middle lower
+            LeftStomachMiddleLower = 102,
+
+            // Left stomach bottom inner
+            LeftStomachBottomInner = 103,
+
+            // Left stomach bottom outer
+            LeftStomachBottomOuter = 104,
+
+            // Left stomach bottom upper
+            LeftStomachBottomUpper = 105,
+
+            // Left stomach bottom lower
+            LeftStomachBottomLower = 106,
+
+            // Right stomach top inner
+            RightStomachTopInner = 107,
+
+            // Right stomach top outer
+            RightStomachTopOuter = 108,
+
+            // Right stomach top upper
+            RightStomachTopUpper = 109,
+
+            // Right stomach top lower
+            RightStomachTopLower = 110,
+
+            // Right stomach middle inner
+            RightStomachMiddleInner = 111,
+
+            // Right stomach middle outer
+            RightStomachMiddleOuter = 112,
+
+            // Right stomach middle upper
+            RightStomachMiddleUpper = 113,
+
+            // Right stomach middle lower
+            RightStomachMiddleLower = 114,
+
+            // Right stomach bottom inner
+            RightStomachBottomInner = 115,
+
+            // Right stomach bottom outer
+            RightStomachBottomOuter = 116,
+
+            // Right stomach bottom upper
+            RightStomachBottomUpper = 117,
+
+            // Right stomach bottom lower
+            RightStomachBottomLower = 118,
+
+            // Center stomach top inner
+            StomachCenterTopInner = 119,
+
+            // Center stomach top outer
+            StomachCenterTopOuter = 120,
+
+            // Center stomach top upper
+            StomachCenterTopUpper = 121,
+
+            // Center stomach top lower
+            StomachCenterTopLower = 122,
+
+            // Center stomach bottom inner
+            StomachCenterBottomInner = 123,
+
+            // Center stomach bottom outer
+            StomachCenterBottomOuter = 124,
+
+            // Center stomach bottom upper
+            StomachCenterBottomUpper = 125,
+
+            // Center stomach bottom lower
+            StomachCenterBottomLower = 126,
+
+            // Right arm top inner
+            RightArmTopInner = 127,
+
+            // Right arm top outer
+            RightArmTopOuter = 128,
+
+            // Right arm bottom inner
+            RightArmBottomInner = 129,
+
+            // Right arm bottom outer
+            RightArmBottomOuter = 130,
+
+            // Left arm top inner
+            LeftArmTopInner = 131,
+
+            // Left arm top outer
+            LeftArmTopOuter = 132,
+
+            // Left arm bottom inner
+            LeftArmBottomInner = 133,
+
+            // Left arm bottom outer
+            LeftArmBottomOuter = 134,
+
+            // =================================
+            // END v3 InjectionSite
             // =================================
         }
 	}

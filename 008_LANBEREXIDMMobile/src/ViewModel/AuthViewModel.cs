@@ -483,7 +483,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
 
         private void OnSyncStatusChanged(object sender, RepoSyncStatusChangedEventArgs e)
         {
-            if (e.DirectionalStatus.Direction == SyncDirection.PullThenPush ||
+            if (e.DirectionalStatus.Direction == SyncDirection.PushPull ||
                 e.DirectionalStatus.Direction == SyncDirection.Pull)
             {
                 double percent;

@@ -427,11 +427,11 @@ namespace LANBEREX.IDM.Mobile.ViewModel
 
             var args = new AlertEventArgs
             {
-                AlertType = AlertEventType.ERROR,
+                AlertType = AlertEventType.Error,
                 Title = AppResources.AppName,
                 Message = message,
                 Buttons = new List<AlertButtonConfig> { 
-                    new AlertButtonConfig(AlertButtonType.OK,
+                    new AlertButtonConfig(AlertButtonType.Confirm,
                                           AppResources.Ok) }
             };
 
@@ -460,7 +460,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
                 var toast = new ToastableMessage()
                 {
                     Message = message,
-                    Type = (isDeleteStyle) ? ToastType.DELETE : ToastType.NORMAL,
+                    Type = (isDeleteStyle) ? ToastType.Deleted : ToastType.Saved,
 
                 };
 

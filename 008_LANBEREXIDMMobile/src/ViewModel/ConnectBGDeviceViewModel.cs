@@ -89,7 +89,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
             _thirdPartyDeviceServiceState = state;
             switch (state)
             {
-                case ThirdPartyDeviceAppStatusUI.BTUnavaliable:
+                case ThirdPartyDeviceAppStatusUI.BluetoothOFF:
                     {
                         TutorialState = ConnectBGTutorialState.BluetoothOffView;
                     }
@@ -104,7 +104,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
                         TutorialState = ConnectBGTutorialState.EnterPairingCode;
                     }
                     break;
-                case ThirdPartyDeviceAppStatusUI.Error:
+                case ThirdPartyDeviceAppStatusUI.PairingFailed:
                     {
                         TutorialState = ConnectBGTutorialState.Failed;
                     }
@@ -138,8 +138,8 @@ namespace LANBEREX.IDM.Mobile.ViewModel
         private void CheckBLEStatusAndBeginTutorial()
         {
             var status = _thirdpartyDeviceAppsService.UpdateStatus(Device);
-            if (status != ThirdPartyDeviceAppStatusUI.BTUnknown &&
-                status != ThirdPartyDeviceAppStatusUI.BTUnavaliable)
+            if (status != ThirdPartyDeviceAppStatusUI.Default &&
+                status != ThirdPartyDeviceAppStatusUI.BluetoothOFF)
             {
                 TutorialState = ConnectBGTutorialState.OK;
             }
@@ -289,7 +289,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
                 else if (shouldRetry == false || !_isErrorShown)
                 {
                     TutorialState = ConnectBGTutorialState.Failed;
-                    _thirdPartyDeviceServiceState = ThirdPartyDeviceAppStatusUI.Error;
+                    _thirdPartyDeviceServiceState = ThirdPartyDeviceAppStatusUI.PairingFailed;
                 }
             }
 
@@ -324,10 +324,10 @@ namespace LANBEREX.IDM.Mobile.ViewModel
                 {
                     Title = title ?? AppResources.BluetoothPairingFailedTitle,
                     Message = message,
-                    AlertType = AlertEventType.Basic,
+                    AlertType = AlertEventType.Other,
                     Buttons = new System.Collections.Generic.List<AlertButtonConfig>()
                     {
-                        new AlertButtonConfig(AlertButtonType.Ok,AppResources.RetryButtonLabel),
+                        new AlertButtonConfig(AlertButtonType.Confirm,AppResources.RetryButtonLabel),
                         new AlertButtonConfig(AlertButtonType.Cancel,AppResources.CancelLbl),
                     }
                 };
@@ -335,7 +335,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
                 // null instead of stacking dialogs.
                 _isErrorShown = true;
                 var result = await notificationService.AlertAsync(alertData);
-                if (result?.ButtonType == AlertButtonType.Ok)
+                if (result?.ButtonType == AlertButtonType.Confirm)
                 {
                     return true;
                 }

@@ -161,7 +161,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
                     // The injection is treated as recent only when the site is not NONE. The
                     // details panel still shows for a dose with no site.
                     LatestInjectionSite = _recentInsulinData.Site.ToString();
-                    IsInjectionTakenRecently = LatestInjectionSite != LANBEREX.Docstore.Models.InjectionSite.InjectionSites.NONE.ToString();
+                    IsInjectionTakenRecently = LatestInjectionSite != LANBEREX.Docstore.Models.InjectionSite.InjectionSites.Unspecified.ToString();
                 }
                 else
                 {
@@ -1255,7 +1255,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
                         IsRelavantDataAvailable();
                         // Recomputes the empty state before returning, because the shared
                         // broadcast and refresh at the end are skipped here.
-                        await AppPreferencesService.UpdateBGMigrationStatusAsync(BGMigrationStatus.Complete);
+                        await AppPreferencesService.UpdateBGMigrationStatusAsync(BGMigrationStatus.Done);
                         return;
                     }
 
@@ -1282,7 +1282,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
                     }
 
                     CanShowBGGraph = true;
-                    await AppPreferencesService.UpdateBGMigrationStatusAsync(BGMigrationStatus.Complete);
+                    await AppPreferencesService.UpdateBGMigrationStatusAsync(BGMigrationStatus.Done);
                     IsBgDataLoading = false;
                 }
 
@@ -1583,7 +1583,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
             IsGreetingFooterVisible = IsDataAvailable && IsAnyRelavantDataAvailable && IsDataAvailable;
             // The report is offered only once BG migration is marked Complete, in addition to the
             // feature gate and any data being present.
-            CanShowPDRReport = IsPDRReportAvailable && IsDataAvailable && AppPreferencesService.BGMigrationStatus == BGMigrationStatus.Complete;
+            CanShowPDRReport = IsPDRReportAvailable && IsDataAvailable && AppPreferencesService.BGMigrationStatus == BGMigrationStatus.Done;
             // Every recompute polls insights, so each tile update triggers a poll.
             InsightViewModel.PollInsights();
         }

@@ -141,7 +141,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
                     IsSaved = false;
                     RaisePropertyChanged(nameof(IsSaved));
 
-                    if (Metadata.ReportType == PatientDataReport.PatientDataReportType.CSV)
+                    if (Metadata.ReportType == PatientDataReport.PatientDataReportType.PersonalDataReportCsv)
                     {
                         DisplayCSVReport(FileStream);
                     }
@@ -164,7 +164,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
                     FileStream = new MemoryStream(content);
                     FileStream.Position = 0;
 
-                    if (Report.ReportType == PatientDataReport.PatientDataReportType.CSV)
+                    if (Report.ReportType == PatientDataReport.PatientDataReportType.PersonalDataReportCsv)
                     {
                         DisplayCSVReport(FileStream);
                     }
@@ -315,7 +315,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
                 var eventName = "My Data - Share Report";
                 // Metadata is present for new reports and Report for stored ones; either gives the
                 // type for the event name.
-                if ((Metadata?.ReportType ?? Report?.ReportType) == PatientDataReport.PatientDataReportType.CSV)
+                if ((Metadata?.ReportType ?? Report?.ReportType) == PatientDataReport.PatientDataReportType.PersonalDataReportCsv)
                 {
                     eventName = "My Data - Share Report - CSV";
                 }
@@ -452,7 +452,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
                 var eventName = "My Data - Save Report";
                 // Requires Metadata, which is set for new reports and rebuilt by
                 // DeleteReportHelper for stored ones.
-                if (Metadata.ReportType == PatientDataReport.PatientDataReportType.CSV)
+                if (Metadata.ReportType == PatientDataReport.PatientDataReportType.PersonalDataReportCsv)
                 {
                     eventName = "My Data - Save Report - CSV";
                 }

@@ -533,7 +533,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
                     // No legacy documents exist, so the migration is recorded as completed and the
                     // banner returns to its default state.
                     BGStatus = MigrationStatusType.Default;
-                    await AppPreferencesService.UpdateBGMigrationStatusAsync(BGMigrationStatus.Completed);
+                    await AppPreferencesService.UpdateBGMigrationStatusAsync(BGMigrationStatus.Done);
                 }
 
                 IoCRegistry.Locate<IMessageQueue>()?.Send(new MigrationMessage { Status = BGStatus, MigrationStatusInPercentage = bgEventDataService.BGMigrationProgress });
@@ -1170,7 +1170,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
             {
                 Stream = csv,
                 DisplayName = BundleResourceManager.Translate("PDRCSVMetadataDisplayName", BundleResourceManager.TranslateDate(now), BundleResourceManager.TranslateTime(now)),
-                ReportType = PatientDataReport.PatientDataReportType.CSV
+                ReportType = PatientDataReport.PatientDataReportType.PersonalDataReportCsv
             };
             this.navigationService.NavigateTo<DataReportViewModel>(metadata, true);
         }
@@ -1182,7 +1182,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
             {
                 Stream = pdf,
                 DisplayName = BundleResourceManager.Translate("PDRPDFMetadataDisplayName", BundleResourceManager.TranslateDate(now), BundleResourceManager.TranslateTime(now)),
-                ReportType = PatientDataReport.PatientDataReportType.PDF
+                ReportType = PatientDataReport.PatientDataReportType.PersonalDataReportPdf
             };
             this.navigationService.NavigateTo<DataReportViewModel>(metadata, true);
         }
@@ -1229,10 +1229,10 @@ namespace LANBEREX.IDM.Mobile.ViewModel
                 {
                     Title = alertTitle,
                     Message = alertMessage,
-                    AlertType = AlertEventType.TwoButtonConfirmation,
+                    AlertType = AlertEventType.Other,
                     Buttons = new List<AlertButtonConfig>()
                     {
-                        new AlertButtonConfig(AlertButtonType.Destructive, BundleResourceManager.Translate("DeleteBgButtonLabel"), null),
+                        new AlertButtonConfig(AlertButtonType.Confirm, BundleResourceManager.Translate("DeleteBgButtonLabel"), null),
                         new AlertButtonConfig(AlertButtonType.Cancel, BundleResourceManager.Translate("CancelLbl"), null),
                     },
                 };
@@ -1240,7 +1240,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
                 var buttonConfigForAlert = await notificationService.AlertAsync(dialogAlertConfig);
 
                 // DELETE
-                if (buttonConfigForAlert?.ButtonType == AlertButtonType.Destructive)
+                if (buttonConfigForAlert?.ButtonType == AlertButtonType.Confirm)
                 {
                     analyticsService.TrackEventInBackground(confirmAnalyticEvent);
 

@@ -129,12 +129,12 @@ namespace LANBEREX.IDM.Mobile.ViewModel
                     Message = string.Format(BundleResourceManager.Translate("AddConfirmDeviceName"), deviceName),
                     Buttons = new List<AlertButtonConfig>()
                     {
-                        new AlertButtonConfig(AlertButtonType.Yes, BundleResourceManager.Translate("Ok"), null),
-                        new AlertButtonConfig(AlertButtonType.No, BundleResourceManager.Translate("CancelLbl"), null)
+                        new AlertButtonConfig(AlertButtonType.Confirm, BundleResourceManager.Translate("Ok"), null),
+                        new AlertButtonConfig(AlertButtonType.Cancel, BundleResourceManager.Translate("CancelLbl"), null)
                     }
                 };
                 var response = await _notifier.AlertAsync(addDeviceMessage);
-                if (response != null && response.ButtonType == AlertButtonType.Yes)
+                if (response != null && response.ButtonType == AlertButtonType.Confirm)
                 {
                     await OnDeviceSelected(devices[0], this._locationServicesManager, this._bleDialogs, this._systemInfo);
                 }

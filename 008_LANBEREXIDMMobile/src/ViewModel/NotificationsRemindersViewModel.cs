@@ -145,11 +145,11 @@ namespace LANBEREX.IDM.Mobile.ViewModel
             {
                 var confirmDeleteConfig = new AlertEventArgs
                 {
-                    AlertType = AlertEventType.Confirm,
+                    AlertType = AlertEventType.Other,
                     Title = AppResources.ConfirmReminderDeleteTitle,
                     Message = AppResources.ConfirmReminderDeleteMessage,
                 };
-                confirmDeleteConfig.Buttons.Add(new AlertButtonConfig(AlertButtonType.Affirmative, AppResources.Ok, async () =>
+                confirmDeleteConfig.Buttons.Add(new AlertButtonConfig(AlertButtonType.Confirm, AppResources.Ok, async () =>
                 {
                     // After ConfigureAwait(false), GetUserSettings may run off the UI thread, and
                     // it assigns a bound property there.
@@ -157,7 +157,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
                     GetUserSettings();
                 })
                 );
-                confirmDeleteConfig.Buttons.Add(new AlertButtonConfig(AlertButtonType.Negative, AppResources.CancelText, () =>
+                confirmDeleteConfig.Buttons.Add(new AlertButtonConfig(AlertButtonType.Cancel, AppResources.CancelText, () =>
                 {
                 })
                 );

@@ -242,11 +242,11 @@ namespace LANBEREX.IDM.Mobile.ViewModel
         {
             var alertEventArgs = new AlertEventArgs
             {
-                AlertType = AlertEventType.TwoChoice,
+                AlertType = AlertEventType.Other,
                 Title = AppResources.LogoutConfirmationTitle,
                 Message = AppResources.LogoutConfirmationMessage
             };
-            alertEventArgs.Buttons.Add(new AlertButtonConfig(AlertButtonType.Positive, AppResources.Yes, async () =>
+            alertEventArgs.Buttons.Add(new AlertButtonConfig(AlertButtonType.Confirm, AppResources.Yes, async () =>
             {
                 // Without connectivity the logout is not attempted and only an alert is shown; the
                 // tap guard is not cleared on this path.
@@ -282,7 +282,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
                 }
                 
             }));
-            alertEventArgs.Buttons.Add(new AlertButtonConfig(AlertButtonType.Negative, AppResources.No, () =>
+            alertEventArgs.Buttons.Add(new AlertButtonConfig(AlertButtonType.Cancel, AppResources.No, () =>
             {
                 IsAlreadyClicked = false;
             }));

@@ -75,7 +75,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
 
             var alertArgs = new AlertEventArgs
             {
-                AlertType = AlertEventType.AlertWithCancel,
+                AlertType = AlertEventType.Other,
                 Title = AppResources.QRParsingErrorTitle,
                 Message = message,
                 TapOutsideToDismiss = false

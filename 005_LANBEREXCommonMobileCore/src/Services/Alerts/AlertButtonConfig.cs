@@ -7,7 +7,7 @@ namespace LANBEREX.Common.Mobile.Core.Services.Alerts
         /// <summary>
         /// ButtonData stays null with this overload.
         /// </summary>
-        public AlertButtonConfig(AlertButtonType type, string text, Action action)
+        public AlertButtonConfig(AlertButtonType type, string text, Action action = null)
         {
             ButtonType = type;
             ButtonText = text;

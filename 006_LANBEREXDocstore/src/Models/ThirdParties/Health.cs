@@ -7,7 +7,8 @@ namespace LANBEREX.Docstore.Models.ThirdParties
         /// </summary>
         Default = 0,
         Connected,
-        NotConnected
+        NotConnected,
+        Synchronizing
     }
 
     public enum ThirdPartyDeviceAppStatusUI
@@ -25,7 +26,8 @@ namespace LANBEREX.Docstore.Models.ThirdParties
         PairingFailed,
         Reading,
         ReadingFailed,
-        ReadingSuccess
+        ReadingSuccess,
+        Processing
     }
 
     public enum ThirdPartyDeviceAppType
@@ -35,7 +37,8 @@ namespace LANBEREX.Docstore.Models.ThirdParties
         /// </summary>
         GlucoseMeter,
         InsulinPump,
-        App
+        App,
+        None
     }
 
     public enum ThirdPartySupportedDevicesApps
@@ -44,6 +47,8 @@ namespace LANBEREX.Docstore.Models.ThirdParties
         /// Default is 0, meaning no device or app.
         /// </summary>
         Default = 0,
-        HealthKit
+        HealthKit,
+        BGM,
+        AccuChek_Guide
     }
 }

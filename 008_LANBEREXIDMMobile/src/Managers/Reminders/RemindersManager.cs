@@ -121,10 +121,10 @@ namespace LANBEREX.IDM.Mobile.Managers.Reminders
                         NavigationTarget = GetReminderNavigationTarget(reminder),
                         Title = titleMessage.Item1,
                         Message = titleMessage.Item2,
-                        Action = NotificationEventAction.Show,
+                        Action = NotificationEventAction.CreateNew,
                         When = reminderDate,
                         ReminderId = reminder.Id,
-                        RepeatInterval = RepeatInterval.Once,
+                        RepeatInterval = null,
                         Type = "Reminder"
                     };
                     Notifier.Notify(notificationEvent, null);
@@ -440,7 +440,7 @@ namespace LANBEREX.IDM.Mobile.Managers.Reminders
         async Task UpdateReminderSettingAsync()
         {
             var json = JsonConvert.SerializeObject(_userReminderSettings);
-            await InternalStorageService.WriteASCIIAsync(_userReminderSettingsFile,json,FileWriteMode.Create);
+            await InternalStorageService.WriteASCIIAsync(_userReminderSettingsFile,json,FileWriteMode.REPLACE);
         }
 
         /// <summary>

@@ -158,7 +158,7 @@ namespace LANBEREX.IDM.Mobile.Services.Analytics
                 AmplitudeEventLogEntry message;
                 switch (option)
                 {
-                    case AnalyticsSessionType.New:
+                    case AnalyticsSessionType.ApplicationLaunch:
                         // The session key is the launch time, so GetSessionLength can compute the
                         // elapsed milliseconds from it.
                         _currentSessionKey = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
@@ -168,7 +168,7 @@ namespace LANBEREX.IDM.Mobile.Services.Analytics
                             {"AppState", appStateManagerState},
                         });
                         break;
-                    case AnalyticsSessionType.End:
+                    case AnalyticsSessionType.ApplicationBackground:
 
                         message = await BuildBaseEvent("App Backgrounded", null);
                         // GetSessionLength is called before the key is reset, because it needs the

@@ -142,7 +142,7 @@ namespace LANBEREX.IDM.Mobile.Services.Auth
 
             // A stored profile with the FTL auth type counts as signed in, and no login page is
             // shown unless one is forced.
-            var isAuthUser = (userProfile?.AuthType == IdmUser.IdmAuthType.FTL);
+            var isAuthUser = (userProfile?.AuthType == IdmUser.IdmAuthType.Authenticated);
 
             if (isAuthUser && !doForceLoginPage)
             {
@@ -167,7 +167,7 @@ namespace LANBEREX.IDM.Mobile.Services.Auth
             if (!isVerified)
             {
                 IdmUser.EmailVerificationStatus emailVerStatus = await RefreshUserEmailVerificationStatus();
-                isVerified = emailVerStatus == IdmUser.EmailVerificationStatus.VERIFIED;
+                isVerified = emailVerStatus == IdmUser.EmailVerificationStatus.Verified;
             }
 
             if (!isVerified)
@@ -178,10 +178,10 @@ namespace LANBEREX.IDM.Mobile.Services.Auth
                     {
                         Title = title ?? BundleResourceManager.Translate("VerifyEmailTitle"),
                         Message = message ?? BundleResourceManager.Translate("VerifyEmailMessage"),
-                        AlertType = AlertEventType.Popup,
+                        AlertType = AlertEventType.Other,
                         ExtraViewData = "VerifyEmail"
                     };
-                    notification.Buttons.Add(new AlertButtonConfig(AlertButtonType.Ok, BundleResourceManager.Translate("VerifyEmailResend"), null, true));
+                    notification.Buttons.Add(new AlertButtonConfig(AlertButtonType.Confirm, BundleResourceManager.Translate("VerifyEmailResend"), null, true));
                     notification.Buttons.Add(new AlertButtonConfig(AlertButtonType.Cancel, BundleResourceManager.Translate("VerifyEmailCancel"), null));
                     AnalyticsService.TrackEventInBackground("Auth Alert - View");
                     AlertButtonConfig response = await Notifier.AlertAsync(notification);
@@ -223,7 +223,7 @@ namespace LANBEREX.IDM.Mobile.Services.Auth
         public async Task<bool> IsEmailVerified()
         {
             IdmUser userProfile = await UserProfileService.GetUserDoc();
-            return userProfile?.EmailVerification == IdmUser.EmailVerificationStatus.VERIFIED;
+            return userProfile?.EmailVerification == IdmUser.EmailVerificationStatus.Verified;
 
         }
 
@@ -509,7 +509,7 @@ namespace LANBEREX.IDM.Mobile.Services.Auth
                             // This is the fast path. A region is set, no new session is forced,
                             // the stored cookie matches the user, and sync starts with the
                             // existing cookie.
-                            if (hasRegion && !forceNewSession && IsAlreadyLoggedIn(userDoc?.AuthType == IdmUser.IdmAuthType.FTL, userLookupId)
+                            if (hasRegion && !forceNewSession && IsAlreadyLoggedIn(userDoc?.AuthType == IdmUser.IdmAuthType.Authenticated, userLookupId)
                                     && DocManager.StartSync(DocManager.Cookie, false))
                             {
                                 return new StartSyncResult(true);
@@ -921,7 +921,7 @@ namespace LANBEREX.IDM.Mobile.Services.Auth
 
                             if (isEmailVerified)
                             {
-                                return IdmUser.EmailVerificationStatus.VERIFIED;
+                                return IdmUser.EmailVerificationStatus.Verified;
                             }
                         }
                     }
@@ -934,7 +934,7 @@ namespace LANBEREX.IDM.Mobile.Services.Auth
 
             // Any failure, a missing region, being offline, or an unparsable reply reports
             // UNVERIFIED.
-            return IdmUser.EmailVerificationStatus.UNVERIFIED;
+            return IdmUser.EmailVerificationStatus.Waiting;
         }
 
         public async Task RevokeSyncGatewaySession()
@@ -1072,7 +1072,7 @@ namespace LANBEREX.IDM.Mobile.Services.Auth
                 {
                     Title = title,
                     Message = message,
-                    AlertType = AlertEventType.Banner
+                    AlertType = AlertEventType.Status
                 };
 
                 notification.Buttons.Add(new AlertButtonConfig(AlertButtonType.Cancel, buttonOk));
@@ -1105,7 +1105,7 @@ namespace LANBEREX.IDM.Mobile.Services.Auth
 
             var userProfile = await UserProfileService.GetUserDoc();
 
-            if ((userProfile == null) || (userProfile.AuthType != IdmUser.IdmAuthType.FTL))
+            if ((userProfile == null) || (userProfile.AuthType != IdmUser.IdmAuthType.Authenticated))
             { // This most likely means we timed-out while reading/writing this data. Needs to retry.
                 return false;
             }
@@ -1174,7 +1174,7 @@ namespace LANBEREX.IDM.Mobile.Services.Auth
             {
                 Title = title,
                 Message = message,
-                AlertType = AlertEventType.Banner,
+                AlertType = AlertEventType.Status,
                 Buttons = new List<AlertButtonConfig>()
             };
 
@@ -1184,14 +1184,14 @@ namespace LANBEREX.IDM.Mobile.Services.Auth
             }
             if (buttonOk is not null)
             {
-                notification.Buttons.Add(new AlertButtonConfig(AlertButtonType.Ok, buttonOk));
+                notification.Buttons.Add(new AlertButtonConfig(AlertButtonType.Confirm, buttonOk));
             }
 
             // Only the Timeout case adds an Ok button, so a retry can only be requested after a
             // timeout.
             AlertButtonConfig alertButtonConfig = (await Notifier.AlertAsync(notification));
 
-            if (alertButtonConfig.ButtonType == AlertButtonType.Ok)
+            if (alertButtonConfig.ButtonType == AlertButtonType.Confirm)
             {
                 return true;
             }

@@ -102,10 +102,10 @@ namespace LANBEREX.IDM.Mobile.Services.Auth
                 {
                     Title = BundleResourceManager.Translate("AuthConnectivityAlertTitle"),
                     Message = BundleResourceManager.Translate("AuthConnectivityAlertGenericMessage"),
-                    AlertType = AlertEventType.WARNING,
+                    AlertType = AlertEventType.Warning,
                     Buttons = new List<AlertButtonConfig>
                     {
-                        new AlertButtonConfig(AlertButtonType.DISMISS,
+                        new AlertButtonConfig(AlertButtonType.Cancel,
                                               BundleResourceManager.Translate("AuthConnectivityAckButton"),
                                               null)
                     }

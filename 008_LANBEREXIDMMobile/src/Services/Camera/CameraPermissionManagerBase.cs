@@ -32,14 +32,14 @@ namespace LANBEREX.IDM.Mobile.Services.Camera
         {
             var accessDeniedConfig = new AlertEventArgs
             {
-                AlertType = AlertEventType.Alert,
+                AlertType = AlertEventType.Other,
                 Title = "Camera Access Needed",
                 Message = "We need to access your camera, go to your settings and allow camera access"
             };
 
             // Ok opens this app's own settings page, where camera access can be granted; Cancel
             // just closes the alert and leaves permission unchanged.
-            accessDeniedConfig.Buttons.Add(new AlertButtonConfig(AlertButtonType.Ok, AppResources.Ok, () => this._settingsNavigation.NavigateToSettings(SettingsNavigationDestination.AppSettings)));
+            accessDeniedConfig.Buttons.Add(new AlertButtonConfig(AlertButtonType.Confirm, AppResources.Ok, () => this._settingsNavigation.NavigateToSettings(SettingsNavigationDestination.AppSettings)));
             accessDeniedConfig.Buttons.Add(new AlertButtonConfig(AlertButtonType.Cancel, AppResources.CancelText, () => { }));
 
             this._notificationService.Alert(accessDeniedConfig);

@@ -93,7 +93,7 @@ namespace LANBEREX.IDM.Mobile.Services.Content
                 // object. Write failures are only logged.
                 var state = State ?? new TState();
                 var json = JsonConvert.SerializeObject(state);
-                await storageService.WriteASCIIAsync(StateId, json, FileWriteMode.Overwrite);
+                await storageService.WriteASCIIAsync(StateId, json, FileWriteMode.REPLACE);
             }
             catch (Exception ex)
             {

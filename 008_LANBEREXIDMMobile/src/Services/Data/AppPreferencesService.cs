@@ -731,7 +731,7 @@ namespace LANBEREX.IDM.Mobile.Services.Data
                 {
                     Utils.Logging.Error("User app preffs was null while getting BG migration status");
                     // With no prefs doc, the status is reported as NotStarted.
-                    return BGMigrationStatus.NotStarted;
+                    return BGMigrationStatus.Default;
                 }
                 return appPreferences.BGMigrationStatus;
             }

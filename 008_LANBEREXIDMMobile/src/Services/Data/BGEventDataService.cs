@@ -203,7 +203,7 @@ namespace LANBEREX.IDM.Mobile.Services.Data
 
             // While a migration is still required the result is empty, so a partly migrated
             // history is never shown.
-            if (AppPreferencesService.BGMigrationStatus == BGMigrationStatus.MigrationRequired)
+            if (AppPreferencesService.BGMigrationStatus == BGMigrationStatus.InProgress)
             {
                 return result;
             }
@@ -392,7 +392,7 @@ namespace LANBEREX.IDM.Mobile.Services.Data
             try
             {
                 // Set first so readers see empty results while old and new documents coexist.
-                await AppPreferencesService.UpdateBGMigrationStatusAsync(BGMigrationStatus.MigrationRequired);
+                await AppPreferencesService.UpdateBGMigrationStatusAsync(BGMigrationStatus.InProgress);
 
                 var idmUser = UserProfileService?.GetUserDocUnsafe();
 
@@ -443,7 +443,7 @@ namespace LANBEREX.IDM.Mobile.Services.Data
                                 device = new FhirEventDevice
                                 {
                                     Id = sourceDocId,
-                                    Display = BGDeviceDisplay.UnknownLegacyDevice.ToString()
+                                    Display = BGDeviceDisplay.Legacy.ToString()
                                 };
                             }
 
@@ -473,7 +473,7 @@ namespace LANBEREX.IDM.Mobile.Services.Data
                 // status as MigrationRequired.
                 if (!DoWeHaveLegacyDocs())
                 {
-                    await AppPreferencesService.UpdateBGMigrationStatusAsync(BGMigrationStatus.MigrationComplete);
+                    await AppPreferencesService.UpdateBGMigrationStatusAsync(BGMigrationStatus.Done);
                 }
             }
             catch (Exception ex)
@@ -491,7 +491,7 @@ namespace LANBEREX.IDM.Mobile.Services.Data
         {
             try
             {
-                await AppPreferencesService.UpdateBGMigrationStatusAsync(BGMigrationStatus.MigrationRequired);
+                await AppPreferencesService.UpdateBGMigrationStatusAsync(BGMigrationStatus.InProgress);
 
                 var idmUser = UserProfileService?.GetUserDocUnsafe();
 
@@ -542,7 +542,7 @@ namespace LANBEREX.IDM.Mobile.Services.Data
                                 device = new FhirEventDevice
                                 {
                                     Id = sourceDocId,
-                                    Display = BGDeviceDisplay.UnknownLegacyDevice.ToString()
+                                    Display = BGDeviceDisplay.Legacy.ToString()
                                 };
                             }
 
@@ -572,7 +572,7 @@ namespace LANBEREX.IDM.Mobile.Services.Data
                         MigrationStatusInPercentage = 100
                     });
                     // The FHIR migration starts only after the BG status is marked complete.
-                    await AppPreferencesService.UpdateBGMigrationStatusAsync(BGMigrationStatus.MigrationComplete);
+                    await AppPreferencesService.UpdateBGMigrationStatusAsync(BGMigrationStatus.Done);
 
                     //process legacy fhir records.
                     await fhirR4MigrationService.IntiateFhirR4Migration();

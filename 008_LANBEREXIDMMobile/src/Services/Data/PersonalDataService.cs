@@ -116,15 +116,15 @@ namespace LANBEREX.IDM.Mobile.Services.Data
                     LoggingEntryValue value = LoggingEntryValue.NONE;
                     switch ((MoodEvent.SadnessLevel?)moodEvent.Sadness)
                     {
-                        case MoodEvent.SadnessLevel.s_0:
-                        case MoodEvent.SadnessLevel.s_20:
+                        case MoodEvent.SadnessLevel.MostHappy:
+                        case MoodEvent.SadnessLevel.Happy:
                             value = LoggingEntryValue.HIGH;
                             break;
-                        case MoodEvent.SadnessLevel.s_40:
+                        case MoodEvent.SadnessLevel.Neutral:
                             value = LoggingEntryValue.MEDIUM;
                             break;
-                        case MoodEvent.SadnessLevel.s_60:
-                        case MoodEvent.SadnessLevel.s_80:
+                        case MoodEvent.SadnessLevel.Sad:
+                        case MoodEvent.SadnessLevel.MostSad:
                             value = LoggingEntryValue.LOW;
                             break;
 
@@ -171,16 +171,16 @@ namespace LANBEREX.IDM.Mobile.Services.Data
                     var value = LoggingEntryValue.NONE;
                     switch (exercise.GetValue())
                     {
-                        case ExerciseEvent.ExerciseLevel.VigorousHigh:
-                        case ExerciseEvent.ExerciseLevel.VigorousModerate:
+                        case ExerciseEvent.ExerciseLevel.VeryHigh:
+                        case ExerciseEvent.ExerciseLevel.High:
                             value = LoggingEntryValue.HIGH;
                             break;
-                        case ExerciseEvent.ExerciseLevel.ModerateHigh:
+                        case ExerciseEvent.ExerciseLevel.Medium:
                             value = LoggingEntryValue.MEDIUM;
                             break;
-                        case ExerciseEvent.ExerciseLevel.ModerateModerate:
-                        case ExerciseEvent.ExerciseLevel.ModerateLow:
-                        case ExerciseEvent.ExerciseLevel.Sedentary:
+                        case ExerciseEvent.ExerciseLevel.Low:
+                        case ExerciseEvent.ExerciseLevel.VeryLow:
+                        case ExerciseEvent.ExerciseLevel.None:
                             value = LoggingEntryValue.LOW;
                             break;
                     }
@@ -262,20 +262,20 @@ namespace LANBEREX.IDM.Mobile.Services.Data
             switch (entry.Value)
             {
                 case LoggingEntryValue.HIGH:
-                    level = ExerciseEvent.ExerciseLevel.VigorousHigh;
+                    level = ExerciseEvent.ExerciseLevel.VeryHigh;
                     break;
                 case LoggingEntryValue.MEDIUM:
-                    // MEDIUM is stored as ModerateHigh, which the read mapping turns back into
-                    // MEDIUM. LOW is stored as ModerateModerate, which reads back as LOW.
-                    level = ExerciseEvent.ExerciseLevel.ModerateHigh;
+                    // MEDIUM is stored as Medium, which the read mapping turns back into
+                    // MEDIUM. LOW is stored as Low, which reads back as LOW.
+                    level = ExerciseEvent.ExerciseLevel.Medium;
                     break;
                 case LoggingEntryValue.LOW:
-                    level = ExerciseEvent.ExerciseLevel.ModerateModerate;
+                    level = ExerciseEvent.ExerciseLevel.Low;
                     break;
             }
             var exercise = await Repo.GetAsync<ExerciseEvent>(ExerciseEvent.CreateId(user.Id, date));
             if (exercise == null) exercise = new ExerciseEvent(user, date);
-            exercise.LogType = ExerciseEvent.ExerciseLogType.DailyLog;
+            exercise.LogType = ExerciseEvent.ExerciseLogType.Day;
             exercise.TimeStamp = entry.ReadingTime;
             exercise.SetValue(level);
             bool saved = await Repo.SaveAsync(exercise);
@@ -324,16 +324,16 @@ namespace LANBEREX.IDM.Mobile.Services.Data
             switch (entry.Value)
             {
                 case LoggingEntryValue.HIGH:
-                    // Logging HIGH saves s_20, and reading back maps both s_0 and s_20 to HIGH, so
-                    // the round trip is stable. The same holds for LOW, which saves s_60 while
-                    // reading maps s_60 and s_80 to LOW.
-                    level = MoodEvent.SadnessLevel.s_20;
+                    // Logging HIGH saves Happy, and reading back maps both MostHappy and Happy to HIGH, so
+                    // the round trip is stable. The same holds for LOW, which saves Sad while
+                    // reading maps Sad and MostSad to LOW.
+                    level = MoodEvent.SadnessLevel.Happy;
                     break;
                 case LoggingEntryValue.MEDIUM:
-                    level = MoodEvent.SadnessLevel.s_40;
+                    level = MoodEvent.SadnessLevel.Neutral;
                     break;
                 case LoggingEntryValue.LOW:
-                    level = MoodEvent.SadnessLevel.s_60;
+                    level = MoodEvent.SadnessLevel.Sad;
                     break;
             }
             var existing = await Repo.GetAsync<MoodEvent>(MoodEvent.CreateId(user, date));
@@ -812,15 +812,15 @@ namespace LANBEREX.IDM.Mobile.Services.Data
                 var value = LoggingEntryValue.NONE;
                 switch ((MoodEvent.SadnessLevel?)moodEvent.Sadness)
                 {
-                    case MoodEvent.SadnessLevel.s_0:
-                    case MoodEvent.SadnessLevel.s_20:
+                    case MoodEvent.SadnessLevel.MostHappy:
+                    case MoodEvent.SadnessLevel.Happy:
                         value = LoggingEntryValue.HIGH;
                         break;
-                    case MoodEvent.SadnessLevel.s_40:
+                    case MoodEvent.SadnessLevel.Neutral:
                         value = LoggingEntryValue.MEDIUM;
                         break;
-                    case MoodEvent.SadnessLevel.s_60:
-                    case MoodEvent.SadnessLevel.s_80:
+                    case MoodEvent.SadnessLevel.Sad:
+                    case MoodEvent.SadnessLevel.MostSad:
                         value = LoggingEntryValue.LOW;
                         break;
                 }
@@ -887,16 +887,16 @@ namespace LANBEREX.IDM.Mobile.Services.Data
                 var value = LoggingEntryValue.NONE;
                 switch (exercise.GetValue())
                 {
-                    case ExerciseEvent.ExerciseLevel.VigorousHigh:
-                    case ExerciseEvent.ExerciseLevel.VigorousModerate:
+                    case ExerciseEvent.ExerciseLevel.VeryHigh:
+                    case ExerciseEvent.ExerciseLevel.High:
                         value = LoggingEntryValue.HIGH;
                         break;
-                    case ExerciseEvent.ExerciseLevel.ModerateHigh:
+                    case ExerciseEvent.ExerciseLevel.Medium:
                         value = LoggingEntryValue.MEDIUM;
                         break;
-                    case ExerciseEvent.ExerciseLevel.ModerateModerate:
-                    case ExerciseEvent.ExerciseLevel.ModerateLow:
-                    case ExerciseEvent.ExerciseLevel.Sedentary:
+                    case ExerciseEvent.ExerciseLevel.Low:
+                    case ExerciseEvent.ExerciseLevel.VeryLow:
+                    case ExerciseEvent.ExerciseLevel.None:
                         value = LoggingEntryValue.LOW;
                         break;
                 }

@@ -150,7 +150,7 @@ namespace LANBEREX.IDM.Mobile.Services.Docstore
             var asString = value.ToJSON();
             // The document id is the file name, so writing a document with the same id replaces
             // the earlier file.
-            await storage.WriteASCIIAsync(value.Id, asString, LANBEREX.Common.Mobile.Core.Services.SystemService.FileWriteMode.Overwrite);
+            await storage.WriteASCIIAsync(value.Id, asString, LANBEREX.Common.Mobile.Core.Services.SystemService.FileWriteMode.REPLACE);
         }
     }
 }

@@ -39,11 +39,11 @@ namespace LANBEREX.IDM.Mobile.Services.QrCode
 
                 AlertEventArgs displayAlertToUser = new AlertEventArgs()
                 {
-                    AlertType = AlertEventType.NativeAlertWithButtons,
+                    AlertType = AlertEventType.Other,
                     Title = "The value you scanned is: ",
                     Message = qrAction
                 };
-                displayAlertToUser.Buttons.Add(new AlertButtonConfig(AlertButtonType.OkOnly, AppResources.Ok, () =>
+                displayAlertToUser.Buttons.Add(new AlertButtonConfig(AlertButtonType.Confirm, AppResources.Ok, () =>
                 {
                 }));
                 // The alert task is not awaited, so the profile tag is requested while the alert

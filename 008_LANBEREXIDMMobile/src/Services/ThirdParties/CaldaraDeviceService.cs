@@ -162,7 +162,7 @@ namespace LANBEREX.IDM.Mobile.Services.ThirdParties
         {
             OnStatusUpdateEvent(statusUI);
 
-            if (statusUI == ThirdPartyDeviceAppStatusUI.CaldaraPairingSucceeded)
+            if (statusUI == ThirdPartyDeviceAppStatusUI.Connected)
             {
                 // Relies on Connect having set _thirdPartyDeviceApp first; a pairing success
                 // raised before any Connect call would dereference null here.
@@ -235,7 +235,7 @@ namespace LANBEREX.IDM.Mobile.Services.ThirdParties
         /// </summary>
         private async Task SaveReadings(List<(BDQuantity reading, DateTimeOffset timeStamp)> readings)
         {
-            if (AppPreferencesService.BGMigrationStatus == BGMigrationStatus.Completed)
+            if (AppPreferencesService.BGMigrationStatus == BGMigrationStatus.Done)
             {
                 return;
             }
@@ -288,7 +288,7 @@ namespace LANBEREX.IDM.Mobile.Services.ThirdParties
                             _thirdPartyDeviceApp.UniqueId,
                             _idmUser,
                             GlucoseEventDevice.InitBGMDevice<GlucoseEventDevice>(_idmUser, _thirdPartyDeviceApp.UniqueId),
-                            GlucoseEventDevice.SourceType.Caldara);
+                            GlucoseEventDevice.SourceType.Glucometer);
 
                         await Repo.SaveAsync(glEventDevice);
                     }
@@ -312,13 +312,13 @@ namespace LANBEREX.IDM.Mobile.Services.ThirdParties
             else
             {
                 LogInfo("No readings to parse.");
-                TrackInsights(ThirdPartyDeviceAppStatusUI.CaldaraRetrieveMeasurementFailed,
+                TrackInsights(ThirdPartyDeviceAppStatusUI.ReadingFailed,
                     new KeyValuePair<string, string>("Failure Reason", "Empty parsed readings"));
             }
 
             if (success)
             {
-                OnStatusUpdateEvent(ThirdPartyDeviceAppStatusUI.CaldaraRetrieveMeasurementSucceeded);
+                OnStatusUpdateEvent(ThirdPartyDeviceAppStatusUI.ReadingSuccess);
                 BaseBDViewModel.ShowToastOrBasicPopup(AppResources.BluetoothBgReadingsSynchronized);
             }
         }
@@ -335,34 +335,34 @@ namespace LANBEREX.IDM.Mobile.Services.ThirdParties
                 case ThirdPartyDeviceAppStatusUI.Pairing:
                     datasetAction = Insights.DatasetAction.Pairing_ConnectingToCaldara;
                     break;
-                case ThirdPartyDeviceAppStatusUI.CaldaraPairingFailed:
+                case ThirdPartyDeviceAppStatusUI.PairingFailed:
                     datasetAction = Insights.DatasetAction.Pairing_ConnectingToCaldaraFailed;
                     break;
-                case ThirdPartyDeviceAppStatusUI.CaldaraRetrieveMeasurement:
+                case ThirdPartyDeviceAppStatusUI.Reading:
                     datasetAction = Insights.DatasetAction.Pairing_SynchronizationInProgress;
                     break;
-                case ThirdPartyDeviceAppStatusUI.CaldaraRetrieveMeasurementFailed:
+                case ThirdPartyDeviceAppStatusUI.ReadingFailed:
                     datasetAction = Insights.DatasetAction.Pairing_SynchronizationFailed;
                     break;
 
-                case ThirdPartyDeviceAppStatusUI.BluetoothOff:
+                case ThirdPartyDeviceAppStatusUI.BluetoothOFF:
                     datasetAction = Insights.DatasetAction.Pairing_BluetoothOff;
                     break;
-                case ThirdPartyDeviceAppStatusUI.BluetoothOn:
+                case ThirdPartyDeviceAppStatusUI.BluetoothON:
                     datasetAction = Insights.DatasetAction.Pairing_BluetoothOn;
                     break;
-                case ThirdPartyDeviceAppStatusUI.DeviceFound:
+                case ThirdPartyDeviceAppStatusUI.Found:
                     datasetAction = Insights.DatasetAction.Pairing_SearchingDevice;
                     break;
 
-                case ThirdPartyDeviceAppStatusUI.CaldaraPairingSucceeded:
+                case ThirdPartyDeviceAppStatusUI.Connected:
                     datasetAction = Insights.DatasetAction.Pairing_ConnectingToCaldaraSucceeded;
                     break;
                 case ThirdPartyDeviceAppStatusUI.Disconnected:
                     datasetAction = BDInsightsConstants.DisconnectedDataSetAction;
                     break;
 
-                case ThirdPartyDeviceAppStatusUI.CaldaraRetrieveMeasurementSucceeded:
+                case ThirdPartyDeviceAppStatusUI.ReadingSuccess:
                     datasetAction = Insights.DatasetAction.Pairing_SynchronizationSuccessful;
                     break;
             }
@@ -459,13 +459,13 @@ namespace LANBEREX.IDM.Mobile.Services.ThirdParties
                         Message = message,
                         Buttons = new List<AlertButtonConfig>
                         {
-                            new AlertButtonConfig (AlertButtonType.Positive, disconnectTitle),
-                            new AlertButtonConfig (AlertButtonType.Negative, cancelTitle)
+                            new AlertButtonConfig (AlertButtonType.Confirm, disconnectTitle),
+                            new AlertButtonConfig (AlertButtonType.Cancel, cancelTitle)
                         }
                     };
 
                     var alertResult = await NotificationService.AlertAsync(alertArgs);
-                    if (alertResult.ButtonType == AlertButtonType.Positive)
+                    if (alertResult.ButtonType == AlertButtonType.Confirm)
                     {
                         // The device is detached and unregistered only after Disconnect completes,
                         // so a failure there leaves it registered.

@@ -24,7 +24,7 @@ namespace LANBEREX.IDM.Mobile.Services.ThirdParties
                 Manufacturer = deviceApp.Brand,
                 RequiresBluetooth = deviceApp.RequiresBluetooth,
                 SupportsMultipleConnections = deviceApp.SupportsMultipleConnections,
-                CustomIcon = deviceApp.DetailedType == ThirdPartySupportedDevicesApps.AppleHealthKit ? "icon_hk.svg" : deviceApp.CustomIcon,
+                CustomIcon = deviceApp.DetailedType == ThirdPartySupportedDevicesApps.HealthKit ? "icon_hk.svg" : deviceApp.CustomIcon,
             };
         }
 
@@ -38,7 +38,7 @@ namespace LANBEREX.IDM.Mobile.Services.ThirdParties
                 Name = device.Name,
                 Type = device.Category.FromCategory(),
                 Brand = device.Manufacturer,
-                Status = ThirdPartyDeviceAppStatus.None,
+                Status = ThirdPartyDeviceAppStatus.Default,
                 DetailedType = device.DeviceTypeName.FromDeviceTypeName(),
                 RequiresBluetooth = device.RequiresBluetooth,
                 SupportsMultipleConnections = device.SupportsMultipleConnections,
@@ -55,9 +55,9 @@ namespace LANBEREX.IDM.Mobile.Services.ThirdParties
             {
                 case ThirdPartyDeviceAppType.None:
                     return DeviceCategory.None;
-                case ThirdPartyDeviceAppType.API:
+                case ThirdPartyDeviceAppType.App:
                     return DeviceCategory.App;
-                case ThirdPartyDeviceAppType.BLE:
+                case ThirdPartyDeviceAppType.GlucoseMeter:
                     return DeviceCategory.Device;
                 default:
                     throw new ArgumentException($"Could not map {nameof(ThirdPartyDeviceAppType)} to {nameof(DeviceCategory)}.", nameof(type));
@@ -71,9 +71,9 @@ namespace LANBEREX.IDM.Mobile.Services.ThirdParties
                 case DeviceCategory.None:
                     return ThirdPartyDeviceAppType.None;
                 case DeviceCategory.App:
-                    return ThirdPartyDeviceAppType.API;
+                    return ThirdPartyDeviceAppType.App;
                 case DeviceCategory.Device:
-                    return ThirdPartyDeviceAppType.BLE;
+                    return ThirdPartyDeviceAppType.GlucoseMeter;
                 default:
                     throw new ArgumentException($"Could not map {nameof(DeviceCategory)} to {nameof(ThirdPartyDeviceAppType)}.", nameof(category));
             }
@@ -97,7 +97,7 @@ namespace LANBEREX.IDM.Mobile.Services.ThirdParties
                 throw new ArgumentException($"{nameof(deviceTypeName)} is null or empty.", nameof(deviceTypeName));
             }
 
-            ThirdPartySupportedDevicesApps ty = ThirdPartySupportedDevicesApps.NotConfigured;
+            ThirdPartySupportedDevicesApps ty = ThirdPartySupportedDevicesApps.Default;
             // Enum.TryParse also accepts numeric strings and combined names, so input other than
             // exact member names can parse.
             if (!Enum.TryParse(deviceTypeName, out ty))

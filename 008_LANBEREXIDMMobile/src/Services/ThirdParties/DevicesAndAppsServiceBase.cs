@@ -41,7 +41,7 @@ namespace LANBEREX.IDM.Mobile.Services.ThirdParties
         /// different range gets the earlier range's result until then.
         /// </summary>
         private IList<DailyLoggingSummary> _pastRangeEntries = null;
-        public virtual ThirdPartySupportedDevicesApps Type => ThirdPartySupportedDevicesApps.NotConfigured;
+        public virtual ThirdPartySupportedDevicesApps Type => ThirdPartySupportedDevicesApps.Default;
 
         public event Action<ThirdPartyDeviceAppStatusUI> OnStatusUpdate;
         protected void OnStatusUpdateEvent(ThirdPartyDeviceAppStatusUI statusUI) => OnStatusUpdate?.Invoke(statusUI);
@@ -134,7 +134,7 @@ namespace LANBEREX.IDM.Mobile.Services.ThirdParties
                     throw new NullReferenceException($"Disconnect(): Could not find ThirdPartyDeviceApp in collection with id {deviceApp.Id}.");
                 }
 
-                da.Status = ThirdPartyDeviceAppStatus.Unpaired;
+                da.Status = ThirdPartyDeviceAppStatus.NotConnected;
                 da.UpdatedOn = DateTimeOffset.Now;
 
                 await Repo.SaveAsync(_thirdPartyDeviceAppSet);
@@ -451,7 +451,7 @@ namespace LANBEREX.IDM.Mobile.Services.ThirdParties
             var isDataSetUpdated = false;
             switch (dataType)
             {
-                case ThirdPartyDataType.BloodGlucose:
+                case ThirdPartyDataType.BG:
                     // check if any BG readings were deleted
                     isDataSetUpdated = await DeleteBGEntries(readings, source);
                     if (isDataSetUpdated)

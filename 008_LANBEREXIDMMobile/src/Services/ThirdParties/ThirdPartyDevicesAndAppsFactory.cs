@@ -14,8 +14,8 @@ namespace LANBEREX.IDM.Mobile.Services.ThirdParties
             {
                 Name = name,
                 Brand = brand,
-                Type = ThirdPartyDeviceAppType.Device,
-                Status = ThirdPartyDeviceAppStatus.Authorized,
+                Type = ThirdPartyDeviceAppType.GlucoseMeter,
+                Status = ThirdPartyDeviceAppStatus.Connected,
                 DetailedType = ThirdPartySupportedDevicesApps.AccuChek_Guide,
                 RequiresBluetooth = true,
                 SupportsMultipleConnections = false,

@@ -430,7 +430,7 @@ namespace LANBEREX.IDM.Mobile.Services.Users {
                 }
                 user.NickName = nickName?.Trim();
                 if ((nickName?.Trim().EndsWith("@bd", StringComparison.InvariantCultureIgnoreCase) == true))
-                    user.UserType = IdmUser.IdmUserType.Bd;
+                    user.UserType = IdmUser.IdmUserType.Debug;
                 await Repo.SaveAsync<IdmUser>(user);
             }
             catch(Exception ex)
@@ -650,7 +650,7 @@ namespace LANBEREX.IDM.Mobile.Services.Users {
             
             // The event id argument is the current UTC tick count as a string, so two events
             // created in the same tick get the same value.
-            A1cEvent evt = new A1cEvent(user, A1cEvent.A1cMeasurementType.BdCheckApp, DateTimeOffset.UtcNow.Ticks.ToString());
+            A1cEvent evt = new A1cEvent(user, A1cEvent.A1cMeasurementType.UserReported, DateTimeOffset.UtcNow.Ticks.ToString());
             bool validA1c = false;
             try
             {
@@ -706,7 +706,7 @@ namespace LANBEREX.IDM.Mobile.Services.Users {
                     user.Gender = IdmUser.IdmGender.Female;
                     break;
                 case "gender_noanswer":
-                    user.Gender = IdmUser.IdmGender.NoAnswer;
+                    user.Gender = IdmUser.IdmGender.Unknown;
                     break;
             }
 
@@ -926,9 +926,9 @@ namespace LANBEREX.IDM.Mobile.Services.Users {
                         dirty = true;
                     }
                 }
-                else if (user.EmailVerification != IdmUser.EmailVerificationStatus.NotVerified)
+                else if (user.EmailVerification != IdmUser.EmailVerificationStatus.Waiting)
                 {
-                    user.EmailVerification = IdmUser.EmailVerificationStatus.NotVerified;
+                    user.EmailVerification = IdmUser.EmailVerificationStatus.Waiting;
                     dirty = true;
                 }
                 

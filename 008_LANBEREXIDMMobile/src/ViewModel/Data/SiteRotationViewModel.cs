@@ -443,7 +443,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel.Data
                 }
 
                 // Without a chosen site the dose is still saved, immediately and without the
-                // animation delay, and it is stored with InjectionSites.None. Medication must
+                // animation delay, and it is stored with InjectionSites.Unspecified. Medication must
                 // already be set here because its Name is read directly.
                 if (SelectedSite == null)
                 {
@@ -515,8 +515,8 @@ namespace LANBEREX.IDM.Mobile.ViewModel.Data
             Value.TryGetCultureSpecificDecimalSeparator(out double x, Localize.GetCurrentCultureInfo());
 
             // The start and stop times are the same instant, which records the dose as a point in
-            // time. SelectedSite may be null on the no-site path, giving InjectionSites.None.
-            DoseLoggingService.SaveInjection(Medication, x, UnitOfMeasure.InsulinUnit, startTime: time, stopTime: time, site: SelectedSite?.Site ?? InjectionSites.None);
+            // time. SelectedSite may be null on the no-site path, giving InjectionSites.Unspecified.
+            DoseLoggingService.SaveInjection(Medication, x, UnitOfMeasure.InsulinUnit, startTime: time, stopTime: time, site: SelectedSite?.Site ?? InjectionSites.Unspecified);
             navigationService.GoBackModal(new ToastableMessage() { Message = AppResources.LogDataSuccessMessage });
         }
 
@@ -560,11 +560,11 @@ namespace LANBEREX.IDM.Mobile.ViewModel.Data
                 {
                     Title = AppResources.QuitPopupHeader,
                     Message = AppResources.QuitPopupDetail,
-                    AlertType = AlertEventType.QuitWithoutSaving,
+                    AlertType = AlertEventType.Other,
                     ExtraViewData = null,
                     Buttons = new List<AlertButtonConfig>
                     {
-                        new AlertButtonConfig(AlertButtonType.Custom, AppResources.QuitText, () => GoBackCommand.Execute(null)),
+                        new AlertButtonConfig(AlertButtonType.Default, AppResources.QuitText, () => GoBackCommand.Execute(null)),
                         new AlertButtonConfig(AlertButtonType.Cancel, AppResources.CancelLbl)
                     }
                 };
@@ -770,21 +770,21 @@ namespace LANBEREX.IDM.Mobile.ViewModel.Data
             stomachGroup.AddSubInjectionSiteGroup(subThighGroup);
 
             subThighGroup = new InjectionSiteGroup(SiteGroupId.CENTER_STOMACH_TOP);
-            subThighGroup.AddHistoricalInjectionSite(InjectionSites.StomachCenterTop);
+            subThighGroup.AddHistoricalInjectionSite(InjectionSites.CenterStomachTop);
             subThighGroup.SubSelectedCommand = SubGroupSelectedCommand; // This acts a our sub group button.
-            subThighGroup.AddInjectionSite(new InjectionSiteWrapper(InjectionSites.StomachCenterTopInner, SiteSelectedCommand, GetTimeframe(InjectionSites.StomachCenterTopInner, lastInjectionTimes, InjectionSites.StomachCenterTop)));
-            subThighGroup.AddInjectionSite(new InjectionSiteWrapper(InjectionSites.StomachCenterTopOuter, SiteSelectedCommand, GetTimeframe(InjectionSites.StomachCenterTopOuter, lastInjectionTimes, InjectionSites.StomachCenterTop)));
-            subThighGroup.AddInjectionSite(new InjectionSiteWrapper(InjectionSites.StomachCenterTopUpper, SiteSelectedCommand, GetTimeframe(InjectionSites.StomachCenterTopUpper, lastInjectionTimes, InjectionSites.StomachCenterTop)));
-            subThighGroup.AddInjectionSite(new InjectionSiteWrapper(InjectionSites.StomachCenterTopLower, SiteSelectedCommand, GetTimeframe(InjectionSites.StomachCenterTopLower, lastInjectionTimes, InjectionSites.StomachCenterTop)));
+            subThighGroup.AddInjectionSite(new InjectionSiteWrapper(InjectionSites.StomachCenterTopInner, SiteSelectedCommand, GetTimeframe(InjectionSites.StomachCenterTopInner, lastInjectionTimes, InjectionSites.CenterStomachTop)));
+            subThighGroup.AddInjectionSite(new InjectionSiteWrapper(InjectionSites.StomachCenterTopOuter, SiteSelectedCommand, GetTimeframe(InjectionSites.StomachCenterTopOuter, lastInjectionTimes, InjectionSites.CenterStomachTop)));
+            subThighGroup.AddInjectionSite(new InjectionSiteWrapper(InjectionSites.StomachCenterTopUpper, SiteSelectedCommand, GetTimeframe(InjectionSites.StomachCenterTopUpper, lastInjectionTimes, InjectionSites.CenterStomachTop)));
+            subThighGroup.AddInjectionSite(new InjectionSiteWrapper(InjectionSites.StomachCenterTopLower, SiteSelectedCommand, GetTimeframe(InjectionSites.StomachCenterTopLower, lastInjectionTimes, InjectionSites.CenterStomachTop)));
             stomachGroup.AddSubInjectionSiteGroup(subThighGroup);
 
             subThighGroup = new InjectionSiteGroup(SiteGroupId.CENTER_STOMACH_BOTTOM);
-            subThighGroup.AddHistoricalInjectionSite(InjectionSites.StomachCenterBottom);
+            subThighGroup.AddHistoricalInjectionSite(InjectionSites.CenterStomachBottom);
             subThighGroup.SubSelectedCommand = SubGroupSelectedCommand; // This acts a our sub group button.
-            subThighGroup.AddInjectionSite(new InjectionSiteWrapper(InjectionSites.StomachCenterBottomInner, SiteSelectedCommand, GetTimeframe(InjectionSites.StomachCenterBottomInner, lastInjectionTimes, InjectionSites.StomachCenterBottom)));
-            subThighGroup.AddInjectionSite(new InjectionSiteWrapper(InjectionSites.StomachCenterBottomOuter, SiteSelectedCommand, GetTimeframe(InjectionSites.StomachCenterBottomOuter, lastInjectionTimes, InjectionSites.StomachCenterBottom)));
-            subThighGroup.AddInjectionSite(new InjectionSiteWrapper(InjectionSites.StomachCenterBottomUpper, SiteSelectedCommand, GetTimeframe(InjectionSites.StomachCenterBottomUpper, lastInjectionTimes, InjectionSites.StomachCenterBottom)));
-            subThighGroup.AddInjectionSite(new InjectionSiteWrapper(InjectionSites.StomachCenterBottomLower, SiteSelectedCommand, GetTimeframe(InjectionSites.StomachCenterBottomLower, lastInjectionTimes, InjectionSites.StomachCenterBottom)));
+            subThighGroup.AddInjectionSite(new InjectionSiteWrapper(InjectionSites.StomachCenterBottomInner, SiteSelectedCommand, GetTimeframe(InjectionSites.StomachCenterBottomInner, lastInjectionTimes, InjectionSites.CenterStomachBottom)));
+            subThighGroup.AddInjectionSite(new InjectionSiteWrapper(InjectionSites.StomachCenterBottomOuter, SiteSelectedCommand, GetTimeframe(InjectionSites.StomachCenterBottomOuter, lastInjectionTimes, InjectionSites.CenterStomachBottom)));
+            subThighGroup.AddInjectionSite(new InjectionSiteWrapper(InjectionSites.StomachCenterBottomUpper, SiteSelectedCommand, GetTimeframe(InjectionSites.StomachCenterBottomUpper, lastInjectionTimes, InjectionSites.CenterStomachBottom)));
+            subThighGroup.AddInjectionSite(new InjectionSiteWrapper(InjectionSites.StomachCenterBottomLower, SiteSelectedCommand, GetTimeframe(InjectionSites.StomachCenterBottomLower, lastInjectionTimes, InjectionSites.CenterStomachBottom)));
             stomachGroup.AddSubInjectionSiteGroup(subThighGroup);
 
             subThighGroup = new InjectionSiteGroup(SiteGroupId.RIGHT_STOMACH_TOP);
@@ -822,31 +822,31 @@ namespace LANBEREX.IDM.Mobile.ViewModel.Data
             InjectionSiteGroup buttockGroup = new InjectionSiteGroup(SiteGroupId.BUTTOCK);
             buttockGroup.SelectedCommand = GroupSelectedCommand; // This acts a our group button.
             subThighGroup = new InjectionSiteGroup(SiteGroupId.LEFT_BUTTOCK_INTERIOR);
-            subThighGroup.AddHistoricalInjectionSite(InjectionSites.LeftButtockInner);
+            subThighGroup.AddHistoricalInjectionSite(InjectionSites.LeftInteriorButtock);
             subThighGroup.SubSelectedCommand = SubGroupSelectedCommand; // This acts a our sub group button.
-            subThighGroup.AddInjectionSite(new InjectionSiteWrapper(InjectionSites.LeftButtockInnerTop, SiteSelectedCommand, GetTimeframe(InjectionSites.LeftButtockInnerTop, lastInjectionTimes, InjectionSites.LeftButtockInner)));
-            subThighGroup.AddInjectionSite(new InjectionSiteWrapper(InjectionSites.LeftButtockInnerBottom, SiteSelectedCommand, GetTimeframe(InjectionSites.LeftButtockInnerBottom, lastInjectionTimes, InjectionSites.LeftButtockInner)));
+            subThighGroup.AddInjectionSite(new InjectionSiteWrapper(InjectionSites.LeftInteriorButtockUpper, SiteSelectedCommand, GetTimeframe(InjectionSites.LeftInteriorButtockUpper, lastInjectionTimes, InjectionSites.LeftInteriorButtock)));
+            subThighGroup.AddInjectionSite(new InjectionSiteWrapper(InjectionSites.LeftInteriorButtockLower, SiteSelectedCommand, GetTimeframe(InjectionSites.LeftInteriorButtockLower, lastInjectionTimes, InjectionSites.LeftInteriorButtock)));
             buttockGroup.AddSubInjectionSiteGroup(subThighGroup);
 
             subThighGroup = new InjectionSiteGroup(SiteGroupId.LEFT_BUTTOCK_OUTTER);
-            subThighGroup.AddHistoricalInjectionSite(InjectionSites.LeftButtockOuter);
+            subThighGroup.AddHistoricalInjectionSite(InjectionSites.LeftOutterButtock);
             subThighGroup.SubSelectedCommand = SubGroupSelectedCommand; // This acts a our sub group button.
-            subThighGroup.AddInjectionSite(new InjectionSiteWrapper(InjectionSites.LeftButtockOuterTop, SiteSelectedCommand, GetTimeframe(InjectionSites.LeftButtockOuterTop, lastInjectionTimes, InjectionSites.LeftButtockOuter)));
-            subThighGroup.AddInjectionSite(new InjectionSiteWrapper(InjectionSites.LeftButtockOuterBottom, SiteSelectedCommand, GetTimeframe(InjectionSites.LeftButtockOuterBottom, lastInjectionTimes, InjectionSites.LeftButtockOuter)));
+            subThighGroup.AddInjectionSite(new InjectionSiteWrapper(InjectionSites.LeftOutterButtockUpper, SiteSelectedCommand, GetTimeframe(InjectionSites.LeftOutterButtockUpper, lastInjectionTimes, InjectionSites.LeftOutterButtock)));
+            subThighGroup.AddInjectionSite(new InjectionSiteWrapper(InjectionSites.LeftOutterButtockLower, SiteSelectedCommand, GetTimeframe(InjectionSites.LeftOutterButtockLower, lastInjectionTimes, InjectionSites.LeftOutterButtock)));
             buttockGroup.AddSubInjectionSiteGroup(subThighGroup);
 
             subThighGroup = new InjectionSiteGroup(SiteGroupId.RIGHT_BUTTOCK_INTERIOR);
-            subThighGroup.AddHistoricalInjectionSite(InjectionSites.RightButtockInner);
+            subThighGroup.AddHistoricalInjectionSite(InjectionSites.RightInteriorButtock);
             subThighGroup.SubSelectedCommand = SubGroupSelectedCommand; // This acts a our sub group button.
-            subThighGroup.AddInjectionSite(new InjectionSiteWrapper(InjectionSites.RightButtockInnerTop, SiteSelectedCommand, GetTimeframe(InjectionSites.RightButtockInnerTop, lastInjectionTimes, InjectionSites.RightButtockInner)));
-            subThighGroup.AddInjectionSite(new InjectionSiteWrapper(InjectionSites.RightButtockInnerBottom, SiteSelectedCommand, GetTimeframe(InjectionSites.RightButtockInnerBottom, lastInjectionTimes, InjectionSites.RightButtockInner)));
+            subThighGroup.AddInjectionSite(new InjectionSiteWrapper(InjectionSites.RightInteriorButtockUpper, SiteSelectedCommand, GetTimeframe(InjectionSites.RightInteriorButtockUpper, lastInjectionTimes, InjectionSites.RightInteriorButtock)));
+            subThighGroup.AddInjectionSite(new InjectionSiteWrapper(InjectionSites.RightInteriorButtockLower, SiteSelectedCommand, GetTimeframe(InjectionSites.RightInteriorButtockLower, lastInjectionTimes, InjectionSites.RightInteriorButtock)));
             buttockGroup.AddSubInjectionSiteGroup(subThighGroup);
 
             subThighGroup = new InjectionSiteGroup(SiteGroupId.RIGHT_BUTTOCK_OUTTER);
-            subThighGroup.AddHistoricalInjectionSite(InjectionSites.RightButtockOuter);
+            subThighGroup.AddHistoricalInjectionSite(InjectionSites.RightOutterButtock);
             subThighGroup.SubSelectedCommand = SubGroupSelectedCommand; // This acts a our sub group button.
-            subThighGroup.AddInjectionSite(new InjectionSiteWrapper(InjectionSites.RightButtockOuterTop, SiteSelectedCommand, GetTimeframe(InjectionSites.RightButtockOuterTop, lastInjectionTimes, InjectionSites.RightButtockOuter)));
-            subThighGroup.AddInjectionSite(new InjectionSiteWrapper(InjectionSites.RightButtockOuterBottom, SiteSelectedCommand, GetTimeframe(InjectionSites.RightButtockOuterBottom, lastInjectionTimes, InjectionSites.RightButtockOuter)));
+            subThighGroup.AddInjectionSite(new InjectionSiteWrapper(InjectionSites.RightOutterButtockUpper, SiteSelectedCommand, GetTimeframe(InjectionSites.RightOutterButtockUpper, lastInjectionTimes, InjectionSites.RightOutterButtock)));
+            subThighGroup.AddInjectionSite(new InjectionSiteWrapper(InjectionSites.RightOutterButtockLower, SiteSelectedCommand, GetTimeframe(InjectionSites.RightOutterButtockLower, lastInjectionTimes, InjectionSites.RightOutterButtock)));
             buttockGroup.AddSubInjectionSiteGroup(subThighGroup);
 
             backBody.AddGroup(buttockGroup);

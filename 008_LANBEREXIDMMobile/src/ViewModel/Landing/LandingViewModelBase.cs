@@ -124,14 +124,14 @@ namespace LANBEREX.IDM.Mobile.ViewModel.Landing
                             Message = string.Format(AppResources.LanguageSelectMessageFormat, SelectedRegion.DisplayName, langSelections.First().DisplayName),
                             Buttons = new List<AlertButtonConfig>
                             {
-                                new AlertButtonConfig(AlertButtonType.Positive, AppResources.Yes),
-                                new AlertButtonConfig(AlertButtonType.Negative, AppResources.CancelLbl)
+                                new AlertButtonConfig(AlertButtonType.Confirm, AppResources.Yes),
+                                new AlertButtonConfig(AlertButtonType.Cancel, AppResources.CancelLbl)
                             }
                         };
 
                         var alertResult = await notificationService.AlertAsync(alert);
 
-                        if (alertResult == null || alertResult.ButtonType == AlertButtonType.Negative)
+                        if (alertResult == null || alertResult.ButtonType == AlertButtonType.Cancel)
                         {
                             LocaleSelected(false);
                             LocalPreferences.Set(IsLocaleSelectedKey, false);

@@ -90,7 +90,7 @@ namespace LANBEREX.IDM.Mobile.Services.ThirdParties.HealthKit
             _deviceModel = new DeviceModel
             {
                 Name = AppResources.HealthKitName,
-                DeviceTypeName = HealthPlatformDevice.PlatformType.Apple.ToString(),
+                DeviceTypeName = HealthPlatformDevice.PlatformType.HealthKit.ToString(),
                 Identifier = Guid.NewGuid().ToString(),
                 Manufacturer = AppResources.HealthKitBrandName,
                 RequiresBluetooth = false,
@@ -149,10 +149,10 @@ namespace LANBEREX.IDM.Mobile.Services.ThirdParties.HealthKit
 
                     var args = new AlertEventArgs()
                     {
-                        AlertType = AlertEventType.Alert,
+                        AlertType = AlertEventType.Other,
                         Title = AppResources.HealthkitSyncErrorTitle,
                         Message = serviceResult.MessageToDisplay,
-                        Buttons = new List<AlertButtonConfig>(){ new AlertButtonConfig(AlertButtonType.Generic, AppResources.Ok)}
+                        Buttons = new List<AlertButtonConfig>(){ new AlertButtonConfig(AlertButtonType.Default, AppResources.Ok)}
                     };
 
                     // The alert is sent to the main thread because OnAppearing may resume on a
@@ -193,7 +193,7 @@ namespace LANBEREX.IDM.Mobile.Services.ThirdParties.HealthKit
                 {
                     switch (kvp.Key)
                     {
-                        case HealthPlatformDataType.BloodGlucose:
+                        case HealthPlatformDataType.BG:
                             var isBloodGlucoseUpdated = await _bGDataService.SaveThirdPartyReadings(kvp.Value, device);
                             if (isBloodGlucoseUpdated)
                             {
@@ -316,7 +316,7 @@ namespace LANBEREX.IDM.Mobile.Services.ThirdParties.HealthKit
         private async Task<HealthPlatformMessage> ConnectNow(HealthPlatformDevice deviceDoc)
         {
             HealthPlatformMessage hkMessage = new HealthPlatformMessage
-                {MessageType = HealthPlatformMessageType.Fail};
+                {MessageType = HealthPlatformMessageType.SyncFailure};
 
             // Authorization is checked before the stored status is changed, so a thrown
             // authorization error leaves the document untouched.
@@ -526,7 +526,7 @@ namespace LANBEREX.IDM.Mobile.Services.ThirdParties.HealthKit
                     var status = await Repo.GetAsync<ThirdPartyDeviceAppSet>(ThirdPartyDeviceAppSet.CreateId(userDoc?.Id));
                     if (status != null && status.DevicesAndApps is {Count: > 0})
                     {
-                        var hk = status.DevicesAndApps.FirstOrDefault(x => x.Type == ThirdPartyDeviceAppType.Device && x.DetailedType == ThirdPartySupportedDevicesApps.HealthKit);
+                        var hk = status.DevicesAndApps.FirstOrDefault(x => x.Type == ThirdPartyDeviceAppType.GlucoseMeter && x.DetailedType == ThirdPartySupportedDevicesApps.HealthKit);
                         if (hk != null)
                         {
                             // Legacy statuses other than these three leave ConnectionStatus null
@@ -539,7 +539,7 @@ namespace LANBEREX.IDM.Mobile.Services.ThirdParties.HealthKit
                                 case ThirdPartyDeviceAppStatus.Synchronizing:
                                     document.ConnectionStatus = HealthPlatformDevice.ConnectionStatusType.Syncing;
                                     break;
-                                case ThirdPartyDeviceAppStatus.Disconnected:
+                                case ThirdPartyDeviceAppStatus.NotConnected:
                                     document.ConnectionStatus = HealthPlatformDevice.ConnectionStatusType.Disconnected;
                                     break;
                             }
@@ -551,7 +551,7 @@ namespace LANBEREX.IDM.Mobile.Services.ThirdParties.HealthKit
                     if (!foundStatusInLegacy)
                         document.ConnectionStatus = HealthPlatformDevice.ConnectionStatusType.Syncing;
 
-                    document.Platform = HealthPlatformDevice.PlatformType.Apple;
+                    document.Platform = HealthPlatformDevice.PlatformType.HealthKit;
                     
                     document.ConnectionUpdatedOn = TimeProvider.CurrentDateTime;
                     await Repo.SaveAsync(document);
