@@ -46,6 +46,12 @@ namespace LANBEREX.Docstore.Models
         public Dictionary<string, List<Reading>> Readings { get; set; } = new Dictionary<string, List<Reading>>();
 
         /// <summary>
+        /// The time of the latest reading of the month; null when the month has none.
+        /// </summary>
+        [JsonIgnore]
+        public DateTimeOffset? TimeStamp => Readings.Values.SelectMany(r => r).Select(r => (DateTimeOffset?)r.TimeStamp).Max();
+
+        /// <summary>
         /// Adds the entries under the source's id, replacing a reading with the same id. An entry
         /// without an id gets a new one. Returns whether anything changed.
         /// </summary>

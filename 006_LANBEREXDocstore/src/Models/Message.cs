@@ -12,7 +12,7 @@ namespace LANBEREX.Docstore.Models
     public class Message
     {
         [JsonProperty(PropertyName = "messageId")]
-        public int MessageId { get; set; }
+        public long MessageId { get; set; }
 
         [JsonProperty(PropertyName = "authorId")]
         public string AuthorId { get; set; }
@@ -48,6 +48,12 @@ namespace LANBEREX.Docstore.Models
         public string TimestampText { get; set; }
 
         /// <summary>
+        /// The "..." message shown while a reply is awaited; not stored.
+        /// </summary>
+        [JsonIgnore]
+        public bool IsResponsePlaceholder { get; set; }
+
+        /// <summary>
         /// True when a link attachment names a workflow to start.
         /// </summary>
         public static bool HasWorkflowAttachment(Message message)
@@ -72,9 +78,12 @@ namespace LANBEREX.Docstore.Models
         public Dictionary<string, string> BindData { get; set; }
 
         [JsonProperty(PropertyName = "parentMessageId")]
-        public int ParentMessageId { get; set; }
+        public long ParentMessageId { get; set; }
 
         [JsonProperty(PropertyName = "isUserSelection")]
         public bool IsUserSelection { get; set; }
+
+        [JsonProperty(PropertyName = "engagementContext")]
+        public MessageEngagementContext EngagementContext { get; set; }
     }
 }

@@ -9,6 +9,7 @@ namespace LANBEREX.Docstore.Models
         Tip,
         Followup,
         Insight,
-        AMA
+        AMA,
+        MessageSubmitted
     }
 }

@@ -194,7 +194,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
             else if (true == result?.IsAuthenticated)
             {
                 //Start sync of sensitive data
-                if (await this._appStateManager.InitUserDataStorage())
+                if (await this._appStateManager.InitUserDataStorage(true))
                 {
                     //To prevent UserProfileDoc not found first time we reach onboarding page.
                     if (slimSyncMaxTimeout > 0)
@@ -219,7 +219,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
                 else if(this.RefreshHasInternetAccess())
                 {
                     // NGDPMCL-1475: Launch front-end revocation with A0 Revocation API
-                    await _authService.RevokeSession();
+                    await _authService.RevokeSession(false, false);
                 }
             }
         }
@@ -251,13 +251,13 @@ namespace LANBEREX.IDM.Mobile.ViewModel
                         && false == string.IsNullOrEmpty(idmUser.SubjectId))
                     {
                         await this.AmplitudeService.SaveAmplitudeEntry("Create Account - Successful",
-                                                                       userId: idmUser.SubjectId);
+                                                                       idmUserId: idmUser.SubjectId);
                     }
                     else if (!this._config.IsNewUser
                           && false == string.IsNullOrEmpty(idmUser.SubjectId))
                     {
                         await this.AmplitudeService.SaveAmplitudeEntry("Login - Successful",
-                                                                       userId: idmUser.SubjectId);
+                                                                       idmUserId: idmUser.SubjectId);
                     }
 
                     
@@ -434,7 +434,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
 
         private async Task UpdateSelectedLocale()
         {
-            var localizePreferences = this.LocalPreferences.Get("ILocalizePrefferedLanguages", null);
+            var localizePreferences = this.LocalPreferences.Get("ILocalizePrefferedLanguages", (string)null);
             var localize            = localizePreferences != null
                                           ? JsonConvert.DeserializeObject<LocalizeConfig>(localizePreferences)
                                           : null;

@@ -333,7 +333,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
                                 { WorkflowNavigationParameters.CanGoBack, false },
                                 { WorkflowNavigationParameters.PopOnDone, true }
                             };
-                            navigationService.NavigateTo<WorkflowPageViewModel>(workflowparams, suppressEvents: true);
+                            navigationService.NavigateTo<WorkflowPageViewModel>(workflowparams);
 
                             tpStats.ExitQuizOffered = true;
                             // The save is not awaited; a failure is only logged, and the quiz

@@ -777,7 +777,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
 
         public async Task GetMedications()
         {
-            Utils.Logging.Info("Refreshing Medications");
+            Logging.Info("Refreshing Medications");
             List<IdmMedication> tempMeds = new List<IdmMedication>();         
             // A null list leaves Medications empty rather than null. Names are sorted by their
             // translated text.
@@ -955,7 +955,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
         {
             if (_glucoseChangeListener == null || _glucoseChangeListener.IsDeactivated)
             {
-                _glucoseChangeListener = RepoService.AddDocumentChangeListener<BGEvents>(changeEvent:
+                _glucoseChangeListener = RepoService.AddDocumentChangeListener<BGEvents>(null,
                 (sender, eve) =>
                 {
                     // Changes arriving before the first full load are ignored, so they do not race
@@ -967,7 +967,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
                             await UpdateLastBGLogAsync(true);
                         }).ContinueWithExceptionLogging("Unable to determine last bg log");
                     }
-                }, includeDeleted: false);
+                });
             }
             else
             {
@@ -975,7 +975,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
             }
             if (_insulinChangeListener == null || _insulinChangeListener.IsDeactivated)
             {
-                _insulinChangeListener = RepoService.AddDocumentChangeListener<DoseEvent>(changeEvent:
+                _insulinChangeListener = RepoService.AddDocumentChangeListener<DoseEvent>(null,
                 (sender, eve) =>
                 {
                     if (IsDataLoadingCompleted)
@@ -985,7 +985,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
                             await GetLatestInsulinDataAsync();
                         }).ContinueWithExceptionLogging("Unable to determine last insulin log");
                     }
-                }, includeDeleted: false);
+                });
             }
             else
             {
@@ -993,7 +993,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
             }
             if (_stepCountChangeListener == null || _stepCountChangeListener.IsDeactivated)
             {
-                _stepCountChangeListener = RepoService.AddDocumentChangeListener<StepCountEvent>(changeEvent:
+                _stepCountChangeListener = RepoService.AddDocumentChangeListener<StepCountEvent>(null,
                 (sender, eve) =>
                 {
                     if (IsDataLoadingCompleted)
@@ -1003,7 +1003,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
                             await GetLatestStepsDataAsync();
                         }).ContinueWithExceptionLogging("Unable to determine last stepcount log");
                     }
-                }, includeDeleted: false);
+                });
             }
             else
             {
@@ -1011,8 +1011,8 @@ namespace LANBEREX.IDM.Mobile.ViewModel
             }
             if (_referenceLookupChangeListener == null || _referenceLookupChangeListener.IsDeactivated)
             {
-                _referenceLookupChangeListener = RepoService.AddDocumentChangeListener<ReferenceLookup>(changeEvent:
-                 UpdateTextFromReferenceLookup, includeDeleted: false);
+                _referenceLookupChangeListener = RepoService.AddDocumentChangeListener<ReferenceLookup>(null,
+                 UpdateTextFromReferenceLookup);
             }
             else
             {
@@ -1479,7 +1479,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
                     var yesterday = DateTimeOffset.Now;
                     // The start is local midnight seven days ago and the end is now, so the range
                     // spans up to eight calendar days including today.
-                    var last7ThDay = new DateTimeOffset(DateTime.Today.AddDays(-7));
+                    var last7ThDay = new DateTimeOffset(System.DateTime.Today.AddDays(-7));
 
                     var doseHistory = await doseLoggingService.GetDoseHistory(last7ThDay, yesterday);
 

@@ -860,7 +860,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
             {
                 if (BloodGlucoseLogData == null)
                 {
-                    Set(() => BloodGlucoseLogData, ref _bloodGlucoseLogData, new BloodGlucoseData(null));
+                    Set(() => BloodGlucoseLogData, ref _bloodGlucoseLogData, new BloodGlucoseData(null, null));
                 }
 
                 if (DailyLoggingData == null)
@@ -927,7 +927,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
                 LogItem.IsSeperatorVisible = Item[Item.Count - 1] != LogItem;
             }
 
-            foreach (var logitem in GroupedInsulinHistory.SelectMany(item => item, (item, logitem) => new { item, logitem }).Where(a => a.logitem.DoseEvent != null && a.logitem.DoseEvent.Site != Enums.SiteType.None).Select(a => a.logitem))
+            foreach (var logitem in GroupedInsulinHistory.SelectMany(item => item, (item, logitem) => new { item, logitem }).Where(a => a.logitem.DoseEvent != null && a.logitem.DoseEvent.Site != InjectionSite.InjectionSites.Unspecified).Select(a => a.logitem))
             {
                 logitem.IsInjectionSitesAvailable = true;
             }

@@ -836,7 +836,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
                 {
                     // RemoveItemFromPool is awaited before the pool is serialized, so the file is
                     // written with the item already gone.
-                    await fakeContent.RemoveItemFromPool(item.ContentId, new ModificationInfo { ModificationTime = DateTimeOffset.UtcNow });
+                    await fakeContent.RemoveItemFromPool(item.ContentId, new ModificationInfo { ModificationTime = DateTimeOffset.UtcNow }, null, null);
 
                     await InternalStorageService.WriteASCIIAsync(FakeCPOPostfileName, JsonConvert.SerializeObject(fakeContent));
 

@@ -160,7 +160,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
         {
             try
             {
-                Utils.Logging.Assert(curriculum != null, "curriculum was null");
+                Logging.Assert(curriculum != null, "curriculum was null");
                 if (curriculum == null) return;
 
                 var progressStats = await personalDataService.GetProgressStats(true);
@@ -204,7 +204,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
                             topicIds.Add(topicPlan.ContentId);
                         }
 
-                        var curriculumStats = new Docstore.Models.CurriculumStats(curriculum.ContentId, topicIds, topicIds[topicIds.Count - 1]);
+                        var curriculumStats = new Docstore.Models.CurriculumStats(curriculum.ContentId, topicIds, topicIds[topicIds.Count - 1], null);
                         if (progressStats.Curriculums == null)
                         {
                             progressStats.Curriculums = new List<Docstore.Models.CurriculumStats>();
@@ -218,7 +218,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
             }
             catch(Exception ex)
             {
-                Utils.Logging.Error("Error navgating to curriculum", ex);
+                Logging.Error("Error navgating to curriculum", ex);
             }
 
         }

@@ -18,6 +18,7 @@ using LANBEREX.IDM.Mobile.Utils;
 using LANBEREX.IDM.Mobile.Utils.MVVMLight;
 using LANBEREX.IDM.Mobile.ViewModel.Data;
 using LANBEREX.IDM.Mobile.ViewModel.Popup;
+using static LANBEREX.IDM.Mobile.ViewModel.Popup.ListModalViewModel;
 
 namespace LANBEREX.IDM.Mobile.ViewModel
 {
@@ -385,10 +386,11 @@ namespace LANBEREX.IDM.Mobile.ViewModel
             var offsetDateTime = new DateTimeOffset(doseProperties.DateTime.Year, doseProperties.DateTime.Month, doseProperties.DateTime.Day, doseProperties.DateTime.Hour, doseProperties.DateTime.Minute, secondTick, doseProperties.DateTime.Offset);
 
             await doseLoggingService.SaveInjection(medication: medicationDoc,
-                dosage: doseValue,
+                doseAmount: doseValue,
                 unitOfMeasure: UnitOfMeasure.InsulinUnit,
-                effectiveOn: offsetDateTime,
-                recordedOn: offsetDateTime);
+                timestampStart: offsetDateTime,
+                timestampEnd: offsetDateTime,
+                site: InjectionSite.InjectionSites.Unspecified);
         }
 
 

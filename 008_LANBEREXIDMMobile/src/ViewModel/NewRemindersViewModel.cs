@@ -869,7 +869,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
         {
             try
             {
-                Assert(SelectedTimes != null, "SelectedTimes was null");
+                Logging.Assert(SelectedTimes != null, "SelectedTimes was null");
 
                 if (SelectedTimes != null)
                 {
@@ -880,7 +880,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
             }
             catch (Exception ex)
             {
-                Error("Error removing last time", ex);
+                Logging.Error("Error removing last time", ex);
             }
         }
     }

@@ -475,13 +475,13 @@ namespace LANBEREX.IDM.Mobile.ViewModel
 										// The choice carries the node it was shown on, so the
 										// reloaded workflow is rewound to that node before
 										// OnContinue. This lets an older choice be answered again.
-										if (attachment.BindData.ContainsKey(enumBindingFields.WorkflowStartNodeId.ToString()))
+										if (attachment.BindData.ContainsKey(enumBindingFields.WorkflowNodeId.ToString()))
 										{
 											// This workflow choice is mapped to a specific node
 											// We want to make that the current node instead of progressing from
 											// the previous node
 											DocstoreContent.Dialog currentDialog = workflowModel.Quiz.Dialogs.Where(
-												(q) => q.ContentId == attachment.BindData[enumBindingFields.WorkflowStartNodeId.ToString()]
+												(q) => q.ContentId == attachment.BindData[enumBindingFields.WorkflowNodeId.ToString()]
 											).FirstOrDefault();
 
 											// If we got a valid workflow node mapping from the bind data, make it the current node
@@ -1292,7 +1292,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
 							Dictionary<string, string> bindData = new Dictionary<string, string>()
 							{
 								{ enumBindingFields.ChoiceId.ToString(), choice.ContentId },
-								{ enumBindingFields.WorkflowStartNodeId.ToString(), workflowModel.CurrentNode.ContentId }
+								{ enumBindingFields.WorkflowNodeId.ToString(), workflowModel.CurrentNode.ContentId }
 							};
 							// If this is an exit URL then we have an opportunity to set some of the data for the postback
 							if (null != choice.ExitUrl)

@@ -671,7 +671,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
                                                         // non-empty; if they are not, the resulting
                                                         // exception is caught by the outer catch, and the
                                                         // reading is neither added nor reported as an error.
-                                                        JObject jdate = entity.Resolution.Values[0];
+                                                        JObject jdate = entity.Resolution.Values[0] as JObject;
                                                         if (jdate != null)
                                                         {
                                                             var strDate = jdate.SelectToken("value").ToString();
@@ -685,7 +685,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
                                                         }
                                                         else
                                                         {
-                                                            Logging.Error("Error getting time object from luis", null);
+                                                            Logging.Error("Error getting time object from luis", (Exception)null);
                                                         }
                                                     }
                                                 }
@@ -884,7 +884,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
                         if (this.HasError)
                         {
                             this.ErrorText = string.Format(AppResources.VoiceDataLoggingDuplicateBG,
-                                currentDate.Date.TranslateDate(), currentDate.TranslateTime());
+                                BundleResourceManager.TranslateDate(currentDate.Date), BundleResourceManager.TranslateTime(currentDate));
                             break;
                         }
                     }

@@ -45,7 +45,10 @@ namespace LANBEREX.IDM.Mobile.Model.DataVis
 
         public int Year => StartDateTime.Year;
 
-        public int Month => StartDateTime.Month;
+        /// <summary>
+        /// The calendar month of a Month range; a custom report range holds its span in months.
+        /// </summary>
+        public int Month { get; set; }
 
         /// <summary>
         /// Today and the last 7 or 14 days end with today; other types get their start and end
@@ -68,6 +71,7 @@ namespace LANBEREX.IDM.Mobile.Model.DataVis
             SpecialDateRange = DateRangeType.Month;
             StartDateTime = new DateTimeOffset(date.Year, date.Month, 1, 0, 0, 0, date.Offset);
             EndDateTime = StartDateTime.AddMonths(1).AddTicks(-1);
+            Month = date.Month;
         }
 
         /// <summary>

@@ -156,7 +156,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel.Chat
             }
             catch (Exception e)
             {
-                Utils.Logging.LogExceptionAndUploadToRaygun("Error parsing BG speech to text", e);
+                Logging.LogExceptionAndUploadToRaygun("Error parsing BG speech to text", e);
             }
         }
 

@@ -516,7 +516,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel.Data
 
             // The start and stop times are the same instant, which records the dose as a point in
             // time. SelectedSite may be null on the no-site path, giving InjectionSites.Unspecified.
-            DoseLoggingService.SaveInjection(Medication, x, UnitOfMeasure.InsulinUnit, startTime: time, stopTime: time, site: SelectedSite?.Site ?? InjectionSites.Unspecified);
+            DoseLoggingService.SaveInjection(Medication, x, UnitOfMeasure.InsulinUnit, timestampStart: time, timestampEnd: time, site: SelectedSite?.Site ?? InjectionSites.Unspecified);
             navigationService.GoBackModal(new ToastableMessage() { Message = AppResources.LogDataSuccessMessage });
         }
 

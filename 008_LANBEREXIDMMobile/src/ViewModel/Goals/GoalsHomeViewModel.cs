@@ -15,6 +15,7 @@ using System.Threading.Tasks;
 using LANBEREX.Common.Mobile.Core.Services.SystemService;
 using LANBEREX.Common.Mobile.Core.Services.Alerts;
 using LANBEREX.Docstore.Content;
+using LANBEREX.Docstore.Internal;
 using LANBEREX.IDM.Mobile.Utils;
 using LANBEREX.IDM.Mobile.Utils.MVVMLight;
 using LANBEREX.IDM.Mobile.ViewModel.Content.Extensions;
@@ -350,7 +351,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel.Goals
         {
             // A request for an assessment puts the page into the spinner and polls until the new
             // goal appears in the history.
-            if (message.MessageType == GoalMessage.TYPE.REQUEST_ASSESSMENT)
+            if (message.MessageType == GoalMessage.GoalMessageType.GoalSelected)
             {
                 StartPollingForGoal();
                 PageState = GoalsPageState.Spinner;

@@ -138,7 +138,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel.Content.Extensions
             {
                 // Every queued url is opened in queue order, so several openlink extensions in one
                 // step will each navigate.
-                foreach (var url in QueuedValues)
+                foreach (string url in QueuedValues)
                 {
                     ViewUrl(url);
                 }
