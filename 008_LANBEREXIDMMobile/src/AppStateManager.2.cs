@@ -64,5 +64,16 @@ namespace LANBEREX.IDM.Mobile
         /// Settable, so whoever finishes initialising device and app services can record it here.
         /// </summary>
         bool AreDeviceAndAppServicesInitialized { get; set; }
+
+        /// <summary>
+        /// Whether each sub onboarding has been shown; the settings reset clears them.
+        /// </summary>
+        bool IsNutritionOnBoardingDisplayed { get; set; }
+
+        bool IsVisionOnBoardingDisplayed { get; set; }
+
+        bool IsHealthMeasurementOnBoardingDisplayed { get; set; }
+
+        bool IsHeartHealthOnBoardingDisplayed { get; set; }
     }
 }

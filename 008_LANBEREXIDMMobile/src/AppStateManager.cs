@@ -68,6 +68,14 @@ namespace LANBEREX.IDM.Mobile
 
         public bool AreDeviceAndAppServicesInitialized { get; set; }
 
+        public bool IsNutritionOnBoardingDisplayed { get; set; }
+
+        public bool IsVisionOnBoardingDisplayed { get; set; }
+
+        public bool IsHealthMeasurementOnBoardingDisplayed { get; set; }
+
+        public bool IsHeartHealthOnBoardingDisplayed { get; set; }
+
         /// <summary>
         /// Does all of the essential Initialization for the app
         /// except AppCenter, and database.

@@ -267,7 +267,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
                         await authService.Logout();
                         // Local notifications are cleared only after Logout completes without
                         // throwing; if Logout throws, they are kept and the error is logged.
-                        IoCRegistry.Locate<INotificationPlatform>().NotifyClearAll();
+                        IoCRegistry.Locate<INotificationPlatform>().NotifyClearAll(null);
                     }
                     catch (Exception e)
                     {
@@ -366,13 +366,21 @@ namespace LANBEREX.IDM.Mobile.ViewModel
             });
         }
 
+        /// <summary>
+        /// Waits half a second.
+        /// </summary>
+        private static Task sleepSemiAsync()
+        {
+            return Task.Delay(500);
+        }
+
         private void ClearAuthTokens()
         {
             // An async lambda assigned to Action behaves as async void: the caller returns at the
             // first await, and an exception thrown after it is not caught by this method.
             Action clearAuthTokens = async () =>
             {
-                await authService.RevokeSession(false);
+                await authService.RevokeSession(false, false);
                 // Waits half a second after revoking the session before showing the success alert.
                 await Task.Delay(500);
                 notificationService.Alert(AppResources.ResetStateSucceeded, null, AppResources.Ok);
