@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using LANBEREX.Common.Mobile.Core;
+using LANBEREX.Common.Mobile.Core.Services;
 using LANBEREX.Common.Mobile.Core.Services.Analytics;
 using LANBEREX.Common.Mobile.Core.Services.Net;
 using LANBEREX.Common.Mobile.Core.Services.Reporting;
@@ -335,7 +336,7 @@ namespace LANBEREX.IDM.Mobile
                 // Check if sleep was completed already, and UI is awake by now.
                 if (_state == AppStateManagerState.Paused)
                     // Stop sync and release memory.
-                    DocstoreManager.StopSync(isTerminating: false);
+                    DocstoreManager.StopSync(pauseDocChangeListeners: false);
             }
             finally
             {
@@ -606,7 +607,7 @@ namespace LANBEREX.IDM.Mobile
                 // of throwing.
                 StartSyncResult result = AuthService != null
                     ? await AuthService.StartSync(isFirstInit)
-                    : new StartSyncResult(succeeded: false, error: StartSyncResult.StartSyncErrorType.Unspecified);
+                    : new StartSyncResult(isSuccess: false, error: StartSyncResult.StartSyncErrorType.Unspecified);
 
                 if (DocstoreManager != null && !DocstoreManager.IsLoggedIn() && ConnectivityService != null)
                 {
@@ -640,7 +641,7 @@ namespace LANBEREX.IDM.Mobile
                 // refresh failure does not cause endless retries.
                 if (AuthService != null && !BdAuthClient.IsRefreshTokenError)
                 {
-                    await AuthService.StartSync(forceRefreshToken: true);
+                    await AuthService.StartSync(forceRefreshSession: true);
                     Repo.IsLogoutCalledForRefreshToken = false;
                 }
             }
@@ -679,7 +680,7 @@ namespace LANBEREX.IDM.Mobile
                     {
                         // With a null AuthService this awaits null and throws inside an async void
                         // handler.
-                        await AuthService?.StartSync(forceRefreshToken: false);
+                        await AuthService?.StartSync(forceRefreshSession: false);
                     }
                 }
                 else

@@ -20,6 +20,11 @@ namespace LANBEREX.Docstore.Content
         public string Name { get; set; }
         public string TagType { get; set; }
 
+        /// <summary>
+        /// The text shown for the tag where a dialog names it.
+        /// </summary>
+        public string DisplayValue { get; set; }
+
         [JsonProperty(PropertyName = ContentDocument.LocalePropertyName)]
         public string Locale { get; set; }
 

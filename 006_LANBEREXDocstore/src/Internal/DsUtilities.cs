@@ -57,6 +57,14 @@ namespace LANBEREX.Docstore.Internal
             return new DateTimeOffset(dt.Year, dt.Month, dt.Day, 0, 0, 0, 0, dt.Offset);
         }
 
+        /// <summary>
+        /// True when both show the same clock date and time, whatever their offsets.
+        /// </summary>
+        public static bool IsEqualIgnoringTimeZone(this DateTimeOffset dt, DateTimeOffset other)
+        {
+            return dt.DateTime == other.DateTime;
+        }
+
         public static DateTime ConvertToDateTime(this DateTimeOffset dateTimeOffset)
         {
             //UTC

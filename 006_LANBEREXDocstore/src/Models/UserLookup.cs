@@ -34,5 +34,11 @@ namespace LANBEREX.Docstore.Models
 
         [JsonProperty(PropertyName = "prescriptionCode")]
         public string PrescriptionCode { get; set; }
+
+        /// <summary>
+        /// The third-party meter account's provisioning response, kept for later requests.
+        /// </summary>
+        [JsonProperty(PropertyName = "caldaraUserProvision")]
+        public string CaldaraUserProvision { get; set; }
     }
 }

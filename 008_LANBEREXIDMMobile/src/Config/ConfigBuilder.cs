@@ -139,7 +139,7 @@ namespace LANBEREX.IDM.Mobile.Config
             get {
 			    // This getter also refreshes the field from preferences, so reading it resets any
 			    // in-memory country to the stored one.
-			    _featureFlagCountry = _localPrefs.Get(FeatureFlagCountryKey, null);
+			    _featureFlagCountry = _localPrefs.Get(FeatureFlagCountryKey, (string)null);
                 return _featureFlagCountry;
             }
         }
@@ -153,10 +153,10 @@ namespace LANBEREX.IDM.Mobile.Config
         /// </summary>
         public void HandleLoginBundleBackwardCompatibility()
         {
-            var loginBundleJson = _localPrefs.Get(LoginBundleKey, null);
+            var loginBundleJson = _localPrefs.Get(LoginBundleKey, (string)null);
             if (!string.IsNullOrEmpty(loginBundleJson))
             {
-                var localizeConfigJson = _localPrefs.Get(UserPrefsKeyConfig, null);
+                var localizeConfigJson = _localPrefs.Get(UserPrefsKeyConfig, (string)null);
                 var localizeConfig = localizeConfigJson != null
                     ? JsonConvert.DeserializeObject<LocalizeConfig>(localizeConfigJson)
                     : null;
@@ -165,7 +165,7 @@ namespace LANBEREX.IDM.Mobile.Config
                     _locale = localizeConfig.CurrentCultureName;
                 }
 
-                _featureFlagCountry = _localPrefs.Get(FeatureFlagCountryKey, null);
+                _featureFlagCountry = _localPrefs.Get(FeatureFlagCountryKey, (string)null);
                 if (string.IsNullOrEmpty(_featureFlagCountry))
                 {
                     try
@@ -193,8 +193,8 @@ namespace LANBEREX.IDM.Mobile.Config
             // Migration runs first, because it may write the country into preferences, and the
             // lines below read it back from there.
             HandleLoginBundleBackwardCompatibility();
-            _featureFlagCountry = _localPrefs.Get(FeatureFlagCountryKey, null);
-            _featureFlagUserId = _localPrefs.Get(FeatureFlagUserIdKey, null);
+            _featureFlagCountry = _localPrefs.Get(FeatureFlagCountryKey, (string)null);
+            _featureFlagUserId = _localPrefs.Get(FeatureFlagUserIdKey, (string)null);
             // The handler is added on each call to Build, so building twice adds it twice.
             FeatureFlagService.LdClientInitializeStatusChanged += FeatureFlagService_LdClientInitializeStatusChanged;
 			ConfigureFeatureFlagService(_featureFlagUserId, _featureFlagCountry);
@@ -213,8 +213,8 @@ namespace LANBEREX.IDM.Mobile.Config
         public async Task BuildAsync()
         {
             HandleLoginBundleBackwardCompatibility();
-            _featureFlagCountry = _localPrefs.Get(FeatureFlagCountryKey, null);
-            _featureFlagUserId = _localPrefs.Get(FeatureFlagUserIdKey, null);
+            _featureFlagCountry = _localPrefs.Get(FeatureFlagCountryKey, (string)null);
+            _featureFlagUserId = _localPrefs.Get(FeatureFlagUserIdKey, (string)null);
             await ConfigureFeatureFlagServiceAsync(_featureFlagUserId, _featureFlagCountry);
             _isBuilt = true;
 
@@ -687,7 +687,7 @@ namespace LANBEREX.IDM.Mobile.Config
                 }
                 // If the "country" value already equals the stored country, the regional defaults
                 // are taken as current and are not reapplied.
-                if (countryValue != null && countryValue.Equals(_localPrefs.Get(FeatureFlagCountryKey, null)))
+                if (countryValue != null && countryValue.Equals(_localPrefs.Get(FeatureFlagCountryKey, (string)null)))
                 {
                     return;
                 }
@@ -713,7 +713,7 @@ namespace LANBEREX.IDM.Mobile.Config
             {
                 // With no stored country, the "US" entry of "region-vals" supplies the regional
                 // defaults.
-                string country = _localPrefs.Get(FeatureFlagCountryKey, null) ?? "US";
+                string country = _localPrefs.Get(FeatureFlagCountryKey, (string)null) ?? "US";
                 var regionalValues = JsonConvert.DeserializeObject<List<RegionalValues>>(ldDefaultItem.Value.ToString()); // "region-vals" is list of RegionalValues object
                 // If no entry matches the country, FirstOrDefault gives null, which serializes as
                 // "null" and deserializes to a null dictionary; the foreach then throws and the

@@ -111,7 +111,7 @@ namespace LANBEREX.IDM.Mobile.Services
                 settingsList.Add(new LANBEREX.IDM.Mobile.Model.Setting { Header = AppResources.SettingsDebugHeader, Name = AppResources.DebugOverrideCPODocumentTitle });
                 settingsList.Add(new LANBEREX.IDM.Mobile.Model.Setting { Header = AppResources.SettingsDebugHeader, Name = AppResources.DebugListFiles, IsLastElement = true });
             }
-            return new ObservableCollection<GroupedSetting>(settingsList.GroupBy(item => item.Header).Select(sourcegroup => new GroupedSetting(key: sourcegroup.Key, collection: sourcegroup)));
+            return new ObservableCollection<GroupedSetting>(settingsList.GroupBy(item => item.Header).Select(sourcegroup => new GroupedSetting(key: sourcegroup.Key, items: sourcegroup)));
         }
 
         /// <summary>

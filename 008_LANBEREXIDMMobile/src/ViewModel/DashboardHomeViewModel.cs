@@ -777,7 +777,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
 
         public async Task GetMedications()
         {
-            Utils.Logging.Info("Refreshing Medications");
+            Logging.Info("Refreshing Medications");
             List<IdmMedication> tempMeds = new List<IdmMedication>();         
             // A null list leaves Medications empty rather than null. Names are sorted by their
             // translated text.

@@ -18,7 +18,7 @@ namespace LANBEREX.Common.Mobile.Core.Services.Analytics
         /// Returns without a task, so the caller cannot observe when the event finishes or whether
         /// it fails.
         /// </summary>
-        void TrackEventInBackground(string eventType, Dictionary<string, string> eventProperties);
+        void TrackEventInBackground(string eventType, Dictionary<string, string> eventProperties = null);
 
         /// <summary>
         /// The meaning of the returned bool is not defined by this interface.

@@ -5,6 +5,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using LANBEREX.Common.Mobile.Core.Services.Alerts;
 using LANBEREX.Common.Mobile.Core.Services.SystemService;
+using LANBEREX.Common.Mobile.Core.Utilities;
 using Xamarin.Forms;
 using LANBEREX.IDM.Mobile.Model.Notifications;
 using LANBEREX.IDM.Mobile.Resources.Bundles;
@@ -547,7 +548,7 @@ namespace LANBEREX.IDM.Mobile.Managers.Reminders
             var properties = new Dictionary<string, string>()
                     {
                         {"Id", reminder.Id.ToString() },
-                        {"ReminderType" , reminder.ReminderType.GetDescription() },
+                        {"ReminderType" , reminder.ReminderType?.GetEnumDescriptionValue() },
                      };
             switch (trackingEvent)
             {

@@ -207,7 +207,7 @@ namespace LANBEREX.IDM.Mobile.Services.Analytics
             }
         }
 
-        public void TrackEventInBackground(string eventType, Dictionary<string, string> eventProperties)
+        public void TrackEventInBackground(string eventType, Dictionary<string, string> eventProperties = null)
         {
             // Runs without awaiting; failures are only logged, with the event type attached to the
             // exception data.
@@ -410,7 +410,7 @@ namespace LANBEREX.IDM.Mobile.Services.Analytics
         public bool Stop()
         {
             _isLogLoopEnabled = false;
-            return Repo.SaveBatch(Queue?.ToArray());
+            return Repo.SaveBatch(Queue?.ToArray(), true, true);
         }
     }
 }

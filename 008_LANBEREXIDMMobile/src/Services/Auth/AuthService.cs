@@ -28,6 +28,7 @@ using LANBEREX.Common.Mobile.Core.Services.Alerts;
 using LANBEREX.IDM.Mobile.Config;
 using Newtonsoft.Json;
 using SyncSessionCookie = LANBEREX.Docstore.Auth.SyncSessionCookie;
+using ClientOptions = LANBEREX.Common.Mobile.Core.Services.Auth.ClientOptions;
 
 #pragma warning disable IDE1006
 
@@ -640,7 +641,7 @@ namespace LANBEREX.IDM.Mobile.Services.Auth
                 // configured from data the first sync just wrote.
                 async void firstSyncCompletedEventHandler(object sender, EventArgs args)
                 {
-                    var userLookup = await UserProfileService.GetUserLookup(doUseCache: false);
+                    var userLookup = await UserProfileService.GetUserLookup(useCached: false);
 
                     if (userLookup == null)
                     {
@@ -714,7 +715,7 @@ namespace LANBEREX.IDM.Mobile.Services.Auth
             try
             {
                 var userProfile = await UserProfileService.GetUserDoc();
-                var userLookup = await UserProfileService.GetUserLookup(doUseCache: false);
+                var userLookup = await UserProfileService.GetUserLookup(useCached: false);
 
                 if (userProfile != null && userLookup != null)
                 {
@@ -1097,7 +1098,7 @@ namespace LANBEREX.IDM.Mobile.Services.Auth
                 return false;
             }
 
-            var userbytes = await UserProfileService.GetUserLookup(doUseCache: false);
+            var userbytes = await UserProfileService.GetUserLookup(useCached: false);
             if ((userbytes == null) || (userbytes.Id != lookupId))
             { // This most likely means we timed-out while reading/writing this data. Needs to retry.
                 return false;
@@ -1209,7 +1210,7 @@ namespace LANBEREX.IDM.Mobile.Services.Auth
 
                 ReminderManager.RemoveReminders();
 
-                var token = await UserProfileService.GetUserLookup(doUseCache: true);
+                var token = await UserProfileService.GetUserLookup(useCached: true);
                 // The database file is deleted only when a cached user lookup with an id exists.
                 if (token?.Id != null)
                 {

@@ -203,7 +203,7 @@ namespace LANBEREX.IDM.Mobile.Services.Auth
                 }
             }
 
-            IFeatureFlagService flagService = ConfigBuilder.GetAppConfiguration();
+            var flagService = ConfigBuilder.GetAppConfiguration();
             try
             {
                 // Added only here, so refresh calls above never carry the prompt parameter.

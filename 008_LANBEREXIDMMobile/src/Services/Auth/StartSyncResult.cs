@@ -9,7 +9,7 @@ namespace LANBEREX.IDM.Mobile.Services.Auth
 
         public StartSyncErrorType? Error { get; set; }
 
-        public StartSyncResult(bool isSuccess, StartSyncErrorType? error)
+        public StartSyncResult(bool isSuccess, StartSyncErrorType? error = null)
         {
             IsSuccess = isSuccess;
             Error = error;

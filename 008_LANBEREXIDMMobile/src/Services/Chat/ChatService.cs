@@ -170,7 +170,7 @@ namespace LANBEREX.IDM.Mobile.Services.Chat
 
                 // Only tip messages raise OnTipResponseFailure; ordinary messages just get the
                 // fallback reply.
-                if (message.Type==Docstore.Models.EnumMessageType.Tip && resMessage == null)
+                if (message.Type==LANBEREX.Docstore.Models.EnumMessageType.Tip && resMessage == null)
                 {
                     this.OnTipResponseFailure?.Invoke();
                 }

@@ -218,6 +218,11 @@ namespace LANBEREX.IDM.Mobile.Services.Content
             return GetLegalDocById(ConfigBuilder.GetAppConfiguration().GetString("reserved-content-id-imprint"));
         }
 
+        public Task PreloadContent(string id)
+        {
+            return FindGenericContentById(id);
+        }
+
         public async Task<DocBaseModel> FindGenericContentById(string id)
         {
             if (String.IsNullOrWhiteSpace(id))

@@ -44,6 +44,11 @@ namespace LANBEREX.IDM.Mobile.Services.Content
 
         Task<DocBaseModel> FindGenericContentById(string id);
 
+        /// <summary>
+        /// Reads a content item ahead of its use, so a queue can show it at once.
+        /// </summary>
+        Task PreloadContent(string id);
+
         Task<LegalDoc> GetTermsAndConditionsDocument();
 
         Task<LegalDoc> GetPrivacyDocument();

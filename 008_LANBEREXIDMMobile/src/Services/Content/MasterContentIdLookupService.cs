@@ -148,7 +148,7 @@ namespace LANBEREX.IDM.Mobile.Services.Content
             }
 
             if (contentIds.Count == 0) {
-                Utils.Logging.Warn($"Could not find localized content for ID: {contentId} for prefered locale");
+                Logging.Warn($"Could not find localized content for ID: {contentId} for prefered locale");
             }
 
             return contentIds;

@@ -135,7 +135,7 @@ namespace LANBEREX.IDM.Mobile.Services.Data
                         // service lock itself, so when DoGetAppPreferences is reached from a
                         // method already holding the lock, the save waits until that caller
                         // releases it; awaiting it here would block on that held lock.
-                        _ = SafeCreate(_cachedPrefs).ContinueWithExceptionLogging("Error creating user");
+                        SafeCreate(_cachedPrefs).ContinueWithExceptionLogging("Error creating user");
                     }
                 }
                 return _cachedPrefs;
@@ -539,7 +539,7 @@ namespace LANBEREX.IDM.Mobile.Services.Data
             {
                 if (pref == null)
                 {
-                    Utils.Logging.Warn("User app preffs was null");
+                    Logging.Warn("User app preffs was null");
                     return;
                 }
                 // Locale comparison ignores case, so "en-GB" and "en-gb" count as the same value
@@ -577,7 +577,7 @@ namespace LANBEREX.IDM.Mobile.Services.Data
                 UserAppPreferences appPreferences = DoGetAppPreferences();
                 if (appPreferences == null)
                 {
-                    Utils.Logging.Error("User app preffs was null while setting BG range");
+                    Logging.Error("User app preffs was null while setting BG range");
                     return;
                 }
                 appPreferences.TargetBgLow = low;
@@ -610,7 +610,7 @@ namespace LANBEREX.IDM.Mobile.Services.Data
             }
             catch(Exception ex)
             {
-                Utils.Logging.Error("Error getting BGTargetrange", exception: ex);
+                Logging.Error("Error getting BGTargetrange", e: ex);
             }
             return result;
         }
@@ -651,7 +651,7 @@ namespace LANBEREX.IDM.Mobile.Services.Data
                 UserAppPreferences appPreferences = DoGetAppPreferences();
                 if (appPreferences == null)
                 {
-                    Utils.Logging.Error("User app preffs was null while setting BG migration status");
+                    Logging.Error("User app preffs was null while setting BG migration status");
                     return;
                 }
 
@@ -729,7 +729,7 @@ namespace LANBEREX.IDM.Mobile.Services.Data
                 UserAppPreferences appPreferences = DoGetAppPreferences();
                 if (appPreferences == null)
                 {
-                    Utils.Logging.Error("User app preffs was null while getting BG migration status");
+                    Logging.Error("User app preffs was null while getting BG migration status");
                     // With no prefs doc, the status is reported as NotStarted.
                     return BGMigrationStatus.Default;
                 }

@@ -75,7 +75,7 @@ namespace LANBEREX.IDM.Mobile.Services.Data
                     MessageQueue?.Send(new MigrationMessage() { Status = MigrationStatusType.Default,
                                         MigrationStatusInPercentage = 100,
                                         IsFhiMigrationInProgess = true });
-                    await AppPreferencesService.UpdateFhirR4MigrationStatus(status: true);
+                    await AppPreferencesService.UpdateFhirR4MigrationStatus(isUpdated: true);
                     // Cleared only after every type has finished without throwing.
                     CouchbaseSerializer.IsFhirR4UpgradeRequiredForFailedDocs = false;
                 }

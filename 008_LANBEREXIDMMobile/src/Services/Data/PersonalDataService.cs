@@ -932,7 +932,7 @@ namespace LANBEREX.IDM.Mobile.Services.Data
 
             var start = startEnd.Item1;
             var end = startEnd.Item2;
-            return BGEventDataService.GetAsync(start, end);
+            return BGEventDataService.GetAsync(start, end, null);
         }
 
         /// <summary>

@@ -111,7 +111,7 @@ namespace LANBEREX.IDM.Mobile.Services.Docstore
                         idlist = idlist + "\"" + contentIdToLoad + "\", ";
                     }
                     idlist = idlist.TrimEnd(' ', ',');
-                    Logging.Warn("No content available for ids found in content master lookup: " + contentId, nameof(GetLocalizedDoc), string.Empty, 0, new Dictionary<string, object>() { { "ids", idlist } });
+                    Logging.Warn("No content available for ids found in content master lookup: " + contentId, new Dictionary<string, object>() { { "ids", idlist } }, nameof(GetLocalizedDoc));
                 }
             }
             catch (Exception e)

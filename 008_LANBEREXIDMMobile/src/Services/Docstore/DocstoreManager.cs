@@ -106,7 +106,7 @@ namespace LANBEREX.IDM.Mobile.Services.Docstore
                 return false;
             }
 
-            var dbValue = LocalPreferences.Get(dbNamesKey, null);
+            var dbValue = LocalPreferences.Get(dbNamesKey, (string)null);
 
             string localName = null;
 

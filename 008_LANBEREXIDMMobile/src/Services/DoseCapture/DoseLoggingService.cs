@@ -21,6 +21,7 @@ using LANBEREX.IDM.Mobile.Utils;
 using LANBEREX.IDM.Mobile.Model.Engagement;
 using System.Linq;
 using LANBEREX.IDM.Mobile.Services.Docstore;
+using LANBEREX.Docstore.Internal;
 
 namespace LANBEREX.IDM.Mobile.Services.DoseCapture
 {
@@ -170,7 +171,7 @@ namespace LANBEREX.IDM.Mobile.Services.DoseCapture
                 // Device info is optional; without it the dose carries no source device.
                 if(device != null)
                 {
-                    dose.SetSourceDeviceInfo(device);
+                    dose.SetSourceDeviceInfo(device, false);
                 }
                 await Repo.SaveAsync(dose);
             }
@@ -286,7 +287,7 @@ namespace LANBEREX.IDM.Mobile.Services.DoseCapture
 
         public async Task<(IList<DailyInsulinLoggingSummary> dailyLoggingSummaries, List<IDoseEvent> doseHistory)> GetInsulinHistory(DateTimeOffset startAll, DateTimeOffset endAll)
         {
-            Logging.Info("Refreshing insulin dose log data", nameof(GetInsulinHistory));
+            Logging.Info("Refreshing insulin dose log data", memberName: nameof(GetInsulinHistory));
 
             // One summary per calendar day that has at least one dose, in the order days first
             // appear in the history.

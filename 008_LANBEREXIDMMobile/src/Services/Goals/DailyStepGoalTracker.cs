@@ -12,6 +12,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using LANBEREX.Docstore.Internal;
 
 namespace LANBEREX.IDM.Mobile.Services.Goals
 {
@@ -99,7 +100,7 @@ namespace LANBEREX.IDM.Mobile.Services.Goals
             var startDate = now.TrimTime();
 
             // get goals that overlap with today - this is inclusive but we only want to match with the day it started.
-            var overlappingGoals = await _repoService.GetGoalsByStartDateAsync<StepGoal>(now.Date, now.Date.AddDays(1), false, maxRecords: int.MaxValue, skipRecords: 0, user);
+            var overlappingGoals = await _repoService.GetGoalsByStartDateAsync<StepGoal>(now.Date, now.Date.AddDays(1), false, resultLimit: int.MaxValue, skip: 0, user);
             if (overlappingGoals != null && overlappingGoals.Any())
             {
                 // Any goal in the window that started on a different day blocks activation. The

@@ -49,7 +49,7 @@ namespace LANBEREX.IDM.Mobile.Services.Net
 
         protected void OnOperationCancelled(string action, string target, Type expectedType = null, Exception e = null)
         {
-            Utils.Logging.Info("REQUEST WAS CANCELLED : " + action + " request to [" + target + "]");
+            Logging.Info("REQUEST WAS CANCELLED : " + action + " request to [" + target + "]");
         }
 
         /// <summary>
@@ -119,7 +119,7 @@ namespace LANBEREX.IDM.Mobile.Services.Net
         {
             if (ActiveStopwatch == null)
             {
-                Mobile.Utils.Logging.Info("StartRequestTimer() must be called before EndRequestTimer()");
+                Logging.Info("StartRequestTimer() must be called before EndRequestTimer()");
                 return;
             }
 
@@ -128,7 +128,7 @@ namespace LANBEREX.IDM.Mobile.Services.Net
             // here.
             if(target.Contains("amplitude") is false)
             {
-                Mobile.Utils.Logging.Info(string.Format("{0} request against {1} took {2}ms", action.ToUpperInvariant(), target, ActiveStopwatch.ElapsedMilliseconds));
+                Logging.Info(string.Format("{0} request against {1} took {2}ms", action.ToUpperInvariant(), target, ActiveStopwatch.ElapsedMilliseconds));
             }
         }
 

@@ -58,7 +58,7 @@ namespace LANBEREX.IDM.Mobile.Services.Net
 
         public Task<T> Get<T>(string url, IDictionary<string, string> queryParams, RestOptions option = RestOptions.IgnoreFailure, TimeSpan? timeout = default)
         {
-            return Get<T>(url + BuildQueryString(queryParams), option, timeout);
+            return Get<T>(url + BuildQueryString(queryParams, false), option, timeout);
         }
 
         public async Task<T> Post<T>(string url, object data, RestOptions option = RestOptions.IgnoreFailure)
@@ -361,9 +361,8 @@ namespace LANBEREX.IDM.Mobile.Services.Net
                     OnServiceRequestFailure(method.Method, url, typeof(T), hex, retryCount, request, response);
                 }
 
-                // ThrowException is compared for equality, so it only applies when it is the sole
-                // flag. DoNotHandleExceptions is tested as a flag and throws in any combination.
-                if (option == RestOptions.ThrowException || option.HasFlag(RestOptions.DoNotHandleExceptions))
+                // DoNotHandleExceptions is tested as a flag and throws in any combination.
+                if (option == RestOptions.DoNotHandleExceptions || option.HasFlag(RestOptions.DoNotHandleExceptions))
                 {
                     Exception ex;
 

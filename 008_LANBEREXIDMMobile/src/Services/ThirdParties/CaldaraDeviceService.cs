@@ -219,7 +219,7 @@ namespace LANBEREX.IDM.Mobile.Services.ThirdParties
             };
 
             // The dialog is awaited before unpairing, so the unpair happens only after it closes.
-            await BleDialogProvider.ShowForgetDevice(unpairTitle, unpairMessages);
+            await BleDialogProvider.ShowForgetDevice(unpairTitle, unpairMessages, false);
 
             await base.Disconnect(deviceApp);
             // Mark as Disconnect through Business Logic        

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using LANBEREX.Docstore.Auth;
 
 namespace LANBEREX.IDM.Mobile.Services.ThirdParties
 {
@@ -7,7 +8,7 @@ namespace LANBEREX.IDM.Mobile.Services.ThirdParties
     /// </summary>
     public class CaldaraOptions
     {
-        public string Api { get; set; }
+        public AppServiceOptions Api { get; set; }
 
         public string OrgId { get; set; }
 

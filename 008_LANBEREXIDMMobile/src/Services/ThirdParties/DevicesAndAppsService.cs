@@ -108,7 +108,7 @@ namespace LANBEREX.IDM.Mobile.Services.ThirdParties
 
         private async Task<DevicePairingResult> UpdateDeviceStatus(ThirdPartyDeviceApp deviceApp, bool status)
         {
-            var result = new DevicePairingResult();
+            var result = new DevicePairingResult(DevicePairingResult.StatusCode.Success);
             await Lock();
             try
             {
@@ -139,12 +139,12 @@ namespace LANBEREX.IDM.Mobile.Services.ThirdParties
             }
             catch (TimeoutException te)
             {
-                result = new DevicePairingResult(DevicePairingResult.StatusCode.Timeout, exception: te);
+                result = new DevicePairingResult(DevicePairingResult.StatusCode.Timeout, null, te);
             }
             catch (Exception e)
             {
                 LogError("Error while updating thirdparty devices apps status", e);
-                result = new DevicePairingResult(DevicePairingResult.StatusCode.UnknownError, exception: e);
+                result = new DevicePairingResult(DevicePairingResult.StatusCode.UnknownError, null, e);
             }
             finally
             {

@@ -20,6 +20,11 @@ namespace LANBEREX.IDM.Mobile.Services.Users
         /// With useCached false, the lookup is fetched again instead of the cached copy being used.
         /// </summary>
         Task<UserLookup> GetUserLookup(bool useCached = true);
+
+        /// <summary>
+        /// Stores the Caldara provisioning response on the user lookup document.
+        /// </summary>
+        Task UpdateCaldaraUserProvision(string caldaraUserProvision);
         Task<UserStats> GetUserStats();
         Task UpdateOnboardingStart(System.DateTimeOffset time);
         Task UpdateOnboardingCompleted(System.DateTimeOffset time);

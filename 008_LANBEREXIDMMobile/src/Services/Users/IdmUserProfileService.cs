@@ -367,6 +367,18 @@ namespace LANBEREX.IDM.Mobile.Services.Users {
         /// <summary>
         /// Sets the start time only the first time; later calls leave the stored value unchanged.
         /// </summary>
+        public async Task UpdateCaldaraUserProvision(string caldaraUserProvision)
+        {
+            var lookup = await GetUserLookup(false);
+            if (lookup == null)
+            {
+                throw new InvalidOperationException("No user lookup to store the Caldara provisioning on");
+            }
+
+            lookup.CaldaraUserProvision = caldaraUserProvision;
+            await Repo.SaveAsync(lookup);
+        }
+
         public async Task UpdateOnboardingStart(DateTimeOffset time)
         {
             await Lock();

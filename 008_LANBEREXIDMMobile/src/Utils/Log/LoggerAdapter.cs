@@ -74,34 +74,34 @@ namespace LANBEREX.IDM.Mobile.Utils.Log
                 switch (logLevel)
                 {
                     case LogLevel.Trace:
-                        Logging.Trace(message, memberName, file, line, properties);
+                        Logging.Debug(message, properties, memberName, file, line);
                         break;
 
                     case LogLevel.Debug:
-                        Logging.Debug(message, memberName, file, line, properties);
+                        Logging.Debug(message, properties, memberName, file, line);
                         break;
 
                     case LogLevel.Information:
-                        Logging.Info(message, memberName, file, line, properties);
+                        Logging.Info(message, properties, memberName, file, line);
                         break;
 
                     case LogLevel.Warning:
-                        Logging.Warn(message, memberName, file, line, properties);
+                        Logging.Warn(message, properties, memberName, file, line);
                         break;
 
                     case LogLevel.Error:
-                        Logging.Error(message, exception, memberName, file, line, properties);
+                        Logging.Error(message, exception, properties, memberName, file, line);
                         break;
 
                     case LogLevel.Critical:
-                        Logging.Critical(message, exception, memberName, file, line, properties);
+                        Logging.Error(message, exception, properties, memberName, file, line);
                         break;
                 }
             }
             catch (Exception e)
             {
                 // Failures while logging are reported as a warning instead of reaching the caller.
-                Logging.Warn("Failed to log message " + e.ToString(), nameof(Log));
+                Logging.Warn("Failed to log message " + e.ToString(), memberName: nameof(Log));
             }
         }
     }

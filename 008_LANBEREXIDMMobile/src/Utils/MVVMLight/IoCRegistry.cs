@@ -210,7 +210,7 @@ namespace LANBEREX.IDM.Mobile.Utils.MVVMLight
 
                 }
 
-                Logging.Error("Failure during ViewModel reflection", rtle, extraInfo: failures);
+                Logging.Error("Failure during ViewModel reflection", rtle, extras: failures);
 
             }
 

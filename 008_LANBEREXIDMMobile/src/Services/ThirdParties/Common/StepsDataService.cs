@@ -9,6 +9,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using LANBEREX.Docstore.Internal;
 
 namespace LANBEREX.IDM.Mobile.Services.ThirdParties.Common
 {
