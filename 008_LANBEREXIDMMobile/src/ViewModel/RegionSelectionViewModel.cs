@@ -135,7 +135,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
             var suggestion = await ConfigBuilder.GetSuggestedRegion();
             if (suggestion != null)
             {
-                if (suggestion.Status == RegionSuggestionStatus.Success)
+                if (suggestion.Status == RegionSuggestionResult.RegionSuggestionStatus.Success)
                 {
                     foreach (var region in RegionList)
                     {
