@@ -1,7 +1,8 @@
 // Stand-in for the app's backend (not its code): the user profile calls (sync session start and
 // end, email verification), the service manager calls (region of the caller, documents of a type
 // in the sync folder, flag defaults from the flags file), and a plain coach chat and voice intent
-// service whose answers are built from the message sent. Bodies are the app's own JSON shapes.
+// service whose answers are built from the message sent, and a Caldara account service that refuses
+// every provisioning. Bodies are the app's own JSON shapes.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -93,6 +94,11 @@ namespace Pelnoro.Servers
 
             app.MapPost("/chat/v2/cognitive", async (HttpRequest request) =>
                 Results.Json(Intents((await ReadBody(request))?["raw"]?.GetValue<string>() ?? string.Empty)));
+
+            // Caldara meter accounts are a licence: provisioning a user and checking one are
+            // always refused here, so the app's LicenseValidation path stays in force.
+            app.MapPost("/caldara/organizations/{org}/users", () => Results.StatusCode(StatusCodes.Status403Forbidden));
+            app.MapGet("/caldara/organizations/{org}/users/{uid}", () => Results.StatusCode(StatusCodes.Status403Forbidden));
         }
 
         static async Task<JsonObject> ReadBody(HttpRequest request)
