@@ -9,7 +9,7 @@ namespace LANBEREX.IDM.Mobile.Utils
     {
         public const string Delimiter = ", ";
 
-        public static string DelimitList(IEnumerable<string> items)
+        public static string DelimitList(this IEnumerable<string> items)
         {
             return items == null ? string.Empty : string.Join(Delimiter, items);
         }
