@@ -1,0 +1,310 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using Contentful.Core;
+using GalaSoft.MvvmLight.Ioc;
+using LANBEREX.BLE.Mobile.Integration.Devices;
+using LANBEREX.Common.Mobile.Core;
+using LANBEREX.Common.Mobile.Core.Services;
+using LANBEREX.Common.Mobile.Core.Services.Alerts;
+using LANBEREX.Common.Mobile.Core.Services.Analytics;
+using LANBEREX.Common.Mobile.Core.Services.Auth;
+using LANBEREX.Common.Mobile.Core.Services.Factories;
+using LANBEREX.Common.Mobile.Core.Services.FeatureFlag;
+using LANBEREX.Common.Mobile.Core.Services.Net;
+using LANBEREX.Common.Mobile.Core.Services.Reporting;
+using LANBEREX.Common.Mobile.Core.Services.SystemService;
+using LANBEREX.Common.Mobile.Services.Auth;
+using LANBEREX.Common.Mobile.Services.System;
+using LANBEREX.Common.Mobile.Services.SystemService;
+using LANBEREX.Docstore.Mobile;
+using LANBEREX.Docstore.Models;
+using LANBEREX.IDM.Mobile;
+using LANBEREX.IDM.Mobile.Config;
+using LANBEREX.IDM.Mobile.Managers.Reminders;
+using LANBEREX.IDM.Mobile.Messages;
+using LANBEREX.IDM.Mobile.Services;
+using LANBEREX.IDM.Mobile.Services.Analytics;
+using LANBEREX.IDM.Mobile.Services.Auth;
+using LANBEREX.IDM.Mobile.Services.Chat;
+using LANBEREX.IDM.Mobile.Services.Cognitive;
+using LANBEREX.IDM.Mobile.Services.Content;
+using LANBEREX.IDM.Mobile.Services.Data;
+using LANBEREX.IDM.Mobile.Services.Docstore;
+using LANBEREX.IDM.Mobile.Services.DoseCapture;
+using LANBEREX.IDM.Mobile.Services.EventLogService;
+using LANBEREX.IDM.Mobile.Services.Goals;
+using LANBEREX.IDM.Mobile.Services.Net;
+using LANBEREX.IDM.Mobile.Services.QrCode;
+using LANBEREX.IDM.Mobile.Services.SystemService;
+using LANBEREX.IDM.Mobile.Services.ThirdParties;
+using LANBEREX.IDM.Mobile.Services.ThirdParties.Common;
+using LANBEREX.IDM.Mobile.Services.ThirdParties.HealthKit;
+using LANBEREX.IDM.Mobile.Services.Users;
+using LANBEREX.IDM.Mobile.Services.Workflow;
+using LANBEREX.IDM.Mobile.Utils.Log;
+using LANBEREX.IDM.Mobile.Utils.MVVMLight;
+using LANBEREX.IDM.Mobile.ViewModel;
+using LANBEREX.IDM.Mobile.ViewModel.Content.Extensions;
+using LaunchDarkly.Sdk.Client;
+using Microsoft.AspNetCore.Builder;
+using Pelnoro.Servers;
+
+namespace Pelnoro.Tests.IDM.ViewModels
+{
+    /// <summary>
+    /// The app's services joined as App and MainApplication register them, against the servers
+    /// stand-in started in-process, the LaunchDarkly stand-in reading a copy of its flags file and
+    /// the Contentful stand-in reading its content folder. The phone's own services (preferences,
+    /// secure storage, files, locale, alerts, navigation) are fakes that keep what they are given.
+    /// </summary>
+    public sealed class AppHost : IAsyncDisposable
+    {
+        public readonly Dictionary<string, object> Preferences = new Dictionary<string, object>();
+        public readonly Fake<IBDNavigationService> Navigation;
+        public readonly Fake<INotificationPlatform> Alerts;
+        public readonly string Folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "pelnoro-vm-" + Guid.NewGuid().ToString("N"))).FullName;
+
+        /// <summary>Which button an alert is answered with; the first confirming one unless set.</summary>
+        public Func<AlertEventArgs, AlertButtonConfig> AnswerAlert = e =>
+            e.Buttons.FirstOrDefault(b => b.ButtonType == AlertButtonType.Confirm) ?? e.Buttons.FirstOrDefault();
+
+        readonly WebApplication servers;
+
+        AppHost(WebApplication servers)
+        {
+            this.servers = servers;
+            Navigation = Fake<IBDNavigationService>.Create(out var navigation);
+            Alerts = Fake<INotificationPlatform>.Create(out var alerts);
+            Alerts.Handlers["Alert"] = a =>
+            {
+                var e = (AlertEventArgs)a[0];
+                AnswerAlert(e)?.ButtonAction?.Invoke();
+                return null;
+            };
+
+            SimpleIoc.Default.Reset();
+            Register(navigation, alerts);
+        }
+
+        public string Url => servers.Urls.Single();
+
+        public IdmUser User { get; private set; }
+
+        public static T Locate<T>() where T : class => IoCRegistry.Locate<T>();
+
+        /// <summary>Starts the servers and the app; flags beyond the shipped ones are added to its flags file.</summary>
+        public static async Task<AppHost> Start(Dictionary<string, object> flags = null)
+        {
+            var servers = ServersProgram.Build(new[] { "--urls", "http://127.0.0.1:0" });
+            await servers.StartAsync();
+            var host = new AppHost(servers);
+            var shipped = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(Root, "stubs", "Servers", "flags.json"))
+                .Replace("http://127.0.0.1:5080", host.Url).Replace("file:///tmp/pelnoro/sync", new Uri(Path.Combine(host.Folder, "sync")).ToString()));
+            foreach (var flag in flags ?? new Dictionary<string, object>())
+            {
+                shipped[flag.Key] = Newtonsoft.Json.Linq.JToken.FromObject(flag.Value);
+            }
+
+            LdClient.FlagsFile = Path.Combine(host.Folder, "flags.json");
+            File.WriteAllText(LdClient.FlagsFile, shipped.ToString());
+            ContentfulClient.ContentFolder = Path.Combine(Root, "stubs", "Servers", "content");
+            Locate<IConfigBuilder>().Build();
+            return host;
+        }
+
+        /// <summary>
+        /// A user signed in on this phone before: the user lookup and profile documents that the
+        /// sync server holds for them are in the opened local store, saved in their channels.
+        /// </summary>
+        public async Task<IdmUser> SignedIn(string nickname = "Ann")
+        {
+            await Locate<IConfigBuilder>().SetRegion(Locate<IConfigBuilder>().RegionList.First(r => r.Country == "US"));
+            var lookupId = "lookup-" + Guid.NewGuid().ToString("N");
+            User = new IdmUser("user-" + Guid.NewGuid().ToString("N")) { NickName = nickname, InformalGivenName = nickname };
+            var docstore = Locate<IDocstoreManager>();
+            if (!await docstore.Initialize(lookupId, "key"))
+            {
+                throw new InvalidOperationException("The local store did not open");
+            }
+
+            docstore.ConfigureChannelsForSave(User.Id, lookupId);
+            var repo = Locate<IRepositoryService>();
+            repo.SelectedCountry = "US";
+            await repo.SaveAsync(new UserLookup(lookupId, User.Id));
+            await repo.SaveAsync(User);
+            return User;
+        }
+
+        /// <summary>A view model as a page creates it, after navigation to it with these parameters.</summary>
+        public static T Open<T>(object parameters = null) where T : BaseBDViewModel
+        {
+            IoCRegistry.Register<T>();
+            var viewModel = IoCRegistry.Locate<T>();
+            viewModel.OnNavigationStarted(parameters);
+            viewModel.OnPageAppearing();
+            return viewModel;
+        }
+
+        /// <summary>Where the app navigated, in order: the view model's name and the parameter passed.</summary>
+        public List<(string To, object Parameter)> Navigations =>
+            Navigation.Calls.Where(c => c.Name.StartsWith("NavigateTo") && c.TypeArgs.Length > 0)
+                .Select(c => (c.TypeArgs[0].Name, c.Args.FirstOrDefault())).ToList();
+
+        public static async Task Until(Func<bool> condition, int seconds = 10)
+        {
+            for (var waited = 0; !condition(); waited += 20)
+            {
+                if (waited > seconds * 1000)
+                {
+                    throw new TimeoutException("The app did not get there");
+                }
+
+                await Task.Delay(20);
+            }
+        }
+
+        static string Root
+        {
+            get
+            {
+                var folder = AppContext.BaseDirectory;
+                while (!File.Exists(Path.Combine(folder, "Pelnoro.sln")))
+                {
+                    folder = Path.GetDirectoryName(folder.TrimEnd(Path.DirectorySeparatorChar));
+                }
+
+                return folder;
+            }
+        }
+
+        void Register(IBDNavigationService navigation, INotificationPlatform alerts)
+        {
+            // The phone: MainApplication's platform services.
+            var preferences = Fake<ILocalPreferences>.Create(out var localPreferences);
+            preferences.Handlers["Get"] = a => Preferences.TryGetValue((string)a[0], out var value) ? value : a[1];
+            preferences.Handlers["Set"] = a => Preferences[(string)a[0]] = a[1];
+            preferences.Handlers["Remove"] = a => Preferences.Remove((string)a[0]);
+            var secrets = new Dictionary<string, string>();
+            var secure = Fake<ISecureStorageService>.Create(out var secureStorage);
+            secure.Handlers["SetAsync"] = secure.Handlers["SetAsyncWithAuth"] = a => { secrets[(string)a[0]] = (string)a[1]; return Task.CompletedTask; };
+            secure.Handlers["GetAsync"] = a => Task.FromResult(secrets.TryGetValue((string)a[0], out var value) ? value : null);
+            secure.Handlers["Remove"] = a => secrets.Remove((string)a[0]);
+            var locale = Fake<ILocalize>.Create(out var localize);
+            var culture = new CultureInfo("en-US");
+            locale.Handlers["GetCurrentCultureInfo"] = a => culture;
+            locale.Handlers["GetCultureInfo"] = a => new CultureInfo((string)a[0]);
+            locale.Handlers["SetUserSupportedLocales"] = a => culture = new CultureInfo(((List<string>)a[0]).First());
+            locale.Handlers["GetSupportedLocales"] = a => a[0];
+            locale.Handlers["GetLanguage"] = a => culture.TwoLetterISOLanguageName;
+            locale.Handlers["GetCountry"] = a => "US";
+            Fake<IThreadService>.Create(out var threads).Handlers["InvokeOnMainThread"] = a => { ((Action)a[0])(); return null; };
+            var system = Fake<ISystemInfoService>.Create(out var systemInfo);
+            system.Handlers["GetDeviceId"] = a => "test-phone";
+            system.Handlers["GetApplicationVersion"] = a => "1.0.0";
+            system.Handlers["IsAndroidDevice"] = a => true;
+            var files = Fake<IInternalStorageService>.Create(out var storage);
+            files.Handlers["WriteASCIIAsync"] = a => (FileWriteMode)a[2] == FileWriteMode.APPEND
+                ? File.AppendAllTextAsync(Path.Combine(Folder, (string)a[0]), (string)a[1])
+                : File.WriteAllTextAsync(Path.Combine(Folder, (string)a[0]), (string)a[1]);
+            files.Handlers["ReadASCIIAsync"] = a => Task.FromResult(File.Exists(Path.Combine(Folder, (string)a[0])) ? File.ReadAllText(Path.Combine(Folder, (string)a[0])) : null);
+            files.Handlers["DownloadPdfFile"] = a => { var path = Path.Combine(Folder, (string)a[1]); File.WriteAllBytes(path, (byte[])a[0]); return path; };
+            files.Handlers["GetResourceFilePath"] = a => Path.Combine(Folder, (string)a[0]);
+            var online = Fake<IConnectivity>.Create(out var connectivity);
+            online.Handlers["get_IsConnected"] = a => true;
+
+            IoCRegistry.Register(() => localPreferences);
+            IoCRegistry.Register(() => secureStorage);
+            IoCRegistry.Register(() => localize);
+            IoCRegistry.Register(() => threads);
+            IoCRegistry.Register(() => systemInfo);
+            IoCRegistry.Register(() => storage);
+            IoCRegistry.Register(() => alerts);
+            IoCRegistry.Register(() => connectivity);
+            IoCRegistry.Register(() => navigation);
+            Fake<IEventLogService>.Create(out var eventLog);
+            IoCRegistry.Register(() => eventLog);
+            Fake<IRaygunService>.Create(out var raygun);
+            IoCRegistry.Register(() => raygun);
+
+            // MainApplication's shared services.
+            IoCRegistry.Register<IErrorHandler, ErrorHandler>();
+            var logFactory = new LogFactory();
+            IoCRegistry.Register<Microsoft.Extensions.Logging.ILoggerFactory>(() => logFactory);
+            IoCRegistry.Register<Microsoft.Extensions.Logging.ILogger, LoggerAdapter>();
+            IoCRegistry.Register<IHttpClientFactory, HttpClientFactory>();
+            IoCRegistry.Register<LANBEREX.Common.Mobile.Core.Services.FeatureFlag.IFeatureFlagService, FeatureFlagService>();
+            IoCRegistry.Register<IRestService, RestService>();
+            IoCRegistry.Register<ILaunchDarklyService, LaunchDarklyService>();
+
+            // App.InitCriticalServices.
+            IoCRegistry.Register<IRegionInformationService, RegionInformationService>();
+            IoCRegistry.Register<IConfigBuilder, ConfigBuilder>();
+            IoCRegistry.Register<IMessageQueue, MessageQueue>();
+            IoCRegistry.Register<IRepositoryService, RepositoryService>();
+            IoCRegistry.Register<IDocstoreManager, DocstoreManager>();
+            IoCRegistry.Register<IAppPreferencesService, AppPreferencesService>();
+            IoCRegistry.Register<INotificationService, NotificationService>();
+            IoCRegistry.Register<IIdmUserProfileService, IdmUserProfileService>();
+            IoCRegistry.Register<IIdmDeviceService, IdmDeviceService>();
+            IoCRegistry.Register<IBdAuthClient, BdAuthClient>();
+            IoCRegistry.Register<ITimeProvider, LANBEREX.IDM.Mobile.Services.SystemService.TimeProvider>();
+            IoCRegistry.Register<IAnalyticsService, AnalyticsService>();
+            IoCRegistry.Register<ISettingService, SettingService>();
+            IoCRegistry.Register<IContentService, ContentService>();
+            IoCRegistry.Register<IPersonalDataService, PersonalDataService>();
+            IoCRegistry.Register<IBGEventDataService, BGEventDataService>();
+            IoCRegistry.Register<IFhirR4MigrationService, FhirR4MigrationService>();
+            IoCRegistry.Register<IAuthService, AuthService>();
+            IoCRegistry.Register<IAppStateManager, AppStateManager>();
+            IoCRegistry.Register<IMD5Service, MD5Service>();
+            IoCRegistry.Register<IUserDefaults, UserDefaults>();
+            IoCRegistry.Register<IAmplitudeService, AmplitudeService>();
+            IoCRegistry.Register<IMasterContentIdLookupService, MasterContentIdLookupService>();
+            IoCRegistry.Register<IContentTypeMapper, ContentTypeMapper>();
+            IoCRegistry.Register<IContentSelectorService, ContentSelectorService>();
+            IoCRegistry.Register<IShareService, ShareService>();
+            IoCRegistry.Register<IRemindersManager, RemindersManager>();
+            IoCRegistry.Register<IFeatureEnabledService, FeatureEnabledService>();
+            IoCRegistry.Register<IProgramService, ProgramService>();
+            IoCRegistry.Register<IIDMDefaults, IDMDefaults>();
+            IoCRegistry.Register<IAuthenticationService>(() => new AuthenticationService("BdAuthClient.Token"));
+
+            // App.InitOtherServices.
+            IoCRegistry.Register<IWorkflowPreprocessorService, WorkflowPreprocessorService>();
+            IoCRegistry.Register<IDoseLoggingService, DoseLoggingService>();
+            IoCRegistry.Register<IChatService, ChatService>();
+            IoCRegistry.Register<IPDFService, PDFService>();
+            IoCRegistry.Register<ICSVService, CSVService>();
+            IoCRegistry.Register<IExtensionProcessorFactory, ExtensionProcessorFactory>();
+            IoCRegistry.Register<IExtensionProcessingService, ExtensionProcessingService>();
+            IoCRegistry.Register<IDevicesAndAppsService, DevicesAndAppsService>();
+            IoCRegistry.Register<IDeviceManager, DeviceManager>();
+            IoCRegistry.Register<ICognitiveService, CognitiveService>();
+            IoCRegistry.Register<IGoalsService, GoalsService>();
+            IoCRegistry.Register<IQRCodeHandler, QRCodeHandlerService>();
+            IoCRegistry.Register<IContentfulService, ContentfulService>();
+            IoCRegistry.Register<IHealthKitService, HealthKitService>();
+            IoCRegistry.Register<IStepsDataService, StepsDataService>();
+            IoCRegistry.Register<IActivityService, ActivityService>();
+            IoCRegistry.Register<IBGDataService, BGDataService>();
+        }
+
+        public async ValueTask DisposeAsync()
+        {
+            try
+            {
+                IoCRegistry.Locate<IRepositoryService>(ignoreException: true)?.DeleteLocalStore();
+            }
+            finally
+            {
+                await servers.StopAsync();
+                SimpleIoc.Default.Reset();
+                Directory.Delete(Folder, true);
+            }
+        }
+    }
+}
