@@ -298,6 +298,7 @@ namespace Pelnoro.Tests.IDM.ViewModels
             try
             {
                 IoCRegistry.Locate<IRepositoryService>(ignoreException: true)?.DeleteLocalStore();
+                (IoCRegistry.Locate<LANBEREX.Common.Mobile.Core.Services.FeatureFlag.IFeatureFlagService>() as FeatureFlagService)?.Instance?.Dispose();
             }
             finally
             {

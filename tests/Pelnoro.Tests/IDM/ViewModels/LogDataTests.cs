@@ -2,11 +2,18 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using Hl7.Fhir.Model;
 using LANBEREX.Docstore.Fhir;
+using LANBEREX.Docstore.Mobile;
+using LANBEREX.Docstore.Models;
 using LANBEREX.IDM.Mobile.Enums;
+using LANBEREX.IDM.Mobile.Messages;
 using LANBEREX.IDM.Mobile.Services.Data;
+using LANBEREX.IDM.Mobile.Services.DoseCapture;
 using LANBEREX.IDM.Mobile.ViewModel;
+using LANBEREX.IDM.Mobile.ViewModel.Popup;
 using Xunit;
+using Task = System.Threading.Tasks.Task;
 
 namespace Pelnoro.Tests.IDM.ViewModels
 {
@@ -14,18 +21,62 @@ namespace Pelnoro.Tests.IDM.ViewModels
     public class LogDataTests
     {
         [Fact]
-        public async Task ABloodGlucoseValueIsLogged()
+        public async Task ABloodGlucoseValueAndADoseOfAnAddedInsulinAreLogged()
+        {
+            await using var app = await AppHost.Start();
+            await app.SignedIn();
+            var insulin = await Insulin("Humalog");
+            var logData = AppHost.Open<LogDataViewModel>();
+            // The user picks the insulin from the list the add button offers.
+            app.Navigation.Handlers["NavigateToModalForResult"] = a => System.Threading.Tasks.Task.FromResult(new ModalResultMessage(
+                ModalResultMessage.ModalResultStatus.Positive, ((ListModalViewModel.ListModalVmParameter)a[0]).ListItems.Where(i => i.Text == "Humalog").ToList()));
+            logData.ShowAddMedicationCommand.Execute(null);
+            await AppHost.Until(() => logData.UserInsulinList?.Count == 1);
+            var at = DateTimeOffset.Now.AddMinutes(-5);
+
+            logData.LogDataCommand.Execute(new List<DataLogProperties>
+            {
+                new DataLogProperties { Type = LogDataType.BLOOD_GLUCOSE, Value = "123", DateTime = at },
+                new DataLogProperties { Type = LogDataType.INSULIN, Id = insulin.Id, Value = "4.5", DateTime = at }
+            });
+
+            var doses = AppHost.Locate<IDoseLoggingService>();
+            await AppHost.Until(() => doses.GetDoseHistory(at.AddHours(-1), at.AddHours(1)).Result.Any());
+            var dose = (await doses.GetDoseHistory(at.AddHours(-1), at.AddHours(1))).Single();
+            Assert.Equal(4.5m, dose.Dosage.Value);
+            Assert.Equal(insulin.Id, dose.MedicationId);
+            var bg = await AppHost.Locate<IBGEventDataService>().GetLastAsync(true);
+            Assert.Equal(123m, bg.Quantity.ConvertTo(UnitOfMeasure.MilligramsPerDeciliter).Value);
+        }
+
+        [Fact]
+        public async Task EmptyAndZeroValuesAreNotLoggedAndAReadingAboveTheInputRangeIsKeptAtItsTop()
         {
             await using var app = await AppHost.Start();
             await app.SignedIn();
             var logData = AppHost.Open<LogDataViewModel>();
+            var logged = new TaskCompletionSource<LogDataChangedMessage>();
+            AppHost.Locate<IMessageQueue>().Register<LogDataChangedMessage>(this, m => logged.TrySetResult(m));
             var at = DateTimeOffset.Now.AddMinutes(-5);
 
-            logData.LogDataCommand.Execute(new List<DataLogProperties> { new DataLogProperties { Type = LogDataType.BLOOD_GLUCOSE, Value = "123", DateTime = at } });
+            logData.LogDataCommand.Execute(new List<DataLogProperties>
+            {
+                new DataLogProperties { Type = LogDataType.BLOOD_GLUCOSE, Value = "", DateTime = at.AddMinutes(-2) },
+                new DataLogProperties { Type = LogDataType.BLOOD_GLUCOSE, Value = "0", DateTime = at.AddMinutes(-1) },
+                new DataLogProperties { Type = LogDataType.BLOOD_GLUCOSE, Value = "900", DateTime = at }
+            });
 
-            var bg = AppHost.Locate<IBGEventDataService>();
-            await AppHost.Until(() => bg.GetLastAsync(true).Result != null);
-            Assert.Equal(123m, (await bg.GetLastAsync(true)).Quantity.ConvertTo(UnitOfMeasure.MilligramsPerDeciliter).Value);
+            await logged.Task.WaitAsync(TimeSpan.FromSeconds(10));
+            var readings = (await AppHost.Locate<IBGEventDataService>().GetAsync(at.AddHours(-1), at.AddHours(1), null)).ToList();
+            Assert.Equal(600m, readings.Single().Quantity.ConvertTo(UnitOfMeasure.MilligramsPerDeciliter).Value);
+        }
+
+        /// <summary>An insulin of the medication list that the sync server delivers.</summary>
+        static async Task<IdmMedication> Insulin(string name)
+        {
+            var medication = new IdmMedication(new Medication { Id = Guid.NewGuid().ToString("N"), Code = new CodeableConcept { Text = name } });
+            await AppHost.Locate<IRepositoryService>().SaveAsync(medication);
+            return medication;
         }
     }
 }
