@@ -112,6 +112,16 @@ namespace Pelnoro.Tests.IDM.ViewModels
             LdClient.FlagsFile = Path.Combine(host.Folder, "flags.json");
             File.WriteAllText(LdClient.FlagsFile, shipped.ToString());
             ContentfulClient.ContentFolder = Path.Combine(Root, "stubs", "Servers", "content");
+            // Forms on the headless platform, with the App resources the view models read.
+            Xamarin.Forms.Forms.Init(null, null);
+            Xamarin.Forms.Application.Current = new Xamarin.Forms.Application();
+            foreach (var color in new[] { "Gray12Color", "Accent12Color", "Primary2Color", "DefaultTextColor" })
+            {
+                Xamarin.Forms.Application.Current.Resources[color] = Xamarin.Forms.Color.Gray;
+            }
+
+            Xamarin.Forms.Application.Current.Resources["HTMLTextPadding"] = 16;
+            Xamarin.Forms.Application.Current.Resources["StandardFont"] = 16.0;
             Locate<IConfigBuilder>().Build();
             return host;
         }
