@@ -123,6 +123,9 @@ namespace Pelnoro.Tests.IDM.ViewModels
             Xamarin.Forms.Application.Current.Resources["HTMLTextPadding"] = 16;
             Xamarin.Forms.Application.Current.Resources["StandardFont"] = 16.0;
             Locate<IConfigBuilder>().Build();
+            // The app's strings take the phone's culture when first read (MainApplication reads its
+            // notification channel names).
+            LANBEREX.IDM.Mobile.Resources.BundleResourceManager.ResetCultureInfo();
             return host;
         }
 
