@@ -1,0 +1,44 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using LANBEREX.Docstore.Fhir;
+using LANBEREX.Docstore.Models;
+using LANBEREX.IDM.Mobile.Model.DataVis;
+using LANBEREX.IDM.Mobile.Services.Data;
+using LANBEREX.IDM.Mobile.ViewModel;
+using Xunit;
+
+namespace Pelnoro.Tests.IDM.ViewModels
+{
+    [Collection("LdClient")]
+    public class DataVisualizationTests
+    {
+        [Fact]
+        public async Task ReadingsAreSummedUpAgainstTheTargetRangeForTheLastSevenDaysAndForAnEarlierMonth()
+        {
+            await using var app = await AppHost.Start();
+            await app.SignedIn();
+            var data = AppHost.Locate<IPersonalDataService>();
+            var today = new DateTimeOffset(DateTimeOffset.Now.Date.AddHours(8));
+            foreach (var (daysAgo, value) in new[] { (0, 100), (2, 200), (3, 60), (45, 150) })
+            {
+                await data.LogBloodGlucoseLevel(new BDQuantity(value, UnitOfMeasure.MilligramsPerDeciliter), today.AddDays(-daysAgo));
+            }
+
+            var charts = AppHost.Open<DataVisualizationViewModel>();
+
+            await AppHost.Until(() => Count(charts.BloodGlucoseLogData) == 3);
+            Assert.Equal(120m, charts.BloodGlucoseLogData.Average.Value);
+            Assert.Equal((1, 1, 1), (charts.BloodGlucoseLogData.LowTotal, charts.BloodGlucoseLogData.InRangeTotal, charts.BloodGlucoseLogData.HighTotal));
+
+            await AppHost.Until(() => charts.DateRanges?.Count > 2);
+            var earlier = today.AddDays(-45);
+            charts.SelectedDateRange = charts.DateRanges.Single(r => r.SpecialDateRange == DateRange.DateRangeType.Month && r.Month == earlier.Month && r.Year == earlier.Year);
+            await AppHost.Until(() => Count(charts.BloodGlucoseLogData) == 1);
+            Assert.Equal(150m, charts.BloodGlucoseLogData.Average.Value);
+            Assert.Equal(BloodGlucoseData.BGLevelRange.NORMAL, charts.BloodGlucoseLogData.GetAverageRange());
+        }
+
+        static double Count(BloodGlucoseData bg) => bg == null ? -1 : bg.LowTotal + bg.InRangeTotal + bg.HighTotal;
+    }
+}
