@@ -130,8 +130,8 @@ namespace Pelnoro.Tests.IDM.ViewModels
         }
 
         /// <summary>
-        /// A user signed in on this phone before: the user lookup and profile documents that the
-        /// sync server holds for them are in the opened local store, saved in their channels.
+        /// A user signed in on this phone before: the user lookup, profile and stats documents that
+        /// the sync server holds for them are in the opened local store, saved in their channels.
         /// </summary>
         public async Task<IdmUser> SignedIn(string nickname = "Ann")
         {
@@ -149,6 +149,7 @@ namespace Pelnoro.Tests.IDM.ViewModels
             repo.SelectedCountry = "US";
             await repo.SaveAsync(new UserLookup(lookupId, User.Id));
             await repo.SaveAsync(User);
+            await repo.SaveAsync(new UserStats(User));
             return User;
         }
 
@@ -212,6 +213,7 @@ namespace Pelnoro.Tests.IDM.ViewModels
             locale.Handlers["GetCultureInfo"] = a => new CultureInfo((string)a[0]);
             locale.Handlers["SetUserSupportedLocales"] = a => culture = new CultureInfo(((List<string>)a[0]).First());
             locale.Handlers["GetSupportedLocales"] = a => a[0];
+            locale.Handlers["GetUserSupportedLanguages"] = a => new List<string> { culture.Name };
             locale.Handlers["GetLanguage"] = a => culture.TwoLetterISOLanguageName;
             locale.Handlers["GetCountry"] = a => "US";
             Fake<IThreadService>.Create(out var threads).Handlers["InvokeOnMainThread"] = a => { ((Action)a[0])(); return null; };
@@ -242,6 +244,8 @@ namespace Pelnoro.Tests.IDM.ViewModels
             IoCRegistry.Register(() => eventLog);
             Fake<IRaygunService>.Create(out var raygun);
             IoCRegistry.Register(() => raygun);
+            Fake<IStatusBarStyleService>.Create(out var statusBar);
+            IoCRegistry.Register(() => statusBar);
 
             // MainApplication's shared services.
             IoCRegistry.Register<IErrorHandler, ErrorHandler>();

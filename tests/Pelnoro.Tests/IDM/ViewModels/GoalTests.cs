@@ -1,0 +1,76 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using LANBEREX.Docstore.Content;
+using LANBEREX.Docstore.Mobile;
+using LANBEREX.Docstore.Models;
+using LANBEREX.IDM.Mobile.Services.Goals;
+using LANBEREX.IDM.Mobile.ViewModel.Goals;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Pelnoro.Tests.IDM.ViewModels
+{
+    [Collection("LdClient")]
+    public class GoalTests
+    {
+        [Fact]
+        public async Task AGoalIsChosenTrackedAndCompleted()
+        {
+            await using var app = await AppHost.Start(new Dictionary<string, object> { ["goals-enabled"] = true, ["reserved-content-ids-goal-content"] = "goal-pack" });
+            var user = await app.SignedIn();
+            user.AddTag(new IdmUser.Tag("goal", "goal_assess_complete"));
+            user.AddTag(new IdmUser.Tag("plan", "check_bg"));
+            var repo = AppHost.Locate<IRepositoryService>();
+            await repo.SaveAsync(user);
+            var checkTag = new ContentTag("t1", "check_bg", "plan");
+            var goal = await Publish(new Goal(Entry("g1", "goal", @"""displayName"":""Check your blood sugar"",""duration"":1,
+                ""tags"":[{""sys"":{""id"":""t1""}}],""rules"":[{""sys"":{""id"":""r1""}}]", checkTag), "en-US", new List<string> { "US" }));
+            await Publish(new ContentPack(Entry("goal-pack", "contentPack", @"""items"":[{""sys"":{""id"":""g1""}}]").RawContent, "en-US", new List<string> { "US" }));
+
+            // Chosen: the goals list offers it and its page starts it.
+            var goals = AppHost.Open<GoalsHomeViewModel>();
+            await AppHost.Until(() => goals.PageState == GoalsPageState.GoalsList && goals.AvailableGoals?.Count == 1);
+            var info = AppHost.Open<GoalInfoViewModel>(goals.AvailableGoals.Single().Goal);
+            Assert.Equal("Check your blood sugar", info.TitleText);
+            info.GoalSelectedCommand.Execute(null);
+            await AppHost.Until(() => app.Navigation.CallsTo("GoBack").Any());
+
+            // Tracked: the goals page shows it as the active goal.
+            goals = AppHost.Open<GoalsHomeViewModel>();
+            await AppHost.Until(() => goals.PageState == GoalsPageState.ActiveGoal);
+            Assert.Equal("g1", goals.CurrentGoal.ContentId);
+
+            // Completed: the server records today's rule as met and the goal as done; the page then
+            // opens the completion screen.
+            var history = await AppHost.Locate<IGoalsService>().GetGoalHistory();
+            history.ToggleDayCompletedInUserTimezone("g1", "r1", DateTimeOffset.Now, true);
+            history.MarkGoalCompletedInUserTimezone("g1", "r1", DateTimeOffset.Now, DateTimeOffset.Now);
+            await repo.SaveAsync(history);
+            await AppHost.Until(() => app.Navigations.Any(n => n.To == nameof(GoalCompletionViewModel)));
+            var done = AppHost.Open<GoalCompletionViewModel>(app.Navigations.Last(n => n.To == nameof(GoalCompletionViewModel)).Parameter);
+            await AppHost.Until(() => done.Goal != null);
+            Assert.Equal(("Check your blood sugar", 1), (done.Description, done.NumDays));
+        }
+
+        static LANBEREX.Content.Models.Contentful Entry(string id, string type, string fields, params ContentTag[] tags) => new LANBEREX.Content.Models.Contentful
+        {
+            Locale = "en-US",
+            Tags = tags.ToList(),
+            RawContent = JObject.Parse($@"{{""sys"":{{""id"":""{id}"",""revision"":1,""contentType"":{{""sys"":{{""id"":""{type}""}}}}}},
+                ""fields"":{{""language"":""en-US"",""country"":[""US""],{fields}}}}}")
+        };
+
+        /// <summary>Content as the sync server delivers it: the document and its entry in the country's content lookup.</summary>
+        static async Task<T> Publish<T>(T content) where T : ContentDocument, new()
+        {
+            var repo = AppHost.Locate<IRepositoryService>();
+            var lookup = await repo.GetAsync<ContentMasterLookup>(ContentMasterLookup.CreateId("US")) ?? new ContentMasterLookup("US");
+            lookup.Publish(content.Id, "en-US", "US", new List<string> { "US" }, content.ContentType);
+            await repo.SaveAsync(content);
+            await repo.SaveAsync(lookup);
+            return content;
+        }
+    }
+}
