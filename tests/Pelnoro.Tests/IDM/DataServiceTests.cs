@@ -1,0 +1,34 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using LANBEREX.Docstore.Fhir;
+using LANBEREX.Docstore.Models;
+using LANBEREX.IDM.Mobile.Services.Data;
+using LANBEREX.IDM.Mobile.Services.DoseCapture;
+using Xunit;
+using static LANBEREX.Docstore.Models.InjectionSite;
+
+namespace Pelnoro.Tests.IDM
+{
+    [Collection("LdClient")]
+    public class DataServiceTests
+    {
+        static readonly DateTimeOffset T0 = new DateTimeOffset(2024, 3, 5, 8, 0, 0, TimeSpan.Zero);
+
+        [Fact]
+        public async Task ABloodGlucoseReadingAndAnInsulinDoseAreLoggedAndReadBack()
+        {
+            using var services = new IdmServices();
+            var bg = services.Get<IBGEventDataService>();
+            Assert.True(await bg.LogAsync(new BloodGlucoseLogEntry { DateTime = T0, Quantity = new BDQuantity(126, GlucoseEvent.MilligramsPerDeciliter) }, T0, null));
+            var reading = (await bg.GetAsync(T0.AddHours(-1), T0.AddHours(1), null)).Single();
+            Assert.Equal(126m, reading.Quantity.Value);
+
+            var doses = services.Get<IDoseLoggingService>();
+            Assert.NotNull(await doses.SaveInjection(new IdmMedication("med-1"), 4, UnitOfMeasure.InsulinUnit, T0, T0, InjectionSites.LeftArmTopInner));
+            var dose = (await doses.GetDoseHistory(T0.AddHours(-1), T0.AddHours(1))).Single();
+            Assert.Equal(4m, dose.Dosage.Value);
+            Assert.Equal(InjectionSites.LeftArmTopInner, dose.Site);
+        }
+    }
+}
