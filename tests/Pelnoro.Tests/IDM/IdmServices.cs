@@ -22,6 +22,7 @@ using LANBEREX.IDM.Mobile.Services.Analytics;
 using LANBEREX.IDM.Mobile.Services.Content;
 using LANBEREX.IDM.Mobile.Services.Data;
 using LANBEREX.IDM.Mobile.Services.DoseCapture;
+using LANBEREX.IDM.Mobile.Services.EventLogService;
 using LANBEREX.IDM.Mobile.Services.Goals;
 using LANBEREX.IDM.Mobile.Services.Net;
 using LANBEREX.IDM.Mobile.Services.SystemService;
@@ -36,7 +37,7 @@ namespace Pelnoro.Tests.IDM
     /// The app's 008 services registered in SimpleIoc as App.InitCriticalServices and
     /// InitOtherServices register them, over a real repository in a temporary folder and the
     /// shipped flags file; the device's own services (preferences, files, notifications,
-    /// locale, device info) are in-memory doubles made by <see cref="Device"/>.
+    /// locale, device info, the Android head's event log) are in-memory doubles made by <see cref="Device"/>.
     /// </summary>
     public sealed class IdmServices : IDisposable
     {
@@ -96,6 +97,7 @@ namespace Pelnoro.Tests.IDM
                 "GetOsName" => "Android",
                 _ => null
             }));
+            IoCRegistry.Register<IEventLogService>(() => Device.Make<IEventLogService>((name, a) => null));
             IoCRegistry.Register<IFeatureFlagService>(() => flags);
 
             // App.InitCriticalServices and InitOtherServices, the ones these jobs reach.
