@@ -35,8 +35,8 @@ namespace Pelnoro.Tests.IDM
 {
     /// <summary>
     /// The app's 008 services registered in SimpleIoc as App.InitCriticalServices and
-    /// InitOtherServices register them, over a real repository in a temporary folder and the
-    /// shipped flags file; the device's own services (preferences, files, notifications,
+    /// InitOtherServices register them, over a real repository in a temporary folder, the
+    /// shipped flags file and the shipped Contentful entries; the device's own services (preferences, files, notifications,
     /// locale, device info, the Android head's event log) are in-memory doubles made by <see cref="Device"/>.
     /// </summary>
     public sealed class IdmServices : IDisposable
@@ -53,6 +53,7 @@ namespace Pelnoro.Tests.IDM
         {
             File.WriteAllText(FlagsFile, (flagsEdit ?? (s => s))(File.ReadAllText(ShippedFile("stubs/Servers/flags.json"))));
             LdClient.FlagsFile = FlagsFile;
+            Contentful.Core.ContentfulClient.ContentFolder = Path.GetDirectoryName(ShippedFile("stubs/Servers/content/README.md"));
 
             SimpleIoc.Default.Reset();
             var provider = new SimpleIocLocatorProvider(SimpleIoc.Default);
