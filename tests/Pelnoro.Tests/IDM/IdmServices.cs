@@ -126,6 +126,8 @@ namespace Pelnoro.Tests.IDM
             IoCRegistry.Register<IActivityService, ActivityService>();
 
             IoCRegistry.Locate<IConfigBuilder>().Build();
+            // Signed in: the user document is loaded, as the app's start does.
+            Assert.Equal(User.Id, Get<IIdmUserProfileService>().GetUserDoc().Result.Id);
         }
 
         public T Get<T>() where T : class => IoCRegistry.Locate<T>();
