@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using LANBEREX.Docstore.Fhir;
@@ -29,6 +30,27 @@ namespace Pelnoro.Tests.IDM
             var dose = (await doses.GetDoseHistory(T0.AddHours(-1), T0.AddHours(1))).Single();
             Assert.Equal(4m, dose.Dosage.Value);
             Assert.Equal(InjectionSites.LeftArmTopInner, dose.Site);
+        }
+
+        [Fact]
+        public async Task StepsAreKeptOnceADayAPlatformReadingReplacingTheDayAndAManualEntryAddingToIt()
+        {
+            using var services = new IdmServices();
+            var activity = services.Get<IActivityService>();
+            var device = new HealthPlatformDevice(services.User, "google-fit", "1", "Google");
+            HealthPlatformDataModel Reading(int steps) => new HealthPlatformDataModel { TimeStamp = T0, Reading = new BDQuantity(steps, FhirHelperUnits.Count) };
+
+            await activity.LogSteps(new List<HealthPlatformDataModel> { Reading(3000) }, device);
+            await activity.LogSteps(new List<HealthPlatformDataModel> { Reading(4200) }, device);
+            Assert.True(await activity.LogSteps(new List<FhirEventObservation.EventTimeseriesLogEntry<int>>
+                { new FhirEventObservation.EventTimeseriesLogEntry<int> { TimeStart = T0.AddHours(2), TimeEnd = T0.AddHours(3), Value = 800 } }, T0, null, isManual: true));
+
+            var day = (await activity.GetStepsCountEntries(T0.Date, T0.Date.AddDays(1))).Single();
+            Assert.Equal(5000, day.StepCount);
+            Assert.Equal(day.Id, (await activity.GetLatestStepCountEvent()).Id);
+
+            Assert.True(await activity.DeleteSteps(day.Id));
+            Assert.Empty(await activity.GetStepsCountEntries(T0.Date, T0.Date.AddDays(1)));
         }
     }
 }
