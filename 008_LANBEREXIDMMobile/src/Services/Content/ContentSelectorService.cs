@@ -101,7 +101,7 @@ namespace LANBEREX.IDM.Mobile.Services.Content
 
         public async Task<DisplayedQuiz> GetOnboardingQuiz(TimeSpan? timeout = null)
         {
-            var quiz = GetDisplayedQuiz(ReservedContentIds.Onboarding);
+            var quiz = GetDisplayedQuiz(ConfigBuilder.GetAppConfiguration().GetString("reserved-content-ids-onboarding", ReservedContentIds.Onboarding));
             if (timeout.HasValue && await Task.WhenAny(quiz, Task.Delay(timeout.Value)) != quiz)
             {
                 return null;
