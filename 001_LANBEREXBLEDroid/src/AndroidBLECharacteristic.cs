@@ -20,9 +20,19 @@ namespace LANBEREX.BLE.Droid
 
         public IntPtr Handle => NativeCharacteristic.Handle;
 
-        public Guid UUID => ((Java.Util.UUID)NativeCharacteristic.Uuid).ToGuid();
+        public Guid UUID => GuidParser.Parse(NativeCharacteristic.Uuid.ToString());
 
         public BluetoothGattCharacteristic NativeCharacteristic { get; }
+
+        object IBLECharacteristic.NativeCharacteristic => NativeCharacteristic;
+
+        public List<IBLEDescriptor> Descriptors => GetDescriptors();
+
+        public bool IsOptional { get; set; }
+
+        public bool IsEnablePeriodicUpdates { get; set; }
+
+        public bool IsEnableAckPeriodicUpdates { get; set; }
 
         /// <summary>
         /// Creates fresh descriptor wrappers on each call. A characteristic with no descriptors

@@ -18,8 +18,10 @@ namespace LANBEREX.BLE.Droid
 
         public IntPtr Handle => NativeDescriptor.Handle;
 
-        public Guid UUID => ((Java.Util.UUID)NativeDescriptor.Uuid).ToGuid();
+        public Guid Uuid => GuidParser.Parse(NativeDescriptor.Uuid.ToString());
 
         public BluetoothGattDescriptor NativeDescriptor { get; }
+
+        object IBLEDescriptor.NativeDescriptor => NativeDescriptor;
     }
 }

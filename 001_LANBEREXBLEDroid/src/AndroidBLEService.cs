@@ -17,6 +17,10 @@ namespace LANBEREX.BLE.Droid
 
         public IList<IBLECharacteristic> Characteristics { get; }
 
+        public IntPtr Handle => _nativeService.Handle;
+
+        public Android.Bluetooth.BluetoothGattService NativeService => _nativeService;
+
         public AndroidBLEService(Android.Bluetooth.BluetoothGattService service)
         {
             _nativeService = service;
@@ -41,6 +45,21 @@ namespace LANBEREX.BLE.Droid
                 // in this list.
                 Characteristics.Add(new BLECharacteristic(ch_uuid, c, descriptors));
             }
+        }
+
+        /// <summary>
+        /// Builds new wrappers on every call, so repeated calls return distinct lists and wrapper
+        /// objects over the same native characteristics.
+        /// </summary>
+        public List<IBLECharacteristic> GetCharacteristics()
+        {
+            var characteristics = new List<IBLECharacteristic>();
+            foreach (var item in _nativeService.Characteristics)
+            {
+                var characteristic = new AndroidBLECharacteristic(item);
+                characteristics.Add(characteristic);
+            }
+            return characteristics;
         }
     }
 }

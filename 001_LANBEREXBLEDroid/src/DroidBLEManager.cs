@@ -18,7 +18,6 @@ using LANBEREX.BLE.Mobile.Logging;
 using LANBEREX.BLE.Mobile.Util;
 using Java.Lang;
 using Java.Util;
-using Java.Util.Jar;
 using Xamarin.Essentials;
 using static Android.Bluetooth.BluetoothAdapter;
 using static Android.Bluetooth.LE.BluetoothLeScanner;

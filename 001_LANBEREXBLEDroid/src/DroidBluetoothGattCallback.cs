@@ -18,6 +18,7 @@ namespace LANBEREX.BLE.Droid
         public int Id;
         public event EventHandler<DroidCharacteristicReadEventArgs> CharacteristicReadEvent;
         public event EventHandler<DroidCharacteristicWriteEventArgs> CharacteristicWriteEvent;
+        public event EventHandler<DroidDescriptorReadEventArgs> DescriptorReadEvent;
         public event EventHandler<DroidDescriptorWriteEventArgs> DescriptorWriteEvent;
         public event EventHandler<DroidCharacteristicChanagedEventArgs> CharacteristicChangedEvent;
         public event EventHandler<DroidServicesDiscoveredEventArgs> ServicesDiscoveredEvent;
@@ -151,11 +152,16 @@ namespace LANBEREX.BLE.Droid
         {
             if (status != GattStatus.Success)
             {
-                // Descriptor reads are tracked on failure but raise no event.
+                // Descriptor reads are tracked on failure.
                 TrackError(status, "OnDescriptorRead", descriptor.Characteristic.Uuid.ToString(), "");
             }
 
             base.OnDescriptorRead(gatt, descriptor, status);
+            var eventArgs = new DroidDescriptorReadEventArgs(gatt, descriptor, status);
+            CheckError("OnDescriptorRead", delegate
+            {
+                DescriptorReadEvent?.Invoke(this, eventArgs);
+            });
         }
         public override void OnDescriptorWrite(BluetoothGatt gatt, BluetoothGattDescriptor descriptor, GattStatus status)
         {

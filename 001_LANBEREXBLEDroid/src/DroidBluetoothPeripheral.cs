@@ -267,7 +267,7 @@ namespace LANBEREX.BLE.Droid
             var result = GetBleStatusFromGattStatus((int)eventArgs.Status);
             // TrySetResult does nothing if the task already completed, for example on a reconnect
             // with no pending Connect.
-            _connectTaskCompletionSource?.TrySetResult(new BleEvent(result, "connected", eventArgs.Status));
+            _connectTaskCompletionSource?.TrySetResult(new BleEvent(result, "connected", (BleGattStatus)eventArgs.Status));
 
             // After a successful connection, the next disconnect counts as client-initiated again.
             isRemoteConnectivityIssue = false;
@@ -390,7 +390,7 @@ namespace LANBEREX.BLE.Droid
                 CleanUpServiceDiscovery(new BleServiceDiscoveryEvent(BleStatus.ServiceDiscoveryFailed, $"{this} Could not start remote service discovery"));
             }
             // Only the Success branch calls this method, so bleStatus is Success here.
-            _disConnectTaskCompletionSource?.TrySetResult(new BleEvent(bleStatus, "Disconnected", eventArgs.Status));
+            _disConnectTaskCompletionSource?.TrySetResult(new BleEvent(bleStatus, "Disconnected", (BleGattStatus)eventArgs.Status));
         }
 
 
@@ -565,7 +565,7 @@ namespace LANBEREX.BLE.Droid
                 new BleServiceDiscoveryEvent(
                 bleStatus,
                 "service discovery",
-                eventArgs.Status,
+                (BleGattStatus)eventArgs.Status,
                 services)
             );
         }
@@ -659,7 +659,7 @@ namespace LANBEREX.BLE.Droid
             // Any write callback completes the current source, whichever characteristic it
             // reports.
             var bleStatus = GetBleStatusFromGattStatus((int)e.Status);
-            _writeCharacteristicTaskCompletionSource?.TrySetResult(new BleEvent(bleStatus, "Write Characteristic", e.Status));
+            _writeCharacteristicTaskCompletionSource?.TrySetResult(new BleEvent(bleStatus, "Write Characteristic", (BleGattStatus)e.Status));
         }
 
 
@@ -709,7 +709,7 @@ namespace LANBEREX.BLE.Droid
             var value = e.Characteristic.GetValue();
 
             _readCharacteristicTaskCompletionSource?.TrySetResult(
-                new BleReadEvent(bleStatus, "Read Characteristic", e.Status, value));
+                new BleReadEvent(bleStatus, "Read Characteristic", (BleGattStatus)e.Status, value));
         }
 
 
@@ -780,7 +780,7 @@ namespace LANBEREX.BLE.Droid
             // Shares DescriptorWriteEvent with deregistration. While both are pending, one
             // descriptor write completes both tasks.
             var bleStatus = GetBleStatusFromGattStatus((int)e.Status);
-            _registerForNotificationTaskCompletionSource?.TrySetResult(new BleEvent(bleStatus, "RegisterForNotifications", e.Status));
+            _registerForNotificationTaskCompletionSource?.TrySetResult(new BleEvent(bleStatus, "RegisterForNotifications", (BleGattStatus)e.Status));
         }
 
         /// <summary>
@@ -838,7 +838,7 @@ namespace LANBEREX.BLE.Droid
             _gattCallback.DescriptorWriteEvent -= DeregisterNotifications_Callback;
 
             var bleStatus = GetBleStatusFromGattStatus((int)e.Status);
-            _deregisterForNotificationTaskCompletionSource?.TrySetResult(new BleEvent(bleStatus, nameof(DeregisterNotification), e.Status));
+            _deregisterForNotificationTaskCompletionSource?.TrySetResult(new BleEvent(bleStatus, nameof(DeregisterNotification), (BleGattStatus)e.Status));
         }
 
         /// <summary>

@@ -556,7 +556,7 @@ namespace Android.Bluetooth
 
         public bool Bonded { get; set; }
 
-        internal BluetoothDevice Device { get; }
+        public BluetoothDevice Device { get; }
 
         internal bool IsConnected
         {
