@@ -2,11 +2,16 @@
 // loop's SynchronizationContext), Activity (started by a host through PerformCreate) and the
 // manifest attributes.
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
 using Android.Bluetooth;
 using Android.Content;
+using Android.Content.PM;
+using Android.Graphics.Drawables;
 using Android.OS;
 using Android.Runtime;
+using Android.Views;
 
 namespace Android.App
 {
@@ -19,7 +24,19 @@ namespace Android.App
 
     public class Application : Context
     {
+        public interface IActivityLifecycleCallbacks : IJavaObject
+        {
+            void OnActivityCreated(Activity activity, Bundle savedInstanceState);
+            void OnActivityDestroyed(Activity activity);
+            void OnActivityPaused(Activity activity);
+            void OnActivityResumed(Activity activity);
+            void OnActivitySaveInstanceState(Activity activity, Bundle outState);
+            void OnActivityStarted(Activity activity);
+            void OnActivityStopped(Activity activity);
+        }
+
         static Application _current;
+        readonly List<IActivityLifecycleCallbacks> _callbacks = new List<IActivityLifecycleCallbacks>();
 
         public Application()
         {
@@ -45,6 +62,20 @@ namespace Android.App
         public virtual void OnTerminate()
         {
         }
+
+        public virtual void OnConfigurationChanged(Android.Content.Res.Configuration newConfig)
+        {
+        }
+
+        public void RegisterActivityLifecycleCallbacks(IActivityLifecycleCallbacks callback) => _callbacks.Add(callback);
+
+        public void UnregisterActivityLifecycleCallbacks(IActivityLifecycleCallbacks callback) => _callbacks.Remove(callback);
+
+        internal void DispatchActivityCreated(Activity activity, Bundle savedInstanceState)
+        {
+            foreach (var callback in _callbacks.ToList())
+                callback.OnActivityCreated(activity, savedInstanceState);
+        }
     }
 
     public class Activity : Context
@@ -60,10 +91,28 @@ namespace Android.App
 
         public Application Application => (Application)Application.Context;
 
+        public Window Window { get; } = new Window();
+
         /// <summary>What the system does to start an activity: a host calls it on the main loop.</summary>
         public void PerformCreate(Bundle savedInstanceState) => OnCreate(savedInstanceState);
 
         protected virtual void OnCreate(Bundle savedInstanceState)
+        {
+            Application.DispatchActivityCreated(this, savedInstanceState);
+        }
+
+        /// <summary>The system asks the user, who grants them; the answer comes on the main loop.</summary>
+        public void RequestPermissions(string[] permissions, int requestCode)
+        {
+            Looper.MainLooper.Post(() =>
+            {
+                lock (Granted)
+                    Granted.UnionWith(permissions);
+                OnRequestPermissionsResult(requestCode, permissions, permissions.Select(p => Permission.Granted).ToArray());
+            });
+        }
+
+        public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, Permission[] grantResults)
         {
         }
 
@@ -107,5 +156,84 @@ namespace Android.App
         }
 
         public string[] Actions { get; }
+    }
+}
+
+namespace Android.App
+{
+    public enum NotificationImportance
+    {
+        Low = 2,
+        Default = 3,
+        High = 4
+    }
+
+    public enum NotificationVisibility
+    {
+
+        Private = 0,
+
+        Public = 1
+    }
+
+    public class Notification : Java.Lang.Object, IParcelable
+    {
+        public Icon SmallIcon { get; internal set; }
+
+        public Bundle Extras { get; } = new Bundle();
+    }
+
+    /// <summary>The status bar: it keeps the posted notifications until they are cancelled.</summary>
+    public sealed class NotificationManager : Java.Lang.Object
+    {
+        readonly List<Android.Service.Notification.StatusBarNotification> _active = new List<Android.Service.Notification.StatusBarNotification>();
+
+        internal static NotificationManager System { get; } = new NotificationManager();
+
+        NotificationManager()
+        {
+        }
+
+        public void Notify(int id, Notification notification) => Notify(null, id, notification);
+
+        public void Notify(string tag, int id, Notification notification)
+        {
+            lock (_active)
+            {
+                Cancel(tag, id);
+                _active.Add(new Android.Service.Notification.StatusBarNotification(tag, id, notification));
+            }
+        }
+
+        public void Cancel(string tag, int id)
+        {
+            lock (_active)
+                _active.RemoveAll(n => n.Tag == tag && n.Id == id);
+        }
+
+        public Android.Service.Notification.StatusBarNotification[] GetActiveNotifications()
+        {
+            lock (_active)
+                return _active.ToArray();
+        }
+    }
+}
+
+namespace Android.Service.Notification
+{
+    public sealed class StatusBarNotification : Java.Lang.Object
+    {
+        internal StatusBarNotification(string tag, int id, Android.App.Notification notification)
+        {
+            Tag = tag;
+            Id = id;
+            Notification = notification;
+        }
+
+        public string Tag { get; }
+
+        public int Id { get; }
+
+        public Android.App.Notification Notification { get; }
     }
 }

@@ -34,22 +34,22 @@ namespace Android.Bluetooth
 
     public enum BluetoothTransports
     {
+
         Auto = 0,
-        Bredr = 1,
+
         Le = 2
     }
 
     public enum BluetoothPhy
     {
-        Le1m = 1,
-        Le2m = 2,
-        LeCoded = 3
+
+        Le1m = 1
     }
 
     public enum ProfileType
     {
-        Gatt = 7,
-        GattServer = 8
+
+        Gatt = 7
     }
 
     public enum ProfileState

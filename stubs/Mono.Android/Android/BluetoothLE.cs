@@ -11,31 +11,35 @@ namespace Android.Bluetooth.LE
 {
     public enum ScanCallbackType
     {
-        AllMatches = 1,
-        FirstMatch = 2,
-        MatchLost = 4
+        AllMatches = 1
     }
 
     public enum BluetoothScanMatchMode
     {
+
         Aggressive = 1,
+
         Sticky = 2
     }
 
     public enum ScanMode
     {
-        Opportunistic = -1,
+
         LowPower = 0,
+
         Balanced = 1,
+
         LowLatency = 2
     }
 
     public enum ScanFailure
     {
+
         AlreadyStarted = 1,
+
         ApplicationRegistrationFailed = 2,
-        InternalError = 3,
-        FeatureUnsupported = 4
+
+        InternalError = 3
     }
 
     public abstract class ScanCallback : Java.Lang.Object

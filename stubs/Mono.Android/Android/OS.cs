@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 
@@ -13,12 +14,7 @@ namespace Android.OS
         Kitkat = 19,
         Lollipop = 21,
         M = 23,
-        N = 24,
-        O = 26,
         P = 28,
-        Q = 29,
-        R = 30,
-        S = 31,
         Tiramisu = 33
     }
 
@@ -39,6 +35,20 @@ namespace Android.OS
 
     public class Bundle : Java.Lang.Object
     {
+        readonly Dictionary<string, Java.Lang.Object> _values = new Dictionary<string, Java.Lang.Object>();
+        readonly Dictionary<string, IList<string>> _lists = new Dictionary<string, IList<string>>();
+
+        public ICollection<string> KeySet() => _values.Keys.Concat(_lists.Keys).ToList();
+
+        public Java.Lang.Object Get(string key) => _values.TryGetValue(key, out var value) ? value : null;
+
+        public void PutString(string key, string value) => _values[key] = value == null ? null : new Java.Lang.String(value);
+
+        public string GetString(string key) => Get(key)?.ToString();
+
+        public void PutStringArrayList(string key, IList<string> value) => _lists[key] = value;
+
+        public IList<string> GetStringArrayList(string key) => _lists.TryGetValue(key, out var value) ? value : null;
     }
 
     public sealed class ParcelUuid : Java.Lang.Object, IParcelable

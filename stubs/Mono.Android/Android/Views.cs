@@ -8,6 +8,44 @@ using Android.Runtime;
 
 namespace Android.Views
 {
+    [Flags]
+    public enum GravityFlags
+    {
+        CenterVertical = 16,
+        Center = 17,
+        Top = 48,
+        Start = 8388611,
+        End = 8388613
+    }
+
+    public enum MeasureSpecMode
+    {
+        Unspecified = 0,
+        Exactly = 1073741824,
+        AtMost = -2147483648
+    }
+
+    public enum TextAlignment
+    {
+
+        Inherit = 0,
+
+        Gravity = 1,
+
+        Center = 4
+    }
+
+    public sealed class MotionEvent : Java.Lang.Object
+    {
+    }
+
+    public sealed class Window : Java.Lang.Object
+    {
+        public Android.Graphics.Color StatusBarColor { get; private set; }
+
+        public void SetStatusBarColor(Android.Graphics.Color color) => StatusBarColor = color;
+    }
+
     public class View : Java.Lang.Object
     {
         public View(Context context)
@@ -22,9 +60,72 @@ namespace Android.Views
 
         public Context Context { get; }
 
+        public Android.Content.Res.Resources Resources => Context?.Resources ?? Android.Content.Res.Resources.Shared;
+
         public bool VerticalScrollBarEnabled { get; set; } = true;
 
         public bool HorizontalScrollBarEnabled { get; set; } = true;
+
+        public Java.Lang.Object Tag { get; set; }
+
+        public bool Focusable { get; set; } = true;
+
+        public bool FocusableInTouchMode { get; set; } = true;
+
+        public Android.Graphics.Drawables.Drawable Background { get; set; }
+
+        public Android.Content.Res.ColorStateList BackgroundTintList { get; set; }
+
+        public int PaddingLeft { get; private set; }
+        public int PaddingTop { get; private set; }
+        public int PaddingRight { get; private set; }
+        public int PaddingBottom { get; private set; }
+
+        public int MeasuredWidth { get; private set; }
+
+        public int MeasuredHeight { get; private set; }
+
+        public void SetBackground(Android.Graphics.Drawables.Drawable background) => Background = background;
+
+        public void SetBackgroundColor(Android.Graphics.Color color) => Background = new Android.Graphics.Drawables.ColorDrawable(color);
+
+        public void SetPadding(int left, int top, int right, int bottom)
+        {
+            PaddingLeft = left;
+            PaddingTop = top;
+            PaddingRight = right;
+            PaddingBottom = bottom;
+        }
+
+        /// <summary>Measures the view within the specs (MeasureSpec); the size comes from OnMeasure.</summary>
+        public void Measure(int widthMeasureSpec, int heightMeasureSpec)
+        {
+            var (width, height) = OnMeasure(widthMeasureSpec, heightMeasureSpec);
+            MeasuredWidth = MeasureSpec.Resolve(width, widthMeasureSpec);
+            MeasuredHeight = MeasureSpec.Resolve(height, heightMeasureSpec);
+        }
+
+        /// <summary>The size the content wants: the padding alone for a plain view.</summary>
+        internal virtual (int Width, int Height) OnMeasure(int widthMeasureSpec, int heightMeasureSpec) =>
+            (PaddingLeft + PaddingRight, PaddingTop + PaddingBottom);
+
+        public static class MeasureSpec
+        {
+            const int ModeMask = unchecked((int)0xC0000000);
+
+            public static int MakeMeasureSpec(int size, MeasureSpecMode mode) => (size & ~ModeMask) | ((int)mode & ModeMask);
+
+            public static int GetSize(int measureSpec) => measureSpec & ~ModeMask;
+
+            public static MeasureSpecMode GetMode(int measureSpec) => (MeasureSpecMode)(measureSpec & ModeMask);
+
+            internal static int Resolve(int size, int measureSpec) => GetMode(measureSpec) switch
+            {
+                MeasureSpecMode.Exactly => GetSize(measureSpec),
+                MeasureSpecMode.AtMost => Math.Min(size, GetSize(measureSpec)),
+                _ => size
+            };
+        }
     }
 
     public class ViewGroup : View
@@ -43,6 +144,8 @@ namespace Android.Views
         public virtual void AddView(View child) => _children.Add(child);
 
         public virtual void RemoveView(View view) => _children.Remove(view);
+
+        public virtual bool OnInterceptTouchEvent(MotionEvent ev) => false;
     }
 }
 

@@ -1,8 +1,29 @@
 // Stand-in for Mono.Android's Java.Util and Java.Nio: UUID and the ByteBuffer reads that are called.
 using System;
 
+namespace Java.IO
+{
+    public interface ISerializable : Android.Runtime.IJavaObject
+    {
+    }
+}
+
 namespace Java.Util
 {
+    public sealed class Locale : Java.Lang.Object, Java.IO.ISerializable
+    {
+        readonly System.Globalization.CultureInfo _culture;
+
+        Locale(System.Globalization.CultureInfo culture)
+        {
+            _culture = culture;
+        }
+
+        public static Locale Default => new Locale(System.Globalization.CultureInfo.CurrentCulture);
+
+        public override string ToString() => _culture.Name.Replace('-', '_');
+    }
+
     /// <summary>java.util.UUID over a Guid (same text form).</summary>
     public sealed class UUID : Java.Lang.Object
     {
