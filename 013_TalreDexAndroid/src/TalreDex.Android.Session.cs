@@ -381,7 +381,7 @@ namespace TalreDex.Android {
 		/// Each read calls Java's getInstance again. A Java null gives null, and an object that
 		/// already has a managed peer comes back as that same peer.
 		/// </summary>
-		public static global::TalreDex.Android.Session? Instance {
+		public static unsafe global::TalreDex.Android.Session? Instance {
 			[global::Android.Runtime.Register ("getInstance", "()Lcom/caldara/mobile/Session;", "")]
 			get {
 				const string __id = "getInstance.()Lcom/caldara/mobile/Session;";
@@ -392,7 +392,7 @@ namespace TalreDex.Android {
 		/// <summary>
 		/// This calls Java on every read; the result is not cached.
 		/// </summary>
-		public static bool IsValid {
+		public static unsafe bool IsValid {
 			[global::Android.Runtime.Register ("isValid", "()Z", "")]
 			get {
 				const string __id = "isValid.()Z";
@@ -411,7 +411,7 @@ namespace TalreDex.Android {
 		/// <para>Returns the records currently queued for submission to Caldara</para>
 		/// </format>
 		/// <java-name>getQueuedRecords</java-name>
-		public virtual global::System.Collections.Generic.IList<global::TalreDex.Android.Record.BaseRecord> QueuedRecords {
+		public virtual unsafe global::System.Collections.Generic.IList<global::TalreDex.Android.Record.BaseRecord> QueuedRecords {
 			[global::Android.Runtime.Register ("getQueuedRecords", "()Ljava/util/List;", "GetGetQueuedRecordsHandler")] get {
 				const string __id = "getQueuedRecords.()Ljava/util/List;";
 				// The returned Java list is wrapped and assumed non-null.
@@ -420,7 +420,7 @@ namespace TalreDex.Android {
 		}
 
 		/// <java-name>getUser</java-name>
-		public virtual global::TalreDex.Android.User? User {
+		public virtual unsafe global::TalreDex.Android.User? User {
 			[global::Android.Runtime.Register ("getUser", "()Lcom/caldara/mobile/User;", "GetGetUserHandler")] get {
 				const string __id = "getUser.()Lcom/caldara/mobile/User;";
 				return global::Java.Lang.Object.GetObject<global::TalreDex.Android.User> (_members.InstanceMethods.InvokeVirtualObjectMethod (__id, this, null).Handle, JniHandleOwnership.TransferLocalRef);

@@ -50,7 +50,7 @@ namespace TalreDex.Android.Record {
 
 			// Metadata.xml XPath constructor reference: path="/api/package[@name='com.caldara.mobile.record']/class[@name='Intraday.DataPoint']/constructor[@name='Intraday.DataPoint' and count(parameter)=0]"
 			[global::Android.Runtime.Register (".ctor", "()V", "")]
-			public DataPoint () : base (IntPtr.Zero, JniHandleOwnership.DoNotTransfer)
+			public unsafe DataPoint () : base (IntPtr.Zero, JniHandleOwnership.DoNotTransfer)
 			{
 				// A non-zero Handle here means Java created the object and the runtime is
 				// activating this peer. Creating another Java instance would orphan that one.

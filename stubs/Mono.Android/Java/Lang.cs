@@ -72,7 +72,7 @@ namespace Java.Interop
 namespace Java.Lang
 {
     /// <summary>java.lang.Object: the base of every Java peer.</summary>
-    public class Object : IJavaObject, IJavaPeerable
+    public partial class Object : IJavaObject, IJavaPeerable
     {
         IntPtr _handle;
 
@@ -83,7 +83,7 @@ namespace Java.Lang
 
         public Object(IntPtr handle, JniHandleOwnership transfer)
         {
-            _handle = handle == IntPtr.Zero ? JavaHandles.Next() : handle;
+            _handle = handle;
         }
 
         public IntPtr Handle => _handle;
@@ -186,9 +186,9 @@ namespace Java.Lang
     }
 
     /// <summary>java.lang.Throwable: Java exceptions are .NET exceptions, as in Xamarin.</summary>
-    public class Throwable : System.Exception, IJavaObject, IJavaPeerable
+    public partial class Throwable : System.Exception, IJavaObject, IJavaPeerable
     {
-        readonly IntPtr _handle = JavaHandles.Next();
+        IntPtr _handle = JavaHandles.Next();
 
         public Throwable()
         {
@@ -206,6 +206,7 @@ namespace Java.Lang
 
         public Throwable(IntPtr handle, JniHandleOwnership transfer)
         {
+            _handle = handle;
         }
 
         public IntPtr Handle => _handle;

@@ -1,0 +1,86 @@
+// Stand-in for the Java and Android classes that the generated bindings name as parameter, return and base
+// types (Java.Math, Java.Util, Java.IO, Android.App.Notification, Android.Graphics.Bitmap). Called members only.
+using System;
+using System.Globalization;
+using Android.Runtime;
+
+namespace Java.Math
+{
+    /// <summary>java.math.BigDecimal</summary>
+    public class BigDecimal : Java.Lang.Object
+    {
+        readonly decimal _value;
+
+        public BigDecimal(string val)
+        {
+            _value = decimal.Parse(val, NumberStyles.Float, CultureInfo.InvariantCulture);
+        }
+
+        public override string ToString() => _value.ToString(CultureInfo.InvariantCulture);
+    }
+}
+
+namespace Java.Util
+{
+    /// <summary>java.util.Date: milliseconds since 1970-01-01 UTC.</summary>
+    public class Date : Java.Lang.Object
+    {
+        public Date(long date)
+        {
+            Time = date;
+        }
+
+        protected Date(IntPtr javaReference, JniHandleOwnership transfer)
+            : base(javaReference, transfer)
+        {
+        }
+
+        public virtual long Time { get; set; }
+    }
+
+    public abstract class TimeZone : Java.Lang.Object
+    {
+    }
+}
+
+namespace Java.Util.Concurrent
+{
+    public class ConcurrentHashMap : Java.Lang.Object
+    {
+    }
+}
+
+namespace Java.IO
+{
+    public interface ISerializable : IJavaObject
+    {
+    }
+
+    public interface IExternalizable : ISerializable
+    {
+        void ReadExternal(IObjectInput objectInput);
+        void WriteExternal(IObjectOutput objectOutput);
+    }
+
+    public interface IObjectInput : IJavaObject
+    {
+    }
+
+    public interface IObjectOutput : IJavaObject
+    {
+    }
+}
+
+namespace Android.App
+{
+    public class Notification : Java.Lang.Object
+    {
+    }
+}
+
+namespace Android.Graphics
+{
+    public sealed class Bitmap : Java.Lang.Object
+    {
+    }
+}
