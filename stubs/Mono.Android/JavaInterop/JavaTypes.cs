@@ -1,22 +1,12 @@
 // Stand-in for the Java and Android classes that the generated bindings name as parameter, return and base
 // types (Java.Math, Java.Util, Java.IO, Android.App.Notification, Android.Graphics.Bitmap). Called members only.
 using System;
-using System.Globalization;
 using Android.Runtime;
 
 namespace Java.Math
 {
-    /// <summary>java.math.BigDecimal</summary>
     public class BigDecimal : Java.Lang.Object
     {
-        readonly decimal _value;
-
-        public BigDecimal(string val)
-        {
-            _value = decimal.Parse(val, NumberStyles.Float, CultureInfo.InvariantCulture);
-        }
-
-        public override string ToString() => _value.ToString(CultureInfo.InvariantCulture);
     }
 }
 
@@ -25,11 +15,6 @@ namespace Java.Util
     /// <summary>java.util.Date: milliseconds since 1970-01-01 UTC.</summary>
     public class Date : Java.Lang.Object
     {
-        public Date(long date)
-        {
-            Time = date;
-        }
-
         protected Date(IntPtr javaReference, JniHandleOwnership transfer)
             : base(javaReference, transfer)
         {

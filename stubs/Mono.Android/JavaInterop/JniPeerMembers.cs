@@ -3,7 +3,6 @@
 // made managed-first, and the bound SDK's classes are absent), so every class, method and field reached
 // through JniPeerMembers fails as FindClass does on a JVM without that class: with ClassNotFoundException.
 using System;
-using System.Collections.Generic;
 
 namespace Java.Interop
 {
