@@ -1,5 +1,6 @@
 // Stand-in for the Java and Android classes that the generated bindings name as parameter, return and base
-// types (Java.Math, Java.Util, Java.IO, Android.App.Notification, Android.Graphics.Bitmap). Called members only.
+// types (Java.Math, Java.Util, Java.IO, Android.Graphics.Bitmap; Java.IO.ISerializable and Android.App.Notification
+// are with the app-side classes). Called members only.
 using System;
 using Android.Runtime;
 
@@ -37,10 +38,6 @@ namespace Java.Util.Concurrent
 
 namespace Java.IO
 {
-    public interface ISerializable : IJavaObject
-    {
-    }
-
     public interface IExternalizable : ISerializable
     {
         void ReadExternal(IObjectInput objectInput);
@@ -52,13 +49,6 @@ namespace Java.IO
     }
 
     public interface IObjectOutput : IJavaObject
-    {
-    }
-}
-
-namespace Android.App
-{
-    public class Notification : Java.Lang.Object
     {
     }
 }
