@@ -1,7 +1,5 @@
-using LANBEREX.IDM.Mobile.Properties;
 using System;
 using System.Collections.Generic;
-using static LANBEREX.IDM.Mobile.Services.Notifications.LocalNotificationService;
 
 namespace LANBEREX.IDM.Mobile.Model.Notifications
 {
