@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Fire.Ini;
 
 namespace Pelnoro.Speech.text
 {
