@@ -2,10 +2,8 @@ namespace Pelnoro.Components
 {
     using System;
     using System.ComponentModel;
-    using LANBEREX.Common.Mobile.UI.CustomControls;
     using LANBEREX.Docstore.Models;
     using LANBEREX.IDM.Mobile.Resources.Bundles;
-    using LANBEREX.IDM.Mobile.UI.CustomControls;
     using LANBEREX.IDM.Mobile.ViewModel.BGRange;
     using LANBEREX.IDM.Mobile.Utils.MVVMLight;
     using GalaSoft.MvvmLight.Command;

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using LANBEREX.Common.Mobile.Components.Buttons;
 using LANBEREX.Common.Mobile.Effects.Touch;
 using LANBEREX.Docstore.Content;
 using LANBEREX.IDM.Mobile.Services.Content;

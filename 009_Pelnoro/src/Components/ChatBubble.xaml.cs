@@ -1,7 +1,5 @@
 using System;
-using LANBEREX.Common.Extensions.System;
 using LANBEREX.IDM.Mobile.Utils.MVVMLight;
-using FFImageLoading.Work;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

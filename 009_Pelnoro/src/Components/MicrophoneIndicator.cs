@@ -153,7 +153,7 @@ namespace Pelnoro.Components {
         //p1 -- middle point
         //t -- % of length of the "curve." t in [0.0,1.0]
         SKPoint PointOnQuadraticBezier(Point p0, Point p1, Point p2, float t) {
-            return new Point(p1)
+            return p1
                 .Add(p0.Subtract(p1).Multiply((float)Math.Pow(1 - t, 2)))
                 .Add(p2.Subtract(p1).Multiply((float)Math.Pow(t, 2)))
                 .ToSkPoint();

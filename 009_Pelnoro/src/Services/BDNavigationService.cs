@@ -1,7 +1,5 @@
 using LANBEREX.Common.Mobile.Core;
-using LANBEREX.Common.Mobile.Core.Extensions;
 using LANBEREX.Common.Mobile.Core.Services.Analytics;
-using LANBEREX.IDM.Mobile.Extensions;
 using LANBEREX.IDM.Mobile.Messages;
 using LANBEREX.IDM.Mobile.Services;
 using LANBEREX.IDM.Mobile.Services.SystemService;
@@ -19,7 +17,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
-using LANBEREX.Common.Mobile.Core.Services.Navigation;
 using Xamarin.Forms;
 
 namespace Pelnoro.Services

@@ -3,8 +3,6 @@ using System.Threading.Tasks;
 using LANBEREX.BLE.Mobile.Core;
 using LANBEREX.Common.Mobile.Core.Logging;
 using LANBEREX.Common.Mobile.Core.Services.Alerts;
-using LANBEREX.Common.Mobile.UIDependencies;
-using LANBEREX.Common.Mobile.UIDependencies.Alerts;
 using LANBEREX.IDM.Mobile.Config;
 using LANBEREX.IDM.Mobile.Resources;
 using LANBEREX.IDM.Mobile.Services;

@@ -8,7 +8,6 @@ using LANBEREX.IDM.Mobile.Resources.Bundles;
 using LANBEREX.IDM.Mobile.SharedResources;
 using LANBEREX.IDM.Mobile.Utils;
 using LANBEREX.IDM.Mobile.ViewModel.Content.Extensions;
-using Pelnoro.Models;
 using Lottie.Forms;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

@@ -1,11 +1,10 @@
 using LANBEREX.Common.Mobile.Core;
-using LANBEREX.Docstore.Models.FhirEventObservation;
+using static LANBEREX.Docstore.Models.FhirEventObservation;
 using LANBEREX.IDM.Mobile.Enums;
 using LANBEREX.IDM.Mobile.Model.DataVis;
 using LANBEREX.IDM.Mobile.Model.Engagement;
 using LANBEREX.IDM.Mobile.Resources;
 using LANBEREX.IDM.Mobile.Utils.MVVMLight;
-using Pelnoro.Components.DataVis.Model;
 using Microcharts;
 using Microcharts.Forms;
 using SkiaSharp;

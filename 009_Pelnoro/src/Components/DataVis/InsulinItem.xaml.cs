@@ -1,4 +1,3 @@
-using LANBEREX.Common.Mobile.Constants;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

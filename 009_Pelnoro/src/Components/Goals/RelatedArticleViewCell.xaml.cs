@@ -1,4 +1,3 @@
-using LANBEREX.Common.Mobile.Core.Extensions;
 using Pelnoro.Components.Buttons;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -1,13 +1,7 @@
 using System.ComponentModel;
 using System.Diagnostics.CodeAnalysis;
 using LANBEREX.Common.Mobile.Core;
-using LANBEREX.IDM.Mobile.Logic;
 using LANBEREX.IDM.Mobile.ViewModel.Engagement;
-using LANBEREX.IDM.Mobile.ViewModel.Home;
-using LANBEREX.IDM.Mobile.ViewModel.Profile.Device;
-using Pelnoro.Components.BottomSheets;
-using Pelnoro.Model.XForms.Exceptions;
-using Pelnoro.Pages.Profile.Devices;
 using Pelnoro.Pages.ValueConverters;
 using Pelnoro.Utils;
 using Xamarin.Forms;

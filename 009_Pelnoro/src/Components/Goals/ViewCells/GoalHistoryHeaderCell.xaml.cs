@@ -1,5 +1,4 @@
 using LANBEREX.IDM.Mobile.ViewModel.Goals;
-using Pelnoro.Pages.Seekers;
 using Pelnoro.Pages.ValueConverters;
 using System;
 using Xamarin.Forms;

@@ -1,4 +1,3 @@
-using LANBEREX.Common.Models.Content;
 using LANBEREX.Docstore.Content;
 using LANBEREX.IDM.Mobile.Resources;
 using LANBEREX.IDM.Mobile.Resources.Bundles;

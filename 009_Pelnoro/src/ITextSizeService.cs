@@ -1,0 +1,18 @@
+namespace Pelnoro
+{
+    /// <summary>
+    /// Measures text as the platform lays it out, for views that size themselves to their text.
+    /// </summary>
+    public interface ITextSizeService
+    {
+        /// <summary>
+        /// The height of the text wrapped at width.
+        /// </summary>
+        double MeasureTextSize(string text, double width, double fontSize, string fontName = null);
+
+        /// <summary>
+        /// The width of the text on one line.
+        /// </summary>
+        double MeasureTextWidth(string text, double fontSize, string fontName);
+    }
+}
