@@ -5,6 +5,7 @@ using LANBEREX.IDM.Mobile.Model.DataVis;
 using LANBEREX.IDM.Mobile.Model.Engagement;
 using LANBEREX.IDM.Mobile.Resources;
 using LANBEREX.IDM.Mobile.Utils.MVVMLight;
+using Pelnoro.Components.DataVis.Model;
 using Microcharts;
 using Microcharts.Forms;
 using SkiaSharp;

@@ -14,6 +14,7 @@ using LANBEREX.IDM.Mobile.Resources;
 using LANBEREX.IDM.Mobile.Resources.Bundles;
 using LANBEREX.IDM.Mobile.Utils;
 using LANBEREX.IDM.Mobile.Utils.MVVMLight;
+using Pelnoro.Components.DataVis.Model;
 using Microcharts;
 using Microcharts.Forms;
 using SkiaSharp;

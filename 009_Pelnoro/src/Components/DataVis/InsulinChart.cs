@@ -16,6 +16,7 @@ using LANBEREX.IDM.Mobile.Services.Data;
 using LANBEREX.IDM.Mobile.Utils;
 using LANBEREX.IDM.Mobile.Utils.MVVMLight;
 using LANBEREX.IDM.Mobile.Resources;
+using Pelnoro.Components.DataVis.Model;
 using Microcharts;
 using Microcharts.Forms;
 using SkiaSharp;
