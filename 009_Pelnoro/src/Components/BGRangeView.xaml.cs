@@ -62,7 +62,7 @@ namespace Pelnoro.Components
             {
                 this.MinRangeFrame.HasShadow = false;
                 this.MaxRangeFrame.HasShadow = false;
-                if (this._type == BgRangeUnitType.MinBGRange.ToString())
+                if (this._type == BgRangeUnitType.MinUnit.ToString())
                 {
                     // First focus change after a tap: show the open state (Primary2Color, icon at
                     // 90) and clear the flag so the following change restores the closed state.
@@ -81,7 +81,7 @@ namespace Pelnoro.Components
                     }
                 }
 
-                if (this._type == BgRangeUnitType.MaxBGRange.ToString())
+                if (this._type == BgRangeUnitType.MaxUnit.ToString())
                 {
                     if (this._pickerFocus)
                     {

@@ -33,7 +33,7 @@ namespace Pelnoro.Components.PageControls
         {
             InitializeComponent();
 
-            if (DeviceUtils.GetPhoneType() == PhoneType.iPhoneX)
+            if (DeviceUtils.GetPhoneType() == PhoneType.IPHONE_NOTCH)
             {
                 // Replaces the XAML HeightRequest of 80. IconsLayout keeps its requested height of
                 // 79.

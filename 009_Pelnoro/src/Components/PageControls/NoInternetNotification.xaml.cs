@@ -38,7 +38,7 @@ namespace Pelnoro.Components.PageControls
             closeBtn.Clicked += OnClosed;
 
 			// IPhoneX phones get a taller top inset than others.
-			if (DeviceUtils.GetPhoneType() == PhoneType.IPhoneX)
+			if (DeviceUtils.GetPhoneType() == PhoneType.IPHONE_NOTCH)
 			{
 				MainContainer.Padding = new Thickness(0, 44, 0, 0);
 			}
