@@ -158,7 +158,7 @@ namespace LANBEREX.IDM.Mobile.Services.Analytics
                 AmplitudeEventLogEntry message;
                 switch (option)
                 {
-                    case AnalyticsSessionType.New:
+                    case AnalyticsSessionType.ApplicationLaunch:
                         // The session key is the launch time, so GetSessionLength can compute the
                         // elapsed milliseconds from it.
                         _currentSessionKey = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
@@ -168,7 +168,7 @@ namespace LANBEREX.IDM.Mobile.Services.Analytics
                             {"AppState", appStateManagerState},
                         });
                         break;
-                    case AnalyticsSessionType.End:
+                    case AnalyticsSessionType.ApplicationBackground:
 
                         message = await BuildBaseEvent("App Backgrounded", null);
                         // GetSessionLength is called before the key is reset, because it needs the
@@ -207,7 +207,7 @@ namespace LANBEREX.IDM.Mobile.Services.Analytics
             }
         }
 
-        public void TrackEventInBackground(string eventType, Dictionary<string, string> eventProperties)
+        public void TrackEventInBackground(string eventType, Dictionary<string, string> eventProperties = null)
         {
             // Runs without awaiting; failures are only logged, with the event type attached to the
             // exception data.
@@ -410,7 +410,7 @@ namespace LANBEREX.IDM.Mobile.Services.Analytics
         public bool Stop()
         {
             _isLogLoopEnabled = false;
-            return Repo.SaveBatch(Queue?.ToArray());
+            return Repo.SaveBatch(Queue?.ToArray(), true, true);
         }
     }
 }
