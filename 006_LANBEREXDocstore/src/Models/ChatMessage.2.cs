@@ -39,6 +39,10 @@ namespace LANBEREX.Docstore.Models
         ChoiceId,
         ContentSlug,
         DynamicWorkflowData,
-        SerializedDynamicWorkflow
+        SerializedDynamicWorkflow,
+        Id,
+        IconFile,
+        TargetContentId,
+        TargetContentType
     }
 }

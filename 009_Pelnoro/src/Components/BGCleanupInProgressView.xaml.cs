@@ -25,14 +25,14 @@ namespace Pelnoro.Components
                 {
                     switch (statusType)
                     {
-                        case MigrationStatusType.None:
+                        case MigrationStatusType.Default:
                             IsVisible = false;
                             break;
-                        case MigrationStatusType.DBMigrationProgress:
+                        case MigrationStatusType.OnGoing:
                             IsVisible = true;
                             labelMessage.Text = AppResources.BGMigrationOnGoingMSG;
                             break;
-                        case MigrationStatusType.FHIRMigrationProgressWithoutWifi:
+                        case MigrationStatusType.WifiNeeded:
                             IsVisible = true;
                             labelMessage.Text = AppResources.BGMigrationWifiNeededMSG;
                             labelProgress.TextColor = (Color)Application.Current.Resources["Primary3Color"];
@@ -54,7 +54,7 @@ namespace Pelnoro.Components
         async void UpdateProgressBar(MigrationStatusType bgStatusType, double percentage)
         {
             // None hides the bar and leaves the label text as it was.
-            if (bgStatusType == MigrationStatusType.None)
+            if (bgStatusType == MigrationStatusType.Default)
             {
                 progressBar.IsVisible = false;
                 return;
@@ -62,7 +62,7 @@ namespace Pelnoro.Components
             
             // Only DB migration writes the percentage text; the Wi-Fi status keeps the label text
             // set in UpdateStatus.
-            if (bgStatusType == MigrationStatusType.DBMigrationProgress)
+            if (bgStatusType == MigrationStatusType.OnGoing)
             {
                 labelProgress.TextColor = (Color)Application.Current.Resources["ActivityGraphColor"];
                 // One decimal place, e.g. 42.46 shows as 42.5.

@@ -1,4 +1,3 @@
-using LANBEREX.Common.Mobile.Core.Localization;
 using LANBEREX.Docstore.Models;
 using LANBEREX.IDM.Mobile.Model.Engagement;
 using LANBEREX.IDM.Mobile.Resources;
@@ -6,8 +5,6 @@ using LANBEREX.IDM.Mobile.Resources.Bundles;
 using LANBEREX.IDM.Mobile.Utils;
 using LANBEREX.IDM.Mobile.Utils.MVVMLight;
 using LANBEREX.IDM.Mobile.ViewModel;
-using LANBEREX.IDM.Mobile.ViewModel.Patient;
-using LANBEREX.IDM.Mobile.ViewModel.Patient.Config;
 using CsvHelper;
 using CsvHelper.Configuration;
 using System;
@@ -17,16 +14,9 @@ using System.Linq;
 using System.IO;
 using System.Threading.Tasks;
 using Microsoft.Extensions.Logging;
-using LANBEREX.IDM.Mobile.Data;
 using LANBEREX.Common.Mobile.Core.Exceptions;
 using GalaSoft.MvvmLight.Ioc;
-using LANBEREX.IDM.Mobile.Service;
-using LANBEREX.IDM.Mobile.Databindings;
 using System.Diagnostics;
-using static LANBEREX.IDM.Mobile.Data.InAirJaversRest;
-using LANBEREX.IDM.Mobile.Databindings.DockAppearance;
-using LANBEREX.IDM.Mobile.Databindings.PatientDeviceTargetSettings;
-using LANBEREX.IDM.Mobile.Utils.Converters;
 using LANBEREX.Common.Mobile.Core;
 
 namespace Pelnoro.CsvView

@@ -146,12 +146,12 @@ namespace Pelnoro.Services
             // The positive button is always first. At most one more button follows it.
             var alertMsg = new AlertEventArgs()
             {
-                AlertType = AlertEventType.Standard,
+                AlertType = AlertEventType.Other,
                 Title = title,
                 Message = message,
                 Buttons = new List<AlertButtonConfig>()
                 {
-                    new AlertButtonConfig(AlertButtonType.Ok, positiveText)
+                    new AlertButtonConfig(AlertButtonType.Confirm, positiveText)
                 }
             };
 
@@ -163,7 +163,7 @@ namespace Pelnoro.Services
             }
             else if (neutralText != null)
             {
-                alertMsg.Buttons.Add(new AlertButtonConfig(AlertButtonType.Standard, neutralText));
+                alertMsg.Buttons.Add(new AlertButtonConfig(AlertButtonType.Default, neutralText));
             }
 
             var alertResult = await Notifier.AlertAsync(alertMsg);
@@ -191,7 +191,7 @@ namespace Pelnoro.Services
             {
                 switch (buttonType.Value)
                 {
-                    case AlertButtonType.Ok:
+                    case AlertButtonType.Confirm:
                         return DialogProviderResult.Ok;
                     case AlertButtonType.Cancel:
                         return DialogProviderResult.Cancel;
@@ -209,11 +209,11 @@ namespace Pelnoro.Services
         {
             switch (vmresult.Result)
             {
-                case ModalResultStatus.Ok:
+                case ModalResultStatus.Positive:
                     return DialogProviderResult.Ok;
-                case ModalResultStatus.Cancel:
+                case ModalResultStatus.Negative:
                     return DialogProviderResult.Cancel;
-                case ModalResultStatus.Error:
+                case ModalResultStatus.Neutral:
                     return DialogProviderResult.Error;
                 default:
                     return DialogProviderResult.Cancel;

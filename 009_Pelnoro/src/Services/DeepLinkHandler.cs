@@ -212,13 +212,13 @@ namespace Pelnoro.Services
                             foreach (var path in matchingScheme.PathToNavKeyMap)
                             {
                                 var test = path.Value.Match(uriWithoutScheme);
-                                if (test.Item1 == DeepLinkPath.MatchType.Exact || test.Item1 == DeepLinkPath.MatchType.Partial)
+                                if (test.Item1 == DeepLinkPath.MatchType.FULL || test.Item1 == DeepLinkPath.MatchType.PARTIAL)
                                 {
                                     // We found a match
                                     action = path.Value.Destination;
                                     parameters = test.Item2;
 
-                                    if (test.Item1 == DeepLinkPath.MatchType.Exact)
+                                    if (test.Item1 == DeepLinkPath.MatchType.FULL)
                                     {
                                         // We found an exact match so we can stop looking
                                         break;

@@ -13,9 +13,9 @@ namespace Pelnoro.Services
             // "standard".
             switch (GetCurrentFontBucket())
             {
-                case FontBucket.Large:
+                case FontBucket.LARGE:
                     return "large";
-                case FontBucket.Small:
+                case FontBucket.SMALL:
                     return "small";
                 default:
                     return "standard";
@@ -29,13 +29,13 @@ namespace Pelnoro.Services
             // it is checked first.
             if (Application.Current.Resources.MergedDictionaries.Contains(Branding.Styles.FontsSmall.SharedInstance))
             {
-                return FontBucket.Small;
+                return FontBucket.SMALL;
             }
             if (Application.Current.Resources.MergedDictionaries.Contains(Branding.Styles.FontsLarge.SharedInstance))
             {
-                return FontBucket.Large;
+                return FontBucket.LARGE;
             }
-            return FontBucket.Standard;
+            return FontBucket.DEFAULT;
         }
     }
 }

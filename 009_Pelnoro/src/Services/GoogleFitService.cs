@@ -28,7 +28,7 @@ using Xamarin.Forms;
 
 namespace Pelnoro.Services
 {
-    public class GoogleFitService : ServiceBase, IGoogleFitService
+    public class GoogleFitService : ServiceBase, IGoogleFitService, IDeviceService
     {
         public const string StepCountDataType = "com.google.step_count.delta",
             StepCountDataSourceId = "derived:com.google.step_count.delta:com.google.android.gms:estimated_steps",
@@ -104,7 +104,7 @@ namespace Pelnoro.Services
         {
             var gfMessage = new HealthPlatformMessage()
             {
-                MessageType = HealthPlatformMessageType.Error,
+                MessageType = HealthPlatformMessageType.SyncFailure,
                 Message = LANBEREX.IDM.Mobile.Resources.Bundles.AppResources.GoogleFitSyncError
             };
             try
@@ -150,7 +150,7 @@ namespace Pelnoro.Services
                     DeviceManager.RegisterConnectedDevice(source);
                 }
 
-                gfMessage.MessageType = HealthPlatformMessageType.Success;
+                gfMessage.MessageType = HealthPlatformMessageType.Connected;
                 gfMessage.Message = LANBEREX.IDM.Mobile.Resources.Bundles.AppResources.GoogleFitConnected;
                 var dict = new Dictionary<string, string>()
                 {
@@ -521,7 +521,7 @@ namespace Pelnoro.Services
             try
             {
                 var authOptions = IoCRegistry.Locate<IConfigBuilder>().GetAppConfiguration()
-                    .GetJson<ClientOptions>("appconfiguration-client-auth-options", null);
+                    .GetJson<LANBEREX.Docstore.Auth.ClientOptions>("appconfiguration-client-auth-options", null);
 
                 // Endpoint validation is switched off in discovery, and RequireAccessTokenHash is
                 // false, so an id token without an at_hash claim is accepted.
@@ -609,7 +609,7 @@ namespace Pelnoro.Services
                 await Lock();
                 var response = await LoginUser();
                 healthPlatformMessage = response;
-                success = response != null && response.MessageType == HealthPlatformMessageType.Success;
+                success = response != null && response.MessageType == HealthPlatformMessageType.Connected;
                 if (success)
                 {
                     // Calls DoSyncData directly because the lock is already held here; SyncData

@@ -421,7 +421,7 @@ namespace Pelnoro.Components.DataVis
                 {
                     var chart = new ActivityChart();
                     var chartView = new ChartView { Margin = 20 };
-                    chartView.Chart = chart.CreateChart(dateRange, logSummary, LogDataType.Steps, chartView, true);
+                    chartView.Chart = chart.CreateChart(dateRange, logSummary, LogDataType.STEPS, chartView, true);
                     // Size is taken from the current main page, so it must already be laid out or
                     // the image will have zero size.
                     chartView.HeightRequest = Application.Current.MainPage.Height / 4;

@@ -10,6 +10,8 @@ using LANBEREX.IDM.Mobile.Utils.MVVMLight;
 using Microcharts;
 using Microcharts.Forms;
 using SkiaSharp;
+using SkiaSharp.Views.Forms;
+using Xamarin.Forms;
 
 namespace Pelnoro.Components.DataVis
 {
@@ -35,6 +37,32 @@ namespace Pelnoro.Components.DataVis
         /// The value of the bar that DrawBarArea was last called for.
         /// </summary>
         protected float CurrentValue { get; set; }
+
+        /// <summary>
+        /// The fill of a bar's tooltip.
+        /// </summary>
+        protected static SKPaint FillPaint => new SKPaint
+        {
+            Style = SKPaintStyle.Fill,
+            Color = SKColors.White,
+            IsAntialias = true
+        };
+
+        /// <summary>
+        /// The border of a bar's tooltip.
+        /// </summary>
+        protected static SKPaint StrokePaint => new SKPaint
+        {
+            Style = SKPaintStyle.Stroke,
+            Color = ((Color)Application.Current.Resources["GraphTooltipBorderColor"]).ToSKColor(),
+            StrokeWidth = 2,
+            IsAntialias = true
+        };
+
+        /// <summary>
+        /// The sides of the pointer under a bar's tooltip.
+        /// </summary>
+        protected static SKPaint PathStroke => StrokePaint;
 
         protected IAppPreferencesService AppPreferencesService =>
             IoCRegistry.Locate<IAppPreferencesService>(ignoreException: true);
@@ -135,6 +163,49 @@ namespace Pelnoro.Components.DataVis
                 length--;
             }
             return text.Substring(0, length) + dots;
+        }
+
+        /// <summary>
+        /// The label of a week's bar: the abbreviated month and the day it starts on.
+        /// </summary>
+        protected string WeeklySeriesLabel(int month, int day, CultureInfo cultureInfo)
+        {
+            var format = (cultureInfo ?? CultureInfo.CurrentCulture).DateTimeFormat;
+            return $"{format.AbbreviatedMonthNames[month - 1]} {day}";
+        }
+
+        /// <summary>
+        /// Where a tooltip of the width starts: at the bar when it fits from there, else ending at
+        /// the bar's right edge, but not left of minX.
+        /// </summary>
+        protected float SetXCoOdForToolTip(bool drawFromLeft, float minX, float maxX, float width, float barX, float barWidth)
+        {
+            return drawFromLeft ? barX : Math.Max(minX, barX + barWidth - width);
+        }
+
+        protected SKPaint MidIndigo14Paint(object sender, SKPaintSurfaceEventArgs args) =>
+            TextPaint(sender, args, 14, "MidIndigoColor", false);
+
+        protected SKPaint MidIndigo14BoldPaint(object sender, SKPaintSurfaceEventArgs args) =>
+            TextPaint(sender, args, 14, "MidIndigoColor", true);
+
+        protected SKPaint DarkIndigo16BoldPaint(object sender, SKPaintSurfaceEventArgs args) =>
+            TextPaint(sender, args, 16, "Primary2Color", true);
+
+        /// <summary>
+        /// Tooltip text of the size in the view's units, drawn in the canvas's pixels.
+        /// </summary>
+        SKPaint TextPaint(object sender, SKPaintSurfaceEventArgs args, float size, string colorKey, bool bold)
+        {
+            var scale = sender is View view && view.Width > 0 ? (float)(args.Info.Width / view.Width) : 1;
+            return new SKPaint
+            {
+                TextSize = size * scale,
+                Color = ((Color)Application.Current.Resources[colorKey]).ToSKColor(),
+                Typeface = GetTypeface(FontRegularResource),
+                FakeBoldText = bold,
+                IsAntialias = true
+            };
         }
 
         /// <summary>

@@ -1002,7 +1002,7 @@ namespace Pelnoro.Components.DataVis
                         Margin = 20
                     };
                     newChartView.Chart = bgChart.CreateChart(dateRange, logSummary,
-                        LogDataType.BloodGlucose, newChartView, true);
+                        LogDataType.BLOOD_GLUCOSE, newChartView, true);
                     newChartView.HeightRequest = Application.Current.MainPage.Height / 4;
                     newChartView.WidthRequest = Application.Current.MainPage.Width * 0.6;
                     StackLayout chartStackLayout = new StackLayout()

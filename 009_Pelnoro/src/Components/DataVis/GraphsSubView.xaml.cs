@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using LANBEREX.IDM.Mobile.ViewModel;
+using LANBEREX.IDM.Mobile.Services.Data;
 using LANBEREX.IDM.Mobile.Utils.MVVMLight;
 using LANBEREX.IDM.Mobile.Enums;
 using LANBEREX.Common.Mobile.Core;
@@ -117,7 +118,7 @@ namespace Pelnoro.Components.DataVis
                             // Progress is read directly from the view model and the service, so
                             // the cleanup card shows a value even before a MigrationMessage
                             // arrives. IsFhiMigrationInProgess keeps its default here.
-                            UpdateMigrationProgress(new MigrationMessage { Status = ViewModel.BGStatus, MigrationStatusInPercentage = BGEventDataService.BGMigrationProgress });
+                            UpdateMigrationProgress(new MigrationMessage { Status = ViewModel.BGStatus, MigrationStatusInPercentage = IoCRegistry.Locate<IBGEventDataService>().BGMigrationProgress });
                         }
                         break;
                     // Both BG cases end with the same visibility and progress refresh, so the
@@ -131,7 +132,7 @@ namespace Pelnoro.Components.DataVis
                         bgCleanupParentLayout.IsVisible = ViewModel.IsBGCleanupInProgress;
                         if (bgCleanupParentLayout.IsVisible)
                         {
-                            UpdateMigrationProgress(new MigrationMessage { Status = ViewModel.BGStatus, MigrationStatusInPercentage = BGEventDataService.BGMigrationProgress });
+                            UpdateMigrationProgress(new MigrationMessage { Status = ViewModel.BGStatus, MigrationStatusInPercentage = IoCRegistry.Locate<IBGEventDataService>().BGMigrationProgress });
                         }
                         break;
                     case "InsulinHistory":
@@ -309,7 +310,7 @@ namespace Pelnoro.Components.DataVis
                     // The chart view is created and added to the grid only once. Later updates
                     // replace its Chart. The history is copied into a new List<object>, so the
                     // chart receives its own list rather than the view model's collection.
-                    bgChartView.Chart = bgChart.CreateChart(ViewModel.SelectedDateRange, new List<object>(ViewModel.BloodGlucoseHistory), LogDataType.BloodGlucose, bgChartView, false);
+                    bgChartView.Chart = bgChart.CreateChart(ViewModel.SelectedDateRange, new List<object>(ViewModel.BloodGlucoseHistory), LogDataType.BLOOD_GLUCOSE, bgChartView, false);
                     // The chart is sized from the main page, 2/5 of its height and its width minus
                     // 80. For example, an 800 x 400 page gives a 320 x 320 chart.
                     bgChartView.HeightRequest = Application.Current.MainPage.Height * 2 / 5;
@@ -324,7 +325,7 @@ namespace Pelnoro.Components.DataVis
                 }
                 else
                 {
-                    bgChartView.Chart = bgChart.CreateChart(ViewModel.SelectedDateRange, new List<object>(ViewModel.BloodGlucoseHistory), LogDataType.BloodGlucose, bgChartView, false);
+                    bgChartView.Chart = bgChart.CreateChart(ViewModel.SelectedDateRange, new List<object>(ViewModel.BloodGlucoseHistory), LogDataType.BLOOD_GLUCOSE, bgChartView, false);
                 }
             }
             else _setupBGGraphQueued = true;
@@ -342,7 +343,7 @@ namespace Pelnoro.Components.DataVis
                     insulinChartView = new Microcharts.Forms.ChartView() { Margin = 5 };
                     // This follows the same pattern as the BG graph: the first call builds and
                     // places the view, and later calls only swap the chart.
-                    insulinChartView.Chart = insulinChart.CreateChart(ViewModel.SelectedDateRange, new List<object>(ViewModel.InsulinHistory), LogDataType.Insulin, insulinChartView, false);
+                    insulinChartView.Chart = insulinChart.CreateChart(ViewModel.SelectedDateRange, new List<object>(ViewModel.InsulinHistory), LogDataType.INSULIN, insulinChartView, false);
                     insulinChartView.HeightRequest = Application.Current.MainPage.Height * 2 / 5;
                     insulinChartView.WidthRequest = Application.Current.MainPage.Width - 80;
                     insulinLayout.Children.Add(insulinChartView);
@@ -352,7 +353,7 @@ namespace Pelnoro.Components.DataVis
                 }
                 else
                 {
-                    insulinChartView.Chart = insulinChart.CreateChart(ViewModel.SelectedDateRange, new List<object>(ViewModel.InsulinHistory), LogDataType.Insulin, insulinChartView, false);
+                    insulinChartView.Chart = insulinChart.CreateChart(ViewModel.SelectedDateRange, new List<object>(ViewModel.InsulinHistory), LogDataType.INSULIN, insulinChartView, false);
                 }
             }
             else _setupInsulinGraphQueued = true;
@@ -370,7 +371,7 @@ namespace Pelnoro.Components.DataVis
                     activityChartView = new Microcharts.Forms.ChartView() { Margin = 5 };
                     // The chart is created once and refreshed through the else branch below with
                     // the same arguments.
-                    activityChartView.Chart = activityChart.CreateChart(ViewModel.SelectedDateRange, new List<object>(ViewModel.BloodGlucoseHistory), LogDataType.Activity, activityChartView, false);
+                    activityChartView.Chart = activityChart.CreateChart(ViewModel.SelectedDateRange, new List<object>(ViewModel.BloodGlucoseHistory), LogDataType.STEPS, activityChartView, false);
                     activityChartView.HeightRequest = Application.Current.MainPage.Height * 2 / 5;
                     activityChartView.WidthRequest = Application.Current.MainPage.Width - 80;
                     activityLayout.Children.Add(activityChartView);
@@ -380,7 +381,7 @@ namespace Pelnoro.Components.DataVis
                 }
                 else
                 {
-                    activityChartView.Chart = activityChart.CreateChart(ViewModel.SelectedDateRange, new List<object>(ViewModel.BloodGlucoseHistory), LogDataType.Activity, activityChartView, false);
+                    activityChartView.Chart = activityChart.CreateChart(ViewModel.SelectedDateRange, new List<object>(ViewModel.BloodGlucoseHistory), LogDataType.STEPS, activityChartView, false);
                 }
             }
             else _setupActivityGraphQueued = true;

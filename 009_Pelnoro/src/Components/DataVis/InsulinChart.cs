@@ -777,7 +777,7 @@ namespace Pelnoro.Components.DataVis
                 borderRadius = 20f;
 
             var barTooltipWidthFactor = IoCRegistry.Locate<ITextSizeService>();
-            float hFactor = (float) info.Height / chartView.Height;
+            float hFactor = (float) info.Height / (float) chartView.Height;
 
             var unitText = AppResources.DataVisInsulinUnits;
             var fontUnitText = MidIndigo14Paint(sender, args);
@@ -1021,7 +1021,7 @@ namespace Pelnoro.Components.DataVis
                         Margin = 20
                     };
                     // isPdr true applies the report styling.
-                    chartView.Chart = chart.CreateChart(dateRange, logSummary, LogDataType.Insulin, chartView, true);
+                    chartView.Chart = chart.CreateChart(dateRange, logSummary, LogDataType.INSULIN, chartView, true);
 
                     chartView.HeightRequest = Application.Current.MainPage.Height / 4;
                     chartView.WidthRequest = Application.Current.MainPage.Width * .6;

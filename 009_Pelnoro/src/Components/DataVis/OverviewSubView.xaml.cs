@@ -5,6 +5,7 @@ using LANBEREX.Docstore.Models;
 using LANBEREX.IDM.Mobile.Messages;
 using LANBEREX.IDM.Mobile.Model.DataVis;
 using LANBEREX.IDM.Mobile.Utils;
+using LANBEREX.IDM.Mobile.Services.Data;
 using LANBEREX.IDM.Mobile.Utils.MVVMLight;
 using LANBEREX.IDM.Mobile.ViewModel;
 using Pelnoro.Branding.Strings;
@@ -49,7 +50,7 @@ namespace Pelnoro.Components.DataVis
             InitializeComponent ();
 
             // bg cleanup progress subscription
-            var iMessageQueue = IoCRegistry.Locate<IMessageQueue>(true, logging: false);
+            var iMessageQueue = IoCRegistry.Locate<IMessageQueue>(true, logOnError: false);
             iMessageQueue.Register<MigrationMessage>(this, UpdateMigrationProgress);
         }
 
@@ -73,7 +74,7 @@ namespace Pelnoro.Components.DataVis
                         // When cleanup becomes visible, the progress is seeded from the stored
                         // migration progress, so the card doesn't stay blank until the next
                         // MigrationMessage.
-                        UpdateMigrationProgress(new MigrationMessage { Status = ViewModel.BGStatus, MigrationStatusInPercentage = BGEventDataService.BGMigrationProgress });
+                        UpdateMigrationProgress(new MigrationMessage { Status = ViewModel.BGStatus, MigrationStatusInPercentage = IoCRegistry.Locate<IBGEventDataService>().BGMigrationProgress });
                     }
                 } else if (_propertyName.Equals (nameof (ViewModel.BloodGlucoseLogData))) {
                     if (ViewModel.BloodGlucoseLogData != null) {
@@ -85,7 +86,7 @@ namespace Pelnoro.Components.DataVis
                     bgCleanupParentLayout.IsVisible = ViewModel.IsBGCleanupInProgress;
                     if (bgCleanupParentLayout.IsVisible)
                     {
-                        UpdateMigrationProgress(new MigrationMessage { Status = ViewModel.BGStatus, MigrationStatusInPercentage = BGEventDataService.BGMigrationProgress });
+                        UpdateMigrationProgress(new MigrationMessage { Status = ViewModel.BGStatus, MigrationStatusInPercentage = IoCRegistry.Locate<IBGEventDataService>().BGMigrationProgress });
                     }
                 } else if (_propertyName.Equals (nameof (ViewModel.InsulinDoseLogData))) {
                     if (ViewModel.InsulinDoseLogData != null) {

@@ -50,7 +50,7 @@ namespace Pelnoro.Components.Goals
                 case ItemType.Header:
                     selector = HeaderTemplate;
                     break;
-                case ItemType.GoalTop:
+                case ItemType.TopCell:
                     selector = TopCellTemplate;
                     break;
                 case ItemType.MinimizedHistory:
@@ -59,13 +59,13 @@ namespace Pelnoro.Components.Goals
                 case ItemType.ExpandedHistory:
                     selector = ExpandededHistory;
                     break;
-                case ItemType.HideButton:
+                case ItemType.HideCell:
                     selector = HideTemplate;
                     break;
-                case ItemType.ShowButton:
+                case ItemType.ShowCell:
                     selector = ShowTemplate;
                     break;
-                case ItemType.HistoryCategory:
+                case ItemType.History:
                     selector = HistoryTemplate;
                     break;
             }

@@ -42,17 +42,17 @@ namespace Pelnoro.Components.PageControls
         {
             // Back takes precedence over close when both flags are set. With neither flag set, a
             // tap does not run ActionCommand here.
-            BDNavigationEnum bDNavigation = BDNavigationEnum.None;
+            BDNavigationEnum bDNavigation = BDNavigationEnum.NONE;
             if (ShowBackButton)
             {
-                bDNavigation = BDNavigationEnum.Back;
+                bDNavigation = BDNavigationEnum.BACK;
             }
             else if (ShowCloseButton)
             {
-                bDNavigation = BDNavigationEnum.Close;
+                bDNavigation = BDNavigationEnum.CLOSE;
             }
 
-            if (bDNavigation != BDNavigationEnum.None)
+            if (bDNavigation != BDNavigationEnum.NONE)
             {
                 // The command always receives a null parameter.
                 ActionCommand?.Execute(null);

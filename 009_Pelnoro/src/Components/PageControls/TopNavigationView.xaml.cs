@@ -45,7 +45,7 @@ namespace Pelnoro.Components.PageControls
         protected void OnBackClicked(object sender, EventArgs args)
         {
             // Does nothing when no command is bound.
-            ButtonPressedCommand?.Execute(LANBEREX.IDM.Mobile.Services.BDNavigationEnum.PreviousPage);
+            ButtonPressedCommand?.Execute(LANBEREX.IDM.Mobile.Services.BDNavigationEnum.BACK);
         }
 
         private void RenderBackIcon(bool isVisible)
