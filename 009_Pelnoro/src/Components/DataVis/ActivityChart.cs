@@ -1,5 +1,5 @@
 using LANBEREX.Common.Mobile.Core;
-using LANBEREX.Docstore.Models.FhirEventObservation;
+using static LANBEREX.Docstore.Models.FhirEventObservation;
 using LANBEREX.IDM.Mobile.Enums;
 using LANBEREX.IDM.Mobile.Model.DataVis;
 using LANBEREX.IDM.Mobile.Model.Engagement;
@@ -421,7 +421,7 @@ namespace Pelnoro.Components.DataVis
                 {
                     var chart = new ActivityChart();
                     var chartView = new ChartView { Margin = 20 };
-                    chartView.Chart = chart.CreateChart(dateRange, logSummary, LogDataType.Steps, chartView, true);
+                    chartView.Chart = chart.CreateChart(dateRange, logSummary, LogDataType.STEPS, chartView, true);
                     // Size is taken from the current main page, so it must already be laid out or
                     // the image will have zero size.
                     chartView.HeightRequest = Application.Current.MainPage.Height / 4;
