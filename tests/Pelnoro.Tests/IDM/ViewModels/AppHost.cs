@@ -52,6 +52,7 @@ using LANBEREX.IDM.Mobile.ViewModel.Content.Extensions;
 using LaunchDarkly.Sdk.Client;
 using Microsoft.AspNetCore.Builder;
 using Pelnoro.Servers;
+using Xunit;
 
 namespace Pelnoro.Tests.IDM.ViewModels
 {
@@ -324,5 +325,14 @@ namespace Pelnoro.Tests.IDM.ViewModels
                 Directory.Delete(Folder, true);
             }
         }
+    }
+
+    /// <summary>
+    /// The app's services live in one container and read one flags file, and the view models read
+    /// the Forms application, so these tests run one at a time with nothing else beside them.
+    /// </summary>
+    [CollectionDefinition("View models", DisableParallelization = true)]
+    public class ViewModelsCollection
+    {
     }
 }

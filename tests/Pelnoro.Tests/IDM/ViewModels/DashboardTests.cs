@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Pelnoro.Tests.IDM.ViewModels
 {
-    [Collection("LdClient")]
+    [Collection("View models")]
     public class DashboardTests
     {
         [Fact]

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Pelnoro.Tests.IDM.ViewModels
 {
-    [Collection("LdClient")]
+    [Collection("View models")]
     public class DataVisualizationTests
     {
         [Fact]

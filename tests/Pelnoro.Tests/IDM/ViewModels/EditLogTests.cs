@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Pelnoro.Tests.IDM.ViewModels
 {
-    [Collection("LdClient")]
+    [Collection("View models")]
     public class EditLogTests
     {
         [Fact]

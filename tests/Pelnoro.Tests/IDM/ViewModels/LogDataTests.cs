@@ -17,7 +17,7 @@ using Task = System.Threading.Tasks.Task;
 
 namespace Pelnoro.Tests.IDM.ViewModels
 {
-    [Collection("LdClient")]
+    [Collection("View models")]
     public class LogDataTests
     {
         [Fact]

@@ -17,7 +17,7 @@ using Xunit;
 
 namespace Pelnoro.Tests.IDM.ViewModels
 {
-    [Collection("LdClient")]
+    [Collection("View models")]
     public class ReportTests
     {
         [Fact]
