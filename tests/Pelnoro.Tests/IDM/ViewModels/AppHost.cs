@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -64,7 +65,7 @@ namespace Pelnoro.Tests.IDM.ViewModels
     /// </summary>
     public sealed class AppHost : IAsyncDisposable
     {
-        public readonly Dictionary<string, object> Preferences = new Dictionary<string, object>();
+        public readonly ConcurrentDictionary<string, object> Preferences = new ConcurrentDictionary<string, object>();
         public readonly Fake<IBDNavigationService> Navigation;
         public readonly Fake<INotificationPlatform> Alerts;
         public readonly string Folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "pelnoro-vm-" + Guid.NewGuid().ToString("N"))).FullName;
@@ -136,7 +137,7 @@ namespace Pelnoro.Tests.IDM.ViewModels
         /// </summary>
         public async Task<IdmUser> SignedIn(string nickname = "Ann")
         {
-            await Locate<IConfigBuilder>().SetRegion(Locate<IConfigBuilder>().RegionList.First(r => r.Country == "US"));
+            await RegionChosen();
             var lookupId = "lookup-" + Guid.NewGuid().ToString("N");
             User = new IdmUser("user-" + Guid.NewGuid().ToString("N")) { NickName = nickname, InformalGivenName = nickname };
             var docstore = Locate<IDocstoreManager>();
@@ -153,6 +154,9 @@ namespace Pelnoro.Tests.IDM.ViewModels
             await repo.SaveAsync(new UserStats(User));
             return User;
         }
+
+        /// <summary>The region chosen on first start.</summary>
+        public static Task RegionChosen() => Locate<IConfigBuilder>().SetRegion(Locate<IConfigBuilder>().RegionList.First(r => r.Country == "US"));
 
         /// <summary>A view model as a page creates it, after navigation to it with these parameters.</summary>
         public static T Open<T>(object parameters = null) where T : BaseBDViewModel
@@ -202,12 +206,12 @@ namespace Pelnoro.Tests.IDM.ViewModels
             var preferences = Fake<ILocalPreferences>.Create(out var localPreferences);
             preferences.Handlers["Get"] = a => Preferences.TryGetValue((string)a[0], out var value) ? value : a[1];
             preferences.Handlers["Set"] = a => Preferences[(string)a[0]] = a[1];
-            preferences.Handlers["Remove"] = a => Preferences.Remove((string)a[0]);
-            var secrets = new Dictionary<string, string>();
+            preferences.Handlers["Remove"] = a => Preferences.TryRemove((string)a[0], out _);
+            var secrets = new ConcurrentDictionary<string, string>();
             var secure = Fake<ISecureStorageService>.Create(out var secureStorage);
             secure.Handlers["SetAsync"] = secure.Handlers["SetAsyncWithAuth"] = a => { secrets[(string)a[0]] = (string)a[1]; return Task.CompletedTask; };
             secure.Handlers["GetAsync"] = a => Task.FromResult(secrets.TryGetValue((string)a[0], out var value) ? value : null);
-            secure.Handlers["Remove"] = a => secrets.Remove((string)a[0]);
+            secure.Handlers["Remove"] = a => secrets.TryRemove((string)a[0], out _);
             var locale = Fake<ILocalize>.Create(out var localize);
             var culture = new CultureInfo("en-US");
             locale.Handlers["GetCurrentCultureInfo"] = a => culture;
@@ -245,8 +249,14 @@ namespace Pelnoro.Tests.IDM.ViewModels
             IoCRegistry.Register(() => eventLog);
             Fake<IRaygunService>.Create(out var raygun);
             IoCRegistry.Register(() => raygun);
-            Fake<IStatusBarStyleService>.Create(out var statusBar);
-            IoCRegistry.Register(() => statusBar);
+            Phone<IStatusBarStyleService>();
+            Phone<IRetryAlert>();
+            Phone<IFacebookService>();
+            Phone<IAppsFlyerService>();
+            Phone<IHealthKitNativeService>();
+            // The Forms app's own services that the view models reach.
+            Phone<IFontService>();
+            Phone<IGoogleFitService>();
 
             // MainApplication's shared services.
             IoCRegistry.Register<IErrorHandler, ErrorHandler>();
@@ -309,6 +319,12 @@ namespace Pelnoro.Tests.IDM.ViewModels
             IoCRegistry.Register<IStepsDataService, StepsDataService>();
             IoCRegistry.Register<IActivityService, ActivityService>();
             IoCRegistry.Register<IBGDataService, BGDataService>();
+        }
+
+        static void Phone<T>() where T : class
+        {
+            Fake<T>.Create(out var service);
+            IoCRegistry.Register(() => service);
         }
 
         public async ValueTask DisposeAsync()

@@ -1,0 +1,81 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Threading;
+using System.Threading.Tasks;
+using IdentityModel.OidcClient.Browser;
+using LANBEREX.Common.Mobile.Core.Services.Alerts;
+using LANBEREX.Docstore;
+using LANBEREX.Docstore.Mobile;
+using LANBEREX.Docstore.Models;
+using LANBEREX.IDM.Mobile.Config;
+using LANBEREX.IDM.Mobile.Model.Landing;
+using LANBEREX.IDM.Mobile.Services;
+using LANBEREX.IDM.Mobile.Services.ThirdParties.HealthKit;
+using LANBEREX.IDM.Mobile.Utils.MVVMLight;
+using LANBEREX.IDM.Mobile.ViewModel;
+using Pelnoro.Servers;
+using Xunit;
+
+namespace Pelnoro.Tests.IDM.ViewModels
+{
+    [Collection("View models")]
+    public class SignInTests
+    {
+        [Fact]
+        public async Task AnOnboardedUserSignsInGetsTheirDataFromTheSyncServerAndSeesTheDashboard()
+        {
+            await using var app = await AppHost.Start();
+            await AppHost.RegionChosen();
+            var lookupId = Authority.UserLookupId("alice@example.com");
+            await ServerAccount(app, new UserLookup(lookupId, "alice"), new IdmUser("alice") { NickName = "Alice", OnboardingCompletedOn = DateTimeOffset.Now.AddDays(-3) });
+            IoCRegistry.Register<IBrowser>(() => new FollowingBrowser("alice@example.com"));
+
+            AppHost.Open<AuthViewModel>(new AuthModel { IsNewUser = false, SupportedLocales = new List<string> { "en-US" } });
+
+            await AppHost.Until(() => app.Navigations.Any(), 30);
+            Assert.Equal(nameof(DashboardHomeViewModel), app.Navigations.Single().To);
+            Assert.Equal("Alice", (await AppHost.Locate<LANBEREX.IDM.Mobile.Services.Users.IIdmUserProfileService>().GetUserDoc()).NickName);
+        }
+
+        /// <summary>The user's account on the sync server: its documents pushed there by a store of the server's own.</summary>
+        static async Task ServerAccount(AppHost app, params DocBaseModel[] documents)
+        {
+            var folder = Directory.CreateDirectory(Path.Combine(app.Folder, "sync")).FullName;
+            var server = new RepositoryService();
+            server.Initialize(new RepositoryInitOptions { LocalName = "server" + Guid.NewGuid().ToString("N"), ServerUrl = new Uri(folder).ToString(), EncryptionKey = "server" });
+            foreach (var document in documents)
+            {
+                server.Save((dynamic)document);
+            }
+
+            await server.SyncToServer();
+            server.DeleteLocalStore();
+        }
+
+        /// <summary>Plays the browser: names the user at authorize and follows its redirect to the app's callback.</summary>
+        class FollowingBrowser : IBrowser
+        {
+            readonly string user;
+
+            public FollowingBrowser(string user)
+            {
+                this.user = user;
+            }
+
+            public async Task<BrowserResult> InvokeAsync(BrowserOptions options, CancellationToken cancellationToken = default)
+            {
+                using var http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false });
+                var response = await http.GetAsync(options.StartUrl + "&login_hint=" + Uri.EscapeDataString(user), cancellationToken);
+                var callback = response.Headers.Location?.OriginalString;
+                return new BrowserResult
+                {
+                    ResultType = callback?.StartsWith(options.EndUrl) == true ? BrowserResultType.Success : BrowserResultType.UnknownError,
+                    Response = callback
+                };
+            }
+        }
+    }
+}
