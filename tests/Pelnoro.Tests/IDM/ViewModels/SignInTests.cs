@@ -6,14 +6,10 @@ using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
 using IdentityModel.OidcClient.Browser;
-using LANBEREX.Common.Mobile.Core.Services.Alerts;
 using LANBEREX.Docstore;
 using LANBEREX.Docstore.Mobile;
 using LANBEREX.Docstore.Models;
-using LANBEREX.IDM.Mobile.Config;
 using LANBEREX.IDM.Mobile.Model.Landing;
-using LANBEREX.IDM.Mobile.Services;
-using LANBEREX.IDM.Mobile.Services.ThirdParties.HealthKit;
 using LANBEREX.IDM.Mobile.Utils.MVVMLight;
 using LANBEREX.IDM.Mobile.ViewModel;
 using Pelnoro.Servers;
@@ -40,6 +36,20 @@ namespace Pelnoro.Tests.IDM.ViewModels
             Assert.Equal("Alice", (await AppHost.Locate<LANBEREX.IDM.Mobile.Services.Users.IIdmUserProfileService>().GetUserDoc()).NickName);
         }
 
+        [Fact]
+        public async Task ClosingTheSignInPageLeadsBackToTheWelcomePageWithNoSync()
+        {
+            await using var app = await AppHost.Start();
+            await AppHost.RegionChosen();
+            IoCRegistry.Register<IBrowser>(() => new FollowingBrowser(null));
+
+            AppHost.Open<AuthViewModel>(new AuthModel { IsNewUser = false, SupportedLocales = new List<string> { "en-US" } });
+
+            await AppHost.Until(() => app.Navigations.Any());
+            Assert.Equal(nameof(WelcomePageViewModel), app.Navigations.Single().To);
+            Assert.False(AppHost.Locate<LANBEREX.IDM.Mobile.Services.Docstore.IDocstoreManager>().IsLoggedIn());
+        }
+
         /// <summary>The user's account on the sync server: its documents pushed there by a store of the server's own.</summary>
         static async Task ServerAccount(AppHost app, params DocBaseModel[] documents)
         {
@@ -55,7 +65,10 @@ namespace Pelnoro.Tests.IDM.ViewModels
             server.DeleteLocalStore();
         }
 
-        /// <summary>Plays the browser: names the user at authorize and follows its redirect to the app's callback.</summary>
+        /// <summary>
+        /// Plays the browser: names the user at authorize and follows its redirect to the app's
+        /// callback; with no user it is closed by the user.
+        /// </summary>
         class FollowingBrowser : IBrowser
         {
             readonly string user;
@@ -67,6 +80,11 @@ namespace Pelnoro.Tests.IDM.ViewModels
 
             public async Task<BrowserResult> InvokeAsync(BrowserOptions options, CancellationToken cancellationToken = default)
             {
+                if (user == null)
+                {
+                    return new BrowserResult { ResultType = BrowserResultType.UserCancel };
+                }
+
                 using var http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false });
                 var response = await http.GetAsync(options.StartUrl + "&login_hint=" + Uri.EscapeDataString(user), cancellationToken);
                 var callback = response.Headers.Location?.OriginalString;
