@@ -4,7 +4,6 @@ namespace Pelnoro.Branding.Styles {
 
 
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    [Xamarin.Forms.Xaml.XamlFilePath("Branding/Styles/BaseStyles.xaml")]
     public partial class BaseStyles : ResourceDictionary {
 
         public BaseStyles() {

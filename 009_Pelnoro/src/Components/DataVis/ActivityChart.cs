@@ -88,13 +88,13 @@ namespace Pelnoro.Components.DataVis
             var activities = stepCountEntries != null ? new List<object>(stepCountEntries) : new List<object>();
             switch (dateRange.SpecialDateRange)
             {
-                case DateRange.DateRangeType.Hourly:
+                case DateRange.DateRangeType.Today:
                     stepEntries = HourlyEntries(dateRange, activities, cultureInfo);
                     break;
-                case DateRange.DateRangeType.Daily:
+                case DateRange.DateRangeType.Last7Days:
                     stepEntries = DailyEntries(dateRange, activities, cultureInfo);
                     break;
-                case DateRange.DateRangeType.Weekly:
+                case DateRange.DateRangeType.Month:
                     stepEntries = WeeklyEntries(dateRange, activities, cultureInfo);
                     break;
                 case DateRange.DateRangeType.Custom:

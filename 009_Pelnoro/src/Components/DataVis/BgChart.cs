@@ -219,13 +219,13 @@ namespace Pelnoro.Components.DataVis
             // Any other range type yields an empty series list.
             switch (dateRange.SpecialDateRange)
             {
-                case DateRange.DateRangeType.Daily:
+                case DateRange.DateRangeType.Today:
                     chartSeriesList = HourlyEntries(dateRange, bgSummaryList, asd);
                     break;
-                case DateRange.DateRangeType.Weekly:
+                case DateRange.DateRangeType.Last7Days:
                     chartSeriesList = DailyEntries(dateRange, bgSummaryList, asd);
                     break;
-                case DateRange.DateRangeType.Monthly:
+                case DateRange.DateRangeType.Month:
                     chartSeriesList = WeeklyEntries(dateRange, bgSummaryList, asd);
                     break;
                 case DateRange.DateRangeType.Custom:
@@ -709,7 +709,7 @@ namespace Pelnoro.Components.DataVis
                 var actualSize = drawingValue.size;
                 // Radius in pixels of a reading's dot; the hit box is 2r square, 48 by 48.
                 var graphicsValueRawData = (int) 24;
-                if (DateRangeType == DateRange.DateRangeType.Daily)
+                if (DateRangeType == DateRange.DateRangeType.Today)
                 {
                     _index = _index + 1;
                     // Wraps the band counter after a full pass so the next redraw shades again.
@@ -1069,7 +1069,7 @@ namespace Pelnoro.Components.DataVis
                 contentPaintBold.MeasureText((minValue.Length <= minMaxLengthRefinement ? minValue : minValue.Substring(0, minMaxLengthRefinement) + margin.ToString()));
             // Single points outside the monthly view show a date, so their width follows the date
             // text; everything else shows three columns.
-            var widthUsingDate = _bar.IsSingleUnit && DateRangeType != DateRange.DateRangeType.Monthly
+            var widthUsingDate = _bar.IsSingleUnit && DateRangeType != DateRange.DateRangeType.Month
                 ? contentPaintBold.MeasureText(date)
                 : sizeMaxMinAvg;
 
@@ -1086,7 +1086,7 @@ namespace Pelnoro.Components.DataVis
             var maxWidth = widthUsingDate > widthUsingValue ? widthUsingDate : widthUsingValue;
             maxWidth = unitLength > maxWidth ? unitLength : maxWidth;
 
-            if (DateRangeType == DateRange.DateRangeType.Monthly)
+            if (DateRangeType == DateRange.DateRangeType.Month)
             {
                 widthOfDateTextContent = maxWidth + 4 * contentPaint.MeasureText(spaceBar);
             }
@@ -1144,7 +1144,7 @@ namespace Pelnoro.Components.DataVis
             var valueCenterAlignVar =
                 AdjustValueToCenter(value, contentPaint, Math.Round(_bar.MaxValue, 2).ToString(), valuePaintBold);
 
-            if (DateRangeType == DateRange.DateRangeType.Monthly || !_bar.IsSingleUnit)
+            if (DateRangeType == DateRange.DateRangeType.Month || !_bar.IsSingleUnit)
             {
                 canvas.DrawText(
                     (maxValue.Length > minMaxLengthRefinement

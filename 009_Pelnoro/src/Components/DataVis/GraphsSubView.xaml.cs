@@ -235,15 +235,15 @@ namespace Pelnoro.Components.DataVis
             {
                 if (ViewModel == null) return;
                 if (ViewModel.SelectedDateRange == null) return;
-                // The None range shows a total. Week and Month show an average. Any other range
+                // The Today range shows a total. Last7Days and Month show an average. Any other range
                 // type leaves both labels as they were.
                 switch (ViewModel.SelectedDateRange.SpecialDateRange)
                 {
-                    case DateRange.DateRangeType.None:
+                    case DateRange.DateRangeType.Today:
                         insulinValueLabel.Text = ViewModel.InsulinTotalUnits.ToString();
                         insulinSubtext.Text = AppResources.DataVisInsulinTotalToday;
                         break;
-                    case DateRange.DateRangeType.Week:
+                    case DateRange.DateRangeType.Last7Days:
                     case DateRange.DateRangeType.Month:
                         // The average is rounded to two decimals, for example 3.456 becomes
                         // "3.46".
@@ -279,13 +279,13 @@ namespace Pelnoro.Components.DataVis
             activityValueLabel.HorizontalTextAlignment = TextAlignment.Center;
             switch (date.SpecialDateRange)
             {
-                case DateRange.DateRangeType.None:
+                case DateRange.DateRangeType.Today:
                     // "N0" adds thousands grouping and no decimals in the current culture. For
                     // example, 12345.6 becomes "12,346" in en-US.
                     activityValueLabel.Text = data.TotalStepsAvg.ToString("N0", CultureInfo.CurrentCulture);
                     activitySubtext.Text = AppResources.DataVisInsulinTotalToday;
                     break;
-                case DateRange.DateRangeType.Week:
+                case DateRange.DateRangeType.Last7Days:
                 case DateRange.DateRangeType.Month:
                     activityValueLabel.Text = data.TotalStepsAvg.ToString("N0", CultureInfo.CurrentCulture);
                     activitySubtext.Text = AppResources.DataVisAverage;

@@ -155,6 +155,7 @@ namespace Pelnoro.Components.DataVis
                 case DateRange.DateRangeType.Today:
                     entries = HourlyEntries(dateRange, insulinEntriesList, currentCultureInfo);
                     break;
+                case DateRange.DateRangeType.Last7Days:
                 case DateRange.DateRangeType.Month:
                     entries = DailyEntries(dateRange, insulinEntriesList, currentCultureInfo);
                     break;

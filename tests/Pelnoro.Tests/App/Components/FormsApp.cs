@@ -1,4 +1,5 @@
 using System.Threading.Tasks;
+using Pelnoro.Branding.Styles;
 using Pelnoro.Tests.Droid;
 using Xamarin.Forms;
 using Xunit;
@@ -19,7 +20,7 @@ namespace Pelnoro.Tests.App.Components
             if (_application == null || Application.Current != _application)
             {
                 _application = new Application();
-                // BaseStyles joins once 008 is in the build
+                _application.Resources.MergedDictionaries.Add(new BaseStyles());
                 Application.Current = _application;
             }
         });
