@@ -1,3 +1,4 @@
+using System;
 using System.Threading.Tasks;
 using Pelnoro.Branding.Styles;
 using Pelnoro.Tests.Droid;
@@ -12,6 +13,18 @@ namespace Pelnoro.Tests.App.Components
     /// </summary>
     static class FormsApp
     {
+        /// <summary>
+        /// Waits, up to five seconds, for what the main loop's animations and posts bring about.
+        /// </summary>
+        public static async Task Until(Func<bool> condition)
+        {
+            for (var waited = 0; !condition(); waited += 20)
+            {
+                Assert.True(waited < 5000, "timed out");
+                await Task.Delay(20);
+            }
+        }
+
         static Application _application;
 
         public static Task Start() => MainLoop.Run(() =>
@@ -24,13 +37,5 @@ namespace Pelnoro.Tests.App.Components
                 Application.Current = _application;
             }
         });
-    }
-
-    /// <summary>
-    /// The tests that set Application.Current run one at a time.
-    /// </summary>
-    [CollectionDefinition("Forms application")]
-    public class FormsApplicationCollection
-    {
     }
 }

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Pelnoro.Tests.App.Components
 {
-    [Collection("Forms application")]
+    [Collection("LdClient")]
     public class ParticleSystemTests
     {
         [Fact]
