@@ -52,6 +52,7 @@ using LANBEREX.IDM.Mobile.ViewModel.Content.Extensions;
 using LaunchDarkly.Sdk.Client;
 using Microsoft.AspNetCore.Builder;
 using Pelnoro.Servers;
+using Xunit;
 
 namespace Pelnoro.Tests.IDM.ViewModels
 {
@@ -130,8 +131,8 @@ namespace Pelnoro.Tests.IDM.ViewModels
         }
 
         /// <summary>
-        /// A user signed in on this phone before: the user lookup and profile documents that the
-        /// sync server holds for them are in the opened local store, saved in their channels.
+        /// A user signed in on this phone before: the user lookup, profile and stats documents that
+        /// the sync server holds for them are in the opened local store, saved in their channels.
         /// </summary>
         public async Task<IdmUser> SignedIn(string nickname = "Ann")
         {
@@ -149,6 +150,7 @@ namespace Pelnoro.Tests.IDM.ViewModels
             repo.SelectedCountry = "US";
             await repo.SaveAsync(new UserLookup(lookupId, User.Id));
             await repo.SaveAsync(User);
+            await repo.SaveAsync(new UserStats(User));
             return User;
         }
 
@@ -212,6 +214,7 @@ namespace Pelnoro.Tests.IDM.ViewModels
             locale.Handlers["GetCultureInfo"] = a => new CultureInfo((string)a[0]);
             locale.Handlers["SetUserSupportedLocales"] = a => culture = new CultureInfo(((List<string>)a[0]).First());
             locale.Handlers["GetSupportedLocales"] = a => a[0];
+            locale.Handlers["GetUserSupportedLanguages"] = a => new List<string> { culture.Name };
             locale.Handlers["GetLanguage"] = a => culture.TwoLetterISOLanguageName;
             locale.Handlers["GetCountry"] = a => "US";
             Fake<IThreadService>.Create(out var threads).Handlers["InvokeOnMainThread"] = a => { ((Action)a[0])(); return null; };
@@ -242,6 +245,8 @@ namespace Pelnoro.Tests.IDM.ViewModels
             IoCRegistry.Register(() => eventLog);
             Fake<IRaygunService>.Create(out var raygun);
             IoCRegistry.Register(() => raygun);
+            Fake<IStatusBarStyleService>.Create(out var statusBar);
+            IoCRegistry.Register(() => statusBar);
 
             // MainApplication's shared services.
             IoCRegistry.Register<IErrorHandler, ErrorHandler>();
@@ -320,5 +325,14 @@ namespace Pelnoro.Tests.IDM.ViewModels
                 Directory.Delete(Folder, true);
             }
         }
+    }
+
+    /// <summary>
+    /// The app's services live in one container and read one flags file, and the view models read
+    /// the Forms application, so these tests run one at a time with nothing else beside them.
+    /// </summary>
+    [CollectionDefinition("View models", DisableParallelization = true)]
+    public class ViewModelsCollection
+    {
     }
 }
