@@ -17,7 +17,7 @@ namespace Android.App
         FirstUser = 1
     }
 
-    public class Application : Context
+    public partial class Application : Context
     {
         static Application _current;
 
@@ -47,7 +47,7 @@ namespace Android.App
         }
     }
 
-    public class Activity : Context
+    public partial class Activity : Context
     {
         public Activity()
         {
@@ -99,7 +99,7 @@ namespace Android.App
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-    public sealed class IntentFilterAttribute : Attribute
+    public sealed partial class IntentFilterAttribute : Attribute
     {
         public IntentFilterAttribute(string[] actions)
         {

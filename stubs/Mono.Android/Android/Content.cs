@@ -10,7 +10,7 @@ using Android.Runtime;
 
 namespace Android.Content
 {
-    public abstract class Context : Java.Lang.Object
+    public abstract partial class Context : Java.Lang.Object
     {
         public const string BluetoothService = "bluetooth";
 
@@ -26,7 +26,7 @@ namespace Android.Content
         public virtual Java.Lang.Object GetSystemService(string name) => name switch
         {
             BluetoothService => BluetoothManager.System,
-            _ => null
+            _ => OtherSystemService(name)
         };
 
         /// <summary>
@@ -45,7 +45,7 @@ namespace Android.Content
         }
     }
 
-    public class Intent : Java.Lang.Object
+    public partial class Intent : Java.Lang.Object
     {
         readonly Dictionary<string, object> _extras = new Dictionary<string, object>();
 

@@ -37,7 +37,7 @@ namespace Android.OS
     {
     }
 
-    public class Bundle : Java.Lang.Object
+    public partial class Bundle : Java.Lang.Object
     {
     }
 

@@ -8,7 +8,7 @@ using Android.Runtime;
 
 namespace Android.Views
 {
-    public class View : Java.Lang.Object
+    public partial class View : Java.Lang.Object
     {
         public View(Context context)
         {

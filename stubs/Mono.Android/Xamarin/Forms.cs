@@ -52,7 +52,7 @@ namespace Xamarin.Forms
 
 namespace Xamarin.Forms.Platform.Android
 {
-    public class FormsAppCompatActivity : AndroidX.AppCompat.App.AppCompatActivity
+    public partial class FormsAppCompatActivity : AndroidX.AppCompat.App.AppCompatActivity
     {
         HeadlessPlatform _platform;
 
@@ -67,6 +67,7 @@ namespace Xamarin.Forms.Platform.Android
             Xamarin.Forms.Application.Current = application;
             application.SendStart();
             _platform = new HeadlessPlatform(application);
+            CheckForAppLink(Intent);
         }
     }
 
