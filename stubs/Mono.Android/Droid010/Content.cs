@@ -55,6 +55,8 @@ namespace Android.Content
 
         public PackageManager PackageManager { get; } = new PackageManager();
 
+        public ContentResolver ContentResolver { get; } = new ContentResolver();
+
         static Java.IO.File Folder(string name)
         {
             var path = System.IO.Path.Combine(DataDirectory, name);
@@ -113,6 +115,10 @@ namespace Android.Content
             TelephonyService => new Android.Telephony.TelephonyManager(),
             _ => null
         };
+    }
+
+    public sealed class ContentResolver : Java.Lang.Object
+    {
     }
 
     public enum FileCreationMode
@@ -383,6 +389,9 @@ namespace Android.Content.Res
 
         public Android.Util.DisplayMetrics DisplayMetrics { get; } = new Android.Util.DisplayMetrics();
 
+        /// <summary>No dimension resources are compiled here.</summary>
+        public int GetDimensionPixelSize(int id) => throw new NotFoundException(id.ToString(CultureInfo.InvariantCulture));
+
         public void UpdateConfiguration(Configuration config, Android.Util.DisplayMetrics metrics)
         {
             Configuration.Locale = config.Locale;
@@ -411,6 +420,14 @@ namespace Android.Content.Res
                 outValue.ResourceId = resid;
                 return true;
             }
+        }
+    }
+
+    public class NotFoundException : Java.Lang.RuntimeException
+    {
+        public NotFoundException(string message)
+            : base(message)
+        {
         }
     }
 
@@ -445,6 +462,37 @@ namespace Android.Preferences
     {
         public static Android.Content.ISharedPreferences GetDefaultSharedPreferences(Android.Content.Context context) =>
             context.GetSharedPreferences(context.PackageName + "_preferences", Android.Content.FileCreationMode.Private);
+    }
+}
+
+namespace Android.Provider
+{
+    public static class Settings
+    {
+        public static class Secure
+        {
+            public const string AndroidId = "android_id";
+
+            /// <summary>
+            /// The Android id: 16 random hex digits made on the app's first run, kept in its data
+            /// folder; other settings are not set.
+            /// </summary>
+            public static string GetString(Android.Content.ContentResolver resolver, string name)
+            {
+                if (name != AndroidId)
+                    return null;
+                var file = System.IO.Path.Combine(Android.Content.Context.DataDirectory, "android_id");
+                lock (typeof(Secure))
+                {
+                    if (!File.Exists(file))
+                    {
+                        Directory.CreateDirectory(Android.Content.Context.DataDirectory);
+                        File.WriteAllText(file, Convert.ToHexString(System.Security.Cryptography.RandomNumberGenerator.GetBytes(8)).ToLowerInvariant());
+                    }
+                    return File.ReadAllText(file);
+                }
+            }
+        }
     }
 }
 
