@@ -1,7 +1,6 @@
-// Stand-in for more of Mono.Android's Android.App (with Android.Service.Notification and
-// Android.Telephony): the activity's part in permissions, results, windows and lifecycle; the
-// notification manager that keeps the posted notifications (GetActiveNotifications), channels,
-// pending intents and the alarm manager that sends them at their time on the main loop; dialogs that
+// Stand-in for more of Mono.Android's Android.App (with Android.Telephony and Android.OS.Handler):
+// the activity's intent, new intents and finishing; notification channels and builders; pending
+// intents and the alarm manager that sends them at their time; the process importance; dialogs that
 // keep their buttons (nothing is drawn: a host presses them with GetButton(...).PerformClick()).
 using System;
 using System.Collections.Generic;
@@ -17,48 +16,11 @@ using Android.Views;
 
 namespace Android.App
 {
-    public partial class Application
-    {
-        readonly List<IActivityLifecycleCallbacks> _callbacks = new List<IActivityLifecycleCallbacks>();
-
-        public void RegisterActivityLifecycleCallbacks(IActivityLifecycleCallbacks callback) => _callbacks.Add(callback);
-
-        public void UnregisterActivityLifecycleCallbacks(IActivityLifecycleCallbacks callback) => _callbacks.Remove(callback);
-
-        public virtual void OnConfigurationChanged(Configuration newConfig)
-        {
-        }
-
-        public interface IActivityLifecycleCallbacks : IJavaObject
-        {
-            void OnActivityCreated(Activity activity, Bundle savedInstanceState);
-            void OnActivityDestroyed(Activity activity);
-            void OnActivityPaused(Activity activity);
-            void OnActivityResumed(Activity activity);
-            void OnActivitySaveInstanceState(Activity activity, Bundle outState);
-            void OnActivityStarted(Activity activity);
-            void OnActivityStopped(Activity activity);
-        }
-    }
-
     public partial class Activity
     {
         public Intent Intent { get; set; }
 
-        public Window Window { get; } = new Window();
-
         public bool IsFinishing { get; private set; }
-
-        /// <summary>The system asks the user, who agrees; the answer comes on the main loop.</summary>
-        public void RequestPermissions(string[] permissions, int requestCode)
-        {
-            var results = Grant(permissions);
-            Looper.MainLooper.Post(() => OnRequestPermissionsResult(requestCode, permissions, results));
-        }
-
-        public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, Permission[] grantResults)
-        {
-        }
 
         /// <summary>What the system does when an intent reaches a running activity.</summary>
         public void PerformNewIntent(Intent intent) => OnNewIntent(intent);
@@ -104,24 +66,6 @@ namespace Android.App
             && intent.Data?.Scheme == DataScheme && (DataHost == null || intent.Data.Host == DataHost);
     }
 
-    public enum NotificationImportance
-    {
-        Unspecified = -1000,
-        None = 0,
-        Min = 1,
-        Low = 2,
-        Default = 3,
-        High = 4,
-        Max = 5
-    }
-
-    public enum NotificationVisibility
-    {
-        Secret = -1,
-        Private = 0,
-        Public = 1
-    }
-
     public sealed class NotificationChannel : Java.Lang.Object
     {
         public NotificationChannel(string id, string name, NotificationImportance importance)
@@ -141,17 +85,14 @@ namespace Android.App
         public void SetShowBadge(bool showBadge) => ShowBadge = showBadge;
     }
 
-    public sealed class Notification : Java.Lang.Object, IParcelable
+    public partial class Notification
     {
         public const string ExtraTitle = "android.title";
         public const string ExtraText = "android.text";
 
-        public Icon SmallIcon { get; private set; }
-        public Bundle Extras { get; private set; } = new Bundle();
         public string ChannelId { get; private set; }
         public long When { get; private set; }
         public bool AutoCancel { get; private set; }
-        public PendingIntent ContentIntent { get; private set; }
         public PendingIntent DeleteIntent { get; private set; }
 
         public override string ToString() =>
@@ -160,34 +101,26 @@ namespace Android.App
         public sealed class Builder : Java.Lang.Object
         {
             readonly Notification _n = new Notification();
-            readonly Context _context;
 
             public Builder(Context context, string channelId)
             {
-                _context = context;
                 _n.ChannelId = channelId;
             }
 
-            public Builder SetSmallIcon(int icon) { _n.SmallIcon = Icon.CreateWithResource(_context, icon); return this; }
+            public Builder SetSmallIcon(int icon) { _n.SmallIcon = new Icon(icon); return this; }
             public Builder SetContentTitle(string title) { _n.Extras.PutString(ExtraTitle, title); return this; }
             public Builder SetContentText(string text) { _n.Extras.PutString(ExtraText, text); return this; }
             public Builder SetWhen(long when) { _n.When = when; return this; }
             public Builder SetShowWhen(bool show) => this;
             public Builder SetAutoCancel(bool autoCancel) { _n.AutoCancel = autoCancel; return this; }
-            public Builder SetContentIntent(PendingIntent intent) { _n.ContentIntent = intent; return this; }
             public Builder SetDeleteIntent(PendingIntent intent) { _n.DeleteIntent = intent; return this; }
-            public Builder AddExtras(Bundle extras) { _n.Extras.PutAll(extras); return this; }
             public Notification Build() => _n;
         }
     }
 
-    /// <summary>The system's notification manager: channels and the notifications posted now.</summary>
-    public sealed class NotificationManager : Java.Lang.Object
+    public sealed partial class NotificationManager
     {
-        internal static readonly NotificationManager System = new NotificationManager();
-
         readonly Dictionary<string, NotificationChannel> _channels = new Dictionary<string, NotificationChannel>();
-        readonly List<Android.Service.Notification.StatusBarNotification> _active = new List<Android.Service.Notification.StatusBarNotification>();
 
         public void CreateNotificationChannel(NotificationChannel channel)
         {
@@ -201,37 +134,10 @@ namespace Android.App
                 return _channels.TryGetValue(channelId, out var c) ? c : null;
         }
 
-        public void Notify(int id, Notification notification) => Notify(null, id, notification);
-
-        /// <summary>Posts (or replaces) the notification under tag and id.</summary>
-        public void Notify(string tag, int id, Notification notification)
-        {
-            lock (_active)
-            {
-                _active.RemoveAll(n => n.Id == id && n.Tag == tag);
-                _active.Add(new Android.Service.Notification.StatusBarNotification(tag, id, notification));
-            }
-            Android.Util.Log.Info("NotificationManager", $"notify {tag}:{id} {notification}");
-        }
-
-        public void Cancel(int id) => Cancel(null, id);
-
-        public void Cancel(string tag, int id)
-        {
-            lock (_active)
-                _active.RemoveAll(n => n.Id == id && n.Tag == tag);
-        }
-
         public void CancelAll()
         {
-            lock (_active)
-                _active.Clear();
-        }
-
-        public Android.Service.Notification.StatusBarNotification[] GetActiveNotifications()
-        {
-            lock (_active)
-                return _active.ToArray();
+            foreach (var n in GetActiveNotifications())
+                Cancel(n.Tag, n.Id);
         }
     }
 
@@ -504,23 +410,6 @@ namespace Android.Content.PM
     }
 }
 
-namespace Android.Service.Notification
-{
-    public sealed class StatusBarNotification : Java.Lang.Object
-    {
-        internal StatusBarNotification(string tag, int id, Android.App.Notification notification)
-        {
-            Tag = tag;
-            Id = id;
-            Notification = notification;
-        }
-
-        public string Tag { get; }
-        public int Id { get; }
-        public Android.App.Notification Notification { get; }
-    }
-}
-
 namespace Android.Telephony
 {
     /// <summary>The headless device has no SIM: no operator.</summary>
@@ -532,33 +421,6 @@ namespace Android.Telephony
 
 namespace Android.OS
 {
-    public partial class Bundle
-    {
-        readonly Dictionary<string, object> _map = new Dictionary<string, object>();
-
-        public void PutString(string key, string value) => _map[key] = value;
-
-        public void PutStringArrayList(string key, IList<string> value) => _map[key] = value;
-
-        public void PutAll(Bundle bundle)
-        {
-            foreach (var e in bundle._map)
-                _map[e.Key] = e.Value;
-        }
-
-        public string GetString(string key) => _map.TryGetValue(key, out var v) ? v as string : null;
-
-        public IList<string> GetStringArrayList(string key) => _map.TryGetValue(key, out var v) ? v as IList<string> : null;
-
-        public ICollection<string> KeySet() => _map.Keys.ToList();
-
-        /// <summary>A value as a Java object (strings as java.lang.String).</summary>
-        public Java.Lang.Object Get(string key) =>
-            _map.TryGetValue(key, out var v) ? v as Java.Lang.Object ?? (v is string s ? new Java.Lang.String(s) : null) : null;
-
-        public override string ToString() => "Bundle[" + string.Join(", ", _map.Select(e => e.Key + "=" + e.Value)) + "]";
-    }
-
     public sealed class Handler : Java.Lang.Object
     {
         readonly Looper _looper;
@@ -572,6 +434,20 @@ namespace Android.OS
         {
             _looper.Post(action);
             return true;
+        }
+    }
+}
+
+namespace Android.Widget
+{
+    public partial class Button
+    {
+        public event EventHandler Click;
+
+        public bool PerformClick()
+        {
+            Click?.Invoke(this, EventArgs.Empty);
+            return Click != null;
         }
     }
 }

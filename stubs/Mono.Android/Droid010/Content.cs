@@ -1,9 +1,9 @@
 // Stand-in for more of Mono.Android's Android.Content (with Java.IO.File, Android.Net.Uri,
-// Android.Content.PM, Android.Content.Res and Android.Preferences): the app's private data folder
-// (FilesDir, CacheDir, shared_prefs/) under Context.DataDirectory, shared preferences kept as
-// Android's XML files, explicit and implicit intents, the system's answer to permission requests
-// (the user agrees), activities started by intent, the package manager and the app's resources
-// (ids found in the app's generated Resource class).
+// Android.Provider.Settings, Android.Content.PM, Android.Content.Res and Android.Preferences): the
+// app's private data folder (FilesDir, CacheDir, shared_prefs/) under Context.DataDirectory, shared
+// preferences kept as Android's XML files, explicit intents and activities started by intent, the
+// package manager, the display metrics and the app's resource ids (found in its generated Resource
+// class), the app's assets.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -14,19 +14,15 @@ using System.Xml.Linq;
 using Android.App;
 using Android.Content.PM;
 using Android.Content.Res;
-using Android.Graphics.Drawables;
 using Android.OS;
 
 namespace Android.Content
 {
     public abstract partial class Context
     {
-        public const string NotificationService = "notification";
         public const string AlarmService = "alarm";
         public const string ActivityService = "activity";
         public const string TelephonyService = "phone";
-
-        static readonly HashSet<string> GrantedPermissions = new HashSet<string>();
 
         /// <summary>
         /// The app's private folder (/data/data/PACKAGE on a phone): the PELNORO_APP_DATA
@@ -47,10 +43,6 @@ namespace Android.Content
 
         public Java.IO.File CacheDir => Folder("cache");
 
-        public virtual Resources Resources => Resources.System;
-
-        public Resources.Theme Theme => Resources.System.AppTheme;
-
         public AssetManager Assets { get; } = new AssetManager();
 
         public PackageManager PackageManager { get; } = new PackageManager();
@@ -66,22 +58,6 @@ namespace Android.Content
 
         public virtual ISharedPreferences GetSharedPreferences(string name, FileCreationMode mode) =>
             SharedPreferences.Open(System.IO.Path.Combine(DataDirectory, "shared_prefs", name + ".xml"));
-
-        public Drawable GetDrawable(int id) => new Drawable(id);
-
-        public Permission CheckSelfPermission(string permission)
-        {
-            lock (GrantedPermissions)
-                return GrantedPermissions.Contains(permission) ? Permission.Granted : Permission.Denied;
-        }
-
-        /// <summary>The system's permission dialog: the user agrees to every permission asked.</summary>
-        internal static Permission[] Grant(string[] permissions)
-        {
-            lock (GrantedPermissions)
-                GrantedPermissions.UnionWith(permissions);
-            return permissions.Select(_ => Permission.Granted).ToArray();
-        }
 
         /// <summary>
         /// Starts the app's activity whose [IntentFilter] takes the intent (on the main loop, with
@@ -133,8 +109,6 @@ namespace Android.Content
         public const string CategoryDefault = "android.intent.category.DEFAULT";
         public const string CategoryBrowsable = "android.intent.category.BROWSABLE";
 
-        readonly Dictionary<string, object> _objectExtras = new Dictionary<string, object>();
-
         public Intent()
         {
         }
@@ -171,20 +145,6 @@ namespace Android.Content
             Flags = flags;
             return this;
         }
-
-        public Intent PutExtra(string name, IParcelable value)
-        {
-            _objectExtras[name] = value;
-            return this;
-        }
-
-        public Intent PutExtra(string name, Java.IO.ISerializable value)
-        {
-            _objectExtras[name] = value;
-            return this;
-        }
-
-        public Java.Lang.Object GetParcelableExtra(string name) => _objectExtras.TryGetValue(name, out var v) ? v as Java.Lang.Object : null;
 
         /// <summary>Android's filterEquals: action, data and component (extras aside).</summary>
         internal bool FilterEquals(Intent other) =>
@@ -352,12 +312,6 @@ namespace Android.Content
 
 namespace Android.Content.PM
 {
-    public enum Permission
-    {
-        Denied = -1,
-        Granted = 0
-    }
-
     public class PackageManager : Java.Lang.Object
     {
         public const string FeatureTelephony = "android.hardware.telephony";
@@ -369,28 +323,17 @@ namespace Android.Content.PM
 
 namespace Android.Content.Res
 {
-    public class Configuration : Java.Lang.Object
+    public partial class Configuration
     {
-        public float FontScale { get; set; } = 1f;
-
         public Java.Util.Locale Locale { get; set; } = Java.Util.Locale.Default;
 
         public void SetLocale(Java.Util.Locale locale) => Locale = locale;
     }
 
     /// <summary>The app's resources: ids come from the app's generated Resource class, as in Xamarin.</summary>
-    public class Resources : Java.Lang.Object
+    public partial class Resources
     {
-        public static Resources System { get; } = new Resources();
-
-        internal Theme AppTheme { get; } = new Theme();
-
-        public Configuration Configuration { get; } = new Configuration();
-
         public Android.Util.DisplayMetrics DisplayMetrics { get; } = new Android.Util.DisplayMetrics();
-
-        /// <summary>No dimension resources are compiled here.</summary>
-        public int GetDimensionPixelSize(int id) => throw new NotFoundException(id.ToString(CultureInfo.InvariantCulture));
 
         public void UpdateConfiguration(Configuration config, Android.Util.DisplayMetrics metrics)
         {
@@ -412,22 +355,15 @@ namespace Android.Content.Res
             return field == null ? 0 : (int)field.GetValue(null);
         }
 
-        public class Theme : Java.Lang.Object
-        {
-            /// <summary>Theme attributes resolve to themselves (no theme is compiled here).</summary>
-            public bool ResolveAttribute(int resid, Android.Util.TypedValue outValue, bool resolveRefs)
-            {
-                outValue.ResourceId = resid;
-                return true;
-            }
-        }
-    }
+        /// <summary>No dimension resources are compiled here.</summary>
+        public int GetDimensionPixelSize(int id) => throw new NotFoundException(id.ToString(CultureInfo.InvariantCulture));
 
-    public class NotFoundException : Java.Lang.RuntimeException
-    {
-        public NotFoundException(string message)
-            : base(message)
+        public class NotFoundException : Java.Lang.RuntimeException
         {
+            public NotFoundException(string message)
+                : base(message)
+            {
+            }
         }
     }
 
@@ -442,17 +378,18 @@ namespace Android.Content.Res
             return File.OpenRead(path);
         }
     }
+}
 
-    public sealed class ColorStateList : Java.Lang.Object
+namespace Android.Util
+{
+    /// <summary>The headless phone's screen: 1080x1920 pixels at 420 dpi.</summary>
+    public class DisplayMetrics : Java.Lang.Object
     {
-        ColorStateList(Android.Graphics.Color color)
-        {
-            DefaultColor = color.ToArgb();
-        }
-
-        public int DefaultColor { get; }
-
-        public static ColorStateList ValueOf(Android.Graphics.Color color) => new ColorStateList(color);
+        public int WidthPixels { get; set; } = 1080;
+        public int HeightPixels { get; set; } = 1920;
+        public float Density { get; set; } = Android.Content.Res.Resources.Density;
+        public float Xdpi { get; set; } = 420f;
+        public float Ydpi { get; set; } = 420f;
     }
 }
 
@@ -519,10 +456,6 @@ namespace Android.Net
 
 namespace Java.IO
 {
-    public interface ISerializable : Android.Runtime.IJavaObject
-    {
-    }
-
     public sealed class File : Java.Lang.Object
     {
         public File(string path)
@@ -543,5 +476,22 @@ namespace Java.IO
             : base(message)
         {
         }
+    }
+}
+
+namespace Java.Util
+{
+    public sealed partial class Locale
+    {
+        public Locale(string language, string country)
+            : this(new CultureInfo(string.IsNullOrEmpty(country) ? language : language + "-" + country))
+        {
+        }
+
+        public string Language => _culture.TwoLetterISOLanguageName;
+
+        public string Country => _culture.Name.Contains('-') ? _culture.Name.Substring(_culture.Name.LastIndexOf('-') + 1) : string.Empty;
+
+        public string ToLanguageTag() => _culture.Name;
     }
 }

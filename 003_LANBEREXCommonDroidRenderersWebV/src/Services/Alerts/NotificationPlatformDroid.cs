@@ -113,10 +113,7 @@ namespace LANBEREX.Common.Mobile.Services.Alerts.Droid
         {
             var json = e.ToJson();
             var dismiss = new Intent(DismissAction).SetClassName(context, ReceiverName).PutExtra(ExtraNotificationArgs, json);
-            var extras = new Bundle();
-            extras.PutString(ExtraNotificationArgs, json);
-
-            return new Notification.Builder(context, e.Category ?? NotificationEventArgs.CategoryDefault)
+            var notification = new Notification.Builder(context, e.Category ?? NotificationEventArgs.CategoryDefault)
                 .SetSmallIcon(context.Resources.GetIdentifier(SmallIconName, "drawable", context.PackageName))
                 .SetContentTitle(e.Title)
                 .SetContentText(e.Message)
@@ -124,8 +121,9 @@ namespace LANBEREX.Common.Mobile.Services.Alerts.Droid
                 .SetShowWhen(e.ShowTimeStamp)
                 .SetAutoCancel(e.CloseOnClick)
                 .SetDeleteIntent(PendingIntent.GetBroadcast(context, e.Id, dismiss, PendingIntentFlags.UpdateCurrent))
-                .AddExtras(extras)
                 .Build();
+            notification.Extras.PutString(ExtraNotificationArgs, json);
+            return notification;
         }
 
         public void NotifyClearAll(object viewContext)
