@@ -2,7 +2,7 @@
 // Android.Provider.Settings, Android.Content.PM, Android.Content.Res and Android.Preferences): the
 // app's private data folder (FilesDir, CacheDir, shared_prefs/) under Context.DataDirectory, shared
 // preferences kept as Android's XML files, explicit intents and activities started by intent, the
-// package manager, the display metrics and the app's resource ids (found in its generated Resource
+// package manager, location, custom tabs, the display metrics and the app's resource ids (found in its generated Resource
 // class), the app's assets.
 using System;
 using System.Collections.Generic;
@@ -23,6 +23,7 @@ namespace Android.Content
         public const string AlarmService = "alarm";
         public const string ActivityService = "activity";
         public const string TelephonyService = "phone";
+        public const string LocationService = "location";
 
         /// <summary>
         /// The app's private folder (/data/data/PACKAGE on a phone): the PELNORO_APP_DATA
@@ -89,6 +90,7 @@ namespace Android.Content
             AlarmService => AlarmManager.System,
             ActivityService => ActivityManager.System,
             TelephonyService => new Android.Telephony.TelephonyManager(),
+            LocationService => new Android.Locations.LocationManager(),
             _ => null
         };
     }
@@ -406,6 +408,10 @@ namespace Android.Provider
 {
     public static class Settings
     {
+        public const string ActionApplicationDetailsSettings = "android.settings.APPLICATION_DETAILS_SETTINGS";
+        public const string ActionBluetoothSettings = "android.settings.BLUETOOTH_SETTINGS";
+        public const string ActionLocationSourceSettings = "android.settings.LOCATION_SOURCE_SETTINGS";
+
         public static class Secure
         {
             public const string AndroidId = "android_id";
@@ -429,6 +435,30 @@ namespace Android.Provider
                     return File.ReadAllText(file);
                 }
             }
+        }
+    }
+}
+
+namespace Android.Locations
+{
+    /// <summary>Location is turned on on the headless device.</summary>
+    public sealed class LocationManager : Java.Lang.Object
+    {
+        public bool IsLocationEnabled => true;
+    }
+}
+
+namespace AndroidX.Browser.CustomTabs
+{
+    /// <summary>A custom tab is the browser: the URL goes to it (another app here).</summary>
+    public sealed class CustomTabsIntent : Java.Lang.Object
+    {
+        public void LaunchUrl(Android.Content.Context context, Android.Net.Uri url) =>
+            context.StartActivity(new Android.Content.Intent(Android.Content.Intent.ActionView, url));
+
+        public sealed class Builder : Java.Lang.Object
+        {
+            public CustomTabsIntent Build() => new CustomTabsIntent();
         }
     }
 }
