@@ -23,7 +23,6 @@ using LANBEREX.Common.Mobile.Core.Services.SystemService;
 using LANBEREX.Docstore;
 using LANBEREX.IDM.Mobile.Utils;
 using LANBEREX.IDM.Mobile.Utils.Log;
-using LANBEREX.IDM.Mobile.Factory;
 using LANBEREX.IDM.Mobile.Serialization;
 using LANBEREX.IDM.Mobile.Services.Data;
 using LANBEREX.IDM.Mobile.Services.Net;

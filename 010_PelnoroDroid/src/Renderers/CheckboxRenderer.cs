@@ -2,7 +2,6 @@ using System.ComponentModel;
 using Android.Content;
 using Android.Graphics.Drawables;
 using AndroidX.Core.Graphics;
-using LANBEREX.Common.Mobile.Renderers;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 

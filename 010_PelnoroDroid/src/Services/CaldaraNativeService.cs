@@ -11,7 +11,6 @@ using LANBEREX.Docstore;
 using LANBEREX.Docstore.Auth;
 using LANBEREX.Docstore.Fhir;
 using LANBEREX.Docstore.Models;
-using LANBEREX.Docstore.Models.Fhir;
 using LANBEREX.Docstore.Models.ThirdParties;
 using LANBEREX.IDM.Mobile.Enums;
 using LANBEREX.IDM.Mobile.Model.Logging;

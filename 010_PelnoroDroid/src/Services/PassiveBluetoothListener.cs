@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Android.Util;
 using LANBEREX.Common.Droid;
-using LANBEREX.Common.Mobile.Contracts;
 using LANBEREX.Docstore.Models.ThirdParties;
 using Java.Lang;
 using TalreDex;

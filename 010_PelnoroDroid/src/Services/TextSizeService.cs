@@ -1,6 +1,5 @@
 using Android.Content.Res;
 using Android.Graphics;
-using Android.Graphics.Fonts;
 using Android.OS;
 using Android.Text;
 using Android.Util;
