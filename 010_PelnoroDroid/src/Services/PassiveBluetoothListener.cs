@@ -54,7 +54,7 @@ namespace Pelnoro.Droid.Services
             Service.Logger.LogInfo(this, msg);
             Log.Info(LogSinkDroid.TAG, msg);
             // Discovering a peripheral is already reported to the UI as being connected.
-            Service.InvokeStatusUpdateEvent(ThirdPartyDeviceAppStatusUI.ConnectedToDevice);
+            Service.InvokeStatusUpdateEvent(ThirdPartyDeviceAppStatusUI.ConnectedToDevice, null);
         }
 
         public void OnSuccess(TalreDex.Android.BLE.BluetoothPeripheral p0, IList<BaseRecord> p1)

@@ -115,7 +115,7 @@ namespace Pelnoro.Droid.Services
 			if (ContextCompat.CheckSelfPermission(MainActivity, Android.Manifest.Permission.RecordAudio) == Permission.Granted)
 				return AuthorizationStatus.Authorized;
 			else
-				return AuthorizationStatus.Denied;
+				return AuthorizationStatus.AuthorizationDenied;
 		}
 
 		public void Init()

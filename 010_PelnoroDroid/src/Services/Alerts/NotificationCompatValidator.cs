@@ -49,14 +49,14 @@ namespace Pelnoro.Droid.Services.Alerts
                 NavigationTarget = notificationEventArgs.NavigationTarget,
                 Title            = notificationEventArgs.Title,
                 Message          = notificationEventArgs.Message,
-                Action           = NotificationEventAction.Immediate,
+                Action           = NotificationEventAction.CreateNew,
                 When             = DateTimeOffset.Now, //Now so we can determine how long ago event was created
                 ReminderId       = notificationEventArgs.ReminderId,
-                RepeatInterval   = RepeatInterval.Unknown,
+                RepeatInterval   = null,
                 Type             = "Reminder"
             };
 
-            notificationPlatform.Notify(alert);
+            notificationPlatform.Notify(alert, null);
         }
     }
 }
