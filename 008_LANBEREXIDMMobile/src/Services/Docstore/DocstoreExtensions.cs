@@ -111,7 +111,7 @@ namespace LANBEREX.IDM.Mobile.Services.Docstore
                         idlist = idlist + "\"" + contentIdToLoad + "\", ";
                     }
                     idlist = idlist.TrimEnd(' ', ',');
-                    Logging.Warn("No content available for ids found in content master lookup: " + contentId, nameof(GetLocalizedDoc), string.Empty, 0, new Dictionary<string, object>() { { "ids", idlist } });
+                    Logging.Warn("No content available for ids found in content master lookup: " + contentId, new Dictionary<string, object>() { { "ids", idlist } }, nameof(GetLocalizedDoc));
                 }
             }
             catch (Exception e)
@@ -150,7 +150,7 @@ namespace LANBEREX.IDM.Mobile.Services.Docstore
             var asString = value.ToJSON();
             // The document id is the file name, so writing a document with the same id replaces
             // the earlier file.
-            await storage.WriteASCIIAsync(value.Id, asString, LANBEREX.Common.Mobile.Core.Services.SystemService.FileWriteMode.Overwrite);
+            await storage.WriteASCIIAsync(value.Id, asString, LANBEREX.Common.Mobile.Core.Services.SystemService.FileWriteMode.REPLACE);
         }
     }
 }
