@@ -128,18 +128,18 @@ namespace Pelnoro.Droid.Services
                 {
                     Android.App.Activity topActivity = Platform.CurrentActivity;
                     topActivity.RequestPermissions(new string[] { Android.Manifest.Permission.Bluetooth, Android.Manifest.Permission.BluetoothAdmin, Android.Manifest.Permission.AccessCoarseLocation }, PERMISSION_REQUEST_CODE);
-                    return ThirdPartyDeviceAppStatusUI.Unknown;
+                    return ThirdPartyDeviceAppStatusUI.Default;
                 }
 
                 if (_bluetoothAdapter.IsEnabled)
                 {
-                    InvokeStatusUpdateEvent(ThirdPartyDeviceAppStatusUI.BluetoothConnected, null);
-                    return ThirdPartyDeviceAppStatusUI.BluetoothConnected;
+                    InvokeStatusUpdateEvent(ThirdPartyDeviceAppStatusUI.BluetoothON, null);
+                    return ThirdPartyDeviceAppStatusUI.BluetoothON;
                 }
                 else
                 {
-                    InvokeStatusUpdateEvent(ThirdPartyDeviceAppStatusUI.BluetoothDisconnected, null);
-                    return ThirdPartyDeviceAppStatusUI.BluetoothDisconnected;
+                    InvokeStatusUpdateEvent(ThirdPartyDeviceAppStatusUI.BluetoothOFF, null);
+                    return ThirdPartyDeviceAppStatusUI.BluetoothOFF;
                 }
             }
             catch (System.Exception e)
@@ -151,7 +151,7 @@ namespace Pelnoro.Droid.Services
                 Logger?.LogWarning(this, message, e);
             }
 
-            return ThirdPartyDeviceAppStatusUI.Unknown;
+            return ThirdPartyDeviceAppStatusUI.Default;
         }
         #endregion
 
@@ -222,7 +222,7 @@ namespace Pelnoro.Droid.Services
 
             if (peripheral == null)
             {
-                throw new CaldaraException(CaldaraException.ErrorType.Caldara, string.Format("Could not obtain peripheral for ID: {0}", id))
+                throw new CaldaraException(CaldaraException.ErrorType.DeviceNotFound, string.Format("Could not obtain peripheral for ID: {0}", id))
                 {
                     DeviceName = deviceApp?.Name,
                     DeviceId = deviceApp?.UniqueId
@@ -252,7 +252,7 @@ namespace Pelnoro.Droid.Services
                         }
                         catch (System.Exception e)
                         {
-                            throw new CaldaraException(CaldaraException.ErrorType.Error, "Could not cancel previous connect task", e)
+                            throw new CaldaraException(CaldaraException.ErrorType.Unknown, "Could not cancel previous connect task", e)
                             {
                                 DeviceName = deviceApp?.Name,
                                 DeviceId = deviceApp?.UniqueId
@@ -261,7 +261,7 @@ namespace Pelnoro.Droid.Services
 
                         connectTask = null;
 
-                        return new DevicePairingResult(DevicePairingResult.StatusCode.AlreadyPairedOrActivelyPairing);
+                        return new DevicePairingResult(DevicePairingResult.StatusCode.FailedToStart);
                     }
 
                     // The wait is bounded at 61 s, so a listener that never calls back cannot hang
@@ -271,7 +271,7 @@ namespace Pelnoro.Droid.Services
                 }
                 else
                 {
-                    throw new CaldaraException(CaldaraException.ErrorType.Error, "Tried to wait until no Bluetooth operation was in progress in order to pair but could not do so.")
+                    throw new CaldaraException(CaldaraException.ErrorType.Unknown, "Tried to wait until no Bluetooth operation was in progress in order to pair but could not do so.")
                     {
                         DeviceName = deviceApp?.Name,
                         DeviceId = deviceApp?.UniqueId
@@ -329,7 +329,7 @@ namespace Pelnoro.Droid.Services
                 // peripheral.
                 _service.EnsurePassiveReading(new List<int> { p1.PeripheralID });
 
-                _service.OnStatusUpdate?.Invoke(ThirdPartyDeviceAppStatusUI.DeviceConnected, null);
+                _service.OnStatusUpdate?.Invoke(ThirdPartyDeviceAppStatusUI.Connected, null);
 
                 return false;
             }
@@ -341,16 +341,16 @@ namespace Pelnoro.Droid.Services
 
                 if (_connectCompletionSource != null)
                 {
-                    // Communication failures and timeouts are reported as ConnectionTimeout,
-                    // pairing failure or cancellation as PairingFailed, and any other error as
+                    // Communication failures and timeouts are reported as Timeout,
+                    // pairing failure or cancellation as PinFailure, and any other error as
                     // UnknownError.
                     if (p2 == BluetoothError.CommunicationFailure || p2 == BluetoothError.ConnectionTimeout)
                     {
-                        _connectCompletionSource?.TrySetResult(new DevicePairingResult(DevicePairingResult.StatusCode.ConnectionTimeout));
+                        _connectCompletionSource?.TrySetResult(new DevicePairingResult(DevicePairingResult.StatusCode.Timeout));
                     }
                     else if (p2 == BluetoothError.PairingFailure || p2 == BluetoothError.Cancelled)
                     {
-                        _connectCompletionSource?.TrySetResult(new DevicePairingResult(DevicePairingResult.StatusCode.PairingFailed));
+                        _connectCompletionSource?.TrySetResult(new DevicePairingResult(DevicePairingResult.StatusCode.PinFailure));
                     }
                     else
                     {
@@ -366,7 +366,7 @@ namespace Pelnoro.Droid.Services
                 var message = p1.Name + " OnPeripheralDiscovered()";
                 Android.Util.Log.Info(LogSinkDroid.TAG, message);
                 _service.Logger.LogInfo(this, message); 
-                _service.OnStatusUpdate?.Invoke(ThirdPartyDeviceAppStatusUI.PeripheralDiscovered, null);
+                _service.OnStatusUpdate?.Invoke(ThirdPartyDeviceAppStatusUI.Found, null);
             }
         }
 
@@ -424,7 +424,7 @@ namespace Pelnoro.Droid.Services
 
                         NotificationEventArgs notificationArgs = new NotificationEventArgs()
                         {
-                            Action = NotificationEventAction.None,
+                            Action = NotificationEventAction.CreateNew,
                             Category = "persistent",
                             When = DateTimeOffset.Now,
                             CloseOnClick = false,
@@ -534,7 +534,7 @@ namespace Pelnoro.Droid.Services
             {
                 Android.Util.Log.Warn(LogSinkDroid.TAG, "Caldara Android: records extracted from notification are null.");
                 Logger?.LogWarning(this, "Caldara Android: records extracted from notification are null.");
-                InvokeStatusUpdateEvent(ThirdPartyDeviceAppStatusUI.ReadingFailure, new KeyValuePair<string, string>("ReadingFailureReason", "Data obtained to parse from meter is empty"));
+                InvokeStatusUpdateEvent(ThirdPartyDeviceAppStatusUI.ReadingFailed, new KeyValuePair<string, string>("ReadingFailureReason", "Data obtained to parse from meter is empty"));
                 return;
             }
 
@@ -577,7 +577,7 @@ namespace Pelnoro.Droid.Services
 
                 Logger?.LogError(this, message, e);
 
-                InvokeStatusUpdateEvent(ThirdPartyDeviceAppStatusUI.ReadingFailure, new KeyValuePair<string, string>("ReadingFailureReason", "Could not parse data obtained from meter")); 
+                InvokeStatusUpdateEvent(ThirdPartyDeviceAppStatusUI.ReadingFailed, new KeyValuePair<string, string>("ReadingFailureReason", "Could not parse data obtained from meter")); 
             }
         }
 

@@ -45,7 +45,7 @@ namespace Pelnoro.Droid.Services
 
             // Users see a fixed reason rather than the SDK error text, which goes only to the logs
             // above.
-            Service.InvokeStatusUpdateEvent(ThirdPartyDeviceAppStatusUI.ReadingFailure, new KeyValuePair<string, string>("ReadingFailureReason", reason));
+            Service.InvokeStatusUpdateEvent(ThirdPartyDeviceAppStatusUI.ReadingFailed, new KeyValuePair<string, string>("ReadingFailureReason", reason));
         }
 
         public void OnPeripheralDiscovered(TalreDex.Android.BLE.BluetoothPeripheral p0)
@@ -54,7 +54,7 @@ namespace Pelnoro.Droid.Services
             Service.Logger.LogInfo(this, msg);
             Log.Info(LogSinkDroid.TAG, msg);
             // Discovering a peripheral is already reported to the UI as being connected.
-            Service.InvokeStatusUpdateEvent(ThirdPartyDeviceAppStatusUI.ConnectedToDevice, null);
+            Service.InvokeStatusUpdateEvent(ThirdPartyDeviceAppStatusUI.Connected, null);
         }
 
         public void OnSuccess(TalreDex.Android.BLE.BluetoothPeripheral p0, IList<BaseRecord> p1)
