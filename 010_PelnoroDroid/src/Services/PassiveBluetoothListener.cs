@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Android.Util;
 using LANBEREX.Common.Droid;
-using LANBEREX.Common.Mobile.Contracts;
 using LANBEREX.Docstore.Models.ThirdParties;
 using Java.Lang;
 using TalreDex;
@@ -46,7 +45,7 @@ namespace Pelnoro.Droid.Services
 
             // Users see a fixed reason rather than the SDK error text, which goes only to the logs
             // above.
-            Service.InvokeStatusUpdateEvent(ThirdPartyDeviceAppStatusUI.ReadingFailure, new KeyValuePair<string, string>("ReadingFailureReason", reason));
+            Service.InvokeStatusUpdateEvent(ThirdPartyDeviceAppStatusUI.ReadingFailed, new KeyValuePair<string, string>("ReadingFailureReason", reason));
         }
 
         public void OnPeripheralDiscovered(TalreDex.Android.BLE.BluetoothPeripheral p0)
@@ -55,7 +54,7 @@ namespace Pelnoro.Droid.Services
             Service.Logger.LogInfo(this, msg);
             Log.Info(LogSinkDroid.TAG, msg);
             // Discovering a peripheral is already reported to the UI as being connected.
-            Service.InvokeStatusUpdateEvent(ThirdPartyDeviceAppStatusUI.ConnectedToDevice);
+            Service.InvokeStatusUpdateEvent(ThirdPartyDeviceAppStatusUI.Connected, null);
         }
 
         public void OnSuccess(TalreDex.Android.BLE.BluetoothPeripheral p0, IList<BaseRecord> p1)

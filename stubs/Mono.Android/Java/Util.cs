@@ -10,7 +10,7 @@ namespace Java.IO
 
 namespace Java.Util
 {
-    public sealed class Locale : Java.Lang.Object, Java.IO.ISerializable
+    public sealed partial class Locale : Java.Lang.Object, Java.IO.ISerializable
     {
         readonly System.Globalization.CultureInfo _culture;
 

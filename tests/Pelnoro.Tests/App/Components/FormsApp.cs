@@ -1,4 +1,6 @@
+using System;
 using System.Threading.Tasks;
+using Pelnoro.Branding.Styles;
 using Pelnoro.Tests.Droid;
 using Xamarin.Forms;
 using Xunit;
@@ -11,6 +13,18 @@ namespace Pelnoro.Tests.App.Components
     /// </summary>
     static class FormsApp
     {
+        /// <summary>
+        /// Waits, up to five seconds, for what the main loop's animations and posts bring about.
+        /// </summary>
+        public static async Task Until(Func<bool> condition)
+        {
+            for (var waited = 0; !condition(); waited += 20)
+            {
+                Assert.True(waited < 5000, "timed out");
+                await Task.Delay(20);
+            }
+        }
+
         static Application _application;
 
         public static Task Start() => MainLoop.Run(() =>
@@ -19,17 +33,9 @@ namespace Pelnoro.Tests.App.Components
             if (_application == null || Application.Current != _application)
             {
                 _application = new Application();
-                // BaseStyles joins once 008 is in the build
+                _application.Resources.MergedDictionaries.Add(new BaseStyles());
                 Application.Current = _application;
             }
         });
-    }
-
-    /// <summary>
-    /// The tests that set Application.Current run one at a time.
-    /// </summary>
-    [CollectionDefinition("Forms application")]
-    public class FormsApplicationCollection
-    {
     }
 }
