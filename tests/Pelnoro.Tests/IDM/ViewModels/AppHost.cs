@@ -1,7 +1,5 @@
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -18,6 +16,7 @@ using LANBEREX.Common.Mobile.Core.Services.FeatureFlag;
 using LANBEREX.Common.Mobile.Core.Services.Net;
 using LANBEREX.Common.Mobile.Core.Services.Reporting;
 using LANBEREX.Common.Mobile.Core.Services.SystemService;
+using LANBEREX.Common.Droid.Services.SystemService;
 using LANBEREX.Common.Mobile.Services.Auth;
 using LANBEREX.Common.Mobile.Services.System;
 using LANBEREX.Common.Mobile.Services.SystemService;
@@ -60,12 +59,12 @@ namespace Pelnoro.Tests.IDM.ViewModels
     /// <summary>
     /// The app's services joined as App and MainApplication register them, against the servers
     /// stand-in started in-process, the LaunchDarkly stand-in reading a copy of its flags file and
-    /// the Contentful stand-in reading its content folder. The phone's own services (preferences,
-    /// secure storage, files, locale, alerts, navigation) are fakes that keep what they are given.
+    /// the Contentful stand-in reading its content folder, with 003's platform services on the
+    /// Android stand-in. What the user and the Forms pages do (answering alerts, page navigation),
+    /// the network state and the device's details are recording fakes.
     /// </summary>
     public sealed class AppHost : IAsyncDisposable
     {
-        public readonly ConcurrentDictionary<string, object> Preferences = new ConcurrentDictionary<string, object>();
         public readonly Fake<IBDNavigationService> Navigation;
         public readonly Fake<INotificationPlatform> Alerts;
         public readonly string Folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "pelnoro-vm-" + Guid.NewGuid().ToString("N"))).FullName;
@@ -202,46 +201,28 @@ namespace Pelnoro.Tests.IDM.ViewModels
 
         void Register(IBDNavigationService navigation, INotificationPlatform alerts)
         {
-            // The phone: MainApplication's platform services.
-            var preferences = Fake<ILocalPreferences>.Create(out var localPreferences);
-            preferences.Handlers["Get"] = a => Preferences.TryGetValue((string)a[0], out var value) ? value : a[1];
-            preferences.Handlers["Set"] = a => Preferences[(string)a[0]] = a[1];
-            preferences.Handlers["Remove"] = a => Preferences.TryRemove((string)a[0], out _);
-            var secrets = new ConcurrentDictionary<string, string>();
-            var secure = Fake<ISecureStorageService>.Create(out var secureStorage);
-            secure.Handlers["SetAsync"] = secure.Handlers["SetAsyncWithAuth"] = a => { secrets[(string)a[0]] = (string)a[1]; return Task.CompletedTask; };
-            secure.Handlers["GetAsync"] = a => Task.FromResult(secrets.TryGetValue((string)a[0], out var value) ? value : null);
-            secure.Handlers["Remove"] = a => secrets.TryRemove((string)a[0], out _);
-            var locale = Fake<ILocalize>.Create(out var localize);
-            var culture = new CultureInfo("en-US");
-            locale.Handlers["GetCurrentCultureInfo"] = a => culture;
-            locale.Handlers["GetCultureInfo"] = a => new CultureInfo((string)a[0]);
-            locale.Handlers["SetUserSupportedLocales"] = a => culture = new CultureInfo(((List<string>)a[0]).First());
-            locale.Handlers["GetSupportedLocales"] = a => a[0];
-            locale.Handlers["GetUserSupportedLanguages"] = a => new List<string> { culture.Name };
-            locale.Handlers["GetLanguage"] = a => culture.TwoLetterISOLanguageName;
-            locale.Handlers["GetCountry"] = a => "US";
-            Fake<IThreadService>.Create(out var threads).Handlers["InvokeOnMainThread"] = a => { ((Action)a[0])(); return null; };
+            // The phone: MainApplication's platform services (003) on the Android stand-in, with
+            // the app's data in this host's folder.
+            Android.Content.Context.DataDirectory = Folder;
+            IoCRegistry.Register<ISecureStorageService, SecureStorageDroid>();
+            IoCRegistry.Register<IInternalStorageService>(() => new InternalStorageService());
+            // SystemInfoNativeService reads Xamarin.Essentials' AppInfo, which plain .NET lacks.
             var system = Fake<ISystemInfoService>.Create(out var systemInfo);
             system.Handlers["GetDeviceId"] = a => "test-phone";
             system.Handlers["GetApplicationVersion"] = a => "1.0.0";
             system.Handlers["IsAndroidDevice"] = a => true;
-            var files = Fake<IInternalStorageService>.Create(out var storage);
-            files.Handlers["WriteASCIIAsync"] = a => (FileWriteMode)a[2] == FileWriteMode.APPEND
-                ? File.AppendAllTextAsync(Path.Combine(Folder, (string)a[0]), (string)a[1])
-                : File.WriteAllTextAsync(Path.Combine(Folder, (string)a[0]), (string)a[1]);
-            files.Handlers["ReadASCIIAsync"] = a => Task.FromResult(File.Exists(Path.Combine(Folder, (string)a[0])) ? File.ReadAllText(Path.Combine(Folder, (string)a[0])) : null);
-            files.Handlers["DownloadPdfFile"] = a => { var path = Path.Combine(Folder, (string)a[1]); File.WriteAllBytes(path, (byte[])a[0]); return path; };
-            files.Handlers["GetResourceFilePath"] = a => Path.Combine(Folder, (string)a[0]);
+            IoCRegistry.Register(() => systemInfo);
+            IoCRegistry.Register<IThreadService, ThreadServiceDroid>();
+            IoCRegistry.Register<ILocalize>(() =>
+            {
+                var localize = new LANBEREX.Common.Droid.Localize();
+                localize.InitAndLoadConfiguration(new LocalizeConfigStore());
+                return localize;
+            });
+            IoCRegistry.Register<ILocalPreferences, LocalPreferences>();
             var online = Fake<IConnectivity>.Create(out var connectivity);
             online.Handlers["get_IsConnected"] = a => true;
 
-            IoCRegistry.Register(() => localPreferences);
-            IoCRegistry.Register(() => secureStorage);
-            IoCRegistry.Register(() => localize);
-            IoCRegistry.Register(() => threads);
-            IoCRegistry.Register(() => systemInfo);
-            IoCRegistry.Register(() => storage);
             IoCRegistry.Register(() => alerts);
             IoCRegistry.Register(() => connectivity);
             IoCRegistry.Register(() => navigation);
