@@ -188,7 +188,8 @@ namespace Pelnoro.Servers
             var written = string.Join(" ", attachments.OfType<JsonObject>().Select(a => Text(Field(a, "Text"))).Where(t => !string.IsNullOrEmpty(t)));
             var type = attachments.OfType<JsonObject>().Select(a => Field(a, "Type")).FirstOrDefault(t => t != null);
 
-            Set(reply, "MessageId", Guid.NewGuid().ToString());
+            // The app keeps message ids as numbers.
+            Set(reply, "MessageId", DateTimeOffset.UtcNow.ToUnixTimeMilliseconds());
             Set(reply, "AuthorId", ChatBotName);
             Set(reply, "IsUserMessage", false);
             Set(reply, "DateTime", DateTimeOffset.Now.ToString("o"));

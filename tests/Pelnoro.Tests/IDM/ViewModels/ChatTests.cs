@@ -1,0 +1,24 @@
+using System.Linq;
+using System.Threading.Tasks;
+using LANBEREX.IDM.Mobile.ViewModel;
+using Xunit;
+
+namespace Pelnoro.Tests.IDM.ViewModels
+{
+    [Collection("View models")]
+    public class ChatTests
+    {
+        [Fact]
+        public async Task AMessageToTheCoachIsAnsweredInTheConversation()
+        {
+            await using var app = await AppHost.Start();
+            await app.SignedIn();
+            var chat = AppHost.Open<RalrenorChatViewModel>();
+
+            chat.PostMessageCommand.Execute("How do I log insulin?");
+
+            await AppHost.Until(() => chat.Conversation?.Messages?.Any(m => !m.IsUserMessage && m.Attachments.Any(a => a.Text?.Contains("How do I log insulin?") == true)) == true);
+            Assert.Contains(chat.Conversation.Messages, m => m.IsUserMessage && m.Attachments.Single().Text == "How do I log insulin?");
+        }
+    }
+}
