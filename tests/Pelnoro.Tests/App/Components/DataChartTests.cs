@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using LANBEREX.Docstore.Models;
 using LANBEREX.IDM.Mobile.Enums;
 using LANBEREX.IDM.Mobile.Model.DataVis;
+using LANBEREX.IDM.Mobile.Model.Engagement;
 using LANBEREX.IDM.Mobile.Resources;
 using LANBEREX.IDM.Mobile.Services.Data;
 using Microcharts;
@@ -27,16 +28,18 @@ namespace Pelnoro.Tests.App.Components
             var mgdl = GlucoseEvent.MilligramsPerDeciliter;
             await services.Get<IAppPreferencesService>().UpdateBgRange(new BDQuantity(70, mgdl), new BDQuantity(180, mgdl));
             var today = new DateRange(DateRange.DateRangeType.Today);
-            var bg = services.Get<IBGEventDataService>();
-            foreach (var (hours, value) in new[] { (8.5, 120), (8.75, 180), (14.0, 90), (-2.0, 250) })
+            BloodGlucoseLogEntry Reading(double hours, int value) =>
+                new BloodGlucoseLogEntry { DateTime = today.Start.AddHours(hours), Quantity = new BDQuantity(value, mgdl) };
+            // The days' summaries as the data screen hands them on: yesterday's late reading
+            // falls outside today's chart.
+            var summaries = new List<object>
             {
-                var time = today.Start.AddHours(hours);
-                Assert.True(await bg.LogAsync(new BloodGlucoseLogEntry { DateTime = time, Quantity = new BDQuantity(value, mgdl) }, time, null));
-            }
-            var summaries = await services.Get<IPersonalDataService>().GetFullSummaryRange(today.Start.AddDays(-1).DateTime, today.End.DateTime, mgdl);
+                new DailyLoggingSummary { DateTime = today.Start.AddDays(-1), BloodGlucoseLoggingEntries = new[] { Reading(-2, 250) } },
+                new DailyLoggingSummary { DateTime = today.Start, BloodGlucoseLoggingEntries = new[] { Reading(8.5, 120), Reading(8.75, 180), Reading(14, 90) } }
+            };
 
             BarChart chart = null;
-            await MainLoop.Run(() => chart = (BarChart)new BgChart().CreateChart(today, new List<object>(summaries), LogDataType.BLOOD_GLUCOSE, new ChartView()));
+            await MainLoop.Run(() => chart = (BarChart)new BgChart().CreateChart(today, summaries, LogDataType.BLOOD_GLUCOSE, new ChartView()));
 
             // Four series of six hours each: serie k holds the hours k, k + 4, k + 8 ...
             var series = chart.Series.Select(s => s.Entries.Select(e => e.Value).ToList()).ToList();

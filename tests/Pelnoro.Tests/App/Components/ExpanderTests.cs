@@ -4,7 +4,6 @@ using LANBEREX.Common.Mobile.Effects.Touch;
 using Pelnoro.Components;
 using Pelnoro.Components.Data;
 using Pelnoro.Tests.Droid;
-using Pelnoro.Tests.IDM;
 using Xamarin.Forms;
 using Xunit;
 
@@ -22,7 +21,6 @@ namespace Pelnoro.Tests.App.Components
         [Fact]
         public async Task TappingAQuestionShowsItsAnswerAndTappingAgainHidesIt()
         {
-            using var services = new IdmServices();
             await FormsApp.Start();
             ExpanderLayout expander = null, empty = null;
             await MainLoop.Run(() =>
