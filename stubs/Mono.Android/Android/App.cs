@@ -78,7 +78,7 @@ namespace Android.App
         }
     }
 
-    public class Activity : Context
+    public partial class Activity : Context
     {
         public Activity()
         {
@@ -148,7 +148,7 @@ namespace Android.App
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-    public sealed class IntentFilterAttribute : Attribute
+    public sealed partial class IntentFilterAttribute : Attribute
     {
         public IntentFilterAttribute(string[] actions)
         {
@@ -176,7 +176,7 @@ namespace Android.App
         Public = 1
     }
 
-    public class Notification : Java.Lang.Object, IParcelable
+    public partial class Notification : Java.Lang.Object, IParcelable
     {
         public Icon SmallIcon { get; internal set; }
 
@@ -184,7 +184,7 @@ namespace Android.App
     }
 
     /// <summary>The status bar: it keeps the posted notifications until they are cancelled.</summary>
-    public sealed class NotificationManager : Java.Lang.Object
+    public sealed partial class NotificationManager : Java.Lang.Object
     {
         readonly List<Android.Service.Notification.StatusBarNotification> _active = new List<Android.Service.Notification.StatusBarNotification>();
 

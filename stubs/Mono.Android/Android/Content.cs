@@ -13,7 +13,7 @@ using Android.Runtime;
 
 namespace Android.Content
 {
-    public abstract class Context : Java.Lang.Object
+    public abstract partial class Context : Java.Lang.Object
     {
         public const string BluetoothService = "bluetooth";
         public const string NotificationService = "notification";
@@ -38,7 +38,7 @@ namespace Android.Content
         {
             BluetoothService => BluetoothManager.System,
             NotificationService => NotificationManager.System,
-            _ => null
+            _ => OtherSystemService(name)
         };
 
         /// <summary>Drawable resources have no pixels here; id 0 names none.</summary>
@@ -66,7 +66,7 @@ namespace Android.Content
         }
     }
 
-    public class Intent : Java.Lang.Object
+    public partial class Intent : Java.Lang.Object
     {
         readonly Dictionary<string, object> _extras = new Dictionary<string, object>();
 
@@ -135,7 +135,7 @@ namespace Android.Content.PM
 namespace Android.Content.Res
 {
     /// <summary>The one set of resources: a 420 dpi screen at the default font scale.</summary>
-    public class Resources : Java.Lang.Object
+    public partial class Resources : Java.Lang.Object
     {
         internal const float Density = 2.625f;
 
@@ -154,7 +154,7 @@ namespace Android.Content.Res
         }
     }
 
-    public class Configuration : Java.Lang.Object
+    public partial class Configuration : Java.Lang.Object
     {
         public float FontScale { get; set; } = 1f;
     }
