@@ -20,7 +20,7 @@ namespace Pelnoro.Pages
         public BGRangeOnboardingView()
         {
             InitializeComponent();
-            viewBGRange.EnableUnitControls();
+            viewBGRange.EnableUnitControls(true);
         }
 
         /// <summary>

@@ -17,7 +17,7 @@ namespace Pelnoro.Pages
         public BGRangeUpdatePage() : base (false, Color.White)
         {
             InitializeComponent();
-            viewBGRange.EnableUnitControls();
+            viewBGRange.EnableUnitControls(true);
         }
 
         /// <summary>

@@ -23,7 +23,6 @@ using Pelnoro.Utils.Conversions;
 
 namespace Pelnoro.Pages
 {
-		[XamlCompilation(XamlCompilationOptions.Compile)]
 		public partial class DashboardHome : BDContentPage<DashboardHomeViewModel>
 		{
 				/// <summary>
@@ -31,7 +30,8 @@ namespace Pelnoro.Pages
 				/// The handler is attached once here and never detached, so it lives as long as the
 				/// view model does.
 				/// </summary>
-				public DashboardHome()
+				DashboardHome(bool showTopNav, Color topNavBackgroundColor, bool topMarginForFullPage)
+						: base(showTopNav, topNavBackgroundColor, topMarginForFullPage)
 				{
 						InitializeComponent();
 
@@ -71,5 +71,13 @@ namespace Pelnoro.Pages
 						}
 				};
 				                    }
+
+				/// <summary>
+				/// The dashboard shows no toolbar items.
+				/// </summary>
+				void CleanToolbar()
+				{
+						ToolbarItems.Clear();
+				}
 		}
 }

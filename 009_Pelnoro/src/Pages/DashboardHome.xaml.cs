@@ -25,9 +25,8 @@ namespace Pelnoro.Pages
         /// <summary>
         /// Initialize the DashBoard Home page
         /// </summary>
-        public DashboardHome() : base(false, Color.White, false)
+        public DashboardHome() : this(false, Color.White, false)
         {
-            InitializeComponent();
             ContainerView = this.dashboardLayout;
             DisplayFloatingButton();
             ShowBottomNav = true;

@@ -13,7 +13,7 @@ namespace Pelnoro.Pages
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class LandingNoInternet : BDContentPage<LandingNoInternetViewModel>
     {
-        public LandingNoInternet() : base(hasBack: false, backgroundColor: Color.White, hasCallButton: false) 
+        public LandingNoInternet() : base(showTopNav: false, topNavBackgroundColor: Color.White, topMarginForFullPage: false) 
         {
             InitializeComponent();
             NoInternetHeader.Text = AppResources.AuthConnectivityAlertTitle;

@@ -75,21 +75,22 @@ namespace Pelnoro.Pages
                 // to the type-selection look.
                 switch (ViewModel.Phase)
                 {
-                    case NewReminderScreenEntryPhase.SelectionType:
+                    case NewReminderScreenEntryPhase.ReminderTypeSelection:
                     {
                         TypeSelectionSection.Opacity = 1;
                         DaySelectionSection.Opacity = 0.4;
                         TimeSelectionSection.Opacity = 0.4;
                         break;
                     }
-                    case NewReminderScreenEntryPhase.SelectionDay:
+                    case NewReminderScreenEntryPhase.DayTypeSelection:
+                    case NewReminderScreenEntryPhase.DayOfTheWeekSelection:
                     {
                         TypeSelectionSection.Opacity = 1;
                         DaySelectionSection.Opacity = 1;
                         TimeSelectionSection.Opacity = 0.4;
                         break;
                     }
-                    case NewReminderScreenEntryPhase.SelectionTime:
+                    case NewReminderScreenEntryPhase.TimeOfDateSelection:
                     {
                         TypeSelectionSection.Opacity = 1;
                         DaySelectionSection.Opacity = 1;

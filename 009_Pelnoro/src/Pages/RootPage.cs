@@ -10,7 +10,7 @@ namespace Pelnoro.Pages
     public partial class RootPage : BDContentPage<RootPageViewModel>
     {
         public RootPage()
-            : base(hasMargins: false, Color.White, useSafeAreaInset: false)
+            : base(showTopNav: false, Color.White, topMarginForFullPage: false)
         {
             this.InitializeComponent();
             this.Padding = new Thickness(0);
@@ -20,7 +20,7 @@ namespace Pelnoro.Pages
         }
 
         public RootPage(Type navigationTarget)
-            : base(hasMargins: false, Color.White, useSafeAreaInset: false)
+            : base(showTopNav: false, Color.White, topMarginForFullPage: false)
         {
             this.InitializeComponent();
             this.ViewModel.OnNavigationStarted(navigationTarget);

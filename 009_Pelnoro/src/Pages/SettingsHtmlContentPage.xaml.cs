@@ -32,12 +32,12 @@ namespace Pelnoro.Pages
                 WebView.Source = Utils.HtmlUtils.WrapInHtml(ViewModel.PageHtmlSource, "14");
             });
 
-            if (ViewModel.PageType == SettingsHTMLPageType.AboutUs)
+            if (ViewModel.PageType == SettingsHTMLPageType.APP_VERSION)
             {
                 AddDebug();
             }
 
-            if (ViewModel.PageType == SettingsHTMLPageType.OptOutUXPageContent)
+            if (ViewModel.PageType == SettingsHTMLPageType.OPT_OUT)
             {
                 // The web view's actions are forwarded for opt-out tracking only on the opt-out
                 // content page.
@@ -74,25 +74,14 @@ namespace Pelnoro.Pages
                     if (WebView != null)
                     {
                         string html = "";
-                        // These page types get the HTML source as it stands. All other types are
-                        // wrapped with the same "14" argument used in OnAppearing.
-                        if(ViewModel.PageType == SettingsHTMLPageType.LetsConnect ||
-                           ViewModel.PageType == SettingsHTMLPageType.DENVRNotificationPreferencesUXPageContent ||
-                           ViewModel.PageType == SettingsHTMLPageType.ConsentUXPageContent ||
-                           ViewModel.PageType == SettingsHTMLPageType.ManageConnectedDevices)
-                        {
-                            html = ViewModel.PageHtmlSource;
-                        }
-                        else
-                        {
-                            html = HtmlUtils.WrapInHtml(ViewModel.PageHtmlSource, "14");
-                        }
+                        // Wrapped with the same "14" argument used in OnAppearing.
+                        html = HtmlUtils.WrapInHtml(ViewModel.PageHtmlSource, "14");
                         WebView.Source = html;
                     }
                 }
                 else if (propName == nameof(ViewModel.PageType))
                 {
-                    if (ViewModel.PageType == SettingsHTMLPageType.AboutUs)
+                    if (ViewModel.PageType == SettingsHTMLPageType.APP_VERSION)
                     {
                         AddDebug();
                     }
