@@ -27,7 +27,7 @@ namespace LANBEREX.Docstore.Mobile
     {
         private const string AttachmentsPropertyName = "_attachments";
         private const string CreatedOnPath = "createdOn";
-        private const string GoalStartDatePath = "fhirobject.startDate";
+        private const string GoalStartDatePath = "fhirobject.startDateTime";
         private const string SyncStatusFileName = "sync-status";
 
         private readonly object _lock = new object();
@@ -820,7 +820,7 @@ namespace LANBEREX.Docstore.Mobile
         {
             var where = ids == null
                 ? BdExpression.DocTypeEqualTo<T>()
-                : BdExpression.DocTypeEqualTo<T>().And(BdExpression.DocIdContainedIn(ids));
+                : BdExpression.DocTypeEqualTo<T>().And(Meta.ID.In(BdExpression.ToExpressionArray(ids)));
             return AddListener(() => CreateQuery(where), eventHandler, !createdByServer);
         }
 
