@@ -1,16 +1,12 @@
 using System;
 using System.Threading.Tasks;
 using LANBEREX.Common.Mobile.Utils;
-using LANBEREX.Common.Mobile.Utils.Deviceaction;
 using LANBEREX.Common.Mobile.Utils.Logging;
 using LANBEREX.IDM.Mobile.Resources.Bundles;
-using LANBEREX.IDM.Mobile.Resources.Models.Navigation;
-using LANBEREX.IDM.Mobile.Utils.RemoteConfig;
 using LANBEREX.IDM.Mobile.ViewModel;
 using Pelnoro.Components.Goals;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using ILog = LANBEREX.Common.Mobile.Utils.Logging.ILog;
 
 namespace Pelnoro.Pages
 {

@@ -2,7 +2,6 @@ using LANBEREX.IDM.Mobile.ViewModel;
 using LANBEREX.IDM.Mobile.Utils.MVVMLight;
 using LANBEREX.Common.Mobile.Utils;
 using Xamarin.Forms;
-using LANBEREX.IDM.Mobile.Resources.Models.Navigation;
 
 namespace Pelnoro.Pages
 {

@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 using Pelnoro.Extensions;
 using GalaSoft.MvvmLight.Ioc;
-using LANBEREX.IDM.Mobile.ViewModel.Settings;
 using GalaSoft.MvvmLight.Messaging;
 using LANBEREX.IDM.Mobile.Messages;
 using Pelnoro.Components;

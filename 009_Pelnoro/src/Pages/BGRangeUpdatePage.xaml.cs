@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 using GalaSoft.MvvmLight.Ioc;
 
-using LANBEREX.IDM.Mobile.ViewModel.Settings;
 using Pelnoro.Extensions;
 using System.Runtime.CompilerServices;
 using LANBEREX.IDM.Mobile.ViewModel.BGRange;

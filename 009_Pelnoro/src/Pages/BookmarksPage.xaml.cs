@@ -1,4 +1,3 @@
-using Rg.Plugins.Popup.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using LANBEREX.IDM.Mobile.ViewModel;
@@ -7,10 +6,8 @@ using Pelnoro.Components;
 using Pelnoro.Branding;
 using LANBEREX.IDM.Mobile;
 using Pelnoro.Utils;
-using Pelnoro.Controls.Popups;
 using LANBEREX.Common;
 using Pelnoro.Services;
-using Pelnoro.Dependency;
 
 namespace Pelnoro.Pages
 {

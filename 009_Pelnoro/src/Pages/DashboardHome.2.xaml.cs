@@ -3,23 +3,11 @@ using Xamarin.Forms.Xaml;
 
 using LANBEREX.IDM.Mobile.ViewModel;
 using LANBEREX.IDM.Mobile.Model;
-using Pelnoro.Pages.Cagey;
-using Pelnoro.PromoStarter;
-using Pelnoro.Pages.Popups;
-using Pelnoro.Pages.Log.Insulin;
-using Pelnoro.Pages.Menu;
-using Pelnoro.Pages.Log.BG;
-using LANBEREX.IDM.Mobile.V1;
-using LANBEREX.IDM.Model;
 using Xamarin.Essentials;
 using Pelnoro.Components;
 using LANBEREX.Common.Mobile.Core;
-using Pelnoro.Pages.Timing;
-using Pelnoro.PromoStarter.Components;
-using Pelnoro.Components.Scanner;
 using Lottie.Forms;
 using LANBEREX.BLE.Mobile;
-using Pelnoro.Utils.Conversions;
 
 namespace Pelnoro.Pages
 {

@@ -12,7 +12,6 @@ using LANBEREX.IDM.Mobile.ViewModel.Data;
 using LANBEREX.IDM.Mobile.Utils;
 using LANBEREX.IDM.Mobile.Resources;
 using LANBEREX.IDM.Mobile.Resources.Bundles;
-using FFImageLoading.Transformations;
 
 namespace Pelnoro.Pages
 {

@@ -1,10 +1,7 @@
 using System;
 using System.Linq;
 using System.Reflection;
-using LANBEREX.Common.Mobile.Controls.EventArgs;
 using LANBEREX.Docstore;
-using LANBEREX.Docstore.Model;
-using LANBEREX.Docstore.ViewModel;
 using LANBEREX.IDM.Mobile.Model;
 using LANBEREX.IDM.Mobile.Resources.Bundles;
 using LANBEREX.IDM.Mobile.Utils;

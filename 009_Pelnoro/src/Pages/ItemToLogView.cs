@@ -1,6 +1,5 @@
 #region Using
 using LANBEREX.IDM.Mobile.ViewModel;
-using LANBEREX.IDM.Mobile.ViewModel.Validation;
 using Pelnoro.Components;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

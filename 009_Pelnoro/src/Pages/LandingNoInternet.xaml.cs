@@ -3,10 +3,7 @@ using System.ComponentModel;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using LANBEREX.IDM.Mobile.Resources.Bundles;
-using Pelnoro.Components.RoundedCornerView;
 using ZXing.Net.Mobile.Forms;
-using LANBEREX.Common.Mobile.Exceptions;
-using LANBEREX.Common.Mobile.Style;
 
 namespace Pelnoro.Pages
 {

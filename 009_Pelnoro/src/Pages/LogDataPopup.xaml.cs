@@ -1,11 +1,8 @@
 using LANBEREX.Common.Mobile.Core;
-using LANBEREX.Common.Mobile.Resources.Services.Localize;
 using LANBEREX.IDM.Mobile.Enums;
 using LANBEREX.IDM.Mobile.Resources.Bundles;
-using LANBEREX.IDM.Mobile.Resources.Styles;
 using LANBEREX.IDM.Mobile.Utils;
 using LANBEREX.IDM.Mobile.ViewModel;
-using Pelnoro.Builders;
 using Pelnoro.Components;
 using Pelnoro.Components.Buttons;
 using Pelnoro.Components.Data;

@@ -3,12 +3,10 @@ using LANBEREX.IDM.Mobile.ViewModel.Data;
 using LANBEREX.IDM.Mobile.ViewModel;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Pelnoro.Pages.Popups;
 using System.IO;
 using System.Threading.Tasks;
 using Pelnoro.CsvView;
 using Pelnoro.PdfView;
-using Pelnoro.HomePage;
 using Pelnoro.Components;
 
 namespace Pelnoro.Pages

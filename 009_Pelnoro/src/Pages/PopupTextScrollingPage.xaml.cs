@@ -1,4 +1,3 @@
-using LANBEREX.Common.Mobile.ViewModel;
 using LANBEREX.IDM.Mobile.ViewModel;
 using System.ComponentModel;
 using Xamarin.Forms;
@@ -6,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Pelnoro.Pages
 {
-    [XamlFilePath("Pages/PopupTextScrollingPage.xaml")]
     public partial class PopupTextScrollingPage : BDSemiFullPagePopup<PopupTextScrollViewModel>
     {
 

@@ -1,4 +1,3 @@
-using LANBEREX.Common.Utils;
 using LANBEREX.Docstore.Content;
 using LANBEREX.IDM.Mobile.Resources.Bundles;
 using LANBEREX.IDM.Mobile.ViewModel;

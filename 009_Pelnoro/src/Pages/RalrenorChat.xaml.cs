@@ -1,6 +1,4 @@
 using LANBEREX.Common.Mobile.Effects.Touch;
-using LANBEREX.Common.Mobile.Pages;
-using LANBEREX.IDM.Mobile.Components;
 using LANBEREX.IDM.Mobile.Enums;
 using LANBEREX.IDM.Mobile.Resources.Bundles;
 using LANBEREX.IDM.Mobile.Utils;

@@ -1,5 +1,4 @@
 using System.Linq;
-using LANBEREX.Common.Mobile.ViewModel;
 using LANBEREX.IDM.Mobile;
 using LANBEREX.IDM.Mobile.Resources.Bundles;
 using LANBEREX.IDM.Mobile.ViewModel;

@@ -6,7 +6,6 @@ namespace Pelnoro.Pages
     using Xamarin.Forms;
     using Xamarin.Forms.Xaml;
 
-    [XamlFilePath("Pages/RootPage.xaml")]
     public partial class RootPage : BDContentPage<RootPageViewModel>
     {
         public RootPage()

@@ -8,7 +8,6 @@ namespace Pelnoro.Pages
     using Pelnoro.Components.Content;
 
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    [XamlFilePath("Pages/SavedContentDetailPage.xaml")]
     public partial class SavedContentDetailPage : BDContentPage<SavedContentDetailViewModel>
     {
         public SavedContentDetailPage()

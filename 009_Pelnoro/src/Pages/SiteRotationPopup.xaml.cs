@@ -1,17 +1,13 @@
 using System;
 using LANBEREX.Common.Mobile.Core.Services;
 using LANBEREX.Common.Mobile.Core.Services.SystemService;
-using LANBEREX.Docstore.Extensions;
 using LANBEREX.Docstore.Models;
-using LANBEREX.IDM.Mobile.BL.Services.Medication;
 using LANBEREX.IDM.Mobile.Enums;
 using LANBEREX.IDM.Mobile.Model.Client;
 using LANBEREX.IDM.Mobile.Model.Logging;
 using LANBEREX.IDM.Mobile.Resources;
 using LANBEREX.IDM.Mobile.Resources.Bundles;
-using LANBEREX.IDM.Mobile.Utils.IoC;
 using LANBEREX.IDM.Mobile.Utils.MVVMLight;
-using LANBEREX.IDM.Mobile.Utils.Platform;
 using Pelnoro.Branding.Strings;
 using Pelnoro.Components.Data;
 using Pelnoro.Pages.ValueConverters;

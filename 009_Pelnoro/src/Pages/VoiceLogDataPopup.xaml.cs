@@ -5,14 +5,9 @@ using System.Collections.Generic;
 using LANBEREX.IDM.Mobile.ViewModel;
 using LANBEREX.IDM.Mobile.Enums;
 using Xamarin.Essentials;
-using LANBEREX.IDM.Mobile.Display;
-using LANBEREX.Common.Mobile.PlatformServices;
-using LANBEREX.IDM.BusinessObjects.Mobile;
-using LANBEREX.IDM.Mobile.BusinessObjects;
 using LANBEREX.IDM.Mobile.Utils;
 using LANBEREX.IDM.Mobile.Resources.Bundles;
 using Pelnoro.Components.Data;
-using LANBEREX.IDM.Mobile.Extensions;
 using LANBEREX.IDM.Mobile;
 
 namespace Pelnoro.Pages

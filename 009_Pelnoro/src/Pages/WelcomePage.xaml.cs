@@ -1,12 +1,10 @@
 #region Using
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using LANBEREX.IDM.SharedMobileClient;
 using LANBEREX.IDM.Mobile.ViewModel;
 using Pelnoro.Components;
 using Pelnoro.Components.Buttons;
 using static LANBEREX.IDM.Mobile.ViewModel.WelcomePageViewModel;
-using LANBEREX.IDM.Mobile.Common;
 
 #endregion
 

@@ -12,7 +12,6 @@ using Xamarin.Forms.Xaml;
 namespace Pelnoro.Pages
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    [XamlFilePath("Pages/WorkflowPage.xaml")]
     public partial class WorkflowPage : BDContentPage<WorkflowPageViewModel>
     {
         public WorkflowPage() : base(false, Color.Transparent) 

@@ -1,6 +1,5 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Pelnoro.Utilities;
 using Pelnoro.Components;
 
 namespace Pelnoro.Pages.Popup

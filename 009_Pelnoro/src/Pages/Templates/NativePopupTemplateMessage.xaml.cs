@@ -10,7 +10,6 @@ using FFImageLoading.Forms;
 using GalaSoft.MvvmLight.Messaging;
 
 
-using Pelnoro.Messages;
 
 
 namespace Pelnoro.Pages.Templates
