@@ -327,7 +327,7 @@ namespace Pelnoro
             IoCRegistry.Register<IIdmUserProfileService, IdmUserProfileService>();
             IoCRegistry.Register<IIdmDeviceService, IdmDeviceService>();
             IoCRegistry.Register<IBdAuthClient, BdAuthClient>();
-            IoCRegistry.Register<ITimeProvider, TimeProvider>();
+            IoCRegistry.Register<ITimeProvider, LANBEREX.IDM.Mobile.Services.SystemService.TimeProvider>();
             IoCRegistry.Register<IAnalyticsService, LANBEREX.IDM.Mobile.Services.Analytics.AnalyticsService>();
             IoCRegistry.Register<ISettingService, SettingService>();
             IoCRegistry.Register<IContentService, ContentService>();
@@ -462,10 +462,13 @@ namespace Pelnoro
                 navService.RegisterPage<RecipeCategoriesViewModel, RecipesCategoryPage>();
                 navService.RegisterPage<RalrenorChatViewModel, RalrenorChat>();
                 navService.RegisterPage<WorkflowPageViewModel, WorkflowPage>();
+                navService.RegisterPage<ProgramHomepageViewModel, ProgramHomepage>();
+                navService.RegisterPage<ProgramTopicHomepageViewModel, ProgramTopicHomepage>();
 
                 // Device
                 navService.RegisterPage<DeviceViewModel, DevicePage>();
                 navService.RegisterPage<DeviceCategoryViewModel, DeviceCategoryPage>();
+                navService.RegisterPage<ConnectBGDeviceViewModel, ConnectBGDevicePage>();
 
                 // Menu
                 navService.RegisterPage<NotificationsRemindersViewModel, NotificationsRemindersPage>();

@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using LANBEREX.Common.Mobile.Utils;
-using LANBEREX.Common.Mobile.Utils.Logging;
 using LANBEREX.IDM.Mobile.Resources.Bundles;
 using LANBEREX.IDM.Mobile.ViewModel;
 using Pelnoro.Components.Goals;

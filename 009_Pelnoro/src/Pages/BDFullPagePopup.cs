@@ -254,7 +254,7 @@ namespace Pelnoro.Pages
             if (existingViewModelInstance != null)
             {
                 // Dispose and remove existing instance of the ViewModel
-                IoCRegistry.Remove(existingViewModelInstance);
+                IoCRegistry.UnregisterInstance(existingViewModelInstance);
             }
             // Create a new instance of the view model
             IoCRegistry.Register<T>();

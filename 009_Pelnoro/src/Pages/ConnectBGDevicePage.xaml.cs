@@ -61,7 +61,7 @@ namespace Pelnoro.Pages
                 {
                     // The first two states use the Bluetooth overview panel, which has no slider
                     // dots and no tutorial image.
-                    case ConnectBGTutorialState.INITIAL_TUTORIAL:
+                    case ConnectBGTutorialState.Intial:
                         SetTutorialViews(false);
                         lblTutorialMessageDefault.IsVisible = false;
                         lblTutorialMessageEnterCode.IsVisible = false;
@@ -73,7 +73,7 @@ namespace Pelnoro.Pages
                         lblTutorialMessage.Text = AppResources.ConnectBGDeviceTutorialMessage;
                         break;
 
-                    case ConnectBGTutorialState.BLUETOOTH_OFF:
+                    case ConnectBGTutorialState.BluetoothOffView:
                         // Button visibility is not set here, so it keeps whatever the previous
                         // state left.
                         SetTutorialViews(false);
@@ -87,7 +87,7 @@ namespace Pelnoro.Pages
                         DisplayAlert(AppResources.BlueToothOffMessageHeader, AppResources.BlueToothOffMessage, AppResources.OkPopupButton);
                         break;
 
-                    case ConnectBGTutorialState.TUTORIAL_1:
+                    case ConnectBGTutorialState.OK:
                         SetTutorialViews();
                         lblTutorialMessageDefault.IsVisible = true;
                         lblTutorialMessageEnterCode.IsVisible = false;
@@ -101,7 +101,7 @@ namespace Pelnoro.Pages
                         imgconnectDeviceTutorial.Source = "Accu_guide_ok.png";
                         break;
 
-                    case ConnectBGTutorialState.TUTORIAL_2:
+                    case ConnectBGTutorialState.Setting:
                         SetTutorialViews();
                         lblTutorialMessageDefault.IsVisible = true;
                         lblTutorialMessageEnterCode.IsVisible = false;
@@ -113,7 +113,7 @@ namespace Pelnoro.Pages
                         imgconnectDeviceTutorial.Source = "Accu_guide_settings.png";
                         break;
 
-                    case ConnectBGTutorialState.TUTORIAL_3:
+                    case ConnectBGTutorialState.Pair:
                         SetTutorialViews();
                         lblTutorialMessageDefault.IsVisible = true;
                         lblTutorialMessageEnterCode.IsVisible = false;
@@ -125,7 +125,7 @@ namespace Pelnoro.Pages
                         imgconnectDeviceTutorial.Source = "Accu_guide_pair.png";
                         break;
 
-                    case ConnectBGTutorialState.CONNECTING_DEVICE_STATE_BEFORE_PAIRING:
+                    case ConnectBGTutorialState.Searching:
                         SetTutorialViews();
                         lblTutorialMessageDefault.IsVisible = true;
                         lblTutorialMessageEnterCode.IsVisible = false;
@@ -135,13 +135,13 @@ namespace Pelnoro.Pages
                         // The button is hidden while searching, so the user cannot send
                         // CommandNext until a later state shows it again.
                         pairingActionBtn.IsVisible = false;
-                        // This stays on dot 2 like TUTORIAL_3, because searching is still part of
+                        // This stays on dot 2 like Pair, because searching is still part of
                         // the pairing step.
                         InitSliderDots(4, 2);
                         imgconnectDeviceTutorial.Source = "Accu_guide_pair.png";
                         break;
 
-                    case ConnectBGTutorialState.CONNECTING_DEVICE_CODE:
+                    case ConnectBGTutorialState.EnterPairingCode:
                         SetTutorialViews();
                         lblTutorialMessageDefault.IsVisible = false;
                         lblTutorialMessageEnterCode.IsVisible = true;
@@ -152,7 +152,7 @@ namespace Pelnoro.Pages
                         imgconnectDeviceTutorial.Source = "Accu_guide_pairing_code.png";
                         break;
 
-                    case ConnectBGTutorialState.LINKING_FAILED:
+                    case ConnectBGTutorialState.Failed:
                         SetTutorialViews();
                         lblTutorialMessageDefault.IsVisible = false;
                         lblTutorialMessageEnterCode.IsVisible = false;
@@ -166,7 +166,7 @@ namespace Pelnoro.Pages
                         pairingActionBtn.IsVisible = true;
                         break;
 
-                    case ConnectBGTutorialState.LINKING_COMPLETED:
+                    case ConnectBGTutorialState.Success:
                         SetTutorialViews();
                         lblTutorialMessageDefault.IsVisible = false;
                         lblTutorialMessageEnterCode.IsVisible = false;
@@ -178,8 +178,8 @@ namespace Pelnoro.Pages
                         pairingActionBtn.IsVisible = true;
                         // The state is reset after the success visuals are set. If the view model
                         // raises PropertyChanged for this, InitTutorialView is queued again with
-                        // INITIAL_TUTORIAL.
-                        ViewModel.TutorialState = ConnectBGTutorialState.INITIAL_TUTORIAL;
+                        // Intial.
+                        ViewModel.TutorialState = ConnectBGTutorialState.Intial;
                         break;
 
                     default:

@@ -35,21 +35,6 @@ namespace Pelnoro.Pages
         }
 
         /// <summary>
-        /// Refreshes the Data on the Home page when a view model property changes
-        /// </summary>
-        protected override void OnViewModelPropertyChanged(object sender, PropertyChangedEventArgs e)
-        {
-            base.OnViewModelPropertyChanged(sender, e);
-            // The refresh is posted to the main thread because property changes may be raised from
-            // background threads.
-            Device.BeginInvokeOnMainThread(() =>
-            {
-                ViewModel.DashboardData.RefreshData();
-            });
-        }
-
-
-        /// <summary>
         /// Called when this page is currently appearing on the UI.
         /// </summary>
         protected override void OnAppearing()

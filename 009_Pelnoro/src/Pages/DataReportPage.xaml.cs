@@ -22,7 +22,7 @@ namespace Pelnoro.Pages
         StackLayout _header6;
         StackLayout _header7;
 
-        public DataReportPage() : base(isDetailPage: false, enableTopPadding: true, enableBottomPadding: false)
+        public DataReportPage() : base(isCloseable: false, addSafeAreaPadding: true, isCircleCloseImage: false)
         {
             InitializeComponent();
             HasSystemPadding = Device.RuntimePlatform == Device.Android;

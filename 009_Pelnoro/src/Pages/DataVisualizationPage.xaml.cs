@@ -74,7 +74,7 @@ namespace Pelnoro.Pages
 
         private void StyleDateRangePicker()
         {
-            dateRangePicker.FontFamily = ViewExtensions.GetFontFamily(FontAttributes.Bold, FontFamilyType.SourceSansPro);
+            dateRangePicker.FontFamily = Components.ViewExtensions.GetFontFamily(FontAttributes.Bold, FontFamilyType.SourceSansPro);
             dateRangePicker.FontSize = ResourceUtil.GetPlatformAdjustedValue<double>("PageHeaderFontSize");
         }
 

@@ -62,8 +62,8 @@ namespace Pelnoro.Pages
                                 .Replace("<", "&lt;")
                                 .Replace(@"\n", "\n") +
                         "</div>";
-                viewSource = viewSource
-                    .WrapInHtml("14");
+                viewSource = HtmlUtils
+                    .WrapInHtml(viewSource, "14");
                 // The web view source must be set on the main thread, since the change may arrive
                 // from a background thread.
                 Device.BeginInvokeOnMainThread(() =>

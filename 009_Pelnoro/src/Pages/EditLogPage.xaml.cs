@@ -28,7 +28,7 @@ namespace Pelnoro.Pages
             {
                 // The entry type is taken by comparing the view model's name with the localized
                 // blood-sugar label, so any other name is treated as insulin.
-                logEntry.EntryType = ViewModel.MedicatioName == AppResources.LogDataBloodSugar ? LogDataType.BloodSugar : LogDataType.Insulin;
+                logEntry.EntryType = ViewModel.MedicatioName == AppResources.LogDataBloodSugar ? LogDataType.BLOOD_GLUCOSE : LogDataType.INSULIN;
                 logEntry.DataTypeName = ViewModel.MedicatioName;
                 logEntry.DataUnit = ViewModel.MedicatioName == AppResources.LogDataBloodSugar ? null : AppResources.LogDataInsulinUnit;
                 logEntry.Value = ViewModel.Dosage;

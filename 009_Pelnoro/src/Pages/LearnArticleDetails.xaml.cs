@@ -23,7 +23,7 @@ namespace Pelnoro.Pages
 		readonly BDLabel VideoTitle;
 		string lastRenderedContentId = null;
 
-		public LearnArticleDetails() : base(confirm: true, pop: true, recreate: true)
+		public LearnArticleDetails() : base(isCloseable: true, addSafeAreaPadding: true, isCircleCloseImage: true)
 		{
 			InitializeComponent();
 

@@ -56,7 +56,7 @@ namespace Pelnoro.Pages
             closeContainer.Padding = new Thickness(0, 0, 0, 20);
 
             // Adjusted Size for iPad Pro 12.9
-            if (DeviceUtils.GetPhoneType() == PhoneType.Pad)
+            if (Device.Idiom == TargetIdiom.Tablet)
             {
                 // This gives pads a taller button area with tighter side padding than the XAML
                 // default.
@@ -225,7 +225,7 @@ namespace Pelnoro.Pages
                 // The parse result is not checked. A string that fails to parse comes back
                 // formatted as whatever validDouble holds, for example "0" if it is left at its
                 // default.
-                dataValue.TryGetCultureSpecificDecimalSeparator(out var validDouble, cultureInfo);
+                dataValue.TryGetCultureSpecificDecimalSeparator(out double validDouble, cultureInfo);
                 return validDouble.ToString(cultureInfo); ;
             }
             return value;
@@ -310,7 +310,7 @@ namespace Pelnoro.Pages
                 ValueGetsFocusOnTap = false,
                 DataUnit = LANBEREX.IDM.Mobile.Utils.MVVMLight.IoCRegistry.Locate<LANBEREX.IDM.Mobile.Services.Data.IPersonalDataService>().GetUserPreferredBGUnit().ToString(),
                 Padding = new Thickness(20, 12, 20, 12),
-                EntryType = LogDataType.BG,
+                EntryType = LogDataType.BLOOD_GLUCOSE,
                 ValueKeyboard = Keyboard.Numeric,
                 Value = GetMedicationValueWithCultureSpecificDecimalSeparator(bgLabel),
                 ShowValue = !ViewModel.IsDataLogged && ViewModel.DataLogValues.ContainsKey(bgLabel) && ViewModel.DataLogValues[bgLabel] != string.Empty,
@@ -353,7 +353,7 @@ namespace Pelnoro.Pages
                 ValueGetsFocusOnTap = false,
                 DataUnit = AppResources.LogDataInsulinUnit,
                 Padding = new Thickness(20, 12, 20, 12),
-                EntryType = LogDataType.Insulin,
+                EntryType = LogDataType.INSULIN,
                 EntryId = med.Id,
                 Value = GetMedicationValueWithCultureSpecificDecimalSeparator(med.TranslateName()),
                 ShowValue = !ViewModel.IsDataLogged && ViewModel.DataLogValues.ContainsKey(med.TranslateName()) && ViewModel.DataLogValues[med.TranslateName()] != string.Empty,
@@ -417,7 +417,7 @@ namespace Pelnoro.Pages
                 ValueGetsFocusOnTap = false,
                 DataUnit = AppResources.StepsUnit,
                 Padding = new Thickness(20, 12, 20, 12),
-                EntryType = LogDataType.Steps,
+                EntryType = LogDataType.STEPS,
                 ValueKeyboard = Keyboard.Numeric,
                 Value = GetMedicationValueWithCultureSpecificDecimalSeparator(stepsLabel),
                 ShowValue = !ViewModel.IsDataLogged && ViewModel.DataLogValues.ContainsKey(stepsLabel) && ViewModel.DataLogValues[stepsLabel] != string.Empty,
@@ -435,7 +435,7 @@ namespace Pelnoro.Pages
             // attached, so on a repeat call that instance is simply dropped. The steps field still
             // points to it, and the culture-change handler will then update it rather than the
             // displayed one.
-            if (logEntries.FirstOrDefault(x => x.EntryType == LogDataType.Steps) != null)
+            if (logEntries.FirstOrDefault(x => x.EntryType == LogDataType.STEPS) != null)
             {
                 return;
             }
@@ -450,7 +450,7 @@ namespace Pelnoro.Pages
 
         private void RemoveManualStepsEntry()
         {
-            var stepsEntry = logEntries.FirstOrDefault(x => x.EntryType == LogDataType.Steps);
+            var stepsEntry = logEntries.FirstOrDefault(x => x.EntryType == LogDataType.STEPS);
             if (stepsEntry == null)
                 return;
 
@@ -479,7 +479,7 @@ namespace Pelnoro.Pages
                     };
                     // Only insulin carries an Id, which identifies which medication the dose is
                     // for.
-                    if (dle.EntryType == LogDataType.Insulin)
+                    if (dle.EntryType == LogDataType.INSULIN)
                     {
                         dlp.Id = dle.EntryId;
                     }

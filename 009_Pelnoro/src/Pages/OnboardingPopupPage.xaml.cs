@@ -1,5 +1,6 @@
 using System;
 using LANBEREX.IDM.Mobile.ViewModel;
+using Pelnoro.Components;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

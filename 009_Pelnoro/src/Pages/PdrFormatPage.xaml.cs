@@ -17,7 +17,7 @@ namespace Pelnoro.Pages
 
         bool pdrBusy;
 
-        public PdrFormat() : base(38, (Color)Application.Current.Resources["PgBackgroundColor"], allowSystemDismiss: true, preventCloseUntilReady: true, ignoreSafeArea: false)
+        public PdrFormat() : base(38, (Color)Application.Current.Resources["PgBackgroundColor"], isCloseable: true, addSafeAreaPadding: true, isCircleCloseImage: false)
         {
             InitializeComponent();
             // System padding is applied only on Android.

@@ -62,7 +62,7 @@ namespace Pelnoro.Pages
 
 			if (Device.RuntimePlatform == "iOS")
 			{
-				int safeAreaSize = DeviceUtils.GetPhoneType() == PhoneType.Wide ? 160 : 120;
+				int safeAreaSize = DeviceUtils.GetPhoneType() == PhoneType.IPHONE_NOTCH ? 160 : 120;
 				VirtualLayout.HeightRequest = Xamarin.Forms.Application.Current.MainPage.Height - SafeArea.HeightRequest - safeAreaSize;
 			}
 			else
@@ -161,10 +161,10 @@ namespace Pelnoro.Pages
 						indexRef = args.Index;
 					}
 
-					if (args.EventType == ChatEventType.Adding ||
-						args.EventType == ChatEventType.Replacing)
+					if (args.EventType == ChatEventType.MessageAdded ||
+						args.EventType == ChatEventType.MessageReplaced)
 					{
-						if (args.EventType == ChatEventType.Replacing)
+						if (args.EventType == ChatEventType.MessageReplaced)
 						{
 							if (VirtualLayout.Children.Count > args.Index)
 							{
@@ -207,7 +207,7 @@ namespace Pelnoro.Pages
 						// straight away, without waiting out the one second limit.
 						lastPressed = 0;
 					}
-					else if (args.EventType == ChatEventType.DisplayBlocked)
+					else if (args.EventType == ChatEventType.MessageRemoved)
 					{
 						if (args.Index < VirtualLayout.Children.Count)
 						{

@@ -99,7 +99,7 @@ namespace Pelnoro.Pages
                     // Example value shown in the hint text; BG uses a value fitting the unit,
                     // anything else uses 3.
                     string exampleText = "3";
-                    if (ViewModel.SelectedLogProperties?.Type == LogDataType.BG)
+                    if (ViewModel.SelectedLogProperties?.Type == LogDataType.BLOOD_GLUCOSE)
                     {
 
                         if (ViewModel.SelectedLogProperties?.UOM == "mg/dL")
@@ -233,13 +233,13 @@ namespace Pelnoro.Pages
                 // step length.
                 switch (loggedProperties.Type)
                 {
-                    case LogDataType.BG:
+                    case LogDataType.BLOOD_GLUCOSE:
                         unitLength = ViewModel.MaxBGUnitLength;
                         break;
-                    case LogDataType.INS:
+                    case LogDataType.INSULIN:
                         unitLength = ViewModel.MaxInsulinUnitLength;
                         break;
-                    case LogDataType.STEP:
+                    case LogDataType.STEPS:
                         unitLength = ViewModel.MaxStepUnitLength;
                         break;
                     default:
@@ -290,7 +290,7 @@ namespace Pelnoro.Pages
                     if (allValid) { allValid = ((DataLogEntry)v).IsValid; }
 
                     if (!allValid) { break; }
-                    if (((DataLogEntry)v).EntryType == LogDataType.BG)
+                    if (((DataLogEntry)v).EntryType == LogDataType.BLOOD_GLUCOSE)
                     {
 
                         bgEntries.Add((DataLogEntry)v);
@@ -350,15 +350,15 @@ namespace Pelnoro.Pages
                 SelectLogNameLabel.Text = ViewModel.SelectedLogProperties.DisplayName;
                 switch (ViewModel.SelectedLogProperties.Type)
                 {
-                    case LogDataType.BG:
+                    case LogDataType.BLOOD_GLUCOSE:
                         SelectLogUnitLabel.Text = ViewModel.PrefferedUnit.ToString();
                         break;
-                    case LogDataType.INS:
+                    case LogDataType.INSULIN:
 
                         SelectLogUnitLabel.Text = AppResources.LogIndexInsulinUnitsLbl;
                         break;
 
-                    case LogDataType.STEP:
+                    case LogDataType.STEPS:
 
                         SelectLogUnitLabel.Text = string.Empty;
                         break;

@@ -14,10 +14,10 @@ namespace Pelnoro.Pages
 	{
         #region Lifecycle
         /// <summary>
-        /// The base gets white background, with the button shown and not laid out horizontally.
+        /// The base gets no navigation bar, on a white background.
         /// </summary>
         public WelcomePage()
-            : base(noButton: false, backgroundColor: Color.White, horizontalButtonAlignment: false)
+            : base(showTopNav: false, topNavBackgroundColor: Color.White, topMarginForFullPage: false)
         {
             InitializeComponent();
         }

@@ -21,7 +21,7 @@ namespace Pelnoro.Pages
 
             Device.BeginInvokeOnMainThread(() => { SafeArea.BackgroundColor = Color.White; });
 
-            if (DeviceUtils.GetPhoneType() == PhoneType.iPhoneNotch)
+            if (DeviceUtils.GetPhoneType() == PhoneType.IPHONE_NOTCH)
             {
                 BackIcon.Padding = new Thickness(12, 32, 0, 0);
             }
