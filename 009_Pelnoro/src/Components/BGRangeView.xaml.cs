@@ -2,10 +2,8 @@ namespace Pelnoro.Components
 {
     using System;
     using System.ComponentModel;
-    using LANBEREX.Common.Mobile.UI.CustomControls;
     using LANBEREX.Docstore.Models;
     using LANBEREX.IDM.Mobile.Resources.Bundles;
-    using LANBEREX.IDM.Mobile.UI.CustomControls;
     using LANBEREX.IDM.Mobile.ViewModel.BGRange;
     using LANBEREX.IDM.Mobile.Utils.MVVMLight;
     using GalaSoft.MvvmLight.Command;
@@ -64,7 +62,7 @@ namespace Pelnoro.Components
             {
                 this.MinRangeFrame.HasShadow = false;
                 this.MaxRangeFrame.HasShadow = false;
-                if (this._type == BgRangeUnitType.MinBGRange.ToString())
+                if (this._type == BgRangeUnitType.MinUnit.ToString())
                 {
                     // First focus change after a tap: show the open state (Primary2Color, icon at
                     // 90) and clear the flag so the following change restores the closed state.
@@ -83,7 +81,7 @@ namespace Pelnoro.Components
                     }
                 }
 
-                if (this._type == BgRangeUnitType.MaxBGRange.ToString())
+                if (this._type == BgRangeUnitType.MaxUnit.ToString())
                 {
                     if (this._pickerFocus)
                     {

@@ -155,6 +155,7 @@ namespace Pelnoro.Components.DataVis
                 case DateRange.DateRangeType.Today:
                     entries = HourlyEntries(dateRange, insulinEntriesList, currentCultureInfo);
                     break;
+                case DateRange.DateRangeType.Last7Days:
                 case DateRange.DateRangeType.Month:
                     entries = DailyEntries(dateRange, insulinEntriesList, currentCultureInfo);
                     break;
@@ -777,7 +778,7 @@ namespace Pelnoro.Components.DataVis
                 borderRadius = 20f;
 
             var barTooltipWidthFactor = IoCRegistry.Locate<ITextSizeService>();
-            float hFactor = (float) info.Height / chartView.Height;
+            float hFactor = (float) info.Height / (float) chartView.Height;
 
             var unitText = AppResources.DataVisInsulinUnits;
             var fontUnitText = MidIndigo14Paint(sender, args);
@@ -1021,7 +1022,7 @@ namespace Pelnoro.Components.DataVis
                         Margin = 20
                     };
                     // isPdr true applies the report styling.
-                    chartView.Chart = chart.CreateChart(dateRange, logSummary, LogDataType.Insulin, chartView, true);
+                    chartView.Chart = chart.CreateChart(dateRange, logSummary, LogDataType.INSULIN, chartView, true);
 
                     chartView.HeightRequest = Application.Current.MainPage.Height / 4;
                     chartView.WidthRequest = Application.Current.MainPage.Width * .6;
