@@ -36,7 +36,6 @@ using LANBEREX.IDM.Mobile.ViewModel.Content.Extensions;
 using LANBEREX.IDM.Mobile.ViewModel.Data;
 using LANBEREX.IDM.Mobile.ViewModel.Goals;
 using LANBEREX.IDM.Mobile.ViewModel.Popup;
-using LANBEREX.IDM.Mobile.ViewModel.Settings;
 using LANBEREX.IDM.Mobile.Services.Workflow;
 using LANBEREX.IDM.Mobile.Services.DoseCapture;
 using Pelnoro.Branding.Styles;
@@ -50,7 +49,6 @@ using GalaSoft.MvvmLight.Ioc;
 using LANBEREX.IDM.Mobile.Services.Chat;
 using Pelnoro.Services;
 using LANBEREX.BLE.Mobile.Integration.Devices;
-using LANBEREX.Docstore.Mobile.Config;
 using LANBEREX.IDM.Mobile.ViewModel.Content;
 using LANBEREX.IDM.Mobile.Utils.MVVMLight;
 using System.Collections.Generic;
@@ -329,7 +327,7 @@ namespace Pelnoro
             IoCRegistry.Register<IIdmUserProfileService, IdmUserProfileService>();
             IoCRegistry.Register<IIdmDeviceService, IdmDeviceService>();
             IoCRegistry.Register<IBdAuthClient, BdAuthClient>();
-            IoCRegistry.Register<ITimeProvider, TimeProvider>();
+            IoCRegistry.Register<ITimeProvider, LANBEREX.IDM.Mobile.Services.SystemService.TimeProvider>();
             IoCRegistry.Register<IAnalyticsService, LANBEREX.IDM.Mobile.Services.Analytics.AnalyticsService>();
             IoCRegistry.Register<ISettingService, SettingService>();
             IoCRegistry.Register<IContentService, ContentService>();
@@ -464,10 +462,13 @@ namespace Pelnoro
                 navService.RegisterPage<RecipeCategoriesViewModel, RecipesCategoryPage>();
                 navService.RegisterPage<RalrenorChatViewModel, RalrenorChat>();
                 navService.RegisterPage<WorkflowPageViewModel, WorkflowPage>();
+                navService.RegisterPage<ProgramHomepageViewModel, ProgramHomepage>();
+                navService.RegisterPage<ProgramTopicHomepageViewModel, ProgramTopicHomepage>();
 
                 // Device
                 navService.RegisterPage<DeviceViewModel, DevicePage>();
                 navService.RegisterPage<DeviceCategoryViewModel, DeviceCategoryPage>();
+                navService.RegisterPage<ConnectBGDeviceViewModel, ConnectBGDevicePage>();
 
                 // Menu
                 navService.RegisterPage<NotificationsRemindersViewModel, NotificationsRemindersPage>();

@@ -3,27 +3,14 @@ using Xamarin.Forms.Xaml;
 
 using LANBEREX.IDM.Mobile.ViewModel;
 using LANBEREX.IDM.Mobile.Model;
-using Pelnoro.Pages.Cagey;
-using Pelnoro.PromoStarter;
-using Pelnoro.Pages.Popups;
-using Pelnoro.Pages.Log.Insulin;
-using Pelnoro.Pages.Menu;
-using Pelnoro.Pages.Log.BG;
-using LANBEREX.IDM.Mobile.V1;
-using LANBEREX.IDM.Model;
 using Xamarin.Essentials;
 using Pelnoro.Components;
 using LANBEREX.Common.Mobile.Core;
-using Pelnoro.Pages.Timing;
-using Pelnoro.PromoStarter.Components;
-using Pelnoro.Components.Scanner;
 using Lottie.Forms;
 using LANBEREX.BLE.Mobile;
-using Pelnoro.Utils.Conversions;
 
 namespace Pelnoro.Pages
 {
-		[XamlCompilation(XamlCompilationOptions.Compile)]
 		public partial class DashboardHome : BDContentPage<DashboardHomeViewModel>
 		{
 				/// <summary>
@@ -31,7 +18,8 @@ namespace Pelnoro.Pages
 				/// The handler is attached once here and never detached, so it lives as long as the
 				/// view model does.
 				/// </summary>
-				public DashboardHome()
+				DashboardHome(bool showTopNav, Color topNavBackgroundColor, bool topMarginForFullPage)
+						: base(showTopNav, topNavBackgroundColor, topMarginForFullPage)
 				{
 						InitializeComponent();
 
@@ -71,5 +59,13 @@ namespace Pelnoro.Pages
 						}
 				};
 				                    }
+
+				/// <summary>
+				/// The dashboard shows no toolbar items.
+				/// </summary>
+				void CleanToolbar()
+				{
+						ToolbarItems.Clear();
+				}
 		}
 }

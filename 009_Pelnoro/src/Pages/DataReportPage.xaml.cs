@@ -1,10 +1,7 @@
 using System;
 using System.Linq;
 using System.Reflection;
-using LANBEREX.Common.Mobile.Controls.EventArgs;
 using LANBEREX.Docstore;
-using LANBEREX.Docstore.Model;
-using LANBEREX.Docstore.ViewModel;
 using LANBEREX.IDM.Mobile.Model;
 using LANBEREX.IDM.Mobile.Resources.Bundles;
 using LANBEREX.IDM.Mobile.Utils;
@@ -25,7 +22,7 @@ namespace Pelnoro.Pages
         StackLayout _header6;
         StackLayout _header7;
 
-        public DataReportPage() : base(isDetailPage: false, enableTopPadding: true, enableBottomPadding: false)
+        public DataReportPage() : base(isCloseable: false, addSafeAreaPadding: true, isCircleCloseImage: false)
         {
             InitializeComponent();
             HasSystemPadding = Device.RuntimePlatform == Device.Android;

@@ -6,11 +6,10 @@ namespace Pelnoro.Pages
     using Xamarin.Forms;
     using Xamarin.Forms.Xaml;
 
-    [XamlFilePath("Pages/RootPage.xaml")]
     public partial class RootPage : BDContentPage<RootPageViewModel>
     {
         public RootPage()
-            : base(hasMargins: false, Color.White, useSafeAreaInset: false)
+            : base(showTopNav: false, Color.White, topMarginForFullPage: false)
         {
             this.InitializeComponent();
             this.Padding = new Thickness(0);
@@ -20,7 +19,7 @@ namespace Pelnoro.Pages
         }
 
         public RootPage(Type navigationTarget)
-            : base(hasMargins: false, Color.White, useSafeAreaInset: false)
+            : base(showTopNav: false, Color.White, topMarginForFullPage: false)
         {
             this.InitializeComponent();
             this.ViewModel.OnNavigationStarted(navigationTarget);

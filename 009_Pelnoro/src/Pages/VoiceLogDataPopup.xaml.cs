@@ -5,14 +5,9 @@ using System.Collections.Generic;
 using LANBEREX.IDM.Mobile.ViewModel;
 using LANBEREX.IDM.Mobile.Enums;
 using Xamarin.Essentials;
-using LANBEREX.IDM.Mobile.Display;
-using LANBEREX.Common.Mobile.PlatformServices;
-using LANBEREX.IDM.BusinessObjects.Mobile;
-using LANBEREX.IDM.Mobile.BusinessObjects;
 using LANBEREX.IDM.Mobile.Utils;
 using LANBEREX.IDM.Mobile.Resources.Bundles;
 using Pelnoro.Components.Data;
-using LANBEREX.IDM.Mobile.Extensions;
 using LANBEREX.IDM.Mobile;
 
 namespace Pelnoro.Pages
@@ -104,7 +99,7 @@ namespace Pelnoro.Pages
                     // Example value shown in the hint text; BG uses a value fitting the unit,
                     // anything else uses 3.
                     string exampleText = "3";
-                    if (ViewModel.SelectedLogProperties?.Type == LogDataType.BG)
+                    if (ViewModel.SelectedLogProperties?.Type == LogDataType.BLOOD_GLUCOSE)
                     {
 
                         if (ViewModel.SelectedLogProperties?.UOM == "mg/dL")
@@ -238,13 +233,13 @@ namespace Pelnoro.Pages
                 // step length.
                 switch (loggedProperties.Type)
                 {
-                    case LogDataType.BG:
+                    case LogDataType.BLOOD_GLUCOSE:
                         unitLength = ViewModel.MaxBGUnitLength;
                         break;
-                    case LogDataType.INS:
+                    case LogDataType.INSULIN:
                         unitLength = ViewModel.MaxInsulinUnitLength;
                         break;
-                    case LogDataType.STEP:
+                    case LogDataType.STEPS:
                         unitLength = ViewModel.MaxStepUnitLength;
                         break;
                     default:
@@ -295,7 +290,7 @@ namespace Pelnoro.Pages
                     if (allValid) { allValid = ((DataLogEntry)v).IsValid; }
 
                     if (!allValid) { break; }
-                    if (((DataLogEntry)v).EntryType == LogDataType.BG)
+                    if (((DataLogEntry)v).EntryType == LogDataType.BLOOD_GLUCOSE)
                     {
 
                         bgEntries.Add((DataLogEntry)v);
@@ -355,15 +350,15 @@ namespace Pelnoro.Pages
                 SelectLogNameLabel.Text = ViewModel.SelectedLogProperties.DisplayName;
                 switch (ViewModel.SelectedLogProperties.Type)
                 {
-                    case LogDataType.BG:
+                    case LogDataType.BLOOD_GLUCOSE:
                         SelectLogUnitLabel.Text = ViewModel.PrefferedUnit.ToString();
                         break;
-                    case LogDataType.INS:
+                    case LogDataType.INSULIN:
 
                         SelectLogUnitLabel.Text = AppResources.LogIndexInsulinUnitsLbl;
                         break;
 
-                    case LogDataType.STEP:
+                    case LogDataType.STEPS:
 
                         SelectLogUnitLabel.Text = string.Empty;
                         break;

@@ -12,7 +12,6 @@ using Xamarin.Forms.Xaml;
 namespace Pelnoro.Pages
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    [XamlFilePath("Pages/WorkflowPage.xaml")]
     public partial class WorkflowPage : BDContentPage<WorkflowPageViewModel>
     {
         public WorkflowPage() : base(false, Color.Transparent) 
@@ -22,7 +21,7 @@ namespace Pelnoro.Pages
 
             Device.BeginInvokeOnMainThread(() => { SafeArea.BackgroundColor = Color.White; });
 
-            if (DeviceUtils.GetPhoneType() == PhoneType.iPhoneNotch)
+            if (DeviceUtils.GetPhoneType() == PhoneType.IPHONE_NOTCH)
             {
                 BackIcon.Padding = new Thickness(12, 32, 0, 0);
             }
