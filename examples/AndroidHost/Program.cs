@@ -1,0 +1,449 @@
+// The start of the app on this machine. It does Android's part and no more: it starts the servers'
+// stand-in (stubs/Servers), creates MainApplication and calls OnCreate, creates MainActivity and
+// calls OnCreate, so that the app's own classes register the services, load App and show its first
+// page. Then it is the screen and the user: it prints the page shown (its title, then each visible
+// label, button, field, switch, picker and list item with its AutomationId or x:Name and its text;
+// an alert on top; the notifications posted) and reads commands from standard input:
+//   tap ID | type ID TEXT | pick ID ITEM | back | wait SECONDS | quit
+// (ID: an AutomationId or x:Name, a list item as LIST[N], or the text shown). It is also the
+// browser (the authority's sign-in page is answered for --user, and its redirect to the app's
+// callback is opened) and a Bluetooth glucose meter whose stored records are the lines of the
+// --meter file: a Glucose Measurement value in hex, optionally followed by "; " and its Measurement
+// Context.
+//   dotnet run --project examples/AndroidHost -- [--data DIR] [--flags FILE] [--content DIR]
+//       [--sync DIR] [--user NAME] [--meter FILE]
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Runtime.CompilerServices;
+using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
+using System.Threading;
+using System.Threading.Tasks;
+using Android.App;
+using Android.Bluetooth;
+using Android.Content;
+using Java.Util;
+using LANBEREX.Common.Mobile.Effects.Touch;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
+using Application = Xamarin.Forms.Application;
+using Button = Xamarin.Forms.Button;
+using Switch = Xamarin.Forms.Switch;
+using View = Xamarin.Forms.View;
+
+namespace Pelnoro.AndroidHost
+{
+    static class Program
+    {
+        /// <summary>The servers' address, as the flags file names it.</summary>
+        const string ServerUrl = "http://127.0.0.1:5080";
+
+        static readonly SynchronizationContext MainLoop = Android.App.Application.SynchronizationContext;
+        static readonly HttpClient Browser = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false });
+        static string user;
+        static AlertArguments alert;
+
+        static async Task Main(string[] args)
+        {
+            var options = Enumerable.Range(0, args.Length / 2).ToDictionary(i => args[2 * i].TrimStart('-'), i => args[2 * i + 1]);
+            string Option(string name, string fallback) => Path.GetFullPath(options.GetValueOrDefault(name, fallback));
+            user = options.GetValueOrDefault("user", "user@example.com");
+            Context.DataDirectory = Option("data", Context.DataDirectory);
+            Contentful.Core.ContentfulClient.ContentFolder = Option("content", "stubs/Servers/content");
+            // The flags file, with the sync server's URL naming the sync folder.
+            var sync = Option("sync", Path.Combine(Path.GetTempPath(), "pelnoro", "sync"));
+            var flags = JsonNode.Parse(File.ReadAllText(Option("flags", "stubs/Servers/flags.json")));
+            flags["sync-gateway-options"]["url"] = new Uri(sync).AbsoluteUri;
+            Directory.CreateDirectory(Context.DataDirectory);
+            LaunchDarkly.Sdk.Client.LdClient.FlagsFile = Path.Combine(Context.DataDirectory, "host-flags.json");
+            File.WriteAllText(LaunchDarkly.Sdk.Client.LdClient.FlagsFile, flags.ToJsonString());
+
+            var servers = Servers.ServersProgram.Build(new[] { "--urls", ServerUrl, "--flags", LaunchDarkly.Sdk.Client.LdClient.FlagsFile,
+                "--sync", sync, "--Logging:Console:LogToStandardErrorThreshold", "Trace" });
+            await servers.StartAsync();
+            if (options.TryGetValue("meter", out var meterFile))
+                BluetoothAdapter.DefaultAdapter.AddPeripheral(new Meter(File.ReadAllLines(meterFile)));
+            Context.ExternalActivityStarted += intent => _ = OpenInBrowser(intent);
+            MessagingCenter.Subscribe<Page, AlertArguments>(MainLoop, Page.AlertSignalName, (page, a) => alert = a);
+
+            // What Android does at the app's start: the application, then its launcher activity.
+            OnMainLoop(() =>
+            {
+                new Pelnoro.Droid.MainApplication(IntPtr.Zero, Android.Runtime.JniHandleOwnership.DoNotTransfer).OnCreate();
+                var activity = new Pelnoro.Droid.MainActivity { Intent = new Intent("android.intent.action.MAIN") };
+                activity.PerformCreate(null);
+            });
+            Print(Settle());
+
+            string line;
+            while ((line = Console.ReadLine()) != null)
+            {
+                var words = line.Trim().Split(' ', 2);
+                var rest = words.Length > 1 ? words[1].Trim() : "";
+                Console.WriteLine("> " + line.Trim());
+                try
+                {
+                    switch (words[0])
+                    {
+                        case "tap": OnMainLoop(() => Tap(Find(rest))); break;
+                        case "type": OnMainLoop(() => Type(rest)); break;
+                        case "pick": OnMainLoop(() => Pick(rest)); break;
+                        case "back": OnMainLoop(Back); break;
+                        case "wait": Thread.Sleep(TimeSpan.FromSeconds(double.Parse(rest))); break;
+                        case "quit": await servers.StopAsync(); return;
+                        case "": continue;
+                        default: throw new ArgumentException("commands: tap ID, type ID TEXT, pick ID ITEM, back, wait SECONDS, quit");
+                    }
+                }
+                catch (Exception e)
+                {
+                    Console.WriteLine("! " + (e is AggregateException a ? a.InnerException.Message : e.Message));
+                }
+                Print(Settle());
+            }
+            await servers.StopAsync();
+        }
+
+        static void OnMainLoop(Action action) => MainLoop.Send(_ => action(), null);
+
+        static T OnMainLoop<T>(Func<T> func)
+        {
+            T result = default;
+            MainLoop.Send(_ => result = func(), null);
+            return result;
+        }
+
+        static void Print(List<Shown> screen)
+        {
+            foreach (var item in screen)
+                Console.WriteLine(item.Kind == "page" ? "== " + item.Text : $"  {item.Kind,-8} {item.Id}: {item.Text}");
+            Console.WriteLine();
+        }
+
+        /// <summary>Lets the app work until the screen has stayed the same for a second (at most 20 s).</summary>
+        static List<Shown> Settle()
+        {
+            var screen = OnMainLoop(Screen);
+            for (int stable = 0, waited = 0; stable < 4 && waited < 80; waited++)
+            {
+                Thread.Sleep(250);
+                var next = OnMainLoop(Screen);
+                stable = next.Select(s => s.ToString()).SequenceEqual(screen.Select(s => s.ToString())) ? stable + 1 : 0;
+                screen = next;
+            }
+            return screen;
+        }
+
+        /// <summary>One thing on the screen, and what a tap on it does.</summary>
+        sealed record Shown(string Kind, string Id, string Text, Element Element, Action Tap = null)
+        {
+            public override string ToString() => $"{Kind} {Id} {Text}";
+        }
+
+        /// <summary>The page on top (a popup is a modal page), its elements, the alert and the notifications.</summary>
+        static List<Shown> Screen()
+        {
+            var screen = new List<Shown>();
+            var app = Application.Current;
+            var page = app?.MainPage?.Navigation.ModalStack.LastOrDefault() ?? app?.MainPage;
+            while (page is IPageContainer<Page> container && container.CurrentPage != null)
+                page = container.CurrentPage;
+            if (page == null)
+                return screen;
+            // Android lays out the pages shown at the screen's size.
+            foreach (var shown in new[] { app.MainPage }.Concat(app.MainPage.Navigation.ModalStack).Where(p => p.Bounds.Size != Device.Info.ScaledScreenSize))
+                shown.Layout(new Rectangle(Point.Zero, Device.Info.ScaledScreenSize));
+            screen.Add(new Shown("page", page.GetType().Name, $"{page.Title} ({page.GetType().Name})", page));
+            Walk(page, screen);
+            if (alert != null && !alert.Result.Task.IsCompleted)
+            {
+                var shown = alert;
+                screen.Add(new Shown("alert", shown.Title, shown.Message, page));
+                if (shown.Accept != null)
+                    screen.Add(new Shown("button", shown.Accept, shown.Accept, page, () => shown.SetResult(true)));
+                screen.Add(new Shown("button", shown.Cancel, shown.Cancel, page, () => shown.SetResult(false)));
+            }
+            var notifications = (NotificationManager)Android.App.Application.Context.GetSystemService(Context.NotificationService);
+            foreach (var posted in notifications.GetActiveNotifications())
+                screen.Add(new Shown("notice", "notification" + posted.Id,
+                    posted.Notification.Extras.GetString(Notification.ExtraTitle) + ": " + posted.Notification.Extras.GetString(Notification.ExtraText),
+                    page, () => posted.Notification.ContentIntent?.Send()));
+            return screen;
+        }
+
+        static void Walk(Element element, List<Shown> screen)
+        {
+            if (element is VisualElement visual && !visual.IsVisible)
+                return;
+            var id = element.AutomationId ?? element.StyleId ?? "-";
+            switch (element)
+            {
+                case Label label:
+                    screen.Add(new Shown("label", id, label.FormattedText?.ToString() ?? label.Text, label));
+                    return;
+                case Button button:
+                    screen.Add(new Shown("button", id, button.Text, button, button.SendClicked));
+                    return;
+                case ImageButton imageButton:
+                    screen.Add(new Shown("button", id, "(image)", imageButton, imageButton.SendClicked));
+                    return;
+                case Entry entry:
+                    screen.Add(new Shown("entry", id, $"\"{entry.Text}\" ({entry.Placeholder})", entry));
+                    return;
+                case Editor editor:
+                    screen.Add(new Shown("editor", id, $"\"{editor.Text}\" ({editor.Placeholder})", editor));
+                    return;
+                case Switch toggle:
+                    screen.Add(new Shown("switch", id, toggle.IsToggled ? "on" : "off", toggle, () => toggle.IsToggled = !toggle.IsToggled));
+                    return;
+                case CheckBox check:
+                    screen.Add(new Shown("switch", id, check.IsChecked ? "on" : "off", check, () => check.IsChecked = !check.IsChecked));
+                    return;
+                case Picker picker:
+                    screen.Add(new Shown("picker", id, $"{picker.Title}: {picker.SelectedItem} [{string.Join(" | ", picker.Items)}]", picker));
+                    return;
+                case DatePicker date:
+                    screen.Add(new Shown("picker", id, date.Date.ToString("yyyy-MM-dd"), date));
+                    return;
+                case TimePicker time:
+                    screen.Add(new Shown("picker", id, time.Time.ToString(@"hh\:mm"), time));
+                    return;
+                case WebView web:
+                    var html = (web.Source as HtmlWebViewSource)?.Html ?? (web.Source as UrlWebViewSource)?.Url ?? "";
+                    var text = Regex.Replace(Regex.Replace(html, "<[^>]*>", " "), @"\s+", " ").Trim();
+                    screen.Add(new Shown("web", id, text.Length > 300 ? text.Substring(0, 300) + "..." : text, web));
+                    return;
+                case ListView list:
+                    ITemplatedItemsList<Cell> cells = list.TemplatedItems;
+                    var groups = list.IsGroupingEnabled ? Enumerable.Range(0, cells.Count).Select(cells.GetGroup).ToList() : new List<ITemplatedItemsList<Cell>> { cells };
+                    for (var g = 0; g < groups.Count; g++)
+                    {
+                        if (groups[g].HeaderContent is Cell header)
+                            WalkCell(header, "group", $"{id}[{g}]", null, screen);
+                        for (var i = 0; i < groups[g].Count; i++)
+                        {
+                            var (group, index, cell) = (g, i, groups[g][i]);
+                            WalkCell(cell, "item", list.IsGroupingEnabled ? $"{id}[{g}.{i}]" : $"{id}[{i}]", () => list.NotifyRowTapped(group, index, cell), screen);
+                        }
+                    }
+                    return;
+                case ItemsView items when items.ItemsSource != null:
+                    var n = 0;
+                    foreach (var item in items.ItemsSource)
+                    {
+                        var view = ItemViews.GetValue(item, _ =>
+                        {
+                            var template = items.ItemTemplate is DataTemplateSelector selector ? selector.SelectTemplate(item, items) : items.ItemTemplate;
+                            var content = template?.CreateContent() as View;
+                            if (content != null)
+                            {
+                                content.Parent = items;
+                                content.BindingContext = item;
+                            }
+                            return content;
+                        });
+                        screen.Add(new Shown("item", $"{id}[{n++}]", view == null ? item.ToString() : "", items,
+                            () => { if (items is SelectableItemsView selectable) selectable.SelectedItem = item; }));
+                        if (view != null)
+                            Walk(view, screen);
+                    }
+                    return;
+            }
+            if (TapsOf(element).Count > 0)
+                screen.Add(new Shown("tappable", id, "", element));
+            foreach (var child in ((IElementController)element).LogicalChildren.ToList())
+                Walk(child, screen);
+        }
+
+        /// <summary>The views that the host made for the items of a CollectionView (Android's renderer makes them).</summary>
+        static readonly ConditionalWeakTable<object, View> ItemViews = new ConditionalWeakTable<object, View>();
+
+        static void WalkCell(Cell cell, string kind, string id, Action tap, List<Shown> screen)
+        {
+            screen.Add(new Shown(kind, id, cell is TextCell text ? $"{text.Text} {text.Detail}".Trim() : "", cell, tap));
+            if (cell is ViewCell viewCell)
+                Walk(viewCell.View, screen);
+        }
+
+        /// <summary>What takes a tap on the element: its tap gestures and touch effects.</summary>
+        static List<Action> TapsOf(Element element) =>
+            !(element is View view) ? new List<Action>()
+            : view.GestureRecognizers.OfType<TapGestureRecognizer>().Select(g => (Action)(() => g.SendTapped(view)))
+                .Concat(view.Effects.OfType<TouchEffect>().Select(t => (Action)(() =>
+                {
+                    t.OnTouchAction(view, new TouchActionEventArgs(0, TouchActionType.Pressed, Point.Zero, true));
+                    t.OnTouchAction(view, new TouchActionEventArgs(0, TouchActionType.Released, Point.Zero, false));
+                })))
+                .ToList();
+
+        /// <summary>The element shown with this id (or, failing that, this text).</summary>
+        static Shown Find(string id)
+        {
+            var screen = Screen();
+            return screen.LastOrDefault(s => s.Id == id && s.Kind != "page")
+                ?? screen.LastOrDefault(s => s.Kind != "page" && s.Text?.Trim() == id)
+                ?? throw new ArgumentException($"nothing shown is named {id}");
+        }
+
+        /// <summary>A tap: the element's own action, else the tap gestures or touch effects of it or of the nearest parent that has some.</summary>
+        static void Tap(Shown shown)
+        {
+            if (shown.Tap != null)
+            {
+                shown.Tap();
+                return;
+            }
+            for (var element = shown.Element; element != null; element = element.Parent)
+            {
+                var taps = TapsOf(element);
+                taps.ForEach(tap => tap());
+                if (taps.Count > 0)
+                    return;
+            }
+            throw new ArgumentException($"{shown.Id} does not take a tap");
+        }
+
+        static void Type(string idAndText)
+        {
+            var (shown, text) = FindWithValue(idAndText);
+            if (shown.Element is InputView input)
+                input.Text = text;
+            else
+                throw new ArgumentException($"{shown.Id} does not take text");
+        }
+
+        static void Pick(string idAndItem)
+        {
+            var (shown, item) = FindWithValue(idAndItem);
+            switch (shown.Element)
+            {
+                case Picker picker:
+                    picker.SelectedIndex = picker.Items.IndexOf(item) is var i && i >= 0 ? i : int.Parse(item);
+                    break;
+                case DatePicker date:
+                    date.Date = DateTime.Parse(item);
+                    break;
+                case TimePicker time:
+                    time.Time = TimeSpan.Parse(item);
+                    break;
+                default:
+                    throw new ArgumentException($"{shown.Id} is no picker");
+            }
+        }
+
+        /// <summary>"ID VALUE": the element named by the longest leading words that name one, and the rest.</summary>
+        static (Shown, string) FindWithValue(string line)
+        {
+            var words = line.Split(' ');
+            for (var n = words.Length - 1; n > 0; n--)
+            {
+                var id = string.Join(' ', words.Take(n));
+                if (Screen().Any(s => s.Id == id || s.Text?.Trim() == id))
+                    return (Find(id), string.Join(' ', words.Skip(n)));
+            }
+            throw new ArgumentException($"nothing shown is named in \"{line}\"");
+        }
+
+        /// <summary>Android's back key: the page on top handles it, else the top modal page (or popup) is closed.</summary>
+        static void Back()
+        {
+            if (alert != null && !alert.Result.Task.IsCompleted)
+            {
+                alert.SetResult(false);
+                return;
+            }
+            var navigation = Application.Current.MainPage.Navigation;
+            var top = navigation.ModalStack.LastOrDefault() ?? Application.Current.MainPage;
+            if (!top.SendBackButtonPressed() && navigation.ModalStack.Count > 0)
+                navigation.PopModalAsync();
+        }
+
+        /// <summary>
+        /// The apps that the app's intents open: the browser signs the user in at the authority and
+        /// opens its redirect to the app's callback; other intents are only shown.
+        /// </summary>
+        static async Task OpenInBrowser(Intent intent)
+        {
+            var url = intent.DataString;
+            Console.WriteLine($"(another app opens {intent.Action} {url})");
+            if (url == null || !url.StartsWith(ServerUrl))
+                return;
+            var response = await Browser.GetAsync(url.Contains("/authorize?") ? url + "&login_hint=" + Uri.EscapeDataString(user) : url);
+            var redirect = response.Headers.Location?.OriginalString;
+            if (redirect != null && !redirect.StartsWith("http"))
+                Android.App.Application.Context.StartActivity(new Intent(Intent.ActionView, Android.Net.Uri.Parse(redirect)));
+        }
+
+        /// <summary>
+        /// A Bluetooth glucose meter (Glucose service over the Record Access Control Point) holding
+        /// the stored records it is given.
+        /// </summary>
+        sealed class Meter : SimulatedPeripheral
+        {
+            const int ReportStoredRecords = 1, ReportNumberOfRecords = 4, NumberOfRecordsResponse = 5, ResponseCode = 6;
+            const int AllRecords = 1, GreaterOrEqual = 3, Success = 1, OpcodeNotSupported = 2, NoRecordsFound = 6;
+
+            readonly List<(int Sequence, DateTime Time, byte[] Measurement, byte[] Context)> records;
+            readonly BluetoothGattCharacteristic measurement, context, racp;
+
+            public Meter(IEnumerable<string> lines)
+                : base("C0:FF:EE:00:18:08", "Glucose Meter", new byte[] { 2, 0x01, 0x06, 3, 0x03, 0x08, 0x18, 6, 0x09, (byte)'M', (byte)'e', (byte)'t', (byte)'e', (byte)'r' })
+            {
+                records = lines.Where(l => l.Trim().Length > 0 && !l.StartsWith("#")).Select(l => l.Split(';').Select(part => Convert.FromHexString(part.Replace(" ", ""))).ToArray())
+                    .Select(r => (r[0][1] | r[0][2] << 8, new DateTime(r[0][3] | r[0][4] << 8, r[0][5], r[0][6], r[0][7], r[0][8], r[0][9]), r[0], r.ElementAtOrDefault(1)))
+                    .ToList();
+                var glucose = new BluetoothGattService(Uuid("1808"), GattServiceType.Primary);
+                measurement = Characteristic(glucose, "2A18", GattProperty.Notify);
+                context = Characteristic(glucose, "2A34", GattProperty.Notify);
+                Characteristic(glucose, "2A51", GattProperty.Read).SetValue(new byte[] { 0x00, 0x00 });
+                racp = Characteristic(glucose, "2A52", GattProperty.Write | GattProperty.Indicate);
+                Services.Add(glucose);
+            }
+
+            static UUID Uuid(string id) => UUID.FromString($"0000{id}-0000-1000-8000-00805f9b34fb");
+
+            static BluetoothGattCharacteristic Characteristic(BluetoothGattService service, string id, GattProperty properties)
+            {
+                var characteristic = new BluetoothGattCharacteristic(Uuid(id), properties, GattPermission.Read | GattPermission.Write);
+                if (properties != GattProperty.Read)
+                    characteristic.AddDescriptor(new BluetoothGattDescriptor(Uuid("2902"), GattDescriptorPermission.Read | GattDescriptorPermission.Write));
+                service.AddCharacteristic(characteristic);
+                return characteristic;
+            }
+
+            /// <summary>Answers a RACP request: all records, or those from a sequence number or a user-facing time.</summary>
+            protected override GattStatus OnWrite(BluetoothGattCharacteristic characteristic, byte[] value)
+            {
+                base.OnWrite(characteristic, value);
+                if (characteristic != racp)
+                    return GattStatus.Success;
+                var selected = value.Length < 2 ? null
+                    : value[1] == AllRecords ? records
+                    : value[1] == GreaterOrEqual && value[2] == 1 ? records.Where(r => r.Sequence >= (value[3] | value[4] << 8)).ToList()
+                    : value[1] == GreaterOrEqual && value[2] == 2 ? records.Where(r => r.Time >= new DateTime(value[3] | value[4] << 8, value[5], value[6], value[7], value[8], value[9])).ToList()
+                    : null;
+                Task.Run(() =>
+                {
+                    if (value[0] == ReportNumberOfRecords && selected != null)
+                        Notify(racp, new byte[] { NumberOfRecordsResponse, 0, (byte)selected.Count, (byte)(selected.Count >> 8) });
+                    else if (value[0] != ReportStoredRecords || selected == null)
+                        Notify(racp, new byte[] { ResponseCode, 0, value[0], OpcodeNotSupported });
+                    else
+                    {
+                        foreach (var record in selected)
+                        {
+                            Notify(measurement, record.Measurement);
+                            if (record.Context != null)
+                                Notify(context, record.Context);
+                        }
+                        Notify(racp, new byte[] { ResponseCode, 0, value[0], selected.Count > 0 ? (byte)Success : (byte)NoRecordsFound });
+                    }
+                });
+                return GattStatus.Success;
+            }
+        }
+    }
+}
