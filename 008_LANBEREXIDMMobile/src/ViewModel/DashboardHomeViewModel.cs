@@ -161,7 +161,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
                     // The injection is treated as recent only when the site is not NONE. The
                     // details panel still shows for a dose with no site.
                     LatestInjectionSite = _recentInsulinData.Site.ToString();
-                    IsInjectionTakenRecently = LatestInjectionSite != LANBEREX.Docstore.Models.InjectionSite.InjectionSites.NONE.ToString();
+                    IsInjectionTakenRecently = LatestInjectionSite != LANBEREX.Docstore.Models.InjectionSite.InjectionSites.Unspecified.ToString();
                 }
                 else
                 {
@@ -777,7 +777,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
 
         public async Task GetMedications()
         {
-            Utils.Logging.Info("Refreshing Medications");
+            Logging.Info("Refreshing Medications");
             List<IdmMedication> tempMeds = new List<IdmMedication>();         
             // A null list leaves Medications empty rather than null. Names are sorted by their
             // translated text.
@@ -955,7 +955,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
         {
             if (_glucoseChangeListener == null || _glucoseChangeListener.IsDeactivated)
             {
-                _glucoseChangeListener = RepoService.AddDocumentChangeListener<BGEvents>(changeEvent:
+                _glucoseChangeListener = RepoService.AddDocumentChangeListener<BGEvents>(null,
                 (sender, eve) =>
                 {
                     // Changes arriving before the first full load are ignored, so they do not race
@@ -967,7 +967,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
                             await UpdateLastBGLogAsync(true);
                         }).ContinueWithExceptionLogging("Unable to determine last bg log");
                     }
-                }, includeDeleted: false);
+                });
             }
             else
             {
@@ -975,7 +975,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
             }
             if (_insulinChangeListener == null || _insulinChangeListener.IsDeactivated)
             {
-                _insulinChangeListener = RepoService.AddDocumentChangeListener<DoseEvent>(changeEvent:
+                _insulinChangeListener = RepoService.AddDocumentChangeListener<DoseEvent>(null,
                 (sender, eve) =>
                 {
                     if (IsDataLoadingCompleted)
@@ -985,7 +985,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
                             await GetLatestInsulinDataAsync();
                         }).ContinueWithExceptionLogging("Unable to determine last insulin log");
                     }
-                }, includeDeleted: false);
+                });
             }
             else
             {
@@ -993,7 +993,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
             }
             if (_stepCountChangeListener == null || _stepCountChangeListener.IsDeactivated)
             {
-                _stepCountChangeListener = RepoService.AddDocumentChangeListener<StepCountEvent>(changeEvent:
+                _stepCountChangeListener = RepoService.AddDocumentChangeListener<StepCountEvent>(null,
                 (sender, eve) =>
                 {
                     if (IsDataLoadingCompleted)
@@ -1003,7 +1003,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
                             await GetLatestStepsDataAsync();
                         }).ContinueWithExceptionLogging("Unable to determine last stepcount log");
                     }
-                }, includeDeleted: false);
+                });
             }
             else
             {
@@ -1011,8 +1011,8 @@ namespace LANBEREX.IDM.Mobile.ViewModel
             }
             if (_referenceLookupChangeListener == null || _referenceLookupChangeListener.IsDeactivated)
             {
-                _referenceLookupChangeListener = RepoService.AddDocumentChangeListener<ReferenceLookup>(changeEvent:
-                 UpdateTextFromReferenceLookup, includeDeleted: false);
+                _referenceLookupChangeListener = RepoService.AddDocumentChangeListener<ReferenceLookup>(null,
+                 UpdateTextFromReferenceLookup);
             }
             else
             {
@@ -1255,7 +1255,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
                         IsRelavantDataAvailable();
                         // Recomputes the empty state before returning, because the shared
                         // broadcast and refresh at the end are skipped here.
-                        await AppPreferencesService.UpdateBGMigrationStatusAsync(BGMigrationStatus.Complete);
+                        await AppPreferencesService.UpdateBGMigrationStatusAsync(BGMigrationStatus.Done);
                         return;
                     }
 
@@ -1282,7 +1282,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
                     }
 
                     CanShowBGGraph = true;
-                    await AppPreferencesService.UpdateBGMigrationStatusAsync(BGMigrationStatus.Complete);
+                    await AppPreferencesService.UpdateBGMigrationStatusAsync(BGMigrationStatus.Done);
                     IsBgDataLoading = false;
                 }
 
@@ -1479,7 +1479,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
                     var yesterday = DateTimeOffset.Now;
                     // The start is local midnight seven days ago and the end is now, so the range
                     // spans up to eight calendar days including today.
-                    var last7ThDay = new DateTimeOffset(DateTime.Today.AddDays(-7));
+                    var last7ThDay = new DateTimeOffset(System.DateTime.Today.AddDays(-7));
 
                     var doseHistory = await doseLoggingService.GetDoseHistory(last7ThDay, yesterday);
 
@@ -1583,7 +1583,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
             IsGreetingFooterVisible = IsDataAvailable && IsAnyRelavantDataAvailable && IsDataAvailable;
             // The report is offered only once BG migration is marked Complete, in addition to the
             // feature gate and any data being present.
-            CanShowPDRReport = IsPDRReportAvailable && IsDataAvailable && AppPreferencesService.BGMigrationStatus == BGMigrationStatus.Complete;
+            CanShowPDRReport = IsPDRReportAvailable && IsDataAvailable && AppPreferencesService.BGMigrationStatus == BGMigrationStatus.Done;
             // Every recompute polls insights, so each tile update triggers a poll.
             InsightViewModel.PollInsights();
         }

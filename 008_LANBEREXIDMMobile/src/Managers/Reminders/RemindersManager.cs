@@ -5,6 +5,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using LANBEREX.Common.Mobile.Core.Services.Alerts;
 using LANBEREX.Common.Mobile.Core.Services.SystemService;
+using LANBEREX.Common.Mobile.Core.Utilities;
 using Xamarin.Forms;
 using LANBEREX.IDM.Mobile.Model.Notifications;
 using LANBEREX.IDM.Mobile.Resources.Bundles;
@@ -121,10 +122,10 @@ namespace LANBEREX.IDM.Mobile.Managers.Reminders
                         NavigationTarget = GetReminderNavigationTarget(reminder),
                         Title = titleMessage.Item1,
                         Message = titleMessage.Item2,
-                        Action = NotificationEventAction.Show,
+                        Action = NotificationEventAction.CreateNew,
                         When = reminderDate,
                         ReminderId = reminder.Id,
-                        RepeatInterval = RepeatInterval.Once,
+                        RepeatInterval = null,
                         Type = "Reminder"
                     };
                     Notifier.Notify(notificationEvent, null);
@@ -440,7 +441,7 @@ namespace LANBEREX.IDM.Mobile.Managers.Reminders
         async Task UpdateReminderSettingAsync()
         {
             var json = JsonConvert.SerializeObject(_userReminderSettings);
-            await InternalStorageService.WriteASCIIAsync(_userReminderSettingsFile,json,FileWriteMode.Create);
+            await InternalStorageService.WriteASCIIAsync(_userReminderSettingsFile,json,FileWriteMode.REPLACE);
         }
 
         /// <summary>
@@ -547,7 +548,7 @@ namespace LANBEREX.IDM.Mobile.Managers.Reminders
             var properties = new Dictionary<string, string>()
                     {
                         {"Id", reminder.Id.ToString() },
-                        {"ReminderType" , reminder.ReminderType.GetDescription() },
+                        {"ReminderType" , reminder.ReminderType?.GetEnumDescriptionValue() },
                      };
             switch (trackingEvent)
             {
