@@ -17,6 +17,7 @@ namespace Android
             public const string Bluetooth = "android.permission.BLUETOOTH";
             public const string BluetoothAdmin = "android.permission.BLUETOOTH_ADMIN";
             public const string Camera = "android.permission.CAMERA";
+            public const string PostNotifications = "android.permission.POST_NOTIFICATIONS";
             public const string RecordAudio = "android.permission.RECORD_AUDIO";
         }
     }

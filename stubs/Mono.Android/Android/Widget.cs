@@ -193,7 +193,7 @@ namespace Android.Widget
         public IInputFilter[] GetFilters() => _filters;
     }
 
-    public class Button : TextView
+    public partial class Button : TextView
     {
         public Button(Context context)
             : base(context)

@@ -22,6 +22,7 @@ using LANBEREX.IDM.Mobile.Services.Analytics;
 using LANBEREX.IDM.Mobile.Services.Content;
 using LANBEREX.IDM.Mobile.Services.Data;
 using LANBEREX.IDM.Mobile.Services.DoseCapture;
+using LANBEREX.IDM.Mobile.Services.EventLogService;
 using LANBEREX.IDM.Mobile.Services.Goals;
 using LANBEREX.IDM.Mobile.Services.Net;
 using LANBEREX.IDM.Mobile.Services.SystemService;
@@ -34,9 +35,9 @@ namespace Pelnoro.Tests.IDM
 {
     /// <summary>
     /// The app's 008 services registered in SimpleIoc as App.InitCriticalServices and
-    /// InitOtherServices register them, over a real repository in a temporary folder and the
-    /// shipped flags file; the device's own services (preferences, files, notifications,
-    /// locale, device info) are in-memory doubles made by <see cref="Device"/>.
+    /// InitOtherServices register them, over a real repository in a temporary folder, the
+    /// shipped flags file and the shipped Contentful entries; the device's own services (preferences, files, notifications,
+    /// locale, device info, the Android head's event log) are in-memory doubles made by <see cref="Device"/>.
     /// </summary>
     public sealed class IdmServices : IDisposable
     {
@@ -52,6 +53,7 @@ namespace Pelnoro.Tests.IDM
         {
             File.WriteAllText(FlagsFile, (flagsEdit ?? (s => s))(File.ReadAllText(ShippedFile("stubs/Servers/flags.json"))));
             LdClient.FlagsFile = FlagsFile;
+            Contentful.Core.ContentfulClient.ContentFolder = Path.GetDirectoryName(ShippedFile("stubs/Servers/content/README.md"));
 
             SimpleIoc.Default.Reset();
             var provider = new SimpleIocLocatorProvider(SimpleIoc.Default);
@@ -96,6 +98,7 @@ namespace Pelnoro.Tests.IDM
                 "GetOsName" => "Android",
                 _ => null
             }));
+            IoCRegistry.Register<IEventLogService>(() => Device.Make<IEventLogService>((name, a) => null));
             IoCRegistry.Register<IFeatureFlagService>(() => flags);
 
             // App.InitCriticalServices and InitOtherServices, the ones these jobs reach.
@@ -123,6 +126,8 @@ namespace Pelnoro.Tests.IDM
             IoCRegistry.Register<IActivityService, ActivityService>();
 
             IoCRegistry.Locate<IConfigBuilder>().Build();
+            // Signed in: the user document is loaded, as the app's start does.
+            Assert.Equal(User.Id, Get<IIdmUserProfileService>().GetUserDoc().Result.Id);
         }
 
         public T Get<T>() where T : class => IoCRegistry.Locate<T>();
