@@ -3,7 +3,7 @@
 // calls OnCreate, so that the app's own classes register the services, load App and show its first
 // page. Then it is the screen and the user: it prints the page shown (its title, then each visible
 // label, button, field, switch, picker and list item with its AutomationId or x:Name and its text;
-// an alert on top; the notifications posted) and reads commands from standard input:
+// the dialogs on top; the notifications posted) and reads commands from standard input:
 //   tap ID | type ID TEXT | pick ID ITEM | back | wait SECONDS | quit
 // (ID: an AutomationId or x:Name, a list item as LIST[N], or the text shown). It is also the
 // browser (the authority's sign-in page is answered for --user, and its redirect to the app's
@@ -28,7 +28,6 @@ using Android.Content;
 using Java.Util;
 using LANBEREX.Common.Mobile.Effects.Touch;
 using Xamarin.Forms;
-using Xamarin.Forms.Internals;
 using Application = Xamarin.Forms.Application;
 using Button = Xamarin.Forms.Button;
 using Switch = Xamarin.Forms.Switch;
@@ -44,7 +43,6 @@ namespace Pelnoro.AndroidHost
         static readonly SynchronizationContext MainLoop = Android.App.Application.SynchronizationContext;
         static readonly HttpClient Browser = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false });
         static string user;
-        static AlertArguments alert;
 
         static async Task Main(string[] args)
         {
@@ -67,7 +65,6 @@ namespace Pelnoro.AndroidHost
             if (options.TryGetValue("meter", out var meterFile))
                 BluetoothAdapter.DefaultAdapter.AddPeripheral(new Meter(File.ReadAllLines(meterFile)));
             Context.ExternalActivityStarted += intent => _ = OpenInBrowser(intent);
-            MessagingCenter.Subscribe<Page, AlertArguments>(MainLoop, Page.AlertSignalName, (page, a) => alert = a);
 
             // What Android does at the app's start: the application, then its launcher activity.
             OnMainLoop(() =>
@@ -143,7 +140,7 @@ namespace Pelnoro.AndroidHost
             public override string ToString() => $"{Kind} {Id} {Text}";
         }
 
-        /// <summary>The page on top (a popup is a modal page), its elements, the alert and the notifications.</summary>
+        /// <summary>The page on top (a popup is a modal page), its elements, the dialogs and the notifications.</summary>
         static List<Shown> Screen()
         {
             var screen = new List<Shown>();
@@ -158,19 +155,17 @@ namespace Pelnoro.AndroidHost
                 shown.Layout(new Rectangle(Point.Zero, Device.Info.ScaledScreenSize));
             screen.Add(new Shown("page", page.GetType().Name, $"{page.Title} ({page.GetType().Name})", page));
             Walk(page, screen);
-            if (alert != null && !alert.Result.Task.IsCompleted)
+            foreach (var dialog in AlertDialog.Showing)
             {
-                var shown = alert;
-                screen.Add(new Shown("alert", shown.Title, shown.Message, page));
-                if (shown.Accept != null)
-                    screen.Add(new Shown("button", shown.Accept, shown.Accept, page, () => shown.SetResult(true)));
-                screen.Add(new Shown("button", shown.Cancel, shown.Cancel, page, () => shown.SetResult(false)));
+                screen.Add(new Shown("alert", dialog.Title, dialog.Message, page));
+                foreach (var button in new[] { DialogButtonType.Positive, DialogButtonType.Negative, DialogButtonType.Neutral }.Select(b => dialog.GetButton((int)b)).Where(b => b != null))
+                    screen.Add(new Shown("button", button.Text, button.Text, page, () => button.PerformClick()));
             }
             var notifications = (NotificationManager)Android.App.Application.Context.GetSystemService(Context.NotificationService);
             foreach (var posted in notifications.GetActiveNotifications())
                 screen.Add(new Shown("notice", "notification" + posted.Id,
                     posted.Notification.Extras.GetString(Notification.ExtraTitle) + ": " + posted.Notification.Extras.GetString(Notification.ExtraText),
-                    page, () => posted.Notification.ContentIntent?.Send()));
+                    page));
             return screen;
         }
 
@@ -350,9 +345,9 @@ namespace Pelnoro.AndroidHost
         /// <summary>Android's back key: the page on top handles it, else the top modal page (or popup) is closed.</summary>
         static void Back()
         {
-            if (alert != null && !alert.Result.Task.IsCompleted)
+            if (AlertDialog.Showing.LastOrDefault() is AlertDialog dialog)
             {
-                alert.SetResult(false);
+                dialog.Dismiss();
                 return;
             }
             var navigation = Application.Current.MainPage.Navigation;

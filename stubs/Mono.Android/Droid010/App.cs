@@ -315,17 +315,32 @@ namespace Android.App
         readonly Dictionary<DialogButtonType, (string Text, EventHandler<DialogClickEventArgs> Handler)> _buttons =
             new Dictionary<DialogButtonType, (string, EventHandler<DialogClickEventArgs>)>();
 
+        static readonly List<AlertDialog> _showing = new List<AlertDialog>();
+
         public string Title { get; private set; }
         public string Message { get; private set; }
         public bool IsShowing { get; private set; }
 
+        /// <summary>Stand-in only: the dialogs on the screen, for a host to read and press.</summary>
+        public static IReadOnlyList<AlertDialog> Showing
+        {
+            get { lock (_showing) return _showing.ToList(); }
+        }
+
         public void Show()
         {
             IsShowing = true;
+            lock (_showing)
+                _showing.Add(this);
             Android.Util.Log.Info("AlertDialog", $"{Title}: {Message} [{string.Join(" | ", _buttons.Values.Select(b => b.Text))}]");
         }
 
-        public void Dismiss() => IsShowing = false;
+        public void Dismiss()
+        {
+            IsShowing = false;
+            lock (_showing)
+                _showing.Remove(this);
+        }
 
         public Android.Widget.Button GetButton(int whichButton)
         {
