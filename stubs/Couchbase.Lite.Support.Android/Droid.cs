@@ -1,6 +1,6 @@
 // Stand-in for Couchbase Lite's Android support (Couchbase.Lite.Support.Droid): the app activates it
-// with its context before opening a database. Here the databases are kept in the default folder of
-// DatabaseConfiguration, so there is nothing to set up from the context. Not Couchbase's code.
+// with its context before opening a database, which makes the app's files folder the default folder
+// of databases. Not Couchbase's code.
 using System;
 using Android.Content;
 
@@ -14,6 +14,7 @@ namespace Couchbase.Lite.Support
             {
                 throw new ArgumentNullException(nameof(context));
             }
+            DatabaseConfiguration.DefaultDirectory = context.FilesDir.AbsolutePath;
         }
     }
 }

@@ -69,8 +69,14 @@ namespace Couchbase.Lite
 
     public sealed class DatabaseConfiguration
     {
-        public string Directory { get; set; } =
+        /// <summary>
+        /// Stand-in only: the folder of a configuration that names none; a platform's support
+        /// package sets it (on Android, the app's files folder).
+        /// </summary>
+        public static string DefaultDirectory { get; set; } =
             Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "CouchbaseLite");
+
+        public string Directory { get; set; } = DefaultDirectory;
 
         public EncryptionKey EncryptionKey { get; set; }
     }
