@@ -12,7 +12,6 @@ using LANBEREX.IDM.Mobile.ViewModel.Data;
 using LANBEREX.IDM.Mobile.Utils;
 using LANBEREX.IDM.Mobile.Resources;
 using LANBEREX.IDM.Mobile.Resources.Bundles;
-using FFImageLoading.Transformations;
 
 namespace Pelnoro.Pages
 {
@@ -25,9 +24,8 @@ namespace Pelnoro.Pages
         /// <summary>
         /// Initialize the DashBoard Home page
         /// </summary>
-        public DashboardHome() : base(false, Color.White, false)
+        public DashboardHome() : this(false, Color.White, false)
         {
-            InitializeComponent();
             ContainerView = this.dashboardLayout;
             DisplayFloatingButton();
             ShowBottomNav = true;
@@ -35,21 +33,6 @@ namespace Pelnoro.Pages
             UseSafeAreaInset = !this.SubOnboardingTray.IsVisible;
             RenderInjectionTrackingShortcut();
         }
-
-        /// <summary>
-        /// Refreshes the Data on the Home page when a view model property changes
-        /// </summary>
-        protected override void OnViewModelPropertyChanged(object sender, PropertyChangedEventArgs e)
-        {
-            base.OnViewModelPropertyChanged(sender, e);
-            // The refresh is posted to the main thread because property changes may be raised from
-            // background threads.
-            Device.BeginInvokeOnMainThread(() =>
-            {
-                ViewModel.DashboardData.RefreshData();
-            });
-        }
-
 
         /// <summary>
         /// Called when this page is currently appearing on the UI.

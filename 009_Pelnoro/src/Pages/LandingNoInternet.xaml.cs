@@ -3,17 +3,14 @@ using System.ComponentModel;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using LANBEREX.IDM.Mobile.Resources.Bundles;
-using Pelnoro.Components.RoundedCornerView;
 using ZXing.Net.Mobile.Forms;
-using LANBEREX.Common.Mobile.Exceptions;
-using LANBEREX.Common.Mobile.Style;
 
 namespace Pelnoro.Pages
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class LandingNoInternet : BDContentPage<LandingNoInternetViewModel>
     {
-        public LandingNoInternet() : base(hasBack: false, backgroundColor: Color.White, hasCallButton: false) 
+        public LandingNoInternet() : base(showTopNav: false, topNavBackgroundColor: Color.White, topMarginForFullPage: false) 
         {
             InitializeComponent();
             NoInternetHeader.Text = AppResources.AuthConnectivityAlertTitle;

@@ -3,12 +3,10 @@ using LANBEREX.IDM.Mobile.ViewModel.Data;
 using LANBEREX.IDM.Mobile.ViewModel;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Pelnoro.Pages.Popups;
 using System.IO;
 using System.Threading.Tasks;
 using Pelnoro.CsvView;
 using Pelnoro.PdfView;
-using Pelnoro.HomePage;
 using Pelnoro.Components;
 
 namespace Pelnoro.Pages
@@ -19,7 +17,7 @@ namespace Pelnoro.Pages
 
         bool pdrBusy;
 
-        public PdrFormat() : base(38, (Color)Application.Current.Resources["PgBackgroundColor"], allowSystemDismiss: true, preventCloseUntilReady: true, ignoreSafeArea: false)
+        public PdrFormat() : base(38, (Color)Application.Current.Resources["PgBackgroundColor"], isCloseable: true, addSafeAreaPadding: true, isCircleCloseImage: false)
         {
             InitializeComponent();
             // System padding is applied only on Android.

@@ -1,12 +1,10 @@
 #region Using
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using LANBEREX.IDM.SharedMobileClient;
 using LANBEREX.IDM.Mobile.ViewModel;
 using Pelnoro.Components;
 using Pelnoro.Components.Buttons;
 using static LANBEREX.IDM.Mobile.ViewModel.WelcomePageViewModel;
-using LANBEREX.IDM.Mobile.Common;
 
 #endregion
 
@@ -16,10 +14,10 @@ namespace Pelnoro.Pages
 	{
         #region Lifecycle
         /// <summary>
-        /// The base gets white background, with the button shown and not laid out horizontally.
+        /// The base gets no navigation bar, on a white background.
         /// </summary>
         public WelcomePage()
-            : base(noButton: false, backgroundColor: Color.White, horizontalButtonAlignment: false)
+            : base(showTopNav: false, topNavBackgroundColor: Color.White, topMarginForFullPage: false)
         {
             InitializeComponent();
         }
