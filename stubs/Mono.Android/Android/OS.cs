@@ -26,6 +26,8 @@ namespace Android.OS
         public static class VERSION
         {
             public static BuildVersionCodes SdkInt => BuildVersionCodes.Tiramisu;
+
+            public static string Release => "13";
         }
     }
 

@@ -1,0 +1,81 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Threading.Tasks;
+using LANBEREX.IDM.Mobile.Services;
+using LANBEREX.IDM.Mobile.Utils.MVVMLight;
+using LANBEREX.IDM.Mobile.ViewModel;
+using LANBEREX.IDM.Mobile.ViewModel.Goals;
+using Pelnoro.Pages;
+using Pelnoro.Services;
+using Pelnoro.Tests.Droid;
+using Xamarin.Forms;
+using Xunit;
+
+namespace Pelnoro.Tests.App.Pages
+{
+    [Collection("View models")]
+    public class AppNavigationTests
+    {
+        [Fact]
+        public async Task TheAppShowsItsRootPageThenWelcomesANewUser()
+        {
+            await using var start = await AppStart.Run();
+            var root = await AppStart.OnMainLoop(() => start.CurrentPage);
+            Assert.IsType<RootPage>(root);
+            Assert.IsType<RootPageViewModel>(root.BindingContext);
+            await AppStart.Until(() => start.CurrentPage is WelcomePage, 30);
+        }
+
+        /// <summary>
+        /// Each page is made as the navigation service makes it, from the map that App gave it.
+        /// </summary>
+        [Fact]
+        public async Task EveryViewModelTheAppRegistersOpensItsPageOnIt()
+        {
+            await using var start = await AppStart.Run();
+            await start.SignIn();
+            var pages = await AppStart.OnMainLoop(() => (Dictionary<string, Type>)typeof(BDNavigationService)
+                .GetField("_appPages", BindingFlags.NonPublic | BindingFlags.Instance)
+                .GetValue(IoCRegistry.Locate<IBDNavigationService>()));
+            Assert.Contains(typeof(ProgramTopicHomepage), pages.Values);
+            var failures = new List<string>();
+            foreach (var page in pages)
+            {
+                try
+                {
+                    var context = await AppStart.OnMainLoop(() => ((Page)Activator.CreateInstance(page.Value)).BindingContext);
+                    if (context?.GetType().ToString() != page.Key)
+                    {
+                        failures.Add($"{page.Key}: {context?.GetType()}");
+                    }
+                }
+                catch (Exception e)
+                {
+                    failures.Add($"{page.Key}: {(e.InnerException ?? e).ToString().Split('\n').First()}");
+                }
+            }
+            Assert.True(failures.Count == 0, string.Join("\n", failures));
+        }
+
+        [Fact]
+        public async Task TappingAGoalInTheHistoryShowsItsDays()
+        {
+            await using var start = await AppStart.Run();
+            await AppStart.Until(() => start.CurrentPage is WelcomePage, 30);
+            await start.SignIn();
+            var days = new List<GoalHistoryItem> { new GoalHistoryItem { Title = "March 3", CompletedCount = 1 }, new GoalHistoryItem { Title = "March 4" } };
+            var history = new List<GoalHistoryHeader> { new GoalHistoryHeader { Title = "Check your glucose", HistoryItems = days } };
+
+            await MainLoop.Run(() => IoCRegistry.Locate<IBDNavigationService>().NavigateTo<GoalHistoryViewModel>(history));
+            await AppStart.Until(() => start.CurrentPage is GoalHistoryPage);
+            var list = await AppStart.OnMainLoop(() => start.Find<ListView>("GoalHistoryListView"));
+            await AppStart.Until(() => ((IList)list.ItemsSource).Count == 1);
+            await MainLoop.Run(() => list.NotifyRowTapped(0, null));
+            await AppStart.Until(() => ((IList)list.ItemsSource).Count == 3);
+            Assert.Same(days[1], ((IList)list.ItemsSource)[2]);
+        }
+    }
+}
