@@ -7,17 +7,21 @@ using LANBEREX.BLE.Droid;
 using LANBEREX.BLE.Droid.Location;
 using LANBEREX.BLE.Mobile.Core;
 using LANBEREX.Common.Mobile.Core.Services;
+using LANBEREX.IDM.Mobile.Services;
 using LANBEREX.IDM.Mobile.Services.Camera;
 using LANBEREX.IDM.Mobile.Services.ThirdParties;
 using LANBEREX.IDM.Mobile.Utils.MVVMLight;
+using LANBEREX.IDM.Mobile.ViewModel.Popup;
 using Pelnoro.Droid.Services;
+using Pelnoro.Droid.Views;
 using Xamarin.Forms.Platform.Android;
 
 namespace Pelnoro.Droid
 {
     /// <summary>
-    /// The app's activity: it starts Forms with the app, is the speech recognizer's listener for
-    /// the speech service, and hands permission and activity results to the services that asked.
+    /// The app's activity: it starts Forms with the app (and the Android page of the forget-device
+    /// popup), is the speech recognizer's listener for the speech service, and hands permission and
+    /// activity results to the services that asked.
     /// App links (bdralrenor://) reach the app through Forms.
     /// </summary>
     [Activity(Label = "Pelnoro", MainLauncher = true, LaunchMode = LaunchMode.SingleTask)]
@@ -39,6 +43,8 @@ namespace Pelnoro.Droid
             IoCRegistry.Register<ISpeechToTextService>(() => _speechToTextService);
 
             LoadApplication(App.Instance);
+            // The forget-device popup has an Android page of its own.
+            IoCRegistry.Locate<IBDNavigationService>().RegisterPage<ForgetModalViewModel, ForgetModalPageDroid>();
         }
 
         public override void OnRequestPermissionsResult(int requestCode, string[] permissions, Permission[] grantResults)
