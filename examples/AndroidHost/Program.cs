@@ -53,6 +53,7 @@ namespace Pelnoro.AndroidHost
             Contentful.Core.ContentfulClient.ContentFolder = Option("content", "stubs/Servers/content");
             // The flags file, with the sync server's URL naming the sync folder.
             var sync = Option("sync", Path.Combine(Path.GetTempPath(), "pelnoro", "sync"));
+            Directory.CreateDirectory(sync);
             var flags = JsonNode.Parse(File.ReadAllText(Option("flags", "stubs/Servers/flags.json")));
             flags["sync-gateway-options"]["url"] = new Uri(sync).AbsoluteUri;
             Directory.CreateDirectory(Context.DataDirectory);
@@ -73,7 +74,8 @@ namespace Pelnoro.AndroidHost
                 var activity = new Pelnoro.Droid.MainActivity { Intent = new Intent("android.intent.action.MAIN") };
                 activity.PerformCreate(null);
             });
-            Print(Settle());
+            // The splash page shows for a few seconds.
+            Print(Settle(4));
 
             string line;
             while ((line = Console.ReadLine()) != null)
@@ -85,7 +87,7 @@ namespace Pelnoro.AndroidHost
                 {
                     switch (words[0])
                     {
-                        case "tap": OnMainLoop(() => Tap(Find(rest))); break;
+                        case "tap": OnMainLoop(() => Tap(rest)); break;
                         case "type": OnMainLoop(() => Type(rest)); break;
                         case "pick": OnMainLoop(() => Pick(rest)); break;
                         case "back": OnMainLoop(Back); break;
@@ -99,7 +101,7 @@ namespace Pelnoro.AndroidHost
                 {
                     Console.WriteLine("! " + (e is AggregateException a ? a.InnerException.Message : e.Message));
                 }
-                Print(Settle());
+                Print(Settle(1));
             }
             await servers.StopAsync();
         }
@@ -120,11 +122,11 @@ namespace Pelnoro.AndroidHost
             Console.WriteLine();
         }
 
-        /// <summary>Lets the app work until the screen has stayed the same for a second (at most 20 s).</summary>
-        static List<Shown> Settle()
+        /// <summary>Lets the app work until the screen has stayed the same for the seconds given (at most 30 s).</summary>
+        static List<Shown> Settle(int seconds)
         {
             var screen = OnMainLoop(Screen);
-            for (int stable = 0, waited = 0; stable < 4 && waited < 80; waited++)
+            for (int stable = 0, waited = 0; stable < seconds * 4 && waited < 120; waited++)
             {
                 Thread.Sleep(250);
                 var next = OnMainLoop(Screen);
@@ -173,7 +175,7 @@ namespace Pelnoro.AndroidHost
         {
             if (element is VisualElement visual && !visual.IsVisible)
                 return;
-            var id = element.AutomationId ?? element.StyleId ?? "-";
+            var id = element.AutomationId ?? element.StyleId ?? (element is ItemsView<Cell> || element is ItemsView ? element.GetType().Name : "-");
             switch (element)
             {
                 case Label label:
@@ -240,7 +242,7 @@ namespace Pelnoro.AndroidHost
                             }
                             return content;
                         });
-                        screen.Add(new Shown("item", $"{id}[{n++}]", view == null ? item.ToString() : "", items,
+                        screen.Add(new Shown("item", $"{id}[{n++}]", view == null ? item.ToString() : "", (Element)view ?? items,
                             () => { if (items is SelectableItemsView selectable) selectable.SelectedItem = item; }));
                         if (view != null)
                             Walk(view, screen);
@@ -283,22 +285,27 @@ namespace Pelnoro.AndroidHost
                 ?? throw new ArgumentException($"nothing shown is named {id}");
         }
 
-        /// <summary>A tap: the element's own action, else the tap gestures or touch effects of it or of the nearest parent that has some.</summary>
-        static void Tap(Shown shown)
+        /// <summary>A tap: the element's own action, else the tap gestures or touch effects of it or of the nearest parent that has some, or the row of a list it is in.</summary>
+        static void Tap(string id)
         {
+            var shown = Find(id);
             if (shown.Tap != null)
             {
                 shown.Tap();
                 return;
             }
+            var screen = Screen();
             for (var element = shown.Element; element != null; element = element.Parent)
             {
                 var taps = TapsOf(element);
+                // A list's row takes a tap on what it shows.
+                if (taps.Count == 0 && screen.FirstOrDefault(s => s.Element == element && s.Tap != null) is Shown row)
+                    taps.Add(row.Tap);
                 taps.ForEach(tap => tap());
                 if (taps.Count > 0)
                     return;
             }
-            throw new ArgumentException($"{shown.Id} does not take a tap");
+            throw new ArgumentException($"{id} does not take a tap");
         }
 
         static void Type(string idAndText)

@@ -5,7 +5,8 @@
 // RS256-signed with a key made at start. The id token carries the claims the app reads under its
 // claims prefix (remember-me, email opt-in, nickname, support id, user metadata locale and a sync
 // session started for the user). The user lookup id is the first 32 hex digits of the SHA-256 of
-// the lower-cased user name.
+// the lower-cased user name. A sign-up (authorize with firstScreen=signUp) creates the user's
+// account.
 using System;
 using System.Buffers.Text;
 using System.Collections.Concurrent;
@@ -34,15 +35,17 @@ namespace Pelnoro.Servers
         readonly ConcurrentDictionary<string, Grant> refreshTokens = new ConcurrentDictionary<string, Grant>();
         readonly ConcurrentDictionary<string, Grant> accessTokens = new ConcurrentDictionary<string, Grant>();
         readonly SyncSessions sessions;
+        readonly Action<string> signUp;
         readonly ILogger logger;
 
         /// <summary>What the user was granted at authorize.</summary>
         sealed record Grant(string User, string ClientId, string RedirectUri, string Nonce, string CodeChallenge,
             string Audience, string Scope, string Locale, DateTimeOffset Expires);
 
-        public Authority(SyncSessions sessions, ILogger logger)
+        public Authority(SyncSessions sessions, Action<string> signUp, ILogger logger)
         {
             this.sessions = sessions;
+            this.signUp = signUp;
             this.logger = logger;
         }
 
@@ -113,6 +116,11 @@ namespace Pelnoro.Servers
             }
             else
             {
+                if (query["firstScreen"] == "signUp")
+                {
+                    signUp(user.Trim());
+                }
+
                 var code = RandomNumberGenerator.GetHexString(32, true);
                 codes[code] = new Grant(user.Trim(), clientId, redirectUri, query["nonce"], query["code_challenge"],
                     query["audience"], query["scope"], query["languageCode"], DateTimeOffset.UtcNow + CodeLifetime);

@@ -146,6 +146,42 @@ namespace Pelnoro.Servers
             return count;
         }
 
+        /// <summary>
+        /// A new user's account on the sync server: the user lookup document (the user lookup id
+        /// of the sign-in) and the user document it names, both in the user lookup's channel. An
+        /// account that exists is kept.
+        /// </summary>
+        public void CreateAccount(string user)
+        {
+            var lookupId = Authority.UserLookupId(user);
+            var lookupFile = Path.Combine(syncFolder, lookupId + ".json");
+            if (File.Exists(lookupFile))
+            {
+                return;
+            }
+
+            var userId = Guid.NewGuid().ToString("N");
+            var now = DateTimeOffset.Now.ToString("o");
+            JsonObject Document(string id, string docType) => new JsonObject
+            {
+                ["_id"] = id, ["_rev"] = "1-" + Guid.NewGuid().ToString("N"), ["id"] = id, ["docType"] = docType,
+                ["subjectId"] = userId, ["createdOn"] = now, ["modifiedOn"] = now, ["channels"] = new JsonArray(lookupId)
+            };
+
+            var patient = Document(userId, "idmuser");
+            patient["contentType"] = "fhir";
+            patient["fhirType"] = "Patient";
+            patient["fhirVersion"] = "R4";
+            patient["fhirobject"] = new JsonObject { ["resourceType"] = "Patient", ["id"] = userId };
+            var lookup = Document(lookupId, "userlookup");
+            lookup["idmUserId"] = userId;
+            lookup["userName"] = user;
+            Directory.CreateDirectory(syncFolder);
+            File.WriteAllText(Path.Combine(syncFolder, userId + ".json"), patient.ToJsonString());
+            File.WriteAllText(lookupFile, lookup.ToJsonString());
+            logger.LogInformation("Account created for {User}: user lookup id {LookupId}, user id {UserId}", user, lookupId, userId);
+        }
+
         static string Text(JsonNode node) =>
             node is JsonValue value && value.TryGetValue(out string text) ? text : null;
 

@@ -38,8 +38,9 @@ namespace Pelnoro.Servers
             var syncFolder = config["sync"] ?? Path.Combine(Path.GetTempPath(), "pelnoro", "sync");
             var sessions = new SyncSessions();
 
-            new Authority(sessions, app.Logger).Map(app);
-            new Backend(sessions, flagsFile, syncFolder, config["region"] ?? "US", app.Logger).Map(app);
+            var backend = new Backend(sessions, flagsFile, syncFolder, config["region"] ?? "US", app.Logger);
+            new Authority(sessions, backend.CreateAccount, app.Logger).Map(app);
+            backend.Map(app);
             return app;
         }
     }
