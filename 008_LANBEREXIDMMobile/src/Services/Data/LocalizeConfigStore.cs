@@ -13,7 +13,7 @@ namespace LANBEREX.IDM.Mobile.Services.Data
         ILocalPreferences LocalPreferences => IoCRegistry.Locate<ILocalPreferences>();
 
         IAppPreferencesService AppPreferences => IoCRegistry.Locate<IAppPreferencesService>();
-        IDocstoreManager DocstoreManager => IoCRegistry.Locate<IDocstoreManager>();
+        IDocstoreManager DocstoreManager => IoCRegistry.Locate<IDocstoreManager>(false);
 
         public LocalizeConfig GetConfig()
         {
