@@ -2,7 +2,8 @@
 // Xamarin.Forms package) on a headless platform: main-thread calls and timers on the main loop,
 // Android's named font sizes, RuntimePlatform Android; FormsAppCompatActivity.LoadApplication keeps
 // the Application, starts it and shows its pages (Appearing/Disappearing as pages are shown,
-// pushed, popped and presented modally). Nothing is drawn.
+// pushed, popped and presented modally; each element shown is platform-enabled, so Forms lays it
+// out; a page's alert is an AlertDialog). Nothing is drawn.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -186,7 +187,15 @@ namespace Xamarin.Forms.Platform.Android
                 if (e.PropertyName == nameof(Application.MainPage))
                     ShowMainPage();
             };
-            application.DescendantAdded += (s, e) => Track(e.Element);
+            application.DescendantAdded += OnDescendantAdded;
+            // A page's alert is shown as Android's dialog, its buttons answering it.
+            MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (page, alert) =>
+            {
+                var dialog = new global::Android.App.AlertDialog.Builder(Forms.Context).SetTitle(alert.Title).SetMessage(alert.Message);
+                if (alert.Accept != null)
+                    dialog.SetPositiveButton(alert.Accept, (s, e) => alert.SetResult(true));
+                dialog.SetNegativeButton(alert.Cancel, (s, e) => alert.SetResult(false)).Show();
+            });
             ShowMainPage();
         }
 
@@ -203,8 +212,11 @@ namespace Xamarin.Forms.Platform.Android
                 _mainPage.SendAppearing();
         }
 
+        /// <summary>Each element shown gets its (headless) renderer, so Forms lays it out.</summary>
         void Track(Element element)
         {
+            if (element is VisualElement visual)
+                visual.IsPlatformEnabled = true;
             if (element is NavigationPage navigationPage)
             {
                 navigationPage.Pushed -= OnPushed;
@@ -217,6 +229,8 @@ namespace Xamarin.Forms.Platform.Android
             foreach (var child in ((IElementController)element).LogicalChildren.ToList())
                 Track(child);
         }
+
+        void OnDescendantAdded(object sender, ElementEventArgs e) => Track(e.Element);
 
         static void OnPushed(object sender, NavigationEventArgs e)
         {
@@ -242,6 +256,8 @@ namespace Xamarin.Forms.Platform.Android
         {
             Top?.SendDisappearing();
             _modalStack.Add(page);
+            page.DescendantAdded -= OnDescendantAdded;
+            page.DescendantAdded += OnDescendantAdded;
             Track(page);
             page.SendAppearing();
             return Task.CompletedTask;
