@@ -312,8 +312,20 @@ namespace Pelnoro.Tests.IDM.ViewModels
         {
             try
             {
-                IoCRegistry.Locate<IRepositoryService>(ignoreException: true)?.DeleteLocalStore();
                 (IoCRegistry.Locate<LANBEREX.Common.Mobile.Core.Services.FeatureFlag.IFeatureFlagService>() as FeatureFlagService)?.Instance?.Dispose();
+                // A save the app started in the background may still be writing: let it end.
+                for (var attempt = 0; ; attempt++)
+                {
+                    try
+                    {
+                        IoCRegistry.Locate<IRepositoryService>(ignoreException: true)?.DeleteLocalStore();
+                        break;
+                    }
+                    catch (IOException) when (attempt < 10)
+                    {
+                        await Task.Delay(100);
+                    }
+                }
             }
             finally
             {
