@@ -93,8 +93,15 @@ namespace Android.App
 
         public Window Window { get; } = new Window();
 
+        /// <summary>The activity shown: the last one started.</summary>
+        internal static Activity Foreground { get; private set; }
+
         /// <summary>What the system does to start an activity: a host calls it on the main loop.</summary>
-        public void PerformCreate(Bundle savedInstanceState) => OnCreate(savedInstanceState);
+        public void PerformCreate(Bundle savedInstanceState)
+        {
+            Foreground = this;
+            OnCreate(savedInstanceState);
+        }
 
         protected virtual void OnCreate(Bundle savedInstanceState)
         {

@@ -26,6 +26,7 @@ namespace Android.OS
         public static class VERSION
         {
             public static BuildVersionCodes SdkInt => BuildVersionCodes.Tiramisu;
+            public static string Release => "13";
         }
     }
 
@@ -87,7 +88,7 @@ namespace Android.OS
 
         internal SynchronizationContext SynchronizationContext { get; }
 
-        internal bool IsCurrentThread => Thread.CurrentThread == _thread;
+        public bool IsCurrentThread => Thread.CurrentThread == _thread;
 
         internal void Post(Action action) => _queue.Add(action);
 

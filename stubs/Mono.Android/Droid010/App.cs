@@ -288,10 +288,10 @@ namespace Android.App
     {
         internal static readonly ActivityManager System = new ActivityManager();
 
-        /// <summary>The app is in the foreground while its current activity is shown (not finished).</summary>
+        /// <summary>The app is in the foreground while the activity last started is shown (not finished).</summary>
         public static void GetMyMemoryState(RunningAppProcessInfo outState)
         {
-            var activity = Xamarin.Essentials.Platform.CurrentActivity;
+            var activity = Activity.Foreground;
             outState.Importance = activity != null && !activity.IsFinishing ? Importance.Foreground : Importance.Cached;
         }
 

@@ -91,6 +91,7 @@ namespace Android.Content
             ActivityService => ActivityManager.System,
             TelephonyService => new Android.Telephony.TelephonyManager(),
             LocationService => new Android.Locations.LocationManager(),
+            ConnectivityService => Android.Net.ConnectivityManager.System,
             _ => null
         };
     }
@@ -314,7 +315,7 @@ namespace Android.Content
 
 namespace Android.Content.PM
 {
-    public class PackageManager : Java.Lang.Object
+    public partial class PackageManager : Java.Lang.Object
     {
         public const string FeatureTelephony = "android.hardware.telephony";
 
@@ -465,7 +466,7 @@ namespace AndroidX.Browser.CustomTabs
 
 namespace Android.Net
 {
-    public sealed class Uri : Java.Lang.Object
+    public sealed class Uri : Java.Lang.Object, Android.OS.IParcelable
     {
         readonly string _text;
 
@@ -475,6 +476,8 @@ namespace Android.Net
         }
 
         public static Uri Parse(string uriString) => new Uri(uriString);
+
+        public static Uri FromFile(Java.IO.File file) => new Uri(new System.Uri(file.AbsolutePath).AbsoluteUri);
 
         public string Scheme => _text.Contains(':') ? _text.Substring(0, _text.IndexOf(':')) : null;
 
