@@ -16,7 +16,7 @@ namespace Android.Content
         public ApplicationInfo ApplicationInfo => new ApplicationInfo(ApplicationContext);
     }
 
-    public partial class Intent
+    public partial class Intent : Android.OS.IParcelable
     {
         public const string ActionSend = "android.intent.action.SEND";
         public const string ActionSendto = "android.intent.action.SENDTO";
@@ -39,12 +39,6 @@ namespace Android.Content
         /// <summary>The system's app chooser, showing the title, for the intent.</summary>
         public static Intent CreateChooser(Intent target, string title) =>
             new Intent(ActionChooser).PutExtra(ExtraIntent, target).PutExtra(ExtraTitle, title);
-
-        public Intent PutExtra(string name, Intent value)
-        {
-            _extras[name] = value;
-            return this;
-        }
     }
 }
 
