@@ -200,7 +200,7 @@ namespace Pelnoro.AndroidHost
                     screen.Add(new Shown("switch", id, check.IsChecked ? "on" : "off", check, () => check.IsChecked = !check.IsChecked));
                     return;
                 case Picker picker:
-                    screen.Add(new Shown("picker", id, $"{picker.Title}: {picker.SelectedItem} [{string.Join(" | ", picker.Items)}]", picker));
+                    screen.Add(new Shown("picker", id, $"{picker.Title}: {(picker.SelectedIndex >= 0 && picker.SelectedIndex < picker.Items.Count ? picker.Items[picker.SelectedIndex] : "")} [{string.Join(" | ", picker.Items)}]", picker));
                     return;
                 case DatePicker date:
                     screen.Add(new Shown("picker", id, date.Date.ToString("yyyy-MM-dd"), date));

@@ -3,7 +3,7 @@
 // Android's named font sizes, RuntimePlatform Android; FormsAppCompatActivity.LoadApplication keeps
 // the Application, starts it and shows its pages (Appearing/Disappearing as pages are shown,
 // pushed, popped and presented modally; each element shown is platform-enabled, so Forms lays it
-// out; a page's alert is an AlertDialog). Nothing is drawn.
+// out; scroll views scroll when asked; a page's alert is an AlertDialog). Nothing is drawn.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -217,6 +217,11 @@ namespace Xamarin.Forms.Platform.Android
         {
             if (element is VisualElement visual)
                 visual.IsPlatformEnabled = true;
+            if (element is IScrollViewController scrollView)
+            {
+                scrollView.ScrollToRequested -= OnScrollToRequested;
+                scrollView.ScrollToRequested += OnScrollToRequested;
+            }
             if (element is NavigationPage navigationPage)
             {
                 navigationPage.Pushed -= OnPushed;
@@ -231,6 +236,17 @@ namespace Xamarin.Forms.Platform.Android
         }
 
         void OnDescendantAdded(object sender, ElementEventArgs e) => Track(e.Element);
+
+        /// <summary>A scroll view scrolls at once where it is asked to.</summary>
+        static void OnScrollToRequested(object sender, ScrollToRequestedEventArgs e)
+        {
+            var scrollView = (IScrollViewController)sender;
+            var position = e.Mode == ScrollToMode.Position
+                ? new Point(e.ScrollX, e.ScrollY)
+                : scrollView.GetScrollPositionForElement((VisualElement)e.Element, e.Position);
+            scrollView.SetScrolledPosition(position.X, position.Y);
+            scrollView.SendScrollFinished();
+        }
 
         static void OnPushed(object sender, NavigationEventArgs e)
         {
