@@ -258,8 +258,12 @@ namespace Pelnoro.AndroidHost
         /// <summary>The views that the host made for the items of a CollectionView (Android's renderer makes them).</summary>
         static readonly ConditionalWeakTable<object, View> ItemViews = new ConditionalWeakTable<object, View>();
 
+        /// <summary>A cell, and its view; a tap on the row goes to the view's own tap gestures if it has some.</summary>
         static void WalkCell(Cell cell, string kind, string id, Action tap, List<Shown> screen)
         {
+            var viewTaps = cell is ViewCell row ? TapsOf(row.View) : new List<Action>();
+            if (viewTaps.Count > 0)
+                tap = () => viewTaps.ForEach(t => t());
             screen.Add(new Shown(kind, id, cell is TextCell text ? $"{text.Text} {text.Detail}".Trim() : "", cell, tap));
             if (cell is ViewCell viewCell)
                 Walk(viewCell.View, screen);
@@ -312,7 +316,12 @@ namespace Pelnoro.AndroidHost
         {
             var (shown, text) = FindWithValue(idAndText);
             if (shown.Element is InputView input)
+            {
+                // The user goes into the field, types and leaves it.
+                input.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, true);
                 input.Text = text;
+                input.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, false);
+            }
             else
                 throw new ArgumentException($"{shown.Id} does not take text");
         }
