@@ -26,6 +26,7 @@ using Android.App;
 using Android.Bluetooth;
 using Android.Content;
 using Java.Util;
+using LANBEREX.Common.Mobile.Components.WebViews;
 using LANBEREX.Common.Mobile.Effects.Touch;
 using Xamarin.Forms;
 using Application = Xamarin.Forms.Application;
@@ -209,7 +210,7 @@ namespace Pelnoro.AndroidHost
                     screen.Add(new Shown("picker", id, time.Time.ToString(@"hh\:mm"), time));
                     return;
                 case WebView web:
-                    var html = (web.Source as HtmlWebViewSource)?.Html ?? (web.Source as UrlWebViewSource)?.Url ?? "";
+                    var html = (web.Source as HtmlWebViewSource)?.Html ?? (web.Source as UrlWebViewSource)?.Url ?? (web as PdfWebView)?.AbsoluteUri ?? "";
                     var text = Regex.Replace(Regex.Replace(html, "<[^>]*>", " "), @"\s+", " ").Trim();
                     screen.Add(new Shown("web", id, text.Length > 300 ? text.Substring(0, 300) + "..." : text, web));
                     return;
