@@ -183,7 +183,7 @@ namespace Pelnoro.AndroidHost
                     screen.Add(new Shown("label", id, label.FormattedText?.ToString() ?? label.Text, label));
                     return;
                 case Button button:
-                    screen.Add(new Shown("button", id, button.Text, button, button.SendClicked));
+                    screen.Add(new Shown("button", id, button.IsEnabled ? button.Text : button.Text + " (disabled)", button, button.SendClicked));
                     return;
                 case ImageButton imageButton:
                     screen.Add(new Shown("button", id, "(image)", imageButton, imageButton.SendClicked));
@@ -330,6 +330,8 @@ namespace Pelnoro.AndroidHost
         static void Pick(string idAndItem)
         {
             var (shown, item) = FindWithValue(idAndItem);
+            // The picker's dialog opens (focus), the user chooses and it closes.
+            shown.Element.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, true);
             switch (shown.Element)
             {
                 case Picker picker:
@@ -344,6 +346,7 @@ namespace Pelnoro.AndroidHost
                 default:
                     throw new ArgumentException($"{shown.Id} is no picker");
             }
+            shown.Element.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, false);
         }
 
         /// <summary>"ID VALUE": the element named by the longest leading words that name one, and the rest.</summary>
