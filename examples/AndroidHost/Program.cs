@@ -4,14 +4,14 @@
 // page. Then it is the screen and the user: it prints the page shown (its title, then each visible
 // label, button, field, switch, picker and list item with its AutomationId or x:Name and its text;
 // the dialogs on top; the notifications posted) and reads commands from standard input:
-//   tap ID | type ID TEXT | pick ID ITEM | back | wait SECONDS | quit
+//   tap ID | type ID TEXT | pick ID ITEM | back | network on|off | wait SECONDS | quit
 // (ID: an AutomationId or x:Name, a list item as LIST[N], or the text shown). It is also the
 // browser (the authority's sign-in page is answered for --user, and its redirect to the app's
 // callback is opened) and a Bluetooth glucose meter whose stored records are the lines of the
 // --meter file: a Glucose Measurement value in hex, optionally followed by "; " and its Measurement
 // Context.
 //   dotnet run --project examples/AndroidHost -- [--data DIR] [--flags FILE] [--content DIR]
-//       [--sync DIR] [--user NAME] [--meter FILE]
+//       [--sync DIR] [--user NAME] [--meter FILE] [--offline]
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -25,6 +25,7 @@ using System.Threading.Tasks;
 using Android.App;
 using Android.Bluetooth;
 using Android.Content;
+using ConnectivityManager = Android.Net.ConnectivityManager;
 using Java.Util;
 using LANBEREX.Common.Mobile.Components.WebViews;
 using LANBEREX.Common.Mobile.Effects.Touch;
@@ -47,7 +48,9 @@ namespace Pelnoro.AndroidHost
 
         static async Task Main(string[] args)
         {
-            var options = Enumerable.Range(0, args.Length / 2).ToDictionary(i => args[2 * i].TrimStart('-'), i => args[2 * i + 1]);
+            var options = new Dictionary<string, string>();
+            for (var i = 0; i < args.Length; i++)
+                options[args[i].TrimStart('-')] = i + 1 < args.Length && !args[i + 1].StartsWith("--") ? args[++i] : "";
             string Option(string name, string fallback) => Path.GetFullPath(options.GetValueOrDefault(name, fallback));
             user = options.GetValueOrDefault("user", "user@example.com");
             Context.DataDirectory = Option("data", Context.DataDirectory);
@@ -67,6 +70,7 @@ namespace Pelnoro.AndroidHost
             if (options.TryGetValue("meter", out var meterFile))
                 BluetoothAdapter.DefaultAdapter.AddPeripheral(new Meter(File.ReadAllLines(meterFile)));
             Context.ExternalActivityStarted += intent => _ = OpenInBrowser(intent);
+            Network.WifiConnected = !options.ContainsKey("offline");
 
             // What Android does at the app's start: the application, then its launcher activity.
             OnMainLoop(() =>
@@ -93,9 +97,10 @@ namespace Pelnoro.AndroidHost
                         case "pick": OnMainLoop(() => Pick(rest)); break;
                         case "back": OnMainLoop(Back); break;
                         case "wait": Thread.Sleep(TimeSpan.FromSeconds(double.Parse(rest))); break;
+                        case "network": Network.WifiConnected = rest == "on"; break;
                         case "quit": await servers.StopAsync(); return;
                         case "": continue;
-                        default: throw new ArgumentException("commands: tap ID, type ID TEXT, pick ID ITEM, back, wait SECONDS, quit");
+                        default: throw new ArgumentException("commands: tap ID, type ID TEXT, pick ID ITEM, back, network on|off, wait SECONDS, quit");
                     }
                 }
                 catch (Exception e)
@@ -106,6 +111,9 @@ namespace Pelnoro.AndroidHost
             }
             await servers.StopAsync();
         }
+
+        /// <summary>The phone's network (Wi-Fi).</summary>
+        static ConnectivityManager Network => (ConnectivityManager)Android.App.Application.Context.GetSystemService(Context.ConnectivityService);
 
         static void OnMainLoop(Action action) => MainLoop.Send(_ => action(), null);
 
