@@ -5,8 +5,9 @@
 //   dotnet run --project stubs/Servers -- --urls http://127.0.0.1:5080 [--flags FILE] [--sync FOLDER] [--region US]
 // --flags: the LaunchDarkly stand-in's flags file, served as the flag defaults (default: flags.json
 //   in the content root, which is stubs/Servers under dotnet run);
-// --sync: the folder standing for the sync server, where documents are counted (default:
-//   pelnoro/sync in the temp folder, as flags.json's sync-gateway-options url says);
+// --sync: the folder standing for the sync server, where documents are counted and the content of
+//   sync-content is published at start (default: pelnoro/sync in the temp folder, as flags.json's
+//   sync-gateway-options url says);
 // --region: the country answered for the caller's IP (there is no geo-IP lookup on loopback).
 using System;
 using System.Collections.Concurrent;
@@ -26,6 +27,30 @@ namespace Pelnoro.Servers
             Build(args).Run();
         }
 
+        /// <summary>
+        /// Puts the content documents the sync server holds (sync-content beside the program:
+        /// articles, Q&A, recipes, medications, the content master and reference lookups) into
+        /// the sync folder; a document already there is kept.
+        /// </summary>
+        static void PublishContent(string syncFolder)
+        {
+            var content = Path.Combine(AppContext.BaseDirectory, "sync-content");
+            if (!Directory.Exists(content))
+            {
+                return;
+            }
+
+            Directory.CreateDirectory(syncFolder);
+            foreach (var file in Directory.GetFiles(content, "*.json"))
+            {
+                var target = Path.Combine(syncFolder, Path.GetFileName(file));
+                if (!File.Exists(target))
+                {
+                    File.Copy(file, target);
+                }
+            }
+        }
+
         /// <summary>Builds the program with its endpoints; the caller starts it.</summary>
         public static WebApplication Build(string[] args)
         {
@@ -37,6 +62,7 @@ namespace Pelnoro.Servers
             var flagsFile = Path.GetFullPath(config["flags"] ?? "flags.json", builder.Environment.ContentRootPath);
             var syncFolder = config["sync"] ?? Path.Combine(Path.GetTempPath(), "pelnoro", "sync");
             var sessions = new SyncSessions();
+            PublishContent(syncFolder);
 
             var backend = new Backend(sessions, flagsFile, syncFolder, config["region"] ?? "US", app.Logger);
             new Authority(sessions, backend.CreateAccount, app.Logger).Map(app);

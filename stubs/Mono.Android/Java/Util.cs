@@ -19,7 +19,13 @@ namespace Java.Util
             _culture = culture;
         }
 
-        public static Locale Default => new Locale(System.Globalization.CultureInfo.CurrentCulture);
+        /// <summary>
+        /// The device's locale: the process culture, or en-US (Android's own default) where the
+        /// process has none (the invariant culture).
+        /// </summary>
+        public static Locale Default => new Locale(System.Globalization.CultureInfo.CurrentCulture.Name.Length > 0
+            ? System.Globalization.CultureInfo.CurrentCulture
+            : new System.Globalization.CultureInfo("en-US"));
 
         public override string ToString() => _culture.Name.Replace('-', '_');
     }
