@@ -48,7 +48,7 @@ namespace Pelnoro.Tests.IDM
         [Fact]
         public async Task WithRemindersSwitchedOffNewRemindersAreStoredDisabled()
         {
-            using var services = new IdmServices();
+            using var services = new IdmServices(flags => flags.Replace("\"reminders-enabled\": true", "\"reminders-enabled\": false"));
             var reminders = services.Get<IRemindersManager>();
             Assert.NotNull(reminders.GetUserReminderSettings());
 
