@@ -26,6 +26,7 @@ using Android.App;
 using Android.Bluetooth;
 using Android.Content;
 using Java.Util;
+using LANBEREX.Common.Mobile.Components.WebViews;
 using LANBEREX.Common.Mobile.Effects.Touch;
 using Xamarin.Forms;
 using Application = Xamarin.Forms.Application;
@@ -182,7 +183,7 @@ namespace Pelnoro.AndroidHost
                     screen.Add(new Shown("label", id, label.FormattedText?.ToString() ?? label.Text, label));
                     return;
                 case Button button:
-                    screen.Add(new Shown("button", id, button.Text, button, button.SendClicked));
+                    screen.Add(new Shown("button", id, button.IsEnabled ? button.Text : button.Text + " (disabled)", button, button.SendClicked));
                     return;
                 case ImageButton imageButton:
                     screen.Add(new Shown("button", id, "(image)", imageButton, imageButton.SendClicked));
@@ -209,7 +210,7 @@ namespace Pelnoro.AndroidHost
                     screen.Add(new Shown("picker", id, time.Time.ToString(@"hh\:mm"), time));
                     return;
                 case WebView web:
-                    var html = (web.Source as HtmlWebViewSource)?.Html ?? (web.Source as UrlWebViewSource)?.Url ?? "";
+                    var html = (web.Source as HtmlWebViewSource)?.Html ?? (web.Source as UrlWebViewSource)?.Url ?? (web as PdfWebView)?.AbsoluteUri ?? "";
                     var text = Regex.Replace(Regex.Replace(html, "<[^>]*>", " "), @"\s+", " ").Trim();
                     screen.Add(new Shown("web", id, text.Length > 300 ? text.Substring(0, 300) + "..." : text, web));
                     return;
@@ -258,8 +259,12 @@ namespace Pelnoro.AndroidHost
         /// <summary>The views that the host made for the items of a CollectionView (Android's renderer makes them).</summary>
         static readonly ConditionalWeakTable<object, View> ItemViews = new ConditionalWeakTable<object, View>();
 
+        /// <summary>A cell, and its view; a tap on the row goes to the view's own tap gestures if it has some.</summary>
         static void WalkCell(Cell cell, string kind, string id, Action tap, List<Shown> screen)
         {
+            var viewTaps = cell is ViewCell row ? TapsOf(row.View) : new List<Action>();
+            if (viewTaps.Count > 0)
+                tap = () => viewTaps.ForEach(t => t());
             screen.Add(new Shown(kind, id, cell is TextCell text ? $"{text.Text} {text.Detail}".Trim() : "", cell, tap));
             if (cell is ViewCell viewCell)
                 Walk(viewCell.View, screen);
@@ -312,7 +317,12 @@ namespace Pelnoro.AndroidHost
         {
             var (shown, text) = FindWithValue(idAndText);
             if (shown.Element is InputView input)
+            {
+                // The user goes into the field, types and leaves it.
+                input.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, true);
                 input.Text = text;
+                input.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, false);
+            }
             else
                 throw new ArgumentException($"{shown.Id} does not take text");
         }
@@ -320,6 +330,8 @@ namespace Pelnoro.AndroidHost
         static void Pick(string idAndItem)
         {
             var (shown, item) = FindWithValue(idAndItem);
+            // The picker's dialog opens (focus), the user chooses and it closes.
+            shown.Element.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, true);
             switch (shown.Element)
             {
                 case Picker picker:
@@ -334,6 +346,7 @@ namespace Pelnoro.AndroidHost
                 default:
                     throw new ArgumentException($"{shown.Id} is no picker");
             }
+            shown.Element.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, false);
         }
 
         /// <summary>"ID VALUE": the element named by the longest leading words that name one, and the rest.</summary>
