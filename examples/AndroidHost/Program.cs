@@ -217,10 +217,14 @@ namespace Pelnoro.AndroidHost
                 case TimePicker time:
                     screen.Add(new Shown("picker", id, time.Time.ToString(@"hh\:mm"), time));
                     return;
-                case WebView web:
-                    var html = (web.Source as HtmlWebViewSource)?.Html ?? (web.Source as UrlWebViewSource)?.Url ?? (web as PdfWebView)?.AbsoluteUri ?? "";
-                    var text = Regex.Replace(Regex.Replace(html, "<[^>]*>", " "), @"\s+", " ").Trim();
-                    screen.Add(new Shown("web", id, text.Length > 300 ? text.Substring(0, 300) + "..." : text, web));
+                case WebView _:
+                case HybridWebView _:
+                    var web = element as WebView;
+                    var hybrid = element as HybridWebView;
+                    var html = (web?.Source as HtmlWebViewSource)?.Html ?? (web?.Source as UrlWebViewSource)?.Url ?? (web as PdfWebView)?.AbsoluteUri
+                        ?? hybrid?.Source ?? hybrid?.Url ?? hybrid?.Uri ?? "";
+                    var text = Regex.Replace(Regex.Replace(html, "<(script|style)[^>]*>.*?</\\1>|<[^>]*>", " ", RegexOptions.Singleline), @"\s+", " ").Trim();
+                    screen.Add(new Shown("web", id, text.Length > 300 ? text.Substring(0, 300) + "..." : text, element));
                     return;
                 case ListView list:
                     ITemplatedItemsList<Cell> cells = list.TemplatedItems;

@@ -112,7 +112,8 @@ namespace LANBEREX.IDM.Mobile.Services.Content
         public async Task<DisplayedQuiz> GetDisplayedQuiz(string contentId)
         {
             var workflow = await _contentService.FindContentById<WorkflowDoc>(contentId);
-            return workflow == null ? null : new DisplayedQuiz(workflow) { ContentItem = new ContentItem(contentId) };
+            // The id may name other content (an article): only a workflow document is a quiz.
+            return workflow?.DocType != LANBEREX.Docstore.DocBaseModel.CreateDocType<WorkflowDoc>() ? null : new DisplayedQuiz(workflow) { ContentItem = new ContentItem(contentId) };
         }
 
         public async Task<List<TopicPlanGroup>> GetTopicPlanGroups()
