@@ -11,7 +11,7 @@
 // --meter file: a Glucose Measurement value in hex, optionally followed by "; " and its Measurement
 // Context.
 //   dotnet run --project examples/AndroidHost -- [--data DIR] [--flags FILE] [--content DIR]
-//       [--sync DIR] [--user NAME] [--meter FILE] [--offline]
+//       [--sync DIR] [--user NAME] [--meter FILE] [--offline] [--port N (default: a free one)]
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -39,8 +39,8 @@ namespace Pelnoro.AndroidHost
 {
     static class Program
     {
-        /// <summary>The servers' address, as the flags file names it.</summary>
-        const string ServerUrl = "http://127.0.0.1:5080";
+        /// <summary>The servers' address.</summary>
+        static string serverUrl;
 
         static readonly SynchronizationContext MainLoop = Android.App.Application.SynchronizationContext;
         static readonly HttpClient Browser = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false });
@@ -55,18 +55,18 @@ namespace Pelnoro.AndroidHost
             user = options.GetValueOrDefault("user", "user@example.com");
             Context.DataDirectory = Option("data", Context.DataDirectory);
             Contentful.Core.ContentfulClient.ContentFolder = Option("content", "stubs/Servers/content");
-            // The flags file, with the sync server's URL naming the sync folder.
             var sync = Option("sync", Path.Combine(Path.GetTempPath(), "pelnoro", "sync"));
             Directory.CreateDirectory(sync);
-            var flags = JsonNode.Parse(File.ReadAllText(Option("flags", "stubs/Servers/flags.json")));
-            flags["sync-gateway-options"]["url"] = new Uri(sync).AbsoluteUri;
             Directory.CreateDirectory(Context.DataDirectory);
             LaunchDarkly.Sdk.Client.LdClient.FlagsFile = Path.Combine(Context.DataDirectory, "host-flags.json");
-            File.WriteAllText(LaunchDarkly.Sdk.Client.LdClient.FlagsFile, flags.ToJsonString());
-
-            var servers = Servers.ServersProgram.Build(new[] { "--urls", ServerUrl, "--flags", LaunchDarkly.Sdk.Client.LdClient.FlagsFile,
-                "--sync", sync, "--Logging:Console:LogToStandardErrorThreshold", "Trace" });
+            var servers = Servers.ServersProgram.Build(new[] { "--urls", "http://127.0.0.1:" + options.GetValueOrDefault("port", "0"),
+                "--flags", LaunchDarkly.Sdk.Client.LdClient.FlagsFile, "--sync", sync, "--Logging:Console:LogToStandardErrorThreshold", "Trace" });
             await servers.StartAsync();
+            // The flags file, with the servers' address where it names 127.0.0.1:5080 and the sync server's URL naming the sync folder.
+            serverUrl = servers.Urls.Single();
+            var flags = JsonNode.Parse(File.ReadAllText(Option("flags", "stubs/Servers/flags.json")).Replace("http://127.0.0.1:5080", serverUrl));
+            flags["sync-gateway-options"]["url"] = new Uri(sync).AbsoluteUri;
+            File.WriteAllText(LaunchDarkly.Sdk.Client.LdClient.FlagsFile, flags.ToJsonString());
             if (options.TryGetValue("meter", out var meterFile))
                 BluetoothAdapter.DefaultAdapter.AddPeripheral(new Meter(File.ReadAllLines(meterFile)));
             Context.ExternalActivityStarted += intent => _ = OpenInBrowser(intent);
@@ -225,6 +225,10 @@ namespace Pelnoro.AndroidHost
                         ?? hybrid?.Source ?? hybrid?.Url ?? hybrid?.Uri ?? "";
                     var text = Regex.Replace(Regex.Replace(html, "<(script|style)[^>]*>.*?</\\1>|<[^>]*>", " ", RegexOptions.Singleline), @"\s+", " ").Trim();
                     screen.Add(new Shown("web", id, text.Length > 300 ? text.Substring(0, 300) + "..." : text, element));
+                    // The page's choices (its elements with an id): a tap is what the page's script sends for it.
+                    foreach (Match choice in Regex.Matches(hybrid?.Source ?? "", "<(\\w+)[^>]*\\sid=\"([^\"]+)\"[^>]*>(.*?)</\\1>", RegexOptions.Singleline))
+                        screen.Add(new Shown("choice", choice.Groups[2].Value, Regex.Replace(choice.Groups[3].Value, "<[^>]*>", ""), element,
+                            () => hybrid.InvokeAction(new JsonObject { ["eventName"] = "selectionChanged", ["data"] = new JsonObject { ["selectedItems"] = new JsonArray(choice.Groups[2].Value) } }.ToJsonString())));
                     return;
                 case ListView list:
                     ITemplatedItemsList<Cell> cells = list.TemplatedItems;
@@ -396,7 +400,7 @@ namespace Pelnoro.AndroidHost
         {
             var url = intent.DataString;
             Console.WriteLine($"(another app opens {intent.Action} {url})");
-            if (url == null || !url.StartsWith(ServerUrl))
+            if (url == null || !url.StartsWith(serverUrl))
                 return;
             var response = await Browser.GetAsync(url.Contains("/authorize?") ? url + "&login_hint=" + Uri.EscapeDataString(user) : url);
             var redirect = response.Headers.Location?.OriginalString;

@@ -106,7 +106,13 @@ namespace LANBEREX.IDM.Mobile.Services.Content
             {
                 return null;
             }
-            return await quiz;
+            // Its content item is of the onboarding type, which is what marks onboarding completed when it ends.
+            var onboarding = await quiz;
+            if (onboarding != null)
+            {
+                onboarding.ContentItem.ContentType = "onboarding";
+            }
+            return onboarding;
         }
 
         public async Task<DisplayedQuiz> GetDisplayedQuiz(string contentId)
