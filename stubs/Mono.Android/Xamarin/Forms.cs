@@ -270,7 +270,8 @@ namespace Xamarin.Forms.Platform.Android
 
         public Task PushModalAsync(Page page, bool animated)
         {
-            Top?.SendDisappearing();
+            if (!IsPopup(page))
+                Top?.SendDisappearing();
             _modalStack.Add(page);
             page.DescendantAdded -= OnDescendantAdded;
             page.DescendantAdded += OnDescendantAdded;
@@ -286,8 +287,24 @@ namespace Xamarin.Forms.Platform.Android
             var page = _modalStack[_modalStack.Count - 1];
             _modalStack.RemoveAt(_modalStack.Count - 1);
             page.SendDisappearing();
-            Top?.SendAppearing();
+            if (!IsPopup(page))
+                Top?.SendAppearing();
             return Task.FromResult(page);
+        }
+
+        /// <summary>
+        /// A popup (Rg.Plugins.Popup's PopupPage) shows above the page or popup under it without
+        /// covering it, as Rg's Android platform shows popups: the one under it neither disappears
+        /// nor appears again.
+        /// </summary>
+        static bool IsPopup(Page page)
+        {
+            for (var type = page.GetType(); type != null; type = type.BaseType)
+            {
+                if (type.FullName == "Rg.Plugins.Popup.Pages.PopupPage")
+                    return true;
+            }
+            return false;
         }
 
         public void InsertPageBefore(Page page, Page before) => throw NotGlobal();
