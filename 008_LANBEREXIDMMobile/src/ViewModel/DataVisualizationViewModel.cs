@@ -762,6 +762,9 @@ namespace LANBEREX.IDM.Mobile.ViewModel
                 return;
             }
 
+            // Loads run one at a time in the order asked, so a reload of an earlier range that
+            // ends late does not overwrite the data of the range chosen after it.
+            await Lock();
             try
             {
                 List<Task> tasksTodo = new List<Task>();
@@ -878,6 +881,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
 
                 DataLoaded = true;
                 RaisePropertyChanged("DataLoaded");
+                ReleaseLock();
             }
         }
 

@@ -55,7 +55,7 @@ namespace Pelnoro.Tests.IDM
             LdClient.FlagsFile = FlagsFile;
             Contentful.Core.ContentfulClient.ContentFolder = Path.GetDirectoryName(ShippedFile("stubs/Servers/content/README.md"));
 
-            SimpleIoc.Default.Reset();
+            ResetContainer();
             var provider = new SimpleIocLocatorProvider(SimpleIoc.Default);
             ServiceLocator.SetLocatorProvider(() => provider);
 
@@ -135,9 +135,24 @@ namespace Pelnoro.Tests.IDM
         public void Dispose()
         {
             flags.Instance?.Dispose();
-            SimpleIoc.Default.Reset();
+            ResetContainer();
             Repo.DeleteLocalStore();
             File.Delete(FlagsFile);
+        }
+
+        /// <summary>
+        /// Empties the app's container. The app keeps its services for its whole life; the user
+        /// profile service looks the repository up in the container when it is finalized, which an
+        /// emptied one cannot answer, so the one created is not finalized.
+        /// </summary>
+        public static void ResetContainer()
+        {
+            foreach (var profile in SimpleIoc.Default.GetAllCreatedInstances<IIdmUserProfileService>())
+            {
+                GC.SuppressFinalize(profile);
+            }
+
+            SimpleIoc.Default.Reset();
         }
 
         public static string ShippedFile(string path)

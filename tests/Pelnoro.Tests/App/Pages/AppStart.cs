@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Contentful.Core;
-using GalaSoft.MvvmLight.Ioc;
 using LANBEREX.BLE.Mobile.Core;
 using LANBEREX.Common.Mobile.Core;
 using LANBEREX.Common.Mobile.Core.Services;
@@ -24,7 +23,6 @@ using LANBEREX.IDM.Mobile.Services.Docstore;
 using LANBEREX.IDM.Mobile.Services.EventLogService;
 using LANBEREX.IDM.Mobile.Services.Net;
 using LANBEREX.IDM.Mobile.Services.SystemService;
-using LANBEREX.IDM.Mobile.Services.Users;
 using LANBEREX.IDM.Mobile.Utils.Log;
 using LANBEREX.IDM.Mobile.Utils.MVVMLight;
 using LaunchDarkly.Sdk.Client;
@@ -65,7 +63,7 @@ namespace Pelnoro.Tests.App.Pages
             ContentfulClient.ContentFolder = Path.Combine(Path.GetDirectoryName(shippedFlags), "content");
             await MainLoop.Run(() =>
             {
-                SimpleIoc.Default.Reset();
+                IdmServices.ResetContainer();
                 start.RegisterPhone();
                 Forms.Init(Android.App.Application.Context, null);
                 Pelnoro.App.InitWithNavTarget(null);
@@ -202,11 +200,7 @@ namespace Pelnoro.Tests.App.Pages
             {
                 IoCRegistry.Locate<IRepositoryService>(ignoreException: true)?.DeleteLocalStore();
                 (IoCRegistry.Locate<IFeatureFlagService>(ignoreException: true) as FeatureFlagService)?.Instance?.Dispose();
-                // The app keeps its services for its whole life; these two look the repository up
-                // when finalized, which an emptied container cannot answer.
-                GC.SuppressFinalize(IoCRegistry.Locate<IIdmUserProfileService>(ignoreException: true) ?? new object());
-                GC.SuppressFinalize(IoCRegistry.Locate<IDocstoreManager>(ignoreException: true) ?? new object());
-                SimpleIoc.Default.Reset();
+                IdmServices.ResetContainer();
             });
             await servers.StopAsync();
             Directory.Delete(Folder, true);

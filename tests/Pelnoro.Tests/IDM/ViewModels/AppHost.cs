@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Contentful.Core;
-using GalaSoft.MvvmLight.Ioc;
 using LANBEREX.BLE.Mobile.Integration.Devices;
 using LANBEREX.Common.Mobile.Core;
 using LANBEREX.Common.Mobile.Core.Services;
@@ -87,7 +86,7 @@ namespace Pelnoro.Tests.IDM.ViewModels
                 return null;
             };
 
-            SimpleIoc.Default.Reset();
+            IdmServices.ResetContainer();
             Register(navigation, alerts);
         }
 
@@ -168,9 +167,24 @@ namespace Pelnoro.Tests.IDM.ViewModels
         }
 
         /// <summary>Where the app navigated, in order: the view model's name and the parameter passed.</summary>
-        public List<(string To, object Parameter)> Navigations =>
-            Navigation.Calls.Where(c => c.Name.StartsWith("NavigateTo") && c.TypeArgs.Length > 0)
-                .Select(c => (c.TypeArgs[0].Name, c.Args.FirstOrDefault())).ToList();
+        public List<(string To, object Parameter)> Navigations
+        {
+            get
+            {
+                lock (Navigation.Calls)
+                {
+                    return Navigation.Calls.Where(c => c.Name.StartsWith("NavigateTo") && c.TypeArgs.Length > 0)
+                        .Select(c => (c.TypeArgs[0].Name, c.Args.FirstOrDefault())).ToList();
+                }
+            }
+        }
+
+        /// <summary>Taps a command and waits until the work it started has ended.</summary>
+        public static Task Tap<T>(ExclusiveAsyncCommand<T> command, T parameter = default)
+        {
+            command.Execute(parameter);
+            return Until(() => command.CanExecute(null));
+        }
 
         public static async Task Until(Func<bool> condition, int seconds = 10)
         {
@@ -330,7 +344,7 @@ namespace Pelnoro.Tests.IDM.ViewModels
             finally
             {
                 await servers.StopAsync();
-                SimpleIoc.Default.Reset();
+                IdmServices.ResetContainer();
                 Directory.Delete(Folder, true);
             }
         }

@@ -27,16 +27,18 @@ namespace Pelnoro.Tests.IDM.ViewModels
 
             var charts = AppHost.Open<DataVisualizationViewModel>();
 
-            await AppHost.Until(() => Count(charts.BloodGlucoseLogData) == 3);
-            Assert.Equal(120m, charts.BloodGlucoseLogData.Average.Value);
-            Assert.Equal((1, 1, 1), (charts.BloodGlucoseLogData.LowTotal, charts.BloodGlucoseLogData.InRangeTotal, charts.BloodGlucoseLogData.HighTotal));
+            // The page reloads its figures as its ranges and listeners come in: the ones shown are read once.
+            BloodGlucoseData shown = null;
+            await AppHost.Until(() => Count(shown = charts.BloodGlucoseLogData) == 3);
+            Assert.Equal(120m, shown.Average.Value);
+            Assert.Equal((1, 1, 1), (shown.LowTotal, shown.InRangeTotal, shown.HighTotal));
 
             await AppHost.Until(() => charts.DateRanges?.Count > 2);
             var earlier = today.AddDays(-45);
             charts.SelectedDateRange = charts.DateRanges.Single(r => r.SpecialDateRange == DateRange.DateRangeType.Month && r.Month == earlier.Month && r.Year == earlier.Year);
-            await AppHost.Until(() => Count(charts.BloodGlucoseLogData) == 1);
-            Assert.Equal(150m, charts.BloodGlucoseLogData.Average.Value);
-            Assert.Equal(BloodGlucoseData.BGLevelRange.NORMAL, charts.BloodGlucoseLogData.GetAverageRange());
+            await AppHost.Until(() => Count(shown = charts.BloodGlucoseLogData) == 1);
+            Assert.Equal(150m, shown.Average.Value);
+            Assert.Equal(BloodGlucoseData.BGLevelRange.NORMAL, shown.GetAverageRange());
         }
 
         static double Count(BloodGlucoseData bg) => bg == null ? -1 : bg.LowTotal + bg.InRangeTotal + bg.HighTotal;

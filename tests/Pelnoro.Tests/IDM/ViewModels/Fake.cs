@@ -22,7 +22,14 @@ namespace Pelnoro.Tests.IDM.ViewModels
             return (Fake<T>)(object)service;
         }
 
-        public IEnumerable<object[]> CallsTo(string name) => Calls.Where(c => c.Name == name).Select(c => c.Args);
+        /// <summary>The calls so far with this name; the app makes them from its own threads.</summary>
+        public List<object[]> CallsTo(string name)
+        {
+            lock (Calls)
+            {
+                return Calls.Where(c => c.Name == name).Select(c => c.Args).ToList();
+            }
+        }
 
         protected override object Invoke(MethodInfo method, object[] args)
         {

@@ -19,7 +19,7 @@ namespace Pelnoro.Tests.IDM.ViewModels
             await AppHost.Until(() => regions.SelectedRegion != null);
             Assert.Equal("US", regions.SelectedRegion.Country);
 
-            regions.SignupCommand.Execute(null);
+            await AppHost.Tap(regions.SignupCommand);
 
             await AppHost.Until(() => app.Navigations.Any());
             var (to, parameter) = app.Navigations.Single();

@@ -34,7 +34,7 @@ namespace Pelnoro.Tests.IDM.ViewModels
             await AppHost.Until(() => goals.PageState == GoalsPageState.GoalsList && goals.AvailableGoals?.Count == 1);
             var info = AppHost.Open<GoalInfoViewModel>(goals.AvailableGoals.Single().Goal);
             Assert.Equal("Check your blood sugar", info.TitleText);
-            info.GoalSelectedCommand.Execute(null);
+            await AppHost.Tap(info.GoalSelectedCommand);
             await AppHost.Until(() => app.Navigation.CallsTo("GoBack").Any());
 
             // Tracked: the goals page shows it as the active goal.
@@ -50,7 +50,8 @@ namespace Pelnoro.Tests.IDM.ViewModels
             await repo.SaveAsync(history);
             await AppHost.Until(() => app.Navigations.Any(n => n.To == nameof(GoalCompletionViewModel)));
             var done = AppHost.Open<GoalCompletionViewModel>(app.Navigations.Last(n => n.To == nameof(GoalCompletionViewModel)).Parameter);
-            await AppHost.Until(() => done.Goal != null);
+            // The page shows the goal, then the days it counted.
+            await AppHost.Until(() => done.Goal != null && done.NumDays > 0);
             Assert.Equal(("Check your blood sugar", 1), (done.Description, done.NumDays));
         }
 

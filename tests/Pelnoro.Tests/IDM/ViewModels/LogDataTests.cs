@@ -30,11 +30,11 @@ namespace Pelnoro.Tests.IDM.ViewModels
             // The user picks the insulin from the list the add button offers.
             app.Navigation.Handlers["NavigateToModalForResult"] = a => System.Threading.Tasks.Task.FromResult(new ModalResultMessage(
                 ModalResultMessage.ModalResultStatus.Positive, ((ListModalViewModel.ListModalVmParameter)a[0]).ListItems.Where(i => i.Text == "Humalog").ToList()));
-            logData.ShowAddMedicationCommand.Execute(null);
+            await AppHost.Tap(logData.ShowAddMedicationCommand);
             await AppHost.Until(() => logData.UserInsulinList?.Count == 1);
             var at = DateTimeOffset.Now.AddMinutes(-5);
 
-            logData.LogDataCommand.Execute(new List<DataLogProperties>
+            await AppHost.Tap(logData.LogDataCommand, new List<DataLogProperties>
             {
                 new DataLogProperties { Type = LogDataType.BLOOD_GLUCOSE, Value = "123", DateTime = at },
                 new DataLogProperties { Type = LogDataType.INSULIN, Id = insulin.Id, Value = "4.5", DateTime = at }
@@ -59,7 +59,7 @@ namespace Pelnoro.Tests.IDM.ViewModels
             AppHost.Locate<IMessageQueue>().Register<LogDataChangedMessage>(this, m => logged.TrySetResult(m));
             var at = DateTimeOffset.Now.AddMinutes(-5);
 
-            logData.LogDataCommand.Execute(new List<DataLogProperties>
+            await AppHost.Tap(logData.LogDataCommand, new List<DataLogProperties>
             {
                 new DataLogProperties { Type = LogDataType.BLOOD_GLUCOSE, Value = "", DateTime = at.AddMinutes(-2) },
                 new DataLogProperties { Type = LogDataType.BLOOD_GLUCOSE, Value = "0", DateTime = at.AddMinutes(-1) },

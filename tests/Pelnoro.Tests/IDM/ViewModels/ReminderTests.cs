@@ -28,7 +28,8 @@ namespace Pelnoro.Tests.IDM.ViewModels
             Assert.True(reminder.IsFormComplete);
             reminder.OnCreateNewReminder.Execute(null);
 
-            await AppHost.Until(() => created);
+            // The page goes back once the reminder is created.
+            await AppHost.Until(() => created && app.Navigation.CallsTo("GoBack").Any());
             var saved = AppHost.Locate<IRemindersManager>().GetRemindersByType(ReminderTypes.LogBloodSugar).Single();
             Assert.Equal(7, saved.DayOfWeek.Count());
             var scheduled = app.Alerts.CallsTo("Notify").Select(a => (NotificationEventArgs)a[0]).ToList();
