@@ -18,7 +18,10 @@ namespace LANBEREX.IDM.Mobile.Model.Content
 
         public ContentTypeInfo TypeInfo { get; set; }
 
-        public bool CanBeDisplayed { get; set; }
+        /// <summary>
+        /// True unless a selector makes the item only a holder of nested content.
+        /// </summary>
+        public bool CanBeDisplayed { get; set; } = true;
 
         public bool IsNestedContent { get; set; }
 
