@@ -1,0 +1,42 @@
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using LANBEREX.Docstore;
+using LANBEREX.Docstore.Content;
+using LANBEREX.Docstore.Mobile;
+using LANBEREX.Docstore.Models;
+using LANBEREX.IDM.Mobile.ViewModel;
+using Newtonsoft.Json;
+using Xunit;
+
+namespace Pelnoro.Tests.IDM.ViewModels
+{
+    [Collection("View models")]
+    public class LearnTests
+    {
+        [Fact]
+        public async Task TheRecommendedGalleryShowsTheOfflinePoolsArticlesAndATapOpensOne()
+        {
+            await using var app = await AppHost.Start();
+            await app.SignedIn();
+            // The shipped sync content: the offline pool, the articles it names and the content lookup.
+            var repo = AppHost.Locate<IRepositoryService>();
+            await Shipped<ContentPool>(repo, "cpo..offline");
+            await Shipped<ContentMasterLookup>(repo, "cma..US");
+            await Shipped<ArticleDoc>(repo, "con..en-US..article-checking-blood-glucose");
+            await Shipped<ArticleDoc>(repo, "con..en-US..recipe-vegetable-omelette");
+
+            var learn = AppHost.Open<LearnHomeViewModel>();
+            await AppHost.Until(() => learn.RecommendedArticles?.Count == 2);
+            Assert.Equal(new[] { "Vegetable omelette", "Checking your blood glucose" }, learn.RecommendedArticles.Select(a => a.Title));
+
+            learn.ViewArticleDetailsCommand.Execute(learn.RecommendedArticles[1]);
+            var details = AppHost.Open<ArticleDetailsViewModel>(app.Navigations.Last(n => n.To == nameof(ArticleDetailsViewModel)).Parameter);
+            await AppHost.Until(() => details.Article != null);
+            Assert.Equal("Checking your blood glucose", details.Article.Title);
+        }
+
+        static Task Shipped<T>(IRepositoryService repo, string id) where T : DocBaseModel, new() =>
+            repo.SaveAsync(JsonConvert.DeserializeObject<T>(File.ReadAllText(IdmServices.ShippedFile($"stubs/Servers/sync-content/{id}.json"))));
+    }
+}
