@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -12,7 +13,7 @@ using Xunit;
 namespace Pelnoro.Tests.IDM.ViewModels
 {
     [Collection("View models")]
-    public class LearnTests
+    public class SyncContentTests
     {
         [Fact]
         public async Task TheRecommendedGalleryShowsTheOfflinePoolsArticlesAndATapOpensOne()
@@ -34,6 +35,31 @@ namespace Pelnoro.Tests.IDM.ViewModels
             var details = AppHost.Open<ArticleDetailsViewModel>(app.Navigations.Last(n => n.To == nameof(ArticleDetailsViewModel)).Parameter);
             await AppHost.Until(() => details.Article != null);
             Assert.Equal("Checking your blood glucose", details.Article.Title);
+        }
+
+        [Fact]
+        public async Task TheMealSetOpensItsWorkflowsMealsAndAMealsArticle()
+        {
+            await using var app = await AppHost.Start();
+            await app.SignedIn();
+            var repo = AppHost.Locate<IRepositoryService>();
+            await Shipped<ContentMasterLookup>(repo, "cma..US");
+            await Shipped<WorkflowDoc>(repo, "wrk..en-US..meal-set");
+            await Shipped<ArticleDoc>(repo, "con..en-US..meal-set-rice-ball");
+
+            var discover = AppHost.Open<RalrenorHomeViewModel>();
+            Assert.True(discover.IsMealSetAvailable);
+            discover.GoToMealSetCommand.Execute(null);
+            var mealSet = AppHost.Open<FoodSwapPageViewModel>(app.Navigations.Last(n => n.To == nameof(FoodSwapPageViewModel)).Parameter);
+            await AppHost.Until(() => mealSet.Workflow != null);
+            // A meal of the first category, as the page lists them: its follow-up dialog's choices.
+            var category = mealSet.Workflow.Root.Choices.First();
+            var meal = mealSet.Workflow.Dialogs.First(d => d.ContentId == category.FollowUpId).Choices.First();
+
+            mealSet.ViewFoodSwapArticleCommand.Execute(meal);
+            var detail = AppHost.Open<FoodSwapDetailViewModel>(app.Navigations.Last(n => n.To == nameof(FoodSwapDetailViewModel)).Parameter);
+            await AppHost.Until(() => detail.Article != null);
+            Assert.Equal("Rice ball set", detail.Article.Title);
         }
 
         static Task Shipped<T>(IRepositoryService repo, string id) where T : DocBaseModel, new() =>
