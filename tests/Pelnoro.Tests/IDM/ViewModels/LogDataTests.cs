@@ -71,6 +71,26 @@ namespace Pelnoro.Tests.IDM.ViewModels
             Assert.Equal(600m, readings.Single().Quantity.ConvertTo(UnitOfMeasure.MilligramsPerDeciliter).Value);
         }
 
+        [Fact]
+        public async Task StepsTurnedOnInTheCustomizeListAreLogged()
+        {
+            await using var app = await AppHost.Start();
+            await app.SignedIn();
+            var logData = AppHost.Open<LogDataViewModel>();
+            await logData.GetCustomizeMedicationList();
+            var steps = logData.LogList.Single(l => l.Name == "Steps");
+            Assert.False(logData.AreStepsEnabled);
+
+            await AppHost.Tap(logData.CustomizeMedicationCommand, steps);
+            Assert.True(logData.AreStepsEnabled);
+            var at = DateTimeOffset.Now.AddMinutes(-5);
+            await AppHost.Tap(logData.LogDataCommand, new List<DataLogProperties> { new DataLogProperties { Type = LogDataType.STEPS, Value = "4200", DateTime = at } });
+
+            // The day's count, stamped at the start of the day.
+            var entries = await AppHost.Locate<IActivityService>().GetStepsCountEntries(at.AddDays(-1), at.AddDays(1));
+            Assert.Equal(4200, entries.Single().StepCount);
+        }
+
         /// <summary>An insulin of the medication list that the sync server delivers.</summary>
         static async Task<IdmMedication> Insulin(string name)
         {
