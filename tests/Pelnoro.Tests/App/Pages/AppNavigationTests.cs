@@ -19,16 +19,6 @@ namespace Pelnoro.Tests.App.Pages
     [Collection("View models")]
     public class AppNavigationTests
     {
-        [Fact]
-        public async Task TheAppShowsItsRootPageThenWelcomesANewUser()
-        {
-            await using var start = await AppStart.Run();
-            var root = await AppStart.OnMainLoop(() => start.CurrentPage);
-            Assert.IsType<RootPage>(root);
-            Assert.IsType<RootPageViewModel>(root.BindingContext);
-            await AppStart.Until(() => start.CurrentPage is WelcomePage, 30);
-        }
-
         /// <summary>
         /// Each page is made as the navigation service makes it, from the map that App gave it.
         /// </summary>

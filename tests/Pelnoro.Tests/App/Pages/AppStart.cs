@@ -1,46 +1,33 @@
 using System;
-using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading.Tasks;
+using Android.Content;
+using Android.Runtime;
 using Contentful.Core;
-using LANBEREX.BLE.Mobile.Core;
-using LANBEREX.Common.Mobile.Core;
-using LANBEREX.Common.Mobile.Core.Services;
-using LANBEREX.Common.Mobile.Core.Services.Alerts;
-using LANBEREX.Common.Mobile.Core.Services.Analytics;
-using LANBEREX.Common.Mobile.Core.Services.Factories;
 using LANBEREX.Common.Mobile.Core.Services.FeatureFlag;
-using LANBEREX.Common.Mobile.Core.Services.Reporting;
-using LANBEREX.Common.Mobile.Core.Services.SystemService;
 using LANBEREX.Docstore.Mobile;
 using LANBEREX.Docstore.Models;
 using LANBEREX.IDM.Mobile.Config;
-using LANBEREX.IDM.Mobile.Services;
-using LANBEREX.IDM.Mobile.Services.Data;
 using LANBEREX.IDM.Mobile.Services.Docstore;
-using LANBEREX.IDM.Mobile.Services.EventLogService;
 using LANBEREX.IDM.Mobile.Services.Net;
-using LANBEREX.IDM.Mobile.Services.SystemService;
-using LANBEREX.IDM.Mobile.Utils.Log;
 using LANBEREX.IDM.Mobile.Utils.MVVMLight;
 using LaunchDarkly.Sdk.Client;
 using Microsoft.AspNetCore.Builder;
+using Pelnoro.Droid;
 using Pelnoro.Servers;
 using Pelnoro.Tests.Droid;
 using IdmServices = Pelnoro.Tests.IDM.IdmServices;
-using Pelnoro.Tests.IDM.ViewModels;
 using Xamarin.Forms;
-using Xamarin.Forms.Platform.Android;
 using Xunit;
 
 namespace Pelnoro.Tests.App.Pages
 {
     /// <summary>
-    /// The app started as the phone starts it: the servers' stand-in, the platform services that
-    /// MainApplication registers (the phone's own ones as fakes), Forms on the Android stand-in's
-    /// headless platform, then App loaded by an activity.
+    /// The app started as the phone starts it (as examples/AndroidHost does): the servers' stand-in,
+    /// then MainApplication.OnCreate and MainActivity.OnCreate on the Android stand-in, with this
+    /// start's own app folder, so each start is a first start of a new process.
     /// </summary>
     public sealed class AppStart : IAsyncDisposable
     {
@@ -61,14 +48,16 @@ namespace Pelnoro.Tests.App.Pages
             File.WriteAllText(LdClient.FlagsFile, File.ReadAllText(shippedFlags)
                 .Replace("http://127.0.0.1:5080", url).Replace("file:///tmp/pelnoro/sync", new Uri(Path.Combine(start.Folder, "sync")).ToString()));
             ContentfulClient.ContentFolder = Path.Combine(Path.GetDirectoryName(shippedFlags), "content");
+            Context.DataDirectory = start.Folder;
             await MainLoop.Run(() =>
             {
+                // A new process: an empty container, services not yet registered, no App yet.
                 IdmServices.ResetContainer();
-                start.RegisterPhone();
-                Forms.Init(Android.App.Application.Context, null);
-                Pelnoro.App.InitWithNavTarget(null);
+                typeof(MainApplication).GetField("HaveRegisteredServices", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+                typeof(Pelnoro.App).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+                new MainApplication(IntPtr.Zero, JniHandleOwnership.DoNotTransfer).OnCreate();
+                new MainActivity { Intent = new Intent("android.intent.action.MAIN") }.PerformCreate(null);
                 start.App = Pelnoro.App.Instance;
-                new Activity().Load(start.App);
             });
             return start;
         }
@@ -115,64 +104,6 @@ namespace Pelnoro.Tests.App.Pages
         }
 
         /// <summary>
-        /// MainApplication's services: the phone's own ones as fakes (MainActivity's speech
-        /// service among them), then its shared ones.
-        /// </summary>
-        void RegisterPhone()
-        {
-            var preferences = new Dictionary<string, object>();
-            var prefs = Fake<ILocalPreferences>.Create(out var localPreferences);
-            prefs.Handlers["Get"] = a => preferences.TryGetValue((string)a[0], out var value) ? value : a[1];
-            prefs.Handlers["Set"] = a => preferences[(string)a[0]] = a[1];
-            var secrets = new Dictionary<string, string>();
-            var secure = Fake<ISecureStorageService>.Create(out var secureStorage);
-            secure.Handlers["SetAsync"] = a => { secrets[(string)a[0]] = (string)a[1]; return Task.CompletedTask; };
-            secure.Handlers["GetAsync"] = a => Task.FromResult(secrets.TryGetValue((string)a[0], out var value) ? value : null);
-            var locale = Fake<ILocalize>.Create(out var localize);
-            locale.Handlers["GetCurrentCultureInfo"] = a => new CultureInfo("en-US");
-            locale.Handlers["GetCountry"] = a => "US";
-            Fake<IThreadService>.Create(out var threads).Handlers["InvokeOnMainThread"] = a => { Device.BeginInvokeOnMainThread((Action)a[0]); return null; };
-            var system = Fake<ISystemInfoService>.Create(out var systemInfo);
-            system.Handlers["GetApplicationVersion"] = a => "1.0.0";
-            system.Handlers["IsAndroidDevice"] = a => true;
-            Fake<IInternalStorageService>.Create(out var storage).Handlers["DebugListFiles"] = a => Directory.GetFiles(Folder);
-            Fake<INotificationPlatform>.Create(out var alerts);
-            Fake<IEventLogService>.Create(out var eventLog);
-            Fake<IRaygunService>.Create(out var raygun);
-            Fake<IStatusBarStyleService>.Create(out var statusBar);
-            Fake<ILocationServicesManager>.Create(out var location);
-            Fake<IBluetoothManager>.Create(out var bluetooth);
-            Fake<IRetryAlert>.Create(out var retryAlert);
-            Fake<ISpeechToTextService>.Create(out var speech);
-            IoCRegistry.Register(() => localPreferences);
-            IoCRegistry.Register(() => secureStorage);
-            IoCRegistry.Register(() => localize);
-            IoCRegistry.Register(() => threads);
-            IoCRegistry.Register(() => systemInfo);
-            IoCRegistry.Register(() => storage);
-            IoCRegistry.Register(() => alerts);
-            IoCRegistry.Register(() => eventLog);
-            IoCRegistry.Register(() => raygun);
-            IoCRegistry.Register(() => statusBar);
-            IoCRegistry.Register(() => location);
-            IoCRegistry.Register(() => bluetooth);
-            IoCRegistry.Register(() => retryAlert);
-            IoCRegistry.Register(() => speech);
-            IoCRegistry.Register<IBLEDialogProvider, Pelnoro.Services.BleDialogProvider>();
-
-            IoCRegistry.Register<IErrorHandler, ErrorHandler>();
-            var logFactory = new LogFactory();
-            IoCRegistry.Register<Microsoft.Extensions.Logging.ILoggerFactory>(() => logFactory);
-            IoCRegistry.Register<Microsoft.Extensions.Logging.ILogger, LoggerAdapter>();
-            IoCRegistry.Register<IHttpClientFactory, HttpClientFactory>();
-            IoCRegistry.Register<IFeatureFlagService, FeatureFlagService>();
-            IoCRegistry.Register<IRestService, RestService>();
-            IoCRegistry.Register<ILaunchDarklyService, LaunchDarklyService>();
-            IoCRegistry.Register<IConfigBuilder, ConfigBuilder>();
-            IoCRegistry.Locate<IConfigBuilder>().Build();
-        }
-
-        /// <summary>
         /// A user signed in on this phone: the local store open on their documents, as sign-in
         /// leaves it.
         /// </summary>
@@ -204,12 +135,6 @@ namespace Pelnoro.Tests.App.Pages
             });
             await servers.StopAsync();
             Directory.Delete(Folder, true);
-        }
-
-        /// <summary>The activity that loads the app, as MainActivity does.</summary>
-        sealed class Activity : FormsAppCompatActivity
-        {
-            public void Load(Application application) => LoadApplication(application);
         }
     }
 }
