@@ -6,7 +6,6 @@ using System.Reflection;
 using System.Threading.Tasks;
 using LANBEREX.IDM.Mobile.Services;
 using LANBEREX.IDM.Mobile.Utils.MVVMLight;
-using LANBEREX.IDM.Mobile.ViewModel;
 using LANBEREX.IDM.Mobile.ViewModel.Goals;
 using Pelnoro.Pages;
 using Pelnoro.Services;

@@ -11,7 +11,6 @@ using LANBEREX.Docstore.Mobile;
 using LANBEREX.Docstore.Models;
 using LANBEREX.IDM.Mobile.Config;
 using LANBEREX.IDM.Mobile.Services.Docstore;
-using LANBEREX.IDM.Mobile.Services.Net;
 using LANBEREX.IDM.Mobile.Utils.MVVMLight;
 using LaunchDarkly.Sdk.Client;
 using Microsoft.AspNetCore.Builder;
@@ -51,15 +50,23 @@ namespace Pelnoro.Tests.App.Pages
             Context.DataDirectory = start.Folder;
             await MainLoop.Run(() =>
             {
-                // A new process: an empty container, services not yet registered, no App yet.
-                IdmServices.ResetContainer();
-                typeof(MainApplication).GetField("HaveRegisteredServices", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-                typeof(Pelnoro.App).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+                NewProcess();
                 new MainApplication(IntPtr.Zero, JniHandleOwnership.DoNotTransfer).OnCreate();
                 new MainActivity { Intent = new Intent("android.intent.action.MAIN") }.PerformCreate(null);
                 start.App = Pelnoro.App.Instance;
             });
             return start;
+        }
+
+        /// <summary>
+        /// A new process of the app: an empty container, MainApplication's services not yet
+        /// registered (it registers them once a process) and no App yet.
+        /// </summary>
+        internal static void NewProcess()
+        {
+            IdmServices.ResetContainer();
+            typeof(MainApplication).GetField("HaveRegisteredServices", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+            typeof(Pelnoro.App).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         }
 
         /// <summary>The page on top of the app's navigation page.</summary>

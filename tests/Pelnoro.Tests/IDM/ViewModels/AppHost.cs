@@ -5,62 +5,44 @@ using System.Linq;
 using System.Threading.Tasks;
 using Contentful.Core;
 using LANBEREX.BLE.Mobile.Integration.Devices;
-using LANBEREX.Common.Mobile.Core;
-using LANBEREX.Common.Mobile.Core.Services;
 using LANBEREX.Common.Mobile.Core.Services.Alerts;
-using LANBEREX.Common.Mobile.Core.Services.Analytics;
-using LANBEREX.Common.Mobile.Core.Services.Auth;
-using LANBEREX.Common.Mobile.Core.Services.Factories;
 using LANBEREX.Common.Mobile.Core.Services.FeatureFlag;
 using LANBEREX.Common.Mobile.Core.Services.Net;
-using LANBEREX.Common.Mobile.Core.Services.Reporting;
-using LANBEREX.Common.Mobile.Core.Services.SystemService;
-using LANBEREX.Common.Droid.Services.SystemService;
-using LANBEREX.Common.Mobile.Services.Auth;
-using LANBEREX.Common.Mobile.Services.System;
-using LANBEREX.Common.Mobile.Services.SystemService;
 using LANBEREX.Docstore.Mobile;
 using LANBEREX.Docstore.Models;
-using LANBEREX.IDM.Mobile;
 using LANBEREX.IDM.Mobile.Config;
-using LANBEREX.IDM.Mobile.Managers.Reminders;
-using LANBEREX.IDM.Mobile.Messages;
 using LANBEREX.IDM.Mobile.Services;
-using LANBEREX.IDM.Mobile.Services.Analytics;
-using LANBEREX.IDM.Mobile.Services.Auth;
 using LANBEREX.IDM.Mobile.Services.Chat;
 using LANBEREX.IDM.Mobile.Services.Cognitive;
 using LANBEREX.IDM.Mobile.Services.Content;
 using LANBEREX.IDM.Mobile.Services.Data;
 using LANBEREX.IDM.Mobile.Services.Docstore;
 using LANBEREX.IDM.Mobile.Services.DoseCapture;
-using LANBEREX.IDM.Mobile.Services.EventLogService;
 using LANBEREX.IDM.Mobile.Services.Goals;
-using LANBEREX.IDM.Mobile.Services.Net;
 using LANBEREX.IDM.Mobile.Services.QrCode;
-using LANBEREX.IDM.Mobile.Services.SystemService;
 using LANBEREX.IDM.Mobile.Services.ThirdParties;
 using LANBEREX.IDM.Mobile.Services.ThirdParties.Common;
 using LANBEREX.IDM.Mobile.Services.ThirdParties.HealthKit;
-using LANBEREX.IDM.Mobile.Services.Users;
 using LANBEREX.IDM.Mobile.Services.Workflow;
-using LANBEREX.IDM.Mobile.Utils.Log;
 using LANBEREX.IDM.Mobile.Utils.MVVMLight;
 using LANBEREX.IDM.Mobile.ViewModel;
 using LANBEREX.IDM.Mobile.ViewModel.Content.Extensions;
 using LaunchDarkly.Sdk.Client;
 using Microsoft.AspNetCore.Builder;
+using Pelnoro.Droid;
 using Pelnoro.Servers;
+using Pelnoro.Services;
+using Pelnoro.Tests.App.Pages;
 using Xunit;
 
 namespace Pelnoro.Tests.IDM.ViewModels
 {
     /// <summary>
-    /// The app's services joined as App and MainApplication register them, against the servers
+    /// The app's services registered by MainApplication and App themselves, against the servers
     /// stand-in started in-process, the LaunchDarkly stand-in reading a copy of its flags file and
     /// the Contentful stand-in reading its content folder, with 003's platform services on the
     /// Android stand-in. What the user and the Forms pages do (answering alerts, page navigation),
-    /// the network state and the device's details are recording fakes.
+    /// the network state and the activity's status bar are recording fakes.
     /// </summary>
     public sealed class AppHost : IAsyncDisposable
     {
@@ -77,17 +59,14 @@ namespace Pelnoro.Tests.IDM.ViewModels
         AppHost(WebApplication servers)
         {
             this.servers = servers;
-            Navigation = Fake<IBDNavigationService>.Create(out var navigation);
-            Alerts = Fake<INotificationPlatform>.Create(out var alerts);
+            Navigation = Fake<IBDNavigationService>.Create(out _);
+            Alerts = Fake<INotificationPlatform>.Create(out _);
             Alerts.Handlers["Alert"] = a =>
             {
                 var e = (AlertEventArgs)a[0];
                 AnswerAlert(e)?.ButtonAction?.Invoke();
                 return null;
             };
-
-            IdmServices.ResetContainer();
-            Register(navigation, alerts);
         }
 
         public string Url => servers.Urls.Single();
@@ -122,6 +101,7 @@ namespace Pelnoro.Tests.IDM.ViewModels
 
             Xamarin.Forms.Application.Current.Resources["HTMLTextPadding"] = 16;
             Xamarin.Forms.Application.Current.Resources["StandardFont"] = 16.0;
+            host.Register();
             Locate<IConfigBuilder>().Build();
             // The app's strings take the phone's culture when first read (MainApplication reads its
             // notification channel names).
@@ -213,90 +193,26 @@ namespace Pelnoro.Tests.IDM.ViewModels
             }
         }
 
-        void Register(IBDNavigationService navigation, INotificationPlatform alerts)
+        void Register()
         {
-            // The phone: MainApplication's platform services (003) on the Android stand-in, with
-            // the app's data in this host's folder.
+            // The phone: MainApplication's services (003's platform ones on the Android stand-in),
+            // with the app's data in this host's folder, then App.InitCriticalServices.
             Android.Content.Context.DataDirectory = Folder;
-            IoCRegistry.Register<ISecureStorageService, SecureStorageDroid>();
-            IoCRegistry.Register<IInternalStorageService>(() => new InternalStorageService());
-            // SystemInfoNativeService reads Xamarin.Essentials' AppInfo, which plain .NET lacks.
-            var system = Fake<ISystemInfoService>.Create(out var systemInfo);
-            system.Handlers["GetDeviceId"] = a => "test-phone";
-            system.Handlers["GetApplicationVersion"] = a => "1.0.0";
-            system.Handlers["IsAndroidDevice"] = a => true;
-            IoCRegistry.Register(() => systemInfo);
-            IoCRegistry.Register<IThreadService, ThreadServiceDroid>();
-            IoCRegistry.Register<ILocalize>(() =>
-            {
-                var localize = new LANBEREX.Common.Droid.Localize();
-                localize.InitAndLoadConfiguration(new LocalizeConfigStore());
-                return localize;
-            });
-            IoCRegistry.Register<ILocalPreferences, LocalPreferences>();
+            AppStart.NewProcess();
+            MainApplication.RegisterServicesInBackground(Android.App.Application.Context);
+            Pelnoro.App.InitCriticalServicesInBackground();
+
+            // The user and the Forms pages, and the network state.
+            IoCRegistry.Register(() => (IBDNavigationService)(object)Navigation);
+            IoCRegistry.Register(() => (INotificationPlatform)(object)Alerts);
             var online = Fake<IConnectivity>.Create(out var connectivity);
             online.Handlers["get_IsConnected"] = a => true;
-
-            IoCRegistry.Register(() => alerts);
             IoCRegistry.Register(() => connectivity);
-            IoCRegistry.Register(() => navigation);
-            Fake<IEventLogService>.Create(out var eventLog);
-            IoCRegistry.Register(() => eventLog);
-            Fake<IRaygunService>.Create(out var raygun);
-            IoCRegistry.Register(() => raygun);
-            Phone<IStatusBarStyleService>();
-            Phone<IRetryAlert>();
-            Phone<IFacebookService>();
-            Phone<IAppsFlyerService>();
-            Phone<IHealthKitNativeService>();
-            // The Forms app's own services that the view models reach.
-            Phone<IFontService>();
-            Phone<IGoogleFitService>();
+            // The status bar of the activity, which no page here is shown in.
+            Fake<IStatusBarStyleService>.Create(out var statusBar);
+            IoCRegistry.Register(() => statusBar);
 
-            // MainApplication's shared services.
-            IoCRegistry.Register<IErrorHandler, ErrorHandler>();
-            var logFactory = new LogFactory();
-            IoCRegistry.Register<Microsoft.Extensions.Logging.ILoggerFactory>(() => logFactory);
-            IoCRegistry.Register<Microsoft.Extensions.Logging.ILogger, LoggerAdapter>();
-            IoCRegistry.Register<IHttpClientFactory, HttpClientFactory>();
-            IoCRegistry.Register<LANBEREX.Common.Mobile.Core.Services.FeatureFlag.IFeatureFlagService, FeatureFlagService>();
-            IoCRegistry.Register<IRestService, RestService>();
-            IoCRegistry.Register<ILaunchDarklyService, LaunchDarklyService>();
-
-            // App.InitCriticalServices.
-            IoCRegistry.Register<IRegionInformationService, RegionInformationService>();
-            IoCRegistry.Register<IConfigBuilder, ConfigBuilder>();
-            IoCRegistry.Register<IMessageQueue, MessageQueue>();
-            IoCRegistry.Register<IRepositoryService, RepositoryService>();
-            IoCRegistry.Register<IDocstoreManager, DocstoreManager>();
-            IoCRegistry.Register<IAppPreferencesService, AppPreferencesService>();
-            IoCRegistry.Register<INotificationService, NotificationService>();
-            IoCRegistry.Register<IIdmUserProfileService, IdmUserProfileService>();
-            IoCRegistry.Register<IIdmDeviceService, IdmDeviceService>();
-            IoCRegistry.Register<IBdAuthClient, BdAuthClient>();
-            IoCRegistry.Register<ITimeProvider, LANBEREX.IDM.Mobile.Services.SystemService.TimeProvider>();
-            IoCRegistry.Register<IAnalyticsService, AnalyticsService>();
-            IoCRegistry.Register<ISettingService, SettingService>();
-            IoCRegistry.Register<IContentService, ContentService>();
-            IoCRegistry.Register<IPersonalDataService, PersonalDataService>();
-            IoCRegistry.Register<IBGEventDataService, BGEventDataService>();
-            IoCRegistry.Register<IFhirR4MigrationService, FhirR4MigrationService>();
-            IoCRegistry.Register<IAuthService, AuthService>();
-            IoCRegistry.Register<IAppStateManager, AppStateManager>();
-            IoCRegistry.Register<IMD5Service, MD5Service>();
-            IoCRegistry.Register<IUserDefaults, UserDefaults>();
-            IoCRegistry.Register<IAmplitudeService, AmplitudeService>();
-            IoCRegistry.Register<IMasterContentIdLookupService, MasterContentIdLookupService>();
-            IoCRegistry.Register<IContentTypeMapper, ContentTypeMapper>();
-            IoCRegistry.Register<IContentSelectorService, ContentSelectorService>();
-            IoCRegistry.Register<IShareService, ShareService>();
-            IoCRegistry.Register<IRemindersManager, RemindersManager>();
-            IoCRegistry.Register<IFeatureEnabledService, FeatureEnabledService>();
-            IoCRegistry.Register<IProgramService, ProgramService>();
-            IoCRegistry.Register<IIDMDefaults, IDMDefaults>();
-            IoCRegistry.Register<IAuthenticationService>(() => new AuthenticationService("BdAuthClient.Token"));
-
-            // App.InitOtherServices.
+            // App.InitOtherServices, which only an App runs (and then starts the app's flow).
             IoCRegistry.Register<IWorkflowPreprocessorService, WorkflowPreprocessorService>();
             IoCRegistry.Register<IDoseLoggingService, DoseLoggingService>();
             IoCRegistry.Register<IChatService, ChatService>();
@@ -309,17 +225,13 @@ namespace Pelnoro.Tests.IDM.ViewModels
             IoCRegistry.Register<ICognitiveService, CognitiveService>();
             IoCRegistry.Register<IGoalsService, GoalsService>();
             IoCRegistry.Register<IQRCodeHandler, QRCodeHandlerService>();
+            IoCRegistry.Register<IHealthMonitorService, HealthMonitorService>();
+            IoCRegistry.Register<IGoogleFitService, GoogleFitService>();
             IoCRegistry.Register<IContentfulService, ContentfulService>();
             IoCRegistry.Register<IHealthKitService, HealthKitService>();
             IoCRegistry.Register<IStepsDataService, StepsDataService>();
             IoCRegistry.Register<IActivityService, ActivityService>();
             IoCRegistry.Register<IBGDataService, BGDataService>();
-        }
-
-        static void Phone<T>() where T : class
-        {
-            Fake<T>.Create(out var service);
-            IoCRegistry.Register(() => service);
         }
 
         public async ValueTask DisposeAsync()
