@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
@@ -12,6 +13,9 @@ using Microcharts.Forms;
 using Pelnoro.Components.DataVis;
 using Pelnoro.Tests.Droid;
 using Pelnoro.Tests.IDM;
+using SkiaSharp;
+using SkiaSharp.Views.Forms;
+using Xamarin.Forms;
 using Xunit;
 
 namespace Pelnoro.Tests.App.Components
@@ -49,6 +53,45 @@ namespace Pelnoro.Tests.App.Components
             Assert.Equal(90f, series[2][3]);
             Assert.Equal(390f, series.SelectMany(s => s).Sum(v => v ?? 0));
             Assert.True(chart.MaxValue >= 300);
+        }
+
+        /// <summary>
+        /// The chart's in-range band, between its low and high zones, follows the user's target
+        /// range on the readings' scale.
+        /// </summary>
+        [Fact]
+        public async Task TheInRangeBandFollowsTheUsersTargetRange()
+        {
+            using var services = new IdmServices();
+            await FormsApp.Start();
+            BundleResourceManager.ResetCultureInfo();
+            var mgdl = GlucoseEvent.MilligramsPerDeciliter;
+            async Task<(int Top, int Bottom)> Band(int low, int high)
+            {
+                await services.Get<IAppPreferencesService>().UpdateBgRange(new BDQuantity(low, mgdl), new BDQuantity(high, mgdl));
+                var rows = new List<int>();
+                await MainLoop.Run(() =>
+                {
+                    var chart = new BgChart().CreateChart(new DateRange(DateRange.DateRangeType.Today), new List<object>(), LogDataType.BLOOD_GLUCOSE, new ChartView());
+                    using var bitmap = new SKBitmap(800, 600);
+                    using (var canvas = new SKCanvas(bitmap))
+                    {
+                        chart.Draw(canvas, 800, 600);
+                    }
+                    var band = ((Color)Application.Current.Resources["BgRangeColor"]).ToSKColor();
+                    rows.AddRange(Enumerable.Range(0, 600).Where(y => bitmap.GetPixel(400, y) == band));
+                });
+                return (rows.Min(), rows.Max());
+            }
+
+            var wide = await Band(70, 180);
+            var narrow = await Band(100, 140);
+            // One scale: the wide band spans 110 mg/dL, the narrow one 40, their highs are 40 apart and their lows 30.
+            var perMgdl = (wide.Bottom - wide.Top) / 110.0;
+            Assert.True(perMgdl > 1);
+            Assert.True(Math.Abs(narrow.Bottom - narrow.Top - 40 * perMgdl) <= 2);
+            Assert.True(Math.Abs(narrow.Top - wide.Top - 40 * perMgdl) <= 2);
+            Assert.True(Math.Abs(wide.Bottom - narrow.Bottom - 30 * perMgdl) <= 2);
         }
     }
 }
