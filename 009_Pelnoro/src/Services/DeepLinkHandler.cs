@@ -327,14 +327,14 @@ namespace Pelnoro.Services
 
             // A null navkey builds a name ending in "." that is expected to resolve to nothing, so
             // the root key is kept.
-            if (Type.GetType("BD.IDM.Mobile.ViewModel." + navkey + ", BD.IDM.Mobile") != null)
+            if (Type.GetType("LANBEREX.IDM.Mobile.ViewModel." + navkey + ", LANBEREX.IDM.Mobile") != null)
             {
-                result = "BD.IDM.Mobile.ViewModel." + navkey;
+                result = "LANBEREX.IDM.Mobile.ViewModel." + navkey;
             }
 
-            if (Type.GetType("BD.IDM.Mobile.ViewModel.Goals." + navkey + ", BD.IDM.Mobile") != null)
+            if (Type.GetType("LANBEREX.IDM.Mobile.ViewModel.Goals." + navkey + ", LANBEREX.IDM.Mobile") != null)
             {
-                result = "BD.IDM.Mobile.ViewModel.Goals." + navkey;
+                result = "LANBEREX.IDM.Mobile.ViewModel.Goals." + navkey;
             }
 
             errorHandler.LogInfo(this, $"Navigating to: {result}");

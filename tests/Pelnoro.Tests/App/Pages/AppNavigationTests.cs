@@ -50,6 +50,16 @@ namespace Pelnoro.Tests.App.Pages
         }
 
         [Fact]
+        public async Task AnAppLinkOpensThePageItsPathNames()
+        {
+            await using var start = await AppStart.Run();
+            await AppStart.Until(() => start.CurrentPage is WelcomePage, 30);
+            await start.SignIn();
+            await MainLoop.Run(() => start.App.SendOnAppLinkRequestReceived(new Uri("bdralrenor://v0001/profile")));
+            await AppStart.Until(() => start.CurrentPage is ProfileInfoPage);
+        }
+
+        [Fact]
         public async Task TappingAGoalInTheHistoryShowsItsDays()
         {
             await using var start = await AppStart.Run();
