@@ -1043,7 +1043,7 @@ namespace LANBEREX.IDM.Mobile.Resources.Bundles {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Day {0} of {1}.
+        ///   Looks up a localized string similar to of {0} days.
         /// </summary>
         public static string DailyTrackerStatusFormat {
             get {
