@@ -1,16 +1,22 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
+using LANBEREX.Docstore.Mobile;
+using LANBEREX.Docstore.Models;
 using LANBEREX.IDM.Mobile.Services;
+using LANBEREX.IDM.Mobile.Services.Users;
 using LANBEREX.IDM.Mobile.Utils.MVVMLight;
 using LANBEREX.IDM.Mobile.ViewModel;
 using LANBEREX.IDM.Mobile.ViewModel.Goals;
 using Pelnoro.Pages;
 using Pelnoro.Services;
 using Pelnoro.Tests.Droid;
+using Pelnoro.Tests.IDM;
+using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using Xunit;
 
@@ -76,6 +82,46 @@ namespace Pelnoro.Tests.App.Pages
             await MainLoop.Run(() => list.NotifyRowTapped(0, null));
             await AppStart.Until(() => ((IList)list.ItemsSource).Count == 3);
             Assert.Same(days[1], ((IList)list.ItemsSource)[2]);
+        }
+
+        /// <summary>
+        /// A goal of the content the sync server holds, chosen after the assessment: once started,
+        /// the Goals tab leaves its spinner for the goal, today's row and its history.
+        /// </summary>
+        [Fact]
+        public async Task AGoalStartedFromTheGoalsTabShowsThereWithItsDay()
+        {
+            await using var start = await AppStart.Run();
+            await AppStart.Until(() => start.CurrentPage is WelcomePage, 30);
+            await start.SignIn();
+            await MainLoop.Run(async () =>
+            {
+                var sync = Directory.CreateDirectory(Path.Combine(start.Folder, "sync")).FullName;
+                foreach (var file in Directory.GetFiles(Path.GetDirectoryName(IdmServices.ShippedFile("stubs/Servers/sync-content/cma..US.json"))))
+                {
+                    File.Copy(file, Path.Combine(sync, Path.GetFileName(file)));
+                }
+                var repo = IoCRegistry.Locate<IRepositoryService>();
+                await repo.SyncOnce();
+                // The assessment's answers: healthier food, and the assessment done.
+                var user = await IoCRegistry.Locate<IIdmUserProfileService>().GetUserDoc();
+                user.AddTag(new IdmUser.Tag("plan", "goal_food"));
+                user.AddTag(new IdmUser.Tag("goal", "goal_assess_complete"));
+                await repo.SaveAsync(user);
+                IoCRegistry.Locate<IBDNavigationService>().NavigateTo<GoalsHomeViewModel>(null);
+            });
+            await AppStart.Until(() => start.CurrentPage is GoalsHome && start.Find<ListView>("AvailableGoalsListView").IsVisible);
+            var available = await AppStart.OnMainLoop(() => start.Find<ListView>("AvailableGoalsListView"));
+            await AppStart.Until(() => ((IList)available.ItemsSource).Count == 1);
+            await MainLoop.Run(() => available.NotifyRowTapped(0, null));
+            await AppStart.Until(() => PopupNavigation.Instance.PopupStack.LastOrDefault() is GoalInfoPopup);
+            await MainLoop.Run(() => ((GoalInfoViewModel)PopupNavigation.Instance.PopupStack.Last().BindingContext).GoalSelectedCommand.Execute(null));
+
+            await AppStart.Until(() => start.CurrentPage is GoalsHome && start.Find<ListView>("GoalsListView").IsVisible, 20);
+            var goal = await AppStart.OnMainLoop(() => start.Find<ListView>("GoalsListView"));
+            await AppStart.Until(() => ((IList)goal.ItemsSource).Count == 5);
+            var rows = await AppStart.OnMainLoop(() => goal.TemplatedItems.Select(cell => cell.GetType().Name).ToList());
+            Assert.Equal(new[] { "GoalsTopViewCell", "MinimizedHistoryViewCell", "ActionButtonCell", "HeaderViewCell", "GoalHistoryCategoryCell" }, rows);
         }
     }
 }

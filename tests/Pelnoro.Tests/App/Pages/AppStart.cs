@@ -131,6 +131,7 @@ namespace Pelnoro.Tests.App.Pages
             var locale = Fake<ILocalize>.Create(out var localize);
             locale.Handlers["GetCurrentCultureInfo"] = a => new CultureInfo("en-US");
             locale.Handlers["GetCountry"] = a => "US";
+            locale.Handlers["GetUserSupportedLanguages"] = a => new List<string> { "en-US" };
             Fake<IThreadService>.Create(out var threads).Handlers["InvokeOnMainThread"] = a => { Device.BeginInvokeOnMainThread((Action)a[0]); return null; };
             var system = Fake<ISystemInfoService>.Create(out var systemInfo);
             system.Handlers["GetApplicationVersion"] = a => "1.0.0";
