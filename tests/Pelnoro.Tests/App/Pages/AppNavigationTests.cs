@@ -42,6 +42,8 @@ namespace Pelnoro.Tests.App.Pages
         public async Task EveryViewModelTheAppRegistersOpensItsPageOnIt()
         {
             await using var start = await AppStart.Run();
+            // The splash ends first: its navigation would otherwise land in the next test's app.
+            await AppStart.Until(() => start.CurrentPage is WelcomePage, 30);
             await start.SignIn();
             var pages = await AppStart.OnMainLoop(() => (Dictionary<string, Type>)typeof(BDNavigationService)
                 .GetField("_appPages", BindingFlags.NonPublic | BindingFlags.Instance)
