@@ -579,6 +579,7 @@ namespace LANBEREX.IDM.Mobile
                 if (userDoc != null && !AreDeviceAndAppServicesInitialized)
                 {
                     otherServicesInitTaskList.Add(HealthKitService.Initialize());
+                    otherServicesInitTaskList.Add(Services.ThirdParties.BgmDeviceService.CreateAndInitialize(Services.ThirdParties.BgmDeviceService.BgmDeviceServiceType.AccuChekGuide));
                     AreDeviceAndAppServicesInitialized = true;
                 }
 

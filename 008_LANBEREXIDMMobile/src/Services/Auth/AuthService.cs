@@ -672,6 +672,7 @@ namespace LANBEREX.IDM.Mobile.Services.Auth
                     {
                         firstSyncCompletedEventHandler(this, EventArgs.Empty);
                     }
+                    await syncStartCompletionSource.Task.WithTimeout(TimeSpan.FromSeconds(_slimSyncTimeoutSeconds));
 
                     // Auth status and nickname are written only on a first sign-in on this device,
                     // after sync has started.
