@@ -374,6 +374,7 @@ namespace Pelnoro
             IoCRegistry.Register<IExtensionProcessorFactory, ExtensionProcessorFactory>();
             IoCRegistry.Register<IExtensionProcessingService, ExtensionProcessingService>();
             IoCRegistry.Register<IDevicesAndAppsService, DevicesAndAppsService>();
+            IoCRegistry.Register<ICaldaraService, CaldaraService>();
             IoCRegistry.Register<IDeviceManager, DeviceManager>();
             IoCRegistry.Register<ICognitiveService, CognitiveService>();
             IoCRegistry.Register<IGoalsService, GoalsService>();

@@ -243,6 +243,7 @@ namespace Pelnoro.Droid
                 });
 
                 IoCRegistry.Register<IHealthKitNativeService, HealthKitNativeService>();
+                IoCRegistry.Register<LANBEREX.IDM.Mobile.Services.ThirdParties.ICaldaraNativeService, CaldaraNativeService>();
 
                 IoCRegistry.Register<IBrowser, ChromeCustomBrowser>();
 

@@ -49,6 +49,6 @@ namespace LANBEREX.Docstore.Models.ThirdParties
         Default = 0,
         HealthKit,
         BGM,
-        AccuChek_Guide
+        AccuChek_Guide = BGM
     }
 }

@@ -131,6 +131,7 @@ namespace LANBEREX.IDM.Mobile.Services.ThirdParties
         public Task<DeviceServiceResult> Configure()
         {
             var model = CreateBgmDeviceModel(null);
+            MessageQueue.Send(ThirdPartyDevicesAndAppsFactory.CreateBGDevice(model.Name, model.Manufacturer));
             // The model is passed as the navigation parameter, and the task completes with the
             // page's DeviceServiceResult.
             return NavigationService.NavigateToForResult<ConnectBGDeviceViewModel, DeviceServiceResult>(model, true);

@@ -38,6 +38,7 @@ namespace LANBEREX.IDM.Mobile.Services.ThirdParties
         {
             DevicesApps = new Dictionary<ThirdPartySupportedDevicesApps, DevicesAndAppsServiceBase>();
             DeviceManager = deviceManager;
+            Register(new CaldaraDeviceService(errorHandler, IoCRegistry.Locate<ICaldaraNativeService>(), IoCRegistry.Locate<ICaldaraService>(), DeviceManager));
 
         }
 

@@ -60,13 +60,15 @@ namespace Pelnoro.Tests.App.Pages
 
         /// <summary>
         /// A new process of the app: an empty container, MainApplication's services not yet
-        /// registered (it registers them once a process) and no App yet.
+        /// registered (it registers them once a process), no App yet and the user's data storage
+        /// not yet initialized.
         /// </summary>
         internal static void NewProcess()
         {
             IdmServices.ResetContainer();
             typeof(MainApplication).GetField("HaveRegisteredServices", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
             typeof(Pelnoro.App).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            typeof(LANBEREX.IDM.Mobile.AppStateManager).GetField("_hasInitializedDataStorage", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
         }
 
         /// <summary>The page on top of the app's navigation page.</summary>

@@ -221,6 +221,7 @@ namespace Pelnoro.Tests.IDM.ViewModels
             IoCRegistry.Register<IExtensionProcessorFactory, ExtensionProcessorFactory>();
             IoCRegistry.Register<IExtensionProcessingService, ExtensionProcessingService>();
             IoCRegistry.Register<IDevicesAndAppsService, DevicesAndAppsService>();
+            IoCRegistry.Register<ICaldaraService, CaldaraService>();
             IoCRegistry.Register<IDeviceManager, DeviceManager>();
             IoCRegistry.Register<ICognitiveService, CognitiveService>();
             IoCRegistry.Register<IGoalsService, GoalsService>();

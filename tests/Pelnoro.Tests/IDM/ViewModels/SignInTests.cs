@@ -51,7 +51,7 @@ namespace Pelnoro.Tests.IDM.ViewModels
         }
 
         /// <summary>The user's account on the sync server: its documents pushed there by a store of the server's own.</summary>
-        static async Task ServerAccount(AppHost app, params DocBaseModel[] documents)
+        internal static async Task ServerAccount(AppHost app, params DocBaseModel[] documents)
         {
             var folder = Directory.CreateDirectory(Path.Combine(app.Folder, "sync")).FullName;
             var server = new RepositoryService();
@@ -69,7 +69,7 @@ namespace Pelnoro.Tests.IDM.ViewModels
         /// Plays the browser: names the user at authorize and follows its redirect to the app's
         /// callback; with no user it is closed by the user.
         /// </summary>
-        class FollowingBrowser : IBrowser
+        internal class FollowingBrowser : IBrowser
         {
             readonly string user;
 
