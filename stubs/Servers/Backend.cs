@@ -148,8 +148,8 @@ namespace Pelnoro.Servers
 
         /// <summary>
         /// A new user's account on the sync server: the user lookup document (the user lookup id
-        /// of the sign-in) and the user document it names, both in the user lookup's channel. An
-        /// account that exists is kept.
+        /// of the sign-in), the user document it names and the user's stats, all in the user
+        /// lookup's channel. An account that exists is kept.
         /// </summary>
         public void CreateAccount(string user)
         {
@@ -176,8 +176,11 @@ namespace Pelnoro.Servers
             var lookup = Document(lookupId, "userlookup");
             lookup["idmUserId"] = userId;
             lookup["userName"] = user;
+            var stats = Document("sta.." + userId, "userstats");
+            stats["userId"] = userId;
             Directory.CreateDirectory(syncFolder);
             File.WriteAllText(Path.Combine(syncFolder, userId + ".json"), patient.ToJsonString());
+            File.WriteAllText(Path.Combine(syncFolder, stats["_id"] + ".json"), stats.ToJsonString());
             File.WriteAllText(lookupFile, lookup.ToJsonString());
             logger.LogInformation("Account created for {User}: user lookup id {LookupId}, user id {UserId}", user, lookupId, userId);
         }

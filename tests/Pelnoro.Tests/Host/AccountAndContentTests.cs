@@ -39,6 +39,9 @@ namespace Pelnoro.Tests.Host
                 var user = JsonNode.Parse(File.ReadAllText(Path.Combine(sync, userId + ".json")));
                 Assert.Equal("idmuser", user["docType"].GetValue<string>());
                 Assert.Equal(lookup["channels"].ToJsonString(), user["channels"].ToJsonString());
+                // The user's stats, which tell the app on its next start that the first sync was done.
+                var stats = JsonNode.Parse(File.ReadAllText(Path.Combine(sync, LANBEREX.Docstore.Models.UserStats.CreateId(userId) + ".json")));
+                Assert.Equal(LANBEREX.Docstore.DocBaseModel.CreateDocType<LANBEREX.Docstore.Models.UserStats>(), stats["docType"].GetValue<string>());
 
                 // A second sign-up keeps the account.
                 await Authorize("signUp");
