@@ -23,7 +23,8 @@ namespace Pelnoro.Tests.Droid
                     done.SetException(e);
                 }
             }, null);
-            return done.Task;
+            // A main loop blocked for good fails the test instead of hanging the run.
+            return done.Task.WaitAsync(TimeSpan.FromMinutes(1));
         }
     }
 }

@@ -33,12 +33,13 @@ namespace LANBEREX.IDM.Mobile.Managers.Reminders
 
         /// <summary>
         /// Init is not awaited here, so the settings may still be loading when the constructor
-        /// returns; GetUserReminderSettings waits on _initComplete for that reason.
+        /// returns; GetUserReminderSettings waits on _initComplete for that reason. Init runs on the
+        /// thread pool: begun on the UI thread, its awaits would resume there, where that wait blocks.
         /// </summary>
         public RemindersManager(IErrorHandler errorHandler) : base(errorHandler)
         {
             _initComplete = false;
-            Init();
+            Task.Run(Init);
         }
 
         /// <summary>

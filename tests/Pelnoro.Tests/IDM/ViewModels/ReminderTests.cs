@@ -2,10 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using LANBEREX.Common.Mobile.Core.Services.Alerts;
 using LANBEREX.IDM.Mobile.Managers.Reminders;
 using LANBEREX.IDM.Mobile.Model.Notifications;
+using LANBEREX.IDM.Mobile.Utils.MVVMLight;
 using LANBEREX.IDM.Mobile.ViewModel;
+using Pelnoro.Pages;
+using Pelnoro.Tests.App.Pages;
+using Pelnoro.Tests.Droid;
+using Xamarin.Forms;
 using Xunit;
 
 namespace Pelnoro.Tests.IDM.ViewModels
@@ -13,29 +17,39 @@ namespace Pelnoro.Tests.IDM.ViewModels
     [Collection("View models")]
     public class ReminderTests
     {
+        /// <summary>
+        /// The reminders page opened by its app link (its reminders manager made on the main
+        /// loop), then a new reminder set on its new-reminder page.
+        /// </summary>
         [Fact]
-        public async Task ADailyBloodSugarReminderIsCreatedAndScheduledForEachDayOfTheWeek()
+        public async Task ADailyBloodSugarReminderSetFromTheRemindersPageIsSavedListedAndScheduledForEachDay()
         {
-            await using var app = await AppHost.Start(new Dictionary<string, object> { ["reminders-enabled"] = true });
-            await app.SignedIn();
-            var created = false;
-            var reminder = AppHost.Open<NewRemindersViewModel>(new EventHandler((s, e) => created = true));
+            await using var start = await AppStart.Run();
+            await AppStart.Until(() => start.CurrentPage is WelcomePage, 30);
+            await start.SignIn();
+            await MainLoop.Run(() => start.App.SendOnAppLinkRequestReceived(new Uri("bdralrenor://v0001/reminders")));
+            await AppStart.Until(() => start.CurrentPage is NotificationsRemindersPage);
+            await MainLoop.Run(() => start.Find<Button>("NewReminderButton").SendClicked());
+            await AppStart.Until(() => start.CurrentPage is NewRemindersPage);
 
-            reminder.OnReminderTypeSelected.Execute(reminder.ReminderSelectionOptions.Single(o => o.Type == ReminderTypes.LogBloodSugar));
-            reminder.OnDayTypeRangeSelected.Execute(reminder.DayTypeOptions.Single(o => o.Type == DayTypes.Daily));
-            Assert.False(reminder.IsFormComplete);
-            reminder.SetSelectedTime(new TimeSpan(8, 30, 0));
-            Assert.True(reminder.IsFormComplete);
-            reminder.OnCreateNewReminder.Execute(null);
+            await MainLoop.Run(() =>
+            {
+                var reminder = (NewRemindersViewModel)start.CurrentPage.BindingContext;
+                reminder.OnReminderTypeSelected.Execute(reminder.ReminderSelectionOptions.Single(o => o.Type == ReminderTypes.LogBloodSugar));
+                reminder.OnDayTypeRangeSelected.Execute(reminder.DayTypeOptions.Single(o => o.Type == DayTypes.Daily));
+                Assert.False(reminder.IsFormComplete);
+                reminder.SetSelectedTime(new TimeSpan(8, 30, 0));
+                Assert.True(reminder.IsFormComplete);
+                start.Find<Button>("CreateReminderButton").SendClicked();
+            });
 
-            // The page goes back once the reminder is created.
-            await AppHost.Until(() => created && app.Navigation.CallsTo("GoBack").Any());
-            var saved = AppHost.Locate<IRemindersManager>().GetRemindersByType(ReminderTypes.LogBloodSugar).Single();
-            Assert.Equal(7, saved.DayOfWeek.Count());
-            var scheduled = app.Alerts.CallsTo("Notify").Select(a => (NotificationEventArgs)a[0]).ToList();
-            Assert.Equal(Enum.GetValues<DayOfWeek>().OrderBy(d => d), scheduled.Select(n => n.When.DayOfWeek).OrderBy(d => d));
-            Assert.All(scheduled, n => Assert.Equal(new TimeSpan(8, 30, 0), n.When.TimeOfDay));
-            Assert.Single(app.Navigation.CallsTo("GoBack"));
+            // The page goes back to the list once the reminder is created, and the list shows it.
+            await AppStart.Until(() => start.CurrentPage is NotificationsRemindersPage && start.Find<Label>("ReminderName") != null);
+            var saved = IoCRegistry.Locate<IRemindersManager>().GetRemindersByType(ReminderTypes.LogBloodSugar).Single();
+            Assert.Equal(Enum.GetValues<DayOfWeek>().OrderBy(d => d), saved.DayOfWeek.OrderBy(d => d));
+            Assert.Equal(new[] { new TimeSpan(8, 30, 0) }, saved.TimesOfDay);
+            Assert.Equal(7, saved.NotificationIds.Count());
+            Assert.Equal(saved.ReminderTypeString, await AppStart.OnMainLoop(() => start.Find<Label>("ReminderName").Text));
         }
     }
 }
