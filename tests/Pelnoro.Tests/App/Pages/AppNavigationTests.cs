@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
@@ -14,7 +13,6 @@ using LANBEREX.IDM.Mobile.ViewModel.Goals;
 using Pelnoro.Pages;
 using Pelnoro.Services;
 using Pelnoro.Tests.Droid;
-using Pelnoro.Tests.IDM;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using Xunit;
@@ -101,11 +99,6 @@ namespace Pelnoro.Tests.App.Pages
             await start.SignIn();
             await MainLoop.Run(async () =>
             {
-                var sync = Directory.CreateDirectory(Path.Combine(start.Folder, "sync")).FullName;
-                foreach (var file in Directory.GetFiles(Path.GetDirectoryName(IdmServices.ShippedFile("stubs/Servers/sync-content/cma..US.json"))))
-                {
-                    File.Copy(file, Path.Combine(sync, Path.GetFileName(file)));
-                }
                 var repo = IoCRegistry.Locate<IRepositoryService>();
                 await repo.SyncOnce();
                 // The assessment's answers: healthier food, and the assessment done.

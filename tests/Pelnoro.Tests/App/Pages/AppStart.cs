@@ -31,16 +31,22 @@ namespace Pelnoro.Tests.App.Pages
     public sealed class AppStart : IAsyncDisposable
     {
         readonly WebApplication servers;
-        public readonly string Folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "pelnoro-app-" + Guid.NewGuid().ToString("N"))).FullName;
+        public readonly string Folder;
         public Pelnoro.App App { get; private set; }
 
-        AppStart(WebApplication servers) => this.servers = servers;
+        AppStart(WebApplication servers, string folder)
+        {
+            this.servers = servers;
+            Folder = folder;
+        }
 
         public static async Task<AppStart> Run()
         {
-            var servers = ServersProgram.Build(new[] { "--urls", "http://127.0.0.1:0" });
+            // The sync server's folder is this start's own, with the shipped content published in it.
+            var folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "pelnoro-app-" + Guid.NewGuid().ToString("N"))).FullName;
+            var servers = ServersProgram.Build(new[] { "--urls", "http://127.0.0.1:0", "--sync", Path.Combine(folder, "sync") });
             await servers.StartAsync();
-            var start = new AppStart(servers);
+            var start = new AppStart(servers, folder);
             var url = servers.Urls.Single();
             LdClient.FlagsFile = Path.Combine(start.Folder, "flags.json");
             var shippedFlags = IdmServices.ShippedFile("stubs/Servers/flags.json");
