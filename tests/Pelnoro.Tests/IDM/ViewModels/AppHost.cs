@@ -48,7 +48,7 @@ namespace Pelnoro.Tests.IDM.ViewModels
     {
         public readonly Fake<IBDNavigationService> Navigation;
         public readonly Fake<INotificationPlatform> Alerts;
-        public readonly string Folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "pelnoro-vm-" + Guid.NewGuid().ToString("N"))).FullName;
+        public readonly string Folder;
 
         /// <summary>Which button an alert is answered with; the first confirming one unless set.</summary>
         public Func<AlertEventArgs, AlertButtonConfig> AnswerAlert = e =>
@@ -56,9 +56,10 @@ namespace Pelnoro.Tests.IDM.ViewModels
 
         readonly WebApplication servers;
 
-        AppHost(WebApplication servers)
+        AppHost(WebApplication servers, string folder)
         {
             this.servers = servers;
+            Folder = folder;
             Navigation = Fake<IBDNavigationService>.Create(out _);
             Alerts = Fake<INotificationPlatform>.Create(out _);
             Alerts.Handlers["Alert"] = a =>
@@ -78,9 +79,11 @@ namespace Pelnoro.Tests.IDM.ViewModels
         /// <summary>Starts the servers and the app; flags beyond the shipped ones are added to its flags file.</summary>
         public static async Task<AppHost> Start(Dictionary<string, object> flags = null)
         {
-            var servers = ServersProgram.Build(new[] { "--urls", "http://127.0.0.1:0" });
+            // The sync server's folder is this host's own, with the shipped content published in it.
+            var folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "pelnoro-vm-" + Guid.NewGuid().ToString("N"))).FullName;
+            var servers = ServersProgram.Build(new[] { "--urls", "http://127.0.0.1:0", "--sync", Path.Combine(folder, "sync") });
             await servers.StartAsync();
-            var host = new AppHost(servers);
+            var host = new AppHost(servers, folder);
             var shipped = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(Path.Combine(Root, "stubs", "Servers", "flags.json"))
                 .Replace("http://127.0.0.1:5080", host.Url).Replace("file:///tmp/pelnoro/sync", new Uri(Path.Combine(host.Folder, "sync")).ToString()));
             foreach (var flag in flags ?? new Dictionary<string, object>())
