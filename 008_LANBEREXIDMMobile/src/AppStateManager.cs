@@ -15,6 +15,7 @@ using LANBEREX.IDM.Mobile.Services;
 using LANBEREX.IDM.Mobile.Services.Auth;
 using LANBEREX.IDM.Mobile.Services.Data;
 using LANBEREX.IDM.Mobile.Services.Docstore;
+using LANBEREX.IDM.Mobile.Services.ThirdParties;
 using LANBEREX.IDM.Mobile.Utils;
 using LANBEREX.IDM.Mobile.Utils.MVVMLight;
 using LANBEREX.Docstore.Mobile;
@@ -579,7 +580,7 @@ namespace LANBEREX.IDM.Mobile
                 if (userDoc != null && !AreDeviceAndAppServicesInitialized)
                 {
                     otherServicesInitTaskList.Add(HealthKitService.Initialize());
-                    otherServicesInitTaskList.Add(Services.ThirdParties.BgmDeviceService.CreateAndInitialize(Services.ThirdParties.BgmDeviceService.BgmDeviceServiceType.AccuChekGuide));
+                    otherServicesInitTaskList.Add(BgmDeviceService.CreateAndInitialize(BgmDeviceService.BgmDeviceServiceType.AccuChekGuide));
                     AreDeviceAndAppServicesInitialized = true;
                 }
 
