@@ -4,7 +4,7 @@
 // page. Then it is the screen and the user: it prints the page shown (its title, then each visible
 // label, button, field, switch, picker and list item with its AutomationId or x:Name and its text;
 // the dialogs on top; the notifications posted) and reads commands from standard input:
-//   tap ID | type ID TEXT | pick ID ITEM | back | network on|off | wait SECONDS | quit
+//   tap ID | type ID [TEXT] | pick ID ITEM | say TEXT | back | network on|off | wait SECONDS | quit
 // (ID: an AutomationId or x:Name, a list item as LIST[N], or the text shown). It is also the
 // browser (the authority's sign-in page is answered for --user, and its redirect to the app's
 // callback is opened) and a Bluetooth glucose meter whose stored records are the lines of the
@@ -95,12 +95,13 @@ namespace Pelnoro.AndroidHost
                         case "tap": OnMainLoop(() => Tap(rest)); break;
                         case "type": OnMainLoop(() => Type(rest)); break;
                         case "pick": OnMainLoop(() => Pick(rest)); break;
+                        case "say": Android.Speech.SpeechRecognizer.Utterances.Enqueue(rest); break;
                         case "back": OnMainLoop(Back); break;
                         case "wait": Thread.Sleep(TimeSpan.FromSeconds(double.Parse(rest))); break;
                         case "network": Network.WifiConnected = rest == "on"; break;
                         case "quit": await servers.StopAsync(); return;
                         case "": continue;
-                        default: throw new ArgumentException("commands: tap ID, type ID TEXT, pick ID ITEM, back, network on|off, wait SECONDS, quit");
+                        default: throw new ArgumentException("commands: tap ID, type ID [TEXT], pick ID ITEM, say TEXT, back, network on|off, wait SECONDS, quit");
                     }
                 }
                 catch (Exception e)
@@ -365,7 +366,7 @@ namespace Pelnoro.AndroidHost
             shown.Element.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, false);
         }
 
-        /// <summary>"ID VALUE": the element named by the longest leading words that name one, and the rest.</summary>
+        /// <summary>"ID VALUE": the element named by the longest leading words that name one, and the rest (or "ID" alone and no value).</summary>
         static (Shown, string) FindWithValue(string line)
         {
             var words = line.Split(' ');
@@ -375,6 +376,9 @@ namespace Pelnoro.AndroidHost
                 if (Screen().Any(s => s.Id == id || s.Text?.Trim() == id))
                     return (Find(id), string.Join(' ', words.Skip(n)));
             }
+            // An id alone: no value (an emptied field).
+            if (Screen().Any(s => s.Id == line || s.Text?.Trim() == line))
+                return (Find(line), "");
             throw new ArgumentException($"nothing shown is named in \"{line}\"");
         }
 
