@@ -123,6 +123,8 @@ namespace LANBEREX.IDM.Mobile.ViewModel
             base.OnPageDisappearing();
             // Detached while hidden, so background status changes do not move the tutorial.
             _thirdpartyDeviceAppsService.OnStatusUpdate -= OnStatusUpdate;
+            // The next connect page's view model takes the next device sent.
+            messageQueue?.Unregister<ThirdPartyDeviceApp>(this);
         }
 
         private void OnDeviceMessage(ThirdPartyDeviceApp msg)
