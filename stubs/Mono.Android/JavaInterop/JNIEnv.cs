@@ -1,10 +1,13 @@
 // Stand-in for the Android.Runtime JNI layer that generated bindings call. The JVM is the host and is not
 // rebuilt: the Java objects that bindings make on their own (strings, arrays, collections, references to
-// managed peers) live in a table of references keyed by handle; a class looked up by JNI name is absent
-// (ClassNotFoundException), and no Java-implemented object exists here, so no Java method id is found.
+// managed peers) and those of the meter SDK's stand-in (MeterSdk.cs) live in a table of references keyed by
+// handle; a class looked up here by JNI name is absent (ClassNotFoundException), and no Java-implemented
+// listener exists here, so no Java method id is found.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using Java.Interop;
 
 namespace Android.Runtime
@@ -60,6 +63,18 @@ namespace Android.Runtime
         }
 
         public static void Delete(IntPtr handle) => _references.TryRemove(handle, out _);
+
+        static readonly ConditionalWeakTable<object, IJavaObject> _peers = new ConditionalWeakTable<object, IJavaObject>();
+
+        /// <summary>The one managed peer of a Java-made object, made as Mono.Android makes it: the type asked for
+        /// (its Invoker where that is abstract or an interface), given a reference of its own.</summary>
+        public static IJavaObject PeerOf(object javaObject, Type type) => _peers.GetValue(javaObject, value =>
+        {
+            if (type.IsAbstract || type.IsInterface)
+                type = type.Assembly.GetType(type.FullName + "Invoker", true);
+            return (IJavaObject)Activator.CreateInstance(type, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null,
+                new object[] { Add(value), JniHandleOwnership.TransferLocalRef }, null);
+        });
     }
 
     /// <summary>JNI calls of the generated code.</summary>

@@ -1,6 +1,7 @@
 // Stand-in for the peer members of Mono.Android's Java.Lang.Object and Java.Lang.Throwable that generated
 // bindings call or override, and the Java.Lang classes they name. A peer's handle is its Java reference;
-// bindings made managed-first start with none and take the one their Java constructor returns.
+// bindings made managed-first start with none and take the one their Java constructor returns; a Java-made
+// object gets one managed peer, made on first use.
 using System;
 using Android.Runtime;
 using Java.Interop;
@@ -26,7 +27,8 @@ namespace Java.Lang
         public static T GetObject<T>(IntPtr handle, JniHandleOwnership transfer)
             where T : class, IJavaObject
         {
-            return (T)JniReferences.Get(handle, transfer);
+            var value = JniReferences.Get(handle, transfer);
+            return value as T ?? (value == null ? null : (T)JniReferences.PeerOf(value, typeof(T)));
         }
 
         public static T GetObject<T>(IntPtr jnienv, IntPtr handle, JniHandleOwnership transfer)
@@ -76,6 +78,14 @@ namespace Java.Lang
     public class NoSuchMethodError : Error
     {
         public NoSuchMethodError(string message)
+            : base(message)
+        {
+        }
+    }
+
+    public class NoSuchFieldError : Error
+    {
+        public NoSuchFieldError(string message)
             : base(message)
         {
         }

@@ -1,7 +1,7 @@
 // Stand-in for the Java.Interop member access that generated bindings call. The JVM is the host and is not
-// rebuilt: no Java class is found here by its JNI name (the stand-in's own Java objects are managed peers
-// made managed-first, and the bound SDK's classes are absent), so every class, method and field reached
-// through JniPeerMembers fails as FindClass does on a JVM without that class: with ClassNotFoundException.
+// rebuilt: its classes are the meter SDK's stand-in (MeterSdk.cs); any other class named through JniPeerMembers
+// is not found (ClassNotFoundException), as FindClass fails on a JVM without it, and a member a held class does
+// not have is missing (NoSuchMethodError). The stand-in's own Java objects are managed peers made managed-first.
 using System;
 
 namespace Java.Interop
@@ -36,6 +36,9 @@ namespace Java.Interop
         {
             _value = value;
         }
+
+        /// <summary>The argument as a reference.</summary>
+        internal IntPtr Reference => (IntPtr)_value;
     }
 
     /// <summary>A Java class found by its JNI name (none is found here).</summary>
@@ -69,8 +72,18 @@ namespace Java.Interop
         public JniInstanceFields InstanceFields { get; }
         public JniStaticFields StaticFields { get; }
 
-        /// <summary>Every member is reached through its class, which the host does not hold.</summary>
+        /// <summary>No class reference (JniPeerType) is had here.</summary>
         Exception ClassNotFound() => new Java.Lang.ClassNotFoundException(JniPeerTypeName.Replace('/', '.'));
+
+        unsafe JniObjectReference Call(string encodedMember, IJavaPeerable self, JniArgumentValue* parameters) =>
+            new JniObjectReference(MeterSdk.Call(JniPeerTypeName, encodedMember, self, parameters));
+
+        /// <summary>The held classes have no fields.</summary>
+        Exception NoField(string encodedMember)
+        {
+            MeterSdk.Class(JniPeerTypeName);
+            return new Java.Lang.NoSuchFieldError(encodedMember);
+        }
 
         public sealed unsafe class JniInstanceMethods
         {
@@ -81,14 +94,15 @@ namespace Java.Interop
                 _members = members;
             }
 
-            public JniObjectReference StartCreateInstance(string constructorSignature, Type declaringType, JniArgumentValue* parameters) => throw _members.ClassNotFound();
-            public void FinishCreateInstance(string constructorSignature, IJavaPeerable self, JniArgumentValue* parameters) => throw _members.ClassNotFound();
-            public void InvokeVirtualVoidMethod(string encodedMember, IJavaPeerable self, JniArgumentValue* parameters) => throw _members.ClassNotFound();
-            public JniObjectReference InvokeVirtualObjectMethod(string encodedMember, IJavaPeerable self, JniArgumentValue* parameters) => throw _members.ClassNotFound();
-            public bool InvokeVirtualBooleanMethod(string encodedMember, IJavaPeerable self, JniArgumentValue* parameters) => throw _members.ClassNotFound();
-            public int InvokeVirtualInt32Method(string encodedMember, IJavaPeerable self, JniArgumentValue* parameters) => throw _members.ClassNotFound();
-            public void InvokeAbstractVoidMethod(string encodedMember, IJavaPeerable self, JniArgumentValue* parameters) => throw _members.ClassNotFound();
-            public JniObjectReference InvokeAbstractObjectMethod(string encodedMember, IJavaPeerable self, JniArgumentValue* parameters) => throw _members.ClassNotFound();
+            /// <summary>Makes and constructs the Java object, as Java.Interop does for the bound class itself.</summary>
+            public JniObjectReference StartCreateInstance(string constructorSignature, Type declaringType, JniArgumentValue* parameters) => _members.Call("<init>." + constructorSignature, null, parameters);
+            public void FinishCreateInstance(string constructorSignature, IJavaPeerable self, JniArgumentValue* parameters) { }
+            public void InvokeVirtualVoidMethod(string encodedMember, IJavaPeerable self, JniArgumentValue* parameters) => _members.Call(encodedMember, self, parameters);
+            public JniObjectReference InvokeVirtualObjectMethod(string encodedMember, IJavaPeerable self, JniArgumentValue* parameters) => _members.Call(encodedMember, self, parameters);
+            public bool InvokeVirtualBooleanMethod(string encodedMember, IJavaPeerable self, JniArgumentValue* parameters) => _members.Call(encodedMember, self, parameters).Handle != IntPtr.Zero;
+            public int InvokeVirtualInt32Method(string encodedMember, IJavaPeerable self, JniArgumentValue* parameters) => (int)_members.Call(encodedMember, self, parameters).Handle;
+            public void InvokeAbstractVoidMethod(string encodedMember, IJavaPeerable self, JniArgumentValue* parameters) => _members.Call(encodedMember, self, parameters);
+            public JniObjectReference InvokeAbstractObjectMethod(string encodedMember, IJavaPeerable self, JniArgumentValue* parameters) => _members.Call(encodedMember, self, parameters);
         }
 
         public sealed unsafe class JniStaticMethods
@@ -100,9 +114,9 @@ namespace Java.Interop
                 _members = members;
             }
 
-            public JniObjectReference InvokeObjectMethod(string encodedMember, JniArgumentValue* parameters) => throw _members.ClassNotFound();
-            public void InvokeVoidMethod(string encodedMember, JniArgumentValue* parameters) => throw _members.ClassNotFound();
-            public bool InvokeBooleanMethod(string encodedMember, JniArgumentValue* parameters) => throw _members.ClassNotFound();
+            public JniObjectReference InvokeObjectMethod(string encodedMember, JniArgumentValue* parameters) => _members.Call(encodedMember, null, parameters);
+            public void InvokeVoidMethod(string encodedMember, JniArgumentValue* parameters) => _members.Call(encodedMember, null, parameters);
+            public bool InvokeBooleanMethod(string encodedMember, JniArgumentValue* parameters) => _members.Call(encodedMember, null, parameters).Handle != IntPtr.Zero;
         }
 
         public sealed class JniInstanceFields
@@ -114,8 +128,8 @@ namespace Java.Interop
                 _members = members;
             }
 
-            public JniObjectReference GetObjectValue(string encodedMember, IJavaPeerable self) => throw _members.ClassNotFound();
-            public void SetValue(string encodedMember, IJavaPeerable self, JniObjectReference value) => throw _members.ClassNotFound();
+            public JniObjectReference GetObjectValue(string encodedMember, IJavaPeerable self) => throw _members.NoField(encodedMember);
+            public void SetValue(string encodedMember, IJavaPeerable self, JniObjectReference value) => throw _members.NoField(encodedMember);
         }
 
         public sealed class JniStaticFields
@@ -127,8 +141,8 @@ namespace Java.Interop
                 _members = members;
             }
 
-            public JniObjectReference GetObjectValue(string encodedMember) => throw _members.ClassNotFound();
-            public void SetValue(string encodedMember, JniObjectReference value) => throw _members.ClassNotFound();
+            public JniObjectReference GetObjectValue(string encodedMember) => throw _members.NoField(encodedMember);
+            public void SetValue(string encodedMember, JniObjectReference value) => throw _members.NoField(encodedMember);
         }
     }
 

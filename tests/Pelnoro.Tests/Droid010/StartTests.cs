@@ -44,11 +44,6 @@ namespace Pelnoro.Tests.Droid010
                             failed.Add(type.Name + ": none");
                         }
                     }
-                    catch (Exception e) when (e.GetBaseException() is Java.Lang.ClassNotFoundException)
-                    {
-                        // The maker's meter SDK is not on this machine: the Caldara bridge and
-                        // what is built on it do not resolve here.
-                    }
                     catch (Exception e)
                     {
                         failed.Add($"{type.Name}: {e.GetBaseException()}");

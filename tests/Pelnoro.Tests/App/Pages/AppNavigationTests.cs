@@ -47,10 +47,6 @@ namespace Pelnoro.Tests.App.Pages
                         failures.Add($"{page.Key}: {context?.GetType()}");
                     }
                 }
-                catch (Exception e) when (e.GetBaseException() is Java.Lang.ClassNotFoundException)
-                {
-                    // The meter's connect page is built on the maker's SDK, which is not on this machine.
-                }
                 catch (Exception e)
                 {
                     failures.Add($"{page.Key}: {(e.InnerException ?? e).ToString().Split('\n').First()}");
