@@ -20,8 +20,8 @@ namespace Pelnoro.Droid
 {
     /// <summary>
     /// The app's activity: it starts Forms with the app (and the Android page of the forget-device
-    /// popup), is the speech recognizer's listener for the speech service, and hands permission and
-    /// activity results to the services that asked.
+    /// popup), is the speech recognizer's listener for the speech service, hands the back key to the
+    /// popups, and hands permission and activity results to the services that asked.
     /// App links (bdralrenor://) reach the app through Forms.
     /// </summary>
     [Activity(Label = "Pelnoro", MainLauncher = true, LaunchMode = LaunchMode.SingleTask)]
@@ -45,6 +45,15 @@ namespace Pelnoro.Droid
             LoadApplication(App.Instance);
             // The forget-device popup has an Android page of its own.
             IoCRegistry.Locate<IBDNavigationService>().RegisterPage<ForgetModalViewModel, ForgetModalPageDroid>();
+        }
+
+        /// <summary>
+        /// The back key goes to the popup on top (Rg.Plugins.Popup), which takes it or is closed;
+        /// with no popup shown, Forms hands it to the page shown.
+        /// </summary>
+        public override void OnBackPressed()
+        {
+            Rg.Plugins.Popup.Popup.SendBackPressed(base.OnBackPressed);
         }
 
         public override void OnRequestPermissionsResult(int requestCode, string[] permissions, Permission[] grantResults)

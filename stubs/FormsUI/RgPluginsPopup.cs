@@ -81,6 +81,12 @@ namespace Rg.Plugins.Popup.Pages
         public bool CloseWhenBackgroundIsClicked { get; set; } = true;
         public IPopupAnimation Animation { get; set; }
 
+        /// <summary>
+        /// A popup takes no back key of its own: the activity's Popup.SendBackPressed then pops it
+        /// through PopupNavigation (Forms would pop it off the modal stack behind PopupStack).
+        /// </summary>
+        protected override bool OnBackButtonPressed() => false;
+
         protected virtual void OnAppearingAnimationBegin()
         {
         }

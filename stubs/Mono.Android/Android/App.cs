@@ -139,6 +139,15 @@ namespace Android.App
         protected virtual void OnActivityResult(int requestCode, Result resultCode, Intent data)
         {
         }
+
+        /// <summary>
+        /// The back key, with nothing in the activity to take it: Android finishes the activity and
+        /// shows what is behind it. Here only the log tells of it; the host's screen stays.
+        /// </summary>
+        public virtual void OnBackPressed()
+        {
+            Android.Util.Log.Info("Activity", GetType().Name + " finishes (back)");
+        }
     }
 
     [AttributeUsage(AttributeTargets.Class)]

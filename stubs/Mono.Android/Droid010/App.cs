@@ -320,6 +320,9 @@ namespace Android.App
         public string Title { get; private set; }
         public string Message { get; private set; }
         public bool IsShowing { get; private set; }
+        bool _cancelable = true;
+
+        public event EventHandler CancelEvent;
 
         /// <summary>Stand-in only: the dialogs on the screen, for a host to read and press.</summary>
         public static IReadOnlyList<AlertDialog> Showing
@@ -340,6 +343,20 @@ namespace Android.App
             IsShowing = false;
             lock (_showing)
                 _showing.Remove(this);
+        }
+
+        /// <summary>Closes the dialog without a button, telling its cancel listeners.</summary>
+        public void Cancel()
+        {
+            Dismiss();
+            CancelEvent?.Invoke(this, EventArgs.Empty);
+        }
+
+        /// <summary>The back key on the dialog: it is cancelled if the app let it be.</summary>
+        public virtual void OnBackPressed()
+        {
+            if (_cancelable)
+                Cancel();
         }
 
         public Android.Widget.Button GetButton(int whichButton)
@@ -365,7 +382,7 @@ namespace Android.App
 
             public Builder SetTitle(string title) { _dialog.Title = title; return this; }
             public Builder SetMessage(string message) { _dialog.Message = message; return this; }
-            public Builder SetCancelable(bool cancelable) => this;
+            public Builder SetCancelable(bool cancelable) { _dialog._cancelable = cancelable; return this; }
             public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) => Button(DialogButtonType.Positive, text, handler);
             public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) => Button(DialogButtonType.Negative, text, handler);
             public Builder SetNeutralButton(string text, EventHandler<DialogClickEventArgs> handler) => Button(DialogButtonType.Neutral, text, handler);

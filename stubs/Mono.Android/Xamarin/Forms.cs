@@ -70,6 +70,14 @@ namespace Xamarin.Forms.Platform.Android
             _platform = new HeadlessPlatform(application);
             CheckForAppLink(Intent);
         }
+
+        /// <summary>The back key goes to the page shown on top (a modal page, else the main page); if it does not take it, to the activity.</summary>
+        public override void OnBackPressed()
+        {
+            if (_platform?.SendBackButtonPressed() ?? false)
+                return;
+            base.OnBackPressed();
+        }
     }
 
     sealed class HeadlessPlatformServices : IPlatformServices
@@ -194,12 +202,15 @@ namespace Xamarin.Forms.Platform.Android
                 var dialog = new global::Android.App.AlertDialog.Builder(Forms.Context).SetTitle(alert.Title).SetMessage(alert.Message);
                 if (alert.Accept != null)
                     dialog.SetPositiveButton(alert.Accept, (s, e) => alert.SetResult(true));
-                dialog.SetNegativeButton(alert.Cancel, (s, e) => alert.SetResult(false)).Show();
+                // Cancelled (back), it answers as its cancel button.
+                dialog.SetNegativeButton(alert.Cancel, (s, e) => alert.SetResult(false)).Show().CancelEvent += (s, e) => alert.SetResult(false);
             });
             ShowMainPage();
         }
 
         Page Top => _modalStack.Count > 0 ? _modalStack[_modalStack.Count - 1] : _mainPage;
+
+        public bool SendBackButtonPressed() => Top?.SendBackButtonPressed() ?? false;
 
         void ShowMainPage()
         {

@@ -5,9 +5,13 @@ using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
 using GalaSoft.MvvmLight.Ioc;
+using LANBEREX.IDM.Mobile.Services;
+using LANBEREX.IDM.Mobile.Utils.MVVMLight;
 using LANBEREX.IDM.Mobile.ViewModel;
 using Pelnoro.Pages;
 using Pelnoro.Tests.App.Pages;
+using Pelnoro.Tests.Droid;
+using Rg.Plugins.Popup.Services;
 using Xunit;
 
 namespace Pelnoro.Tests.Droid010
@@ -57,6 +61,27 @@ namespace Pelnoro.Tests.Droid010
                 return failed;
             });
             Assert.True(failures.Count == 0, string.Join("\n", failures));
+        }
+
+        /// <summary>
+        /// Android's back key reaches MainActivity, which closes the popup on top through
+        /// PopupNavigation: none is left behind, so the next popup of its kind opens.
+        /// </summary>
+        [Fact]
+        public async Task TheBackKeyClosesThePopupOnTopSoTheNextOneOpens()
+        {
+            await using var start = await AppStart.Run();
+            await AppStart.Until(() => start.CurrentPage is WelcomePage, 30);
+            void Open(string title) => IoCRegistry.Locate<IBDNavigationService>().NavigateTo<PopupTextScrollViewModel>(new Dictionary<string, string> { { "title", title }, { "text", "" } });
+            string Shown() => (PopupNavigation.Instance.PopupStack.LastOrDefault()?.BindingContext as PopupTextScrollViewModel)?.TitleText;
+
+            foreach (var title in new[] { "Terms", "Privacy" })
+            {
+                await MainLoop.Run(() => Open(title));
+                await AppStart.Until(() => Shown() == title);
+                await MainLoop.Run(() => start.Activity.OnBackPressed());
+                Assert.Empty(await AppStart.OnMainLoop(() => PopupNavigation.Instance.PopupStack));
+            }
         }
     }
 }

@@ -33,6 +33,7 @@ namespace Pelnoro.Tests.App.Pages
         readonly WebApplication servers;
         public readonly string Folder;
         public Pelnoro.App App { get; private set; }
+        public MainActivity Activity { get; private set; }
 
         AppStart(WebApplication servers, string folder)
         {
@@ -58,7 +59,8 @@ namespace Pelnoro.Tests.App.Pages
             {
                 NewProcess();
                 new MainApplication(IntPtr.Zero, JniHandleOwnership.DoNotTransfer).OnCreate();
-                new MainActivity { Intent = new Intent("android.intent.action.MAIN") }.PerformCreate(null);
+                start.Activity = new MainActivity { Intent = new Intent("android.intent.action.MAIN") };
+                start.Activity.PerformCreate(null);
                 start.App = Pelnoro.App.Instance;
             });
             return start;
