@@ -2,34 +2,37 @@
 // stand-in (stubs/Servers), creates MainApplication and calls OnCreate, creates MainActivity and
 // calls OnCreate, so that the app's own classes register the services, load App and show its first
 // page. Then it is the screen and the user: it prints the page shown (its title, then each visible
-// label, button, field, switch, picker and list item with its AutomationId or x:Name and its text;
-// the dialogs on top; the notifications posted) and reads commands from standard input:
-//   tap ID | type ID [TEXT] | pick ID ITEM | say TEXT | back | network on|off | wait SECONDS | quit
+// label, button, field, switch, picker, camera view and list item (a list's header and footer too)
+// with its AutomationId or x:Name and its text; the dialogs on top; the notifications posted) and
+// reads commands from standard input:
+//   tap ID | type ID [TEXT] | pick ID ITEM | say TEXT | scan TEXT | back | network on|off
+//   | wait SECONDS | quit
 // (ID: an AutomationId or x:Name, a list item as LIST[N], or the text shown). It is also the
 // browser (the authority's sign-in page is answered for --user, and its redirect to the app's
-// callback is opened) and a Bluetooth glucose meter whose stored records are the lines of the
-// --meter file: a Glucose Measurement value in hex, optionally followed by "; " and its Measurement
-// Context.
+// callback is opened) and the camera (scan TEXT shows the scanner a QR code of TEXT).
 //   dotnet run --project examples/AndroidHost -- [--data DIR] [--flags FILE] [--content DIR]
-//       [--sync DIR] [--user NAME] [--meter FILE] [--offline] [--port N (default: a free one)]
+//       [--sync DIR] [--user NAME] [--offline] [--port N (default: a free one)]
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using Android.App;
-using Android.Bluetooth;
 using Android.Content;
 using ConnectivityManager = Android.Net.ConnectivityManager;
-using Java.Util;
 using LANBEREX.Common.Mobile.Components.WebViews;
 using LANBEREX.Common.Mobile.Effects.Touch;
+using SkiaSharp;
 using Xamarin.Forms;
+using ZXing;
+using ZXing.Common;
+using ZXing.Net.Mobile.Forms;
 using Application = Xamarin.Forms.Application;
 using Button = Xamarin.Forms.Button;
 using Switch = Xamarin.Forms.Switch;
@@ -45,6 +48,7 @@ namespace Pelnoro.AndroidHost
         static readonly SynchronizationContext MainLoop = Android.App.Application.SynchronizationContext;
         static readonly HttpClient Browser = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false });
         static string user;
+        static Pelnoro.Droid.MainActivity activity;
 
         static async Task Main(string[] args)
         {
@@ -67,8 +71,6 @@ namespace Pelnoro.AndroidHost
             var flags = JsonNode.Parse(File.ReadAllText(Option("flags", "stubs/Servers/flags.json")).Replace("http://127.0.0.1:5080", serverUrl));
             flags["sync-gateway-options"]["url"] = new Uri(sync).AbsoluteUri;
             File.WriteAllText(LaunchDarkly.Sdk.Client.LdClient.FlagsFile, flags.ToJsonString());
-            if (options.TryGetValue("meter", out var meterFile))
-                BluetoothAdapter.DefaultAdapter.AddPeripheral(new Meter(File.ReadAllLines(meterFile)));
             Context.ExternalActivityStarted += intent => _ = OpenInBrowser(intent);
             Network.WifiConnected = !options.ContainsKey("offline");
 
@@ -76,7 +78,7 @@ namespace Pelnoro.AndroidHost
             OnMainLoop(() =>
             {
                 new Pelnoro.Droid.MainApplication(IntPtr.Zero, Android.Runtime.JniHandleOwnership.DoNotTransfer).OnCreate();
-                var activity = new Pelnoro.Droid.MainActivity { Intent = new Intent("android.intent.action.MAIN") };
+                activity = new Pelnoro.Droid.MainActivity { Intent = new Intent("android.intent.action.MAIN") };
                 activity.PerformCreate(null);
             });
             // The splash page shows for a few seconds.
@@ -96,12 +98,13 @@ namespace Pelnoro.AndroidHost
                         case "type": OnMainLoop(() => Type(rest)); break;
                         case "pick": OnMainLoop(() => Pick(rest)); break;
                         case "say": Android.Speech.SpeechRecognizer.Utterances.Enqueue(rest); break;
+                        case "scan": OnMainLoop(() => Scan(rest)); break;
                         case "back": OnMainLoop(Back); break;
                         case "wait": Thread.Sleep(TimeSpan.FromSeconds(double.Parse(rest))); break;
                         case "network": Network.WifiConnected = rest == "on"; break;
                         case "quit": await servers.StopAsync(); return;
                         case "": continue;
-                        default: throw new ArgumentException("commands: tap ID, type ID [TEXT], pick ID ITEM, say TEXT, back, network on|off, wait SECONDS, quit");
+                        default: throw new ArgumentException("commands: tap ID, type ID [TEXT], pick ID ITEM, say TEXT, scan TEXT, back, network on|off, wait SECONDS, quit");
                     }
                 }
                 catch (Exception e)
@@ -232,6 +235,8 @@ namespace Pelnoro.AndroidHost
                             () => hybrid.InvokeAction(new JsonObject { ["eventName"] = "selectionChanged", ["data"] = new JsonObject { ["selectedItems"] = new JsonArray(choice.Groups[2].Value) } }.ToJsonString())));
                     return;
                 case ListView list:
+                    if (((IListViewController)list).HeaderElement is Element listHeader)
+                        Walk(listHeader, screen);
                     ITemplatedItemsList<Cell> cells = list.TemplatedItems;
                     var groups = list.IsGroupingEnabled ? Enumerable.Range(0, cells.Count).Select(cells.GetGroup).ToList() : new List<ITemplatedItemsList<Cell>> { cells };
                     for (var g = 0; g < groups.Count; g++)
@@ -244,6 +249,11 @@ namespace Pelnoro.AndroidHost
                             WalkCell(cell, "item", list.IsGroupingEnabled ? $"{id}[{g}.{i}]" : $"{id}[{i}]", () => list.NotifyRowTapped(group, index, cell), screen);
                         }
                     }
+                    if (((IListViewController)list).FooterElement is Element listFooter)
+                        Walk(listFooter, screen);
+                    return;
+                case ZXingScannerView scanner:
+                    screen.Add(new Shown("camera", id, scanner.IsScanning ? "scanning" : "off", scanner));
                     return;
                 case ItemsView items when items.ItemsSource != null:
                     var n = 0;
@@ -382,18 +392,24 @@ namespace Pelnoro.AndroidHost
             throw new ArgumentException($"nothing shown is named in \"{line}\"");
         }
 
-        /// <summary>Android's back key: the page on top handles it, else the top modal page (or popup) is closed.</summary>
+        /// <summary>Android's back key: the dialog on top takes it, else the activity.</summary>
         static void Back()
         {
             if (AlertDialog.Showing.LastOrDefault() is AlertDialog dialog)
-            {
-                dialog.Dismiss();
-                return;
-            }
-            var navigation = Application.Current.MainPage.Navigation;
-            var top = navigation.ModalStack.LastOrDefault() ?? Application.Current.MainPage;
-            if (!top.SendBackButtonPressed() && navigation.ModalStack.Count > 0)
-                navigation.PopModalAsync();
+                dialog.OnBackPressed();
+            else
+                activity.OnBackPressed();
+        }
+
+        /// <summary>The camera: the scanner view shown sees a frame holding a QR code of the text.</summary>
+        static void Scan(string text)
+        {
+            var scanner = Screen().Select(s => s.Element).OfType<ZXingScannerView>().LastOrDefault()
+                ?? throw new ArgumentException("no camera view is shown");
+            var code = new BarcodeWriterPixelData { Format = BarcodeFormat.QR_CODE, Options = new EncodingOptions { Width = 400, Height = 400 } }.Write(text);
+            using var frame = new SKBitmap(new SKImageInfo(code.Width, code.Height, SKColorType.Bgra8888));
+            Marshal.Copy(code.Pixels, 0, frame.GetPixels(), code.Pixels.Length);
+            scanner.AnalyzeFrame(frame);
         }
 
         /// <summary>
@@ -410,75 +426,6 @@ namespace Pelnoro.AndroidHost
             var redirect = response.Headers.Location?.OriginalString;
             if (redirect != null && !redirect.StartsWith("http"))
                 Android.App.Application.Context.StartActivity(new Intent(Intent.ActionView, Android.Net.Uri.Parse(redirect)));
-        }
-
-        /// <summary>
-        /// A Bluetooth glucose meter (Glucose service over the Record Access Control Point) holding
-        /// the stored records it is given.
-        /// </summary>
-        sealed class Meter : SimulatedPeripheral
-        {
-            const int ReportStoredRecords = 1, ReportNumberOfRecords = 4, NumberOfRecordsResponse = 5, ResponseCode = 6;
-            const int AllRecords = 1, GreaterOrEqual = 3, Success = 1, OpcodeNotSupported = 2, NoRecordsFound = 6;
-
-            readonly List<(int Sequence, DateTime Time, byte[] Measurement, byte[] Context)> records;
-            readonly BluetoothGattCharacteristic measurement, context, racp;
-
-            public Meter(IEnumerable<string> lines)
-                : base("C0:FF:EE:00:18:08", "Glucose Meter", new byte[] { 2, 0x01, 0x06, 3, 0x03, 0x08, 0x18, 6, 0x09, (byte)'M', (byte)'e', (byte)'t', (byte)'e', (byte)'r' })
-            {
-                records = lines.Where(l => l.Trim().Length > 0 && !l.StartsWith("#")).Select(l => l.Split(';').Select(part => Convert.FromHexString(part.Replace(" ", ""))).ToArray())
-                    .Select(r => (r[0][1] | r[0][2] << 8, new DateTime(r[0][3] | r[0][4] << 8, r[0][5], r[0][6], r[0][7], r[0][8], r[0][9]), r[0], r.ElementAtOrDefault(1)))
-                    .ToList();
-                var glucose = new BluetoothGattService(Uuid("1808"), GattServiceType.Primary);
-                measurement = Characteristic(glucose, "2A18", GattProperty.Notify);
-                context = Characteristic(glucose, "2A34", GattProperty.Notify);
-                Characteristic(glucose, "2A51", GattProperty.Read).SetValue(new byte[] { 0x00, 0x00 });
-                racp = Characteristic(glucose, "2A52", GattProperty.Write | GattProperty.Indicate);
-                Services.Add(glucose);
-            }
-
-            static UUID Uuid(string id) => UUID.FromString($"0000{id}-0000-1000-8000-00805f9b34fb");
-
-            static BluetoothGattCharacteristic Characteristic(BluetoothGattService service, string id, GattProperty properties)
-            {
-                var characteristic = new BluetoothGattCharacteristic(Uuid(id), properties, GattPermission.Read | GattPermission.Write);
-                if (properties != GattProperty.Read)
-                    characteristic.AddDescriptor(new BluetoothGattDescriptor(Uuid("2902"), GattDescriptorPermission.Read | GattDescriptorPermission.Write));
-                service.AddCharacteristic(characteristic);
-                return characteristic;
-            }
-
-            /// <summary>Answers a RACP request: all records, or those from a sequence number or a user-facing time.</summary>
-            protected override GattStatus OnWrite(BluetoothGattCharacteristic characteristic, byte[] value)
-            {
-                base.OnWrite(characteristic, value);
-                if (characteristic != racp)
-                    return GattStatus.Success;
-                var selected = value.Length < 2 ? null
-                    : value[1] == AllRecords ? records
-                    : value[1] == GreaterOrEqual && value[2] == 1 ? records.Where(r => r.Sequence >= (value[3] | value[4] << 8)).ToList()
-                    : value[1] == GreaterOrEqual && value[2] == 2 ? records.Where(r => r.Time >= new DateTime(value[3] | value[4] << 8, value[5], value[6], value[7], value[8], value[9])).ToList()
-                    : null;
-                Task.Run(() =>
-                {
-                    if (value[0] == ReportNumberOfRecords && selected != null)
-                        Notify(racp, new byte[] { NumberOfRecordsResponse, 0, (byte)selected.Count, (byte)(selected.Count >> 8) });
-                    else if (value[0] != ReportStoredRecords || selected == null)
-                        Notify(racp, new byte[] { ResponseCode, 0, value[0], OpcodeNotSupported });
-                    else
-                    {
-                        foreach (var record in selected)
-                        {
-                            Notify(measurement, record.Measurement);
-                            if (record.Context != null)
-                                Notify(context, record.Context);
-                        }
-                        Notify(racp, new byte[] { ResponseCode, 0, value[0], selected.Count > 0 ? (byte)Success : (byte)NoRecordsFound });
-                    }
-                });
-                return GattStatus.Success;
-            }
         }
     }
 }
