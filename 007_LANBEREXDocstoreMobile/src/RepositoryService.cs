@@ -274,8 +274,8 @@ namespace LANBEREX.Docstore.Mobile
         }
 
         /// <summary>
-        /// Throws a <see cref="DocstoreConflictException{T}"/> when the stored document has moved on
-        /// from the revision the value was read at.
+        /// Last write wins, as Couchbase Lite's Save without a concurrency control: the value goes
+        /// on top of the stored revision, whatever revision it was read at.
         /// </summary>
         public bool Save<T>(T value, bool useDefaultMetaData) where T : DocBaseModel, new()
         {
@@ -285,10 +285,6 @@ namespace LANBEREX.Docstore.Mobile
             }
 
             var db = Db;
-            if (IsConflict(db, value))
-            {
-                throw Conflict(value, db.GetDocument(value.Id));
-            }
             if (useDefaultMetaData)
             {
                 ApplyDefaultMetaData(value);
@@ -306,10 +302,7 @@ namespace LANBEREX.Docstore.Mobile
                 data[AttachmentsPropertyName] = attachments;
             }
 
-            if (!db.Save(document.SetData(data), ConcurrencyControl.FailOnConflict))
-            {
-                throw Conflict(value, db.GetDocument(value.Id));
-            }
+            db.Save(document.SetData(data));
             value.Rev = document.RevisionID;
             RaiseDataChanged(value.Id);
             return true;
@@ -321,43 +314,25 @@ namespace LANBEREX.Docstore.Mobile
         }
 
         /// <summary>
-        /// With failOnConflict, one conflicting value saves none and gives false; without it, the
-        /// conflicting values are left out and the others saved.
+        /// With failOnConflict, one value read at a revision the store has moved on from saves none
+        /// and gives false; without it, every value is saved, the last write winning.
         /// </summary>
         public bool SaveBatch<T>(IEnumerable<T> values, bool useDefaultMetadata, bool failOnConflict) where T : DocBaseModel, new()
         {
             var db = Db;
-            var saves = (values ?? Enumerable.Empty<T>()).Where(v => v != null).Select(v => (Value: v, Conflict: IsConflict(db, v))).ToList();
-            if (failOnConflict && saves.Any(s => s.Conflict))
+            var saves = (values ?? Enumerable.Empty<T>()).Where(v => v != null).ToList();
+            if (failOnConflict && saves.Any(v => IsConflict(db, v)))
             {
                 return false;
             }
 
-            foreach (var save in saves)
-            {
-                if (save.Conflict)
-                {
-                    DocstoreLogger.Warn($"Conflicting document {save.Value.Id} left out of the batch", null);
-                    continue;
-                }
-                Save(save.Value, useDefaultMetadata);
-            }
+            saves.ForEach(v => Save(v, useDefaultMetadata));
             return true;
         }
 
         private static bool IsConflict(Database db, DocBaseModel value)
         {
             return value.Id != null && value.Rev != null && db.GetDocument(value.Id) is Document current && current.RevisionID != value.Rev;
-        }
-
-        private DocstoreConflictException<T> Conflict<T>(T value, Document current) where T : DocBaseModel, new()
-        {
-            var conflicts = new List<T>();
-            if (current != null)
-            {
-                conflicts.Add(ToModel<T>(current.Id, current.RevisionID, current.ToDictionary()));
-            }
-            return new DocstoreConflictException<T>(value, conflicts, null, $"Document {value.Id} changed since revision {value.Rev}");
         }
 
         /// <summary>

@@ -205,6 +205,14 @@ namespace Couchbase.Lite
         }
 
         /// <summary>
+        /// Last write wins: the document goes on top of the stored revision, whatever revision it was read from.
+        /// </summary>
+        public void Save(MutableDocument document)
+        {
+            Write(document, false, ConcurrencyControl.LastWriteWins);
+        }
+
+        /// <summary>
         /// With FailOnConflict, returns false when the stored revision is not the one the document was read from.
         /// </summary>
         public bool Save(MutableDocument document, ConcurrencyControl concurrencyControl)

@@ -120,7 +120,7 @@ namespace Pelnoro.Tests.Docstore.Mobile
         }
 
         [Fact]
-        public void UnknownIdsGiveNothingAndAStaleSaveConflictsUntilResolved()
+        public void UnknownIdsGiveNothingAndAStaleSaveWinsUnlessABatchFailsOnConflict()
         {
             Assert.Null(repo.Get<UserLookup>("missing"));
             Assert.Null(repo.GetJson("missing"));
@@ -133,10 +133,10 @@ namespace Pelnoro.Tests.Docstore.Mobile
             repo.Save(first);
             stale.IdmUserId = "u3";
 
-            var conflict = Assert.Throws<DocstoreConflictException<UserLookup>>(() => repo.Save(stale));
-            Assert.Equal("u2", conflict.ConflictingRevisions.Single().IdmUserId);
             Assert.False(repo.SaveBatch(new[] { stale }, true, true));
-            Assert.True(repo.ResolveSaveConflict(stale));
+            Assert.Equal("u2", repo.Get<UserLookup>("lookup1").IdmUserId);
+            // A save with no concurrency control: the last write wins.
+            Assert.True(repo.Save(stale));
             Assert.Equal("u3", repo.Get<UserLookup>("lookup1").IdmUserId);
         }
 

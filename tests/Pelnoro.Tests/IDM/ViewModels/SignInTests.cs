@@ -36,6 +36,39 @@ namespace Pelnoro.Tests.IDM.ViewModels
             Assert.Equal("Alice", (await AppHost.Locate<LANBEREX.IDM.Mobile.Services.Users.IIdmUserProfileService>().GetUserDoc()).NickName);
         }
 
+        /// <summary>
+        /// The nickname the sign-up's token carries is kept in the user's document, so the
+        /// Dashboard greets the user by it, and so is one changed on the Profile page.
+        /// </summary>
+        [Fact]
+        public async Task ANewUserIsGreetedByTheNicknameOfTheSignUpAndByOneChangedInTheProfile()
+        {
+            await using var app = await AppHost.Start();
+            await AppHost.RegionChosen();
+            IoCRegistry.Register<IBrowser>(() => new FollowingBrowser("bob@example.com"));
+
+            AppHost.Open<AuthViewModel>(new AuthModel { IsNewUser = true, SupportedLocales = new List<string> { "en-US" } });
+
+            await AppHost.Until(() => app.Navigations.Any(), 30);
+            Assert.Equal(nameof(OnboardingPageViewModel), app.Navigations.Single().To);
+            var profiles = AppHost.Locate<LANBEREX.IDM.Mobile.Services.Users.IIdmUserProfileService>();
+            var userId = (await profiles.GetUserDoc()).Id;
+            string Stored() => AppHost.Locate<IRepositoryService>().Get<IdmUser>(userId).NickName;
+            await AppHost.Until(() => Stored() == "bob");
+            var dashboard = AppHost.Open<DashboardHomeViewModel>();
+            await AppHost.Until(() => dashboard.GreetingText == "Hi bob");
+            dashboard.OnPageDisappearing();
+
+            var profile = AppHost.Open<ProfileInfoViewModel>();
+            await AppHost.Until(() => profile.NickName == "bob");
+            profile.UpdateNickNameCommand.Execute("Dora");
+            profile.OnPageDisappearing();
+            await AppHost.Until(() => Stored() == "Dora");
+            dashboard.OnNavigationStarted(null);
+            dashboard.OnPageAppearing();
+            await AppHost.Until(() => dashboard.GreetingText == "Hi Dora");
+        }
+
         [Fact]
         public async Task ClosingTheSignInPageLeadsBackToTheWelcomePageWithNoSync()
         {
