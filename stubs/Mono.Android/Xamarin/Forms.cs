@@ -256,9 +256,10 @@ namespace Xamarin.Forms.Platform.Android
             e.Page.SendAppearing();
         }
 
+        /// <summary>The page that was shown disappears: after a pop to root, the top one of those taken off.</summary>
         static void OnPopped(object sender, NavigationEventArgs e)
         {
-            e.Page.SendDisappearing();
+            (e is PoppedToRootEventArgs toRoot ? toRoot.PoppedPages.LastOrDefault() : e.Page)?.SendDisappearing();
             ((NavigationPage)sender).CurrentPage?.SendAppearing();
         }
 
