@@ -232,6 +232,9 @@ namespace Pelnoro.AndroidHost
                             () => hybrid.InvokeAction(new JsonObject { ["eventName"] = "selectionChanged", ["data"] = new JsonObject { ["selectedItems"] = new JsonArray(choice.Groups[2].Value) } }.ToJsonString())));
                     return;
                 case ListView list:
+                    // The list's header and footer scroll with its rows, above and below them.
+                    if (list.HeaderElement != null)
+                        Walk(list.HeaderElement, screen);
                     ITemplatedItemsList<Cell> cells = list.TemplatedItems;
                     var groups = list.IsGroupingEnabled ? Enumerable.Range(0, cells.Count).Select(cells.GetGroup).ToList() : new List<ITemplatedItemsList<Cell>> { cells };
                     for (var g = 0; g < groups.Count; g++)
@@ -244,6 +247,8 @@ namespace Pelnoro.AndroidHost
                             WalkCell(cell, "item", list.IsGroupingEnabled ? $"{id}[{g}.{i}]" : $"{id}[{i}]", () => list.NotifyRowTapped(group, index, cell), screen);
                         }
                     }
+                    if (list.FooterElement != null)
+                        Walk(list.FooterElement, screen);
                     return;
                 case ItemsView items when items.ItemsSource != null:
                     var n = 0;
