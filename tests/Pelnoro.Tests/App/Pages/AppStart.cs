@@ -100,6 +100,9 @@ namespace Pelnoro.Tests.App.Pages
             return null;
         }
 
+        /// <summary>Whether the element and all that hold it are visible.</summary>
+        public static bool Shown(Element element) => !(element is VisualElement visual) || (visual.IsVisible && Shown(element.Parent));
+
         public static Task<T> OnMainLoop<T>(Func<T> read)
         {
             T result = default;
