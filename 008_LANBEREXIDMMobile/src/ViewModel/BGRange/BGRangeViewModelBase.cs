@@ -47,17 +47,9 @@ namespace LANBEREX.IDM.Mobile.ViewModel.BGRange
             private set => Set(() => Unit, ref _unit, value);
         }
 
-        public string BgRangeLowText
-        {
-            get => _bgRangeLowText;
-            private set => Set(() => BgRangeLowText, ref _bgRangeLowText, value);
-        }
+        public string BgRangeLowText => _bgRangeLowText;
 
-        public string BgRangeHighText
-        {
-            get => _bgRangeHighText;
-            private set => Set(() => BgRangeHighText, ref _bgRangeHighText, value);
-        }
+        public string BgRangeHighText => _bgRangeHighText;
 
         /// <summary>
         /// Tells the allowed limits in the current unit.
@@ -113,10 +105,16 @@ namespace LANBEREX.IDM.Mobile.ViewModel.BGRange
             ShowRange();
         }
 
+        /// <summary>
+        /// The range's texts are raised as changed even when they are the same: every range view
+        /// shares this view model and fills its entries from these changes when it loads.
+        /// </summary>
         private void ShowRange()
         {
-            BgRangeLowText = BGRangeHelper.ConvertToString(AppPreferencesService.TargetBgRangeLow(Unit), Unit);
-            BgRangeHighText = BGRangeHelper.ConvertToString(AppPreferencesService.TargetBgRangeHigh(Unit), Unit);
+            _bgRangeLowText = BGRangeHelper.ConvertToString(AppPreferencesService.TargetBgRangeLow(Unit), Unit);
+            RaisePropertyChanged(nameof(BgRangeLowText));
+            _bgRangeHighText = BGRangeHelper.ConvertToString(AppPreferencesService.TargetBgRangeHigh(Unit), Unit);
+            RaisePropertyChanged(nameof(BgRangeHighText));
             Instruction = BundleResourceManager.Translate("BGRangeInstruction", BGRangeHelper.ConvertToString(BGRangeLowLimit, Unit),
                 BGRangeHelper.ConvertToString(BGRangeHighLimit, Unit), Unit);
         }

@@ -3,7 +3,9 @@ using Android.Content;
 using LANBEREX.IDM.Mobile.Services;
 using LANBEREX.IDM.Mobile.Utils.MVVMLight;
 using LANBEREX.IDM.Mobile.ViewModel;
+using Pelnoro.Components;
 using Pelnoro.Pages;
+using Pelnoro.Pages.Templates;
 using Pelnoro.Tests.Droid;
 using Xamarin.Forms;
 using Xunit;
@@ -33,6 +35,33 @@ namespace Pelnoro.Tests.App.Pages
             {
                 network.WifiConnected = true;
             }
+        }
+
+        /// <summary>
+        /// Every range view shares one view model: the profile's range, saved in one, shows in the
+        /// next one opened.
+        /// </summary>
+        [Fact]
+        public async Task TheProfilesTargetRangeOpensWithTheRangeSavedBefore()
+        {
+            await using var start = await AppStart.Run();
+            await AppStart.Until(() => start.CurrentPage is WelcomePage, 30);
+            await start.SignIn();
+            static Task<BGRangeView> Opened() => AppStart.OnMainLoop(() => new ProfileInfoBGRangeViewCell().FindByName<BGRangeView>("viewBGRange"));
+            static (string, string) Entered(BGRangeView range) => (range.FindByName<Entry>("entryRangeMin").Text, range.FindByName<Entry>("entryRangeMax").Text);
+
+            var first = await Opened();
+            await AppStart.Until(() => Entered(first) == ("80", "180"));
+            await MainLoop.Run(() =>
+            {
+                first.FindByName<Entry>("entryRangeMin").Text = "70";
+                first.FindByName<Entry>("entryRangeMax").Text = "200";
+                Assert.True(first.SaveRange());
+            });
+            await AppStart.Until(() => first.ViewModel.BgRangeHighText == "200");
+
+            var next = await Opened();
+            await AppStart.Until(() => Entered(next) == ("70", "200"));
         }
     }
 }
