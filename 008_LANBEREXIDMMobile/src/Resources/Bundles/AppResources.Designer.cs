@@ -746,6 +746,15 @@ namespace LANBEREX.IDM.Mobile.Resources.Bundles {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Change goal.
+        /// </summary>
+        public static string ChangeGoalButtonText {
+            get {
+                return ResourceManager.GetString("ChangeGoalButtonText", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Do you want to stop your current goal and choose a new one?.
         /// </summary>
         public static string ChangeGoalDialogText {

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
+using Android.Content;
 using LANBEREX.Docstore.Mobile;
 using LANBEREX.Docstore.Models;
 using LANBEREX.IDM.Mobile.Services;
@@ -89,10 +90,11 @@ namespace Pelnoro.Tests.App.Pages
 
         /// <summary>
         /// A goal of the content the sync server holds, chosen after the assessment: once started,
-        /// the Goals tab leaves its spinner for the goal, today's row and its history.
+        /// the Goals tab leaves its spinner for the goal, today's row and its history; changed
+        /// there (and confirmed), it ends and the tab offers the goals again.
         /// </summary>
         [Fact]
-        public async Task AGoalStartedFromTheGoalsTabShowsThereWithItsDay()
+        public async Task AGoalStartedFromTheGoalsTabShowsThereWithItsDayUntilChanged()
         {
             await using var start = await AppStart.Run();
             await AppStart.Until(() => start.CurrentPage is WelcomePage, 30);
@@ -120,6 +122,12 @@ namespace Pelnoro.Tests.App.Pages
             await AppStart.Until(() => ((IList)goal.ItemsSource).Count == 5);
             var rows = await AppStart.OnMainLoop(() => goal.TemplatedItems.Select(cell => cell.GetType().Name).ToList());
             Assert.Equal(new[] { "GoalsTopViewCell", "MinimizedHistoryViewCell", "ActionButtonCell", "HeaderViewCell", "GoalHistoryCategoryCell" }, rows);
+
+            await MainLoop.Run(() => ((Button)goal.FooterElement).SendClicked());
+            await AppStart.Until(() => Android.App.AlertDialog.Showing.Any());
+            await MainLoop.Run(() => new[] { DialogButtonType.Positive, DialogButtonType.Negative, DialogButtonType.Neutral }
+                .Select(b => Android.App.AlertDialog.Showing.Last().GetButton((int)b)).Single(b => b?.Text == "Yes").PerformClick());
+            await AppStart.Until(() => start.CurrentPage is GoalsHome && start.Find<ListView>("AvailableGoalsListView").IsVisible, 20);
         }
     }
 }
