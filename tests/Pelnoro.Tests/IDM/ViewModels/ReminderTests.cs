@@ -21,16 +21,22 @@ namespace Pelnoro.Tests.IDM.ViewModels
         /// The reminders page opened by its app link (its reminders manager made on the main
         /// loop), then a new reminder set on its new-reminder page.
         /// </summary>
-        [Fact]
-        public async Task ADailyBloodSugarReminderSetFromTheRemindersPageIsSavedListedAndScheduledForEachDay()
+        static async Task<AppStart> NewReminderPage()
         {
-            await using var start = await AppStart.Run();
+            var start = await AppStart.Run();
             await AppStart.Until(() => start.CurrentPage is WelcomePage, 30);
             await start.SignIn();
             await MainLoop.Run(() => start.App.SendOnAppLinkRequestReceived(new Uri("bdralrenor://v0001/reminders")));
             await AppStart.Until(() => start.CurrentPage is NotificationsRemindersPage);
             await MainLoop.Run(() => start.Find<Button>("NewReminderButton").SendClicked());
             await AppStart.Until(() => start.CurrentPage is NewRemindersPage);
+            return start;
+        }
+
+        [Fact]
+        public async Task ADailyBloodSugarReminderSetFromTheRemindersPageIsSavedListedAndScheduledForEachDay()
+        {
+            await using var start = await NewReminderPage();
 
             await MainLoop.Run(() =>
             {
@@ -51,5 +57,41 @@ namespace Pelnoro.Tests.IDM.ViewModels
             Assert.Equal(7, saved.NotificationIds.Count());
             Assert.Equal(saved.ReminderTypeString, await AppStart.OnMainLoop(() => start.Find<Label>("ReminderName").Text));
         }
+
+        /// <summary>
+        /// Custom days: the page shows the weekdays once Custom is chosen, and two tapped there
+        /// are the reminder's days.
+        /// </summary>
+        [Fact]
+        public async Task ACustomReminderForTwoWeekdaysTappedOnThePageIsSavedForThoseDays()
+        {
+            await using var start = await NewReminderPage();
+            var reminder = await AppStart.OnMainLoop(() => (NewRemindersViewModel)start.CurrentPage.BindingContext);
+            await MainLoop.Run(() =>
+            {
+                reminder.OnReminderTypeSelected.Execute(reminder.ReminderSelectionOptions.Single(o => o.Type == ReminderTypes.LogBloodSugar));
+                reminder.OnDayTypeRangeSelected.Execute(reminder.DayTypeOptions.Single(o => o.Type == DayTypes.Custom));
+            });
+
+            await MainLoop.Run(() =>
+            {
+                foreach (var name in new[] { "Monday", "Thursday" })
+                {
+                    var day = All(start.CurrentPage).OfType<Label>().Single(l => l.AutomationId == "ReminderDayOption" && l.Text == name);
+                    Assert.True(AppStart.Shown(day), day.Text + " is not shown");
+                    var row = (View)day.Parent;
+                    row.GestureRecognizers.OfType<TapGestureRecognizer>().Single().SendTapped(row);
+                }
+                reminder.SetSelectedTime(new TimeSpan(8, 30, 0));
+                start.Find<Button>("CreateReminderButton").SendClicked();
+            });
+
+            await AppStart.Until(() => start.CurrentPage is NotificationsRemindersPage && start.Find<Label>("ReminderName") != null);
+            var saved = IoCRegistry.Locate<IRemindersManager>().GetRemindersByType(ReminderTypes.LogBloodSugar).Single();
+            Assert.Equal(new[] { DayOfWeek.Monday, DayOfWeek.Thursday }, saved.DayOfWeek.OrderBy(d => d));
+        }
+
+        static IEnumerable<Element> All(Element element) =>
+            new[] { element }.Concat(((IElementController)element).LogicalChildren.SelectMany(All));
     }
 }
