@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -7,6 +8,7 @@ using LANBEREX.Docstore.Content;
 using LANBEREX.Docstore.Mobile;
 using LANBEREX.Docstore.Models;
 using LANBEREX.IDM.Mobile.ViewModel;
+using LANBEREX.IDM.Mobile.ViewModel.Content.Extensions;
 using Newtonsoft.Json;
 using Xunit;
 
@@ -60,6 +62,30 @@ namespace Pelnoro.Tests.IDM.ViewModels
             var detail = AppHost.Open<FoodSwapDetailViewModel>(app.Navigations.Last(n => n.To == nameof(FoodSwapDetailViewModel)).Parameter);
             await AppHost.Until(() => detail.Article != null);
             Assert.Equal("Rice ball set", detail.Article.Title);
+        }
+
+        /// <summary>
+        /// The onboarding quiz answered as its page saves an answer (its extensions queued and run
+        /// for the chosen choice): the Profile shows that answer as the diabetes type.
+        /// </summary>
+        [Fact]
+        public async Task TheOnboardingQuizsAnswerIsTheDiabetesTypeTheProfileShows()
+        {
+            await using var app = await AppHost.Start();
+            await app.SignedIn();
+            var repo = AppHost.Locate<IRepositoryService>();
+            await Shipped<WorkflowDoc>(repo, "wrk..en-US..1IWcVSc6PDluGsT4W5rzMY");
+            await Shipped<Extension>(repo, "ext..onboarding-profile");
+            var quiz = repo.Get<WorkflowDoc>("wrk..en-US..1IWcVSc6PDluGsT4W5rzMY").Root;
+            var state = new WorkflowModelState { Dialog = quiz, SelectedChoices = new ObservableCollection<DynamicChoice>(quiz.Choices.Where(c => c.PlainText == "Type 2")) };
+
+            var extensions = AppHost.Locate<IExtensionProcessingService>();
+            await extensions.EnqueueAllProcessors(new List<BaseWorkflowNode> { quiz, state.SelectedChoices[0] }, state);
+            await extensions.ExecuteAllProcessors(state);
+
+            var profile = AppHost.Open<ProfileInfoViewModel>();
+            await AppHost.Until(() => profile.ProfileSource?.Any() == true);
+            Assert.Equal(("What type of diabetes do you have?", "Type 2"), (profile.ProfileSource[0].Question, profile.ProfileSource[0].SelectedAnswer));
         }
 
         static Task Shipped<T>(IRepositoryService repo, string id) where T : DocBaseModel, new() =>
