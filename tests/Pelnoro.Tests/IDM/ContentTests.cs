@@ -29,6 +29,18 @@ namespace Pelnoro.Tests.IDM
             Assert.Null(await contentful.GetArticleFromContentMaster(masterId, "en-US", null, "DE"));
         }
 
+        /// <summary>
+        /// The app's start loads an embedded type info for each of its content types; a type
+        /// without one gives its selector nothing to show.
+        /// </summary>
+        [Fact]
+        public void EveryContentTypeOfTheAppHasItsTypeInfo()
+        {
+            using var services = new IdmServices();
+            var mapper = services.Get<IContentTypeMapper>();
+            Assert.All(ContentTypes.AllAppContentTypes, type => Assert.NotNull(mapper.GetTypeInfo(type)?.SelectorInfo));
+        }
+
         [Fact]
         public async Task TheUsersChoicesSavesAndLikesAreKeptAndReadBackForTheirContent()
         {
