@@ -1,5 +1,7 @@
 using System;
+using System.Linq;
 using System.Threading.Tasks;
+using LANBEREX.BLE.Mobile.Integration.Devices;
 using LANBEREX.Docstore.Fhir;
 using LANBEREX.Docstore.Models;
 using LANBEREX.IDM.Mobile.Services.Data;
@@ -28,6 +30,22 @@ namespace Pelnoro.Tests.IDM.ViewModels
             Assert.Equal("142", dashboard.BGValue);
             Assert.Equal("Last logged today at " + latest.ToString("t", new System.Globalization.CultureInfo("en-US")), dashboard.BGRecentLogTime);
             Assert.True(dashboard.CanShowBGGraph);
+        }
+
+        /// <summary>
+        /// The Dashboard registers the fitness trackers that the flags name (Google Fit, which the
+        /// devices page leaves out while its own flag is off).
+        /// </summary>
+        [Fact]
+        public async Task TheDashboardRegistersTheFitnessTrackersOfTheFlags()
+        {
+            await using var app = await AppHost.Start();
+            await app.SignedIn();
+
+            AppHost.Open<DashboardHomeViewModel>();
+
+            var devices = AppHost.Locate<IDeviceManager>();
+            await AppHost.Until(() => devices.AvailableDevices.Any(d => d.DeviceTypeName == "googleFit"));
         }
     }
 }

@@ -23,7 +23,7 @@ namespace Pelnoro.Tests.IDM.ViewModels
         [Fact]
         public async Task AReportOfTheChosenDaysIsProducedAsCsvShownAndSaved()
         {
-            await using var app = await AppHost.Start(new Dictionary<string, object> { ["IsCSVEnabled"] = true });
+            await using var app = await AppHost.Start();
             await app.SignedIn("Ann");
             var data = AppHost.Locate<IPersonalDataService>();
             var today = DateTime.Today;

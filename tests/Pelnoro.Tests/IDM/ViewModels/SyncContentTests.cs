@@ -6,6 +6,11 @@ using LANBEREX.Docstore;
 using LANBEREX.Docstore.Content;
 using LANBEREX.Docstore.Mobile;
 using LANBEREX.Docstore.Models;
+using LANBEREX.IDM.Mobile.Model.Content;
+using LANBEREX.IDM.Mobile.Model.Settings;
+using LANBEREX.IDM.Mobile.Resources.Bundles;
+using LANBEREX.IDM.Mobile.Services;
+using LANBEREX.IDM.Mobile.Services.QrCode;
 using LANBEREX.IDM.Mobile.ViewModel;
 using Newtonsoft.Json;
 using Xunit;
@@ -60,6 +65,65 @@ namespace Pelnoro.Tests.IDM.ViewModels
             var detail = AppHost.Open<FoodSwapDetailViewModel>(app.Navigations.Last(n => n.To == nameof(FoodSwapDetailViewModel)).Parameter);
             await AppHost.Until(() => detail.Article != null);
             Assert.Equal("Rice ball set", detail.Article.Title);
+        }
+
+        /// <summary>
+        /// The reference lookup's texts: the Dashboard's greeting (read again each time the user
+        /// comes back to it), Discover's content library card, and a scanned code's workflow.
+        /// </summary>
+        [Fact]
+        public async Task TheReferenceLookupGreetsTheUserTextsTheLibraryCardAndOpensACodesWorkflow()
+        {
+            await using var app = await AppHost.Start();
+            await app.SignedIn("Ann");
+            var repo = AppHost.Locate<IRepositoryService>();
+            await Shipped<ReferenceLookup>(repo, "lut..US");
+            await Shipped<ContentMasterLookup>(repo, "cma..US");
+            await Shipped<WorkflowDoc>(repo, "wrk..en-US..food-swap");
+
+            var dashboard = AppHost.Open<DashboardHomeViewModel>();
+            await AppHost.Until(() => dashboard.GreetingText == "Hi Ann");
+            var discover = AppHost.Open<RalrenorHomeViewModel>();
+            await AppHost.Until(() => discover.ContentDesription == "Browse our articles and recipes by topic.");
+            Assert.Equal("Content library", discover.ContentLibraryTitle);
+
+            await AppHost.Locate<IQRCodeHandler>().HandleQRCodeAction("PELNORO-FOOD-SWAP");
+            var opened = (Dictionary<WorkflowNavigationParameters, object>)app.Navigations.Last(n => n.To == nameof(WorkflowPageViewModel)).Parameter;
+            Assert.Equal("food-swap", ((DisplayedQuiz)opened[WorkflowNavigationParameters.Workflow]).Workflow.ContentId);
+        }
+
+        /// <summary>
+        /// Settings lists the support and legal entries that the flags turn on, and each opens with
+        /// its content.
+        /// </summary>
+        [Fact]
+        public async Task SettingsListTheFlaggedEntriesAndEachOpensWithItsContent()
+        {
+            await using var app = await AppHost.Start();
+            await app.SignedIn();
+            var repo = AppHost.Locate<IRepositoryService>();
+            await Shipped<ContentMasterLookup>(repo, "cma..US");
+            foreach (var faq in new[] { ReservedContentIds.FaqArticleId_1, ReservedContentIds.FaqArticleId_2, ReservedContentIds.FaqArticleId_3, ReservedContentIds.FaqArticleId_4, "contributors" })
+            {
+                await Shipped<ArticleDoc>(repo, "con..en-US.." + faq);
+            }
+            await Shipped<LegalDoc>(repo, "con..en-US..legal-imprint");
+
+            var names = AppHost.Locate<ISettingService>().GetSettingsList().SelectMany(g => g).Select(s => s.Name).ToList();
+            Assert.Empty(new[] { AppResources.SettingsFaqs, AppResources.ContributorsText, AppResources.SettingsCEMark, AppResources.SettingsOptOutTitle,
+                AppResources.AccountDeletionTitle, AppResources.SettingsImprintTitle, AppResources.ScanUpcTitle }.Except(names));
+
+            var page = AppHost.Open<SettingsHtmlContentViewModel>(new SettingsParams { PageType = SettingsHTMLPageType.FAQS });
+            await AppHost.Until(() => page.Faqs?.Count == 4);
+            Assert.Equal("How do I log a blood glucose reading?", page.Faqs[0].Title);
+            foreach (var (type, text) in new[] { (SettingsHTMLPageType.IMPRINT, "<h1>Imprint</h1>"), (SettingsHTMLPageType.CONTRIBUTORS, "<h1>Contributors</h1>"),
+                (SettingsHTMLPageType.OPT_OUT, "https://email-preferences.example/"), (SettingsHTMLPageType.ACCOUNT_DELETION, "mailto:") })
+            {
+                page.OnNavigationStarted(new SettingsParams { PageType = type });
+                await AppHost.Until(() => page.PageHtmlSource?.Contains(text) == true);
+            }
+            page.OnNavigationStarted(new SettingsParams { PageType = SettingsHTMLPageType.CE_MARK });
+            Assert.Equal(SettingsPageState.CEMark, page.PageState);
         }
 
         static Task Shipped<T>(IRepositoryService repo, string id) where T : DocBaseModel, new() =>
