@@ -32,7 +32,9 @@ namespace Pelnoro.Pages
 								switch (e.PropertyName)
 								{
                     case nameof(ViewModel.Promo):
-                        RenderPromoStarter();
+                        // The promo is fetched off the main thread, at the page's start and again
+                        // after the first sync; its tile is replaced on the main thread, one at a time.
+                        Device.BeginInvokeOnMainThread(RenderPromoStarter);
                         break;
                     // Migration status always overwrites the cleanup view; the final true argument
                     // sets it apart from plain cleanup updates.
@@ -57,6 +59,13 @@ namespace Pelnoro.Pages
 								default:
 										break;
 						}
+				};
+				// The insight card shows while the insight view model holds an insight (a tap on its
+				// button clears it).
+				ViewModel.InsightViewModel.PropertyChanged += (sender, e) =>
+				{
+						if (e.PropertyName == nameof(ViewModel.InsightViewModel.Insight))
+								ViewModel.InsightViewModel.InsightTriggered(ViewModel.InsightViewModel.Insight != null);
 				};
 				                    }
 

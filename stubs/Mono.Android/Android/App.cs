@@ -96,10 +96,14 @@ namespace Android.App
         /// <summary>The activity shown: the last one started.</summary>
         internal static Activity Foreground { get; private set; }
 
+        /// <summary>The activities started, in order.</summary>
+        internal static readonly List<Activity> Started = new List<Activity>();
+
         /// <summary>What the system does to start an activity: a host calls it on the main loop.</summary>
         public void PerformCreate(Bundle savedInstanceState)
         {
             Foreground = this;
+            Started.Add(this);
             OnCreate(savedInstanceState);
         }
 

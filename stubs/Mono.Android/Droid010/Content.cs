@@ -62,7 +62,8 @@ namespace Android.Content
 
         /// <summary>
         /// Starts the app's activity whose [IntentFilter] takes the intent (on the main loop, with
-        /// the intent); any other intent goes to another app.
+        /// the intent; a single-task activity that runs already gets it as a new intent); any
+        /// other intent goes to another app.
         /// </summary>
         public virtual void StartActivity(Intent intent)
         {
@@ -76,8 +77,15 @@ namespace Android.Content
                 ExternalActivityStarted?.Invoke(intent);
                 return;
             }
+            var running = type.GetCustomAttribute<App.ActivityAttribute>()?.LaunchMode == App.LaunchMode.SingleTask
+                ? Activity.Started.LastOrDefault(a => a.GetType() == type && !a.IsFinishing) : null;
             Looper.MainLooper.Post(() =>
             {
+                if (running != null)
+                {
+                    running.PerformNewIntent(intent);
+                    return;
+                }
                 var activity = (Activity)Activator.CreateInstance(type);
                 activity.Intent = intent;
                 activity.PerformCreate(null);

@@ -3,7 +3,8 @@
 // Android's named font sizes, RuntimePlatform Android; FormsAppCompatActivity.LoadApplication keeps
 // the Application, starts it and shows its pages (Appearing/Disappearing as pages are shown,
 // pushed, popped and presented modally; each element shown is platform-enabled, so Forms lays it
-// out; scroll views scroll when asked; a page's alert is an AlertDialog). Nothing is drawn.
+// out; scroll views scroll when asked; a page's alert is an AlertDialog); Device.OpenUri starts a
+// VIEW intent, as on Android. Nothing is drawn.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -118,7 +119,9 @@ namespace Xamarin.Forms.Platform.Android
         /// <summary>Only image renderers cache here, and nothing is rendered.</summary>
         public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException("no isolated storage on the headless platform");
 
-        public void OpenUriAction(Uri uri) => global::Android.Util.Log.Info("Forms", $"open {uri}");
+        /// <summary>As on Android: a VIEW intent of the URI in a new task (an app link reaches the app's activity).</summary>
+        public void OpenUriAction(Uri uri) =>
+            Forms.Context.StartActivity(new Intent(Intent.ActionView, global::Android.Net.Uri.Parse(uri.AbsoluteUri)).SetFlags(ActivityFlags.NewTask));
 
         public void StartTimer(TimeSpan interval, Func<bool> callback)
         {
