@@ -62,7 +62,7 @@ namespace Pelnoro.Tests.IDM.ViewModels
             Assert.Equal("Rice ball set", detail.Article.Title);
         }
 
-        static Task Shipped<T>(IRepositoryService repo, string id) where T : DocBaseModel, new() =>
+        internal static Task Shipped<T>(IRepositoryService repo, string id) where T : DocBaseModel, new() =>
             repo.SaveAsync(JsonConvert.DeserializeObject<T>(File.ReadAllText(IdmServices.ShippedFile($"stubs/Servers/sync-content/{id}.json"))));
     }
 }
