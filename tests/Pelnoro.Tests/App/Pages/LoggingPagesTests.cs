@@ -1,0 +1,87 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using LANBEREX.Common.Mobile.Components.WebViews;
+using LANBEREX.Docstore.Fhir;
+using LANBEREX.Docstore.Mobile;
+using LANBEREX.Docstore.Models;
+using LANBEREX.IDM.Mobile.Services;
+using LANBEREX.IDM.Mobile.Services.Content;
+using LANBEREX.IDM.Mobile.Services.Data;
+using LANBEREX.IDM.Mobile.Utils.MVVMLight;
+using LANBEREX.IDM.Mobile.ViewModel;
+using LANBEREX.IDM.Mobile.ViewModel.Data;
+using Pelnoro.Pages;
+using Pelnoro.Tests.Droid;
+using Rg.Plugins.Popup.Services;
+using Xamarin.Forms;
+using Point = Xamarin.Forms.Point;
+using Xunit;
+
+namespace Pelnoro.Tests.App.Pages
+{
+    [Collection("View models")]
+    public class LoggingPagesTests
+    {
+        /// <summary>
+        /// The onboarding quiz the sync server holds asks a new user for the target range before
+        /// its closing dialog; the range saved there is the one the charts and the PDF report read.
+        /// </summary>
+        [Fact]
+        public async Task TheOnboardingAsksForTheTargetRangeThatThePdfReportDraws()
+        {
+            await using var start = await AppStart.Run();
+            await AppStart.Until(() => start.CurrentPage is WelcomePage, 30);
+            await start.SignIn();
+            // The onboarding quiz opened as the onboarding page opens it for a new user.
+            await MainLoop.Run(async () =>
+            {
+                await IoCRegistry.Locate<IRepositoryService>().SyncOnce();
+                var navigation = IoCRegistry.Locate<IBDNavigationService>();
+                navigation.NavigateTo<WorkflowPageViewModel>(new Dictionary<WorkflowNavigationParameters, object>
+                {
+                    [WorkflowNavigationParameters.Workflow] = await IoCRegistry.Locate<IContentSelectorService>().GetOnboardingQuiz(null),
+                    [WorkflowNavigationParameters.NextPage] = navigation.GetKey<DashboardHomeViewModel>(),
+                    [WorkflowNavigationParameters.CanGoBack] = false
+                });
+            });
+            // The quiz's page is the one view of the workflow page without an AutomationId of its own.
+            await AppStart.Until(() => start.CurrentPage is WorkflowPage && start.Find<HybridWebView>(null)?.Source?.Contains("onboarding-type-2") == true);
+            await MainLoop.Run(() => start.Find<HybridWebView>(null).InvokeAction("{\"eventName\":\"selectionChanged\",\"data\":{\"selectedItems\":[\"onboarding-type-2\"]}}"));
+            await MainLoop.Run(() => start.Find<Button>("NextButton").SendClicked());
+
+            await AppStart.Until(() => RangeStep(start).IsVisible && start.Find<Entry>("BGRangeMaxEntry").Text == "180");
+            await MainLoop.Run(() => start.Find<Button>("BGRangeAcceptButton").SendClicked());
+            var preferences = IoCRegistry.Locate<IAppPreferencesService>();
+            await AppStart.Until(() => preferences.GetBGTargetRanges().Count == 1);
+            var range = preferences.GetBGTargetRanges().Single();
+            Assert.Equal((80m, 180m), (range.TargetBgLow.ConvertTo(UnitOfMeasure.MilligramsPerDeciliter).Value, range.TargetBgHigh.ConvertTo(UnitOfMeasure.MilligramsPerDeciliter).Value));
+            await AppStart.Until(() => !RangeStep(start).IsVisible && start.Find<Button>("NextButton").IsVisible);
+
+            // The week's PDF report of a reading, drawn against that range.
+            await IoCRegistry.Locate<IPersonalDataService>().LogBloodGlucoseLevel(new BDQuantity(185, UnitOfMeasure.MilligramsPerDeciliter), DateTimeOffset.Now.AddMinutes(-5));
+            await MainLoop.Run(() => IoCRegistry.Locate<IBDNavigationService>().NavigateTo<PdrFormatViewModel>(new[] { DateTime.Today.AddDays(-7), DateTime.Today }));
+            PdrFormat format = null;
+            await AppStart.Until(() => (format = PopupNavigation.Instance.PopupStack.LastOrDefault() as PdrFormat) != null);
+            await MainLoop.Run(() =>
+            {
+                LaidOut(start.App.MainPage);
+                LaidOut(format);
+                format.ViewModel.UpdateFormatCommand.Execute(format.ViewModel.FormatOptions.Single(f => f.Label == "PDF"));
+                format.FindByName<Button>("GenerateButton").SendClicked();
+            });
+            DataReportPage report = null;
+            await AppStart.Until(() => (report = PopupNavigation.Instance.PopupStack.LastOrDefault() as DataReportPage) != null, 30);
+            var pdf = System.IO.File.ReadAllText(report.ViewModel.Url);
+            Assert.True(pdf.StartsWith("%PDF") && pdf.TrimEnd().EndsWith("%%EOF"));
+            // The popups are kept across starts in this process.
+            await MainLoop.Run(() => PopupNavigation.Instance.PopAllAsync(false));
+        }
+
+        /// <summary>A page shown: Android lays it out on the screen.</summary>
+        static void LaidOut(Page page) => page.Layout(new Rectangle(Point.Zero, Device.Info.ScaledScreenSize));
+
+        static View RangeStep(AppStart start) => start.CurrentPage.FindByName<BGRangeOnboardingView>("BGOnboardingView");
+    }
+}
