@@ -3,7 +3,8 @@
 // Android's named font sizes, RuntimePlatform Android; FormsAppCompatActivity.LoadApplication keeps
 // the Application, starts it and shows its pages (Appearing/Disappearing as pages are shown,
 // pushed, popped and presented modally; each element shown is platform-enabled, so Forms lays it
-// out; scroll views scroll when asked; a page's alert is an AlertDialog). Nothing is drawn.
+// out, a label or button at the size of its text; scroll views scroll when asked; a page's alert is an
+// AlertDialog). Nothing is drawn.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -134,8 +135,24 @@ namespace Xamarin.Forms.Platform.Android
         {
         }
 
-        /// <summary>No native views: a view measures as empty.</summary>
-        public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => new SizeRequest(Size.Zero);
+        /// <summary>
+        /// No native views: a label or button measures by its text (half its font size a character,
+        /// lines of 1.2 times its font size, wrapped at the width offered); any other view as empty.
+        /// </summary>
+        public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint)
+        {
+            var (text, fontSize) = view switch
+            {
+                Label label => (label.FormattedText?.ToString() ?? label.Text, label.FontSize),
+                Button button => (button.Text, button.FontSize),
+                _ => (null, 0d)
+            };
+            if (string.IsNullOrEmpty(text))
+                return new SizeRequest(Size.Zero);
+            var width = text.Length * fontSize / 2;
+            var lines = widthConstraint > 0 && width > widthConstraint ? Math.Ceiling(width / widthConstraint) : 1;
+            return new SizeRequest(new Size(Math.Min(width, widthConstraint), lines * fontSize * 1.2));
+        }
     }
 
     /// <summary>Animation frames every 16 ms on the main loop.</summary>

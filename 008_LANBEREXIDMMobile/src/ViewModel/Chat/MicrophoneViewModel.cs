@@ -93,7 +93,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel.Chat
             var service = ServiceLocator.Current.GetInstance<ISpeechToTextService>();
             var status = service.GetAuthorizationStatus();
 
-            if (status != AuthorizationStatus.Unknown) service.RequestPermissions(OnPermissions);
+            if (status != AuthorizationStatus.Authorized) service.RequestPermissions(OnPermissions);
         }
 
         protected void StartVoice(VoiceCompleteDelegate onComplete)
@@ -104,7 +104,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel.Chat
             var service = ServiceLocator.Current.GetInstance<ISpeechToTextService>();
             var status = service.GetAuthorizationStatus();
 
-            if (status != AuthorizationStatus.Unknown)
+            if (status != AuthorizationStatus.Authorized)
             {
                 service.RequestPermissions(OnPermissions);
                 return;

@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using Android.Speech;
 using LANBEREX.Common.Mobile.Components.WebViews;
+using LANBEREX.Common.Mobile.Effects.Touch;
 using LANBEREX.Docstore.Fhir;
 using LANBEREX.Docstore.Mobile;
 using LANBEREX.Docstore.Models;
@@ -77,6 +79,40 @@ namespace Pelnoro.Tests.App.Pages
             Assert.True(pdf.StartsWith("%PDF") && pdf.TrimEnd().EndsWith("%%EOF"));
             // The popups are kept across starts in this process.
             await MainLoop.Run(() => PopupNavigation.Instance.PopAllAsync(false));
+        }
+
+        /// <summary>
+        /// With steps on, the voice page first offers what to log: blood glucose tapped there is
+        /// listened for, the coach's service reads the value said and Save logs it.
+        /// </summary>
+        [Fact]
+        public async Task AReadingSaidOnTheVoicePageIsSaved()
+        {
+            await using var start = await AppStart.Run();
+            await AppStart.Until(() => start.CurrentPage is WelcomePage, 30);
+            await start.SignIn();
+            await MainLoop.Run(() => IoCRegistry.Locate<IAppPreferencesService>().EnableSteps(true));
+            SpeechRecognizer.Utterances.Enqueue("120");
+            await MainLoop.Run(() => IoCRegistry.Locate<IBDNavigationService>().NavigateTo<VoiceLogDataViewModel>());
+            VoiceLogDataPopup popup = null;
+            await AppStart.Until(() => (popup = PopupNavigation.Instance.PopupStack.LastOrDefault() as VoiceLogDataPopup)?.FindByName<StackLayout>("AvailableItemsContainer").Children.Count == 2);
+
+            await MainLoop.Run(() =>
+            {
+                // The finger lands on the first choice.
+                LaidOut(popup);
+                var bloodGlucose = (ItemToLogView)popup.FindByName<StackLayout>("AvailableItemsContainer").Children[0];
+                var touch = bloodGlucose.TouchableLayout.Effects.OfType<TouchEffect>().Single();
+                touch.OnTouchAction(bloodGlucose.TouchableLayout, new TouchActionEventArgs(0, TouchActionType.Pressed, new Point(10, 10), true));
+                touch.OnTouchAction(bloodGlucose.TouchableLayout, new TouchActionEventArgs(0, TouchActionType.Released, new Point(10, 10), false));
+            });
+            await AppStart.Until(() => popup.FindByName<Button>("DoneButton").IsVisible);
+            await MainLoop.Run(() => popup.FindByName<Button>("DoneButton").SendClicked());
+            await MainLoop.Run(() => popup.FindByName<Button>("SaveButton").SendClicked());
+
+            await AppStart.Until(() => PopupNavigation.Instance.PopupStack.Count == 0);
+            var reading = await IoCRegistry.Locate<IBGEventDataService>().GetLastAsync(true);
+            Assert.Equal(120m, reading.Quantity.ConvertTo(UnitOfMeasure.MilligramsPerDeciliter).Value);
         }
 
         /// <summary>A page shown: Android lays it out on the screen.</summary>
