@@ -108,7 +108,9 @@ namespace Pelnoro.Components.Data
             }
 
             var scene = new RenderNode { Data = new NodeData { Id = string.Empty, Enabled = true } };
-            foreach (var body in _viewModel.Groups)
+            // The Dashboard's view model appends its bodies again on every appearance; the
+            // latest of each body is shown.
+            foreach (var body in _viewModel.Groups.ToList().GroupBy(b => b.Id).Select(g => g.Last()))
             {
                 var bodyNode = new RenderNode { Data = new NodeData { Id = body.Id, Enabled = true } };
                 foreach (var group in body.Groups)

@@ -14,6 +14,7 @@ using LANBEREX.IDM.Mobile.Services.Data;
 using LANBEREX.IDM.Mobile.Utils.MVVMLight;
 using LANBEREX.IDM.Mobile.ViewModel;
 using LANBEREX.IDM.Mobile.ViewModel.Data;
+using Pelnoro.Components.Data;
 using Pelnoro.Pages;
 using Pelnoro.Tests.Droid;
 using Rg.Plugins.Popup.Services;
@@ -115,9 +116,32 @@ namespace Pelnoro.Tests.App.Pages
             Assert.Equal(120m, reading.Quantity.ConvertTo(UnitOfMeasure.MilligramsPerDeciliter).Value);
         }
 
+        /// <summary>The Dashboard's injection shortcut names each body area once, also on coming back to it.</summary>
+        [Fact]
+        public async Task TheDashboardNamesEachInjectionAreaOnce()
+        {
+            await using var start = await AppStart.Run();
+            await AppStart.Until(() => start.CurrentPage is WelcomePage, 30);
+            await start.SignIn();
+            var navigation = await AppStart.OnMainLoop(() => IoCRegistry.Locate<IBDNavigationService>());
+            await MainLoop.Run(() => navigation.NavigateTo<DashboardHomeViewModel>());
+            await AppStart.Until(() => start.CurrentPage is DashboardHome && Areas(start).Any());
+            await MainLoop.Run(() => navigation.NavigateTo<DataVisualizationViewModel>());
+            await AppStart.Until(() => start.CurrentPage is DataVisualizationPage);
+            await MainLoop.Run(() => navigation.NavigateTo<DashboardHomeViewModel>());
+            await AppStart.Until(() => start.CurrentPage is DashboardHome);
+            await Task.Delay(500);
+
+            Assert.Equal(new[] { "Thigh", "Stomach", "Buttock", "Arm" }, await AppStart.OnMainLoop(() => Areas(start)));
+        }
+
         /// <summary>A page shown: Android lays it out on the screen.</summary>
         static void LaidOut(Page page) => page.Layout(new Rectangle(Point.Zero, Device.Info.ScaledScreenSize));
 
         static View RangeStep(AppStart start) => start.CurrentPage.FindByName<BGRangeOnboardingView>("BGOnboardingView");
+
+        static string[] Areas(AppStart start) =>
+            ((StackLayout)((ScrollView)start.CurrentPage.FindByName<SiteRotationSelector>("SiteRotationSelector").Content).Content)
+                .Children.OfType<Label>().Select(l => l.Text).ToArray();
     }
 }
