@@ -152,7 +152,7 @@ namespace Pelnoro.Tests.IDM.ViewModels
             Assert.Equal(SettingsPageState.CEMark, page.PageState);
         }
 
-        static Task Shipped<T>(IRepositoryService repo, string id) where T : DocBaseModel, new() =>
+        internal static Task Shipped<T>(IRepositoryService repo, string id) where T : DocBaseModel, new() =>
             repo.SaveAsync(JsonConvert.DeserializeObject<T>(File.ReadAllText(IdmServices.ShippedFile($"stubs/Servers/sync-content/{id}.json"))));
     }
 }
