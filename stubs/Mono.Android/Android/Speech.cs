@@ -1,5 +1,6 @@
 // Stand-in for Mono.Android's Android.Speech and Android.Speech.Tts, and Android.Manifest: the
-// recognizer hears what a host says (Utterances, stand-in only; no microphone here) and the speech
+// recognizer hears what a host says before or while it listens (Utterances, stand-in only; no
+// microphone here; with nothing said for a few seconds the speech times out) and the speech
 // engine writes what it speaks to the log.
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -70,29 +71,59 @@ namespace Android.Speech
 
         public void SetRecognitionListener(IRecognitionListener listener) => _listener = listener;
 
-        /// <summary>Hears the next utterance on the main loop; with none, the speech times out.</summary>
+        /// <summary>How long a listening waits for speech before it times out.</summary>
+        const int SpeechTimeoutMillis = 5000, HearMillis = 100;
+
+        /// <summary>The listening going on (0: none); a stop or a destroy ends it.</summary>
+        int _session, _listening;
+
+        /// <summary>Hears the next utterance on the main loop, said before or while listening; with none in time, the speech times out.</summary>
         public void StartListening(Intent recognizerIntent)
         {
+            var session = _listening = ++_session;
             Looper.MainLooper.Post(() =>
             {
-                if (_destroyed || _listener == null)
+                if (_destroyed || _listener == null || session != _listening)
                     return;
                 _listener.OnReadyForSpeech(new Bundle());
-                if (!Utterances.TryDequeue(out var phrase))
-                {
-                    _listener.OnError(SpeechRecognizerError.SpeechTimeout);
-                    return;
-                }
+                Hear(session, 0);
+            });
+        }
+
+        void Hear(int session, int waited)
+        {
+            if (_destroyed || session != _listening)
+                return;
+            if (!Utterances.TryDequeue(out var phrase))
+            {
+                if (waited < SpeechTimeoutMillis)
+                    Looper.MainLooper.PostDelayed(() => Hear(session, waited + HearMillis), HearMillis);
+                else
+                    End(() => _listener.OnError(SpeechRecognizerError.SpeechTimeout));
+                return;
+            }
+            var results = new Bundle();
+            results.PutStringArrayList(ResultsRecognition, new List<string> { phrase });
+            End(() =>
+            {
                 _listener.OnBeginningOfSpeech();
                 _listener.OnEndOfSpeech();
-                var results = new Bundle();
-                results.PutStringArrayList(ResultsRecognition, new List<string> { phrase });
                 _listener.OnResults(results);
             });
         }
 
+        void End(System.Action tell)
+        {
+            _listening = 0;
+            tell();
+        }
+
+        /// <summary>Ends the listening going on; nothing was heard, so no speech matched.</summary>
         public void StopListening()
         {
+            if (_listening != 0)
+                Looper.MainLooper.Post(() => _listener?.OnError(SpeechRecognizerError.NoMatch));
+            _listening = 0;
         }
 
         public void Destroy() => _destroyed = true;
