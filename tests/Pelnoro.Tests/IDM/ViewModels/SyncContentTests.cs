@@ -105,7 +105,7 @@ namespace Pelnoro.Tests.IDM.ViewModels
             var repo = AppHost.Locate<IRepositoryService>();
             await Shipped<ReferenceLookup>(repo, "lut..US");
             await Shipped<ContentMasterLookup>(repo, "cma..US");
-            await Shipped<WorkflowDoc>(repo, "wrk..en-US..food-swap");
+            await Shipped<WorkflowDoc>(repo, "wrk..en-US..goals-assess-bg");
 
             var dashboard = AppHost.Open<DashboardHomeViewModel>();
             await AppHost.Until(() => dashboard.GreetingText == "Hi Ann");
@@ -113,9 +113,9 @@ namespace Pelnoro.Tests.IDM.ViewModels
             await AppHost.Until(() => discover.ContentDesription == "Browse our articles and recipes by topic.");
             Assert.Equal("Content library", discover.ContentLibraryTitle);
 
-            await AppHost.Locate<IQRCodeHandler>().HandleQRCodeAction("PELNORO-FOOD-SWAP");
+            await AppHost.Locate<IQRCodeHandler>().HandleQRCodeAction("PELNORO-CHECK-BG");
             var opened = (Dictionary<WorkflowNavigationParameters, object>)app.Navigations.Last(n => n.To == nameof(WorkflowPageViewModel)).Parameter;
-            Assert.Equal("food-swap", ((DisplayedQuiz)opened[WorkflowNavigationParameters.Workflow]).Workflow.ContentId);
+            Assert.Equal("goals-assess-bg", ((DisplayedQuiz)opened[WorkflowNavigationParameters.Workflow]).Workflow.ContentId);
         }
 
         /// <summary>
