@@ -124,11 +124,29 @@ namespace LANBEREX.IDM.Mobile.Services.Users {
                 e.Results.FirstOrDefault(kvp => kvp.Key == cachedDoc.Id) is KeyValuePair<string, T> found &&
                 found.Key != null)
             {
-                return found.Value;
+                return Newer(found.Value, cachedDoc);
             }
 
             return null;
         }
+
+        /// <summary>
+        /// A copy read from the store (a live query's result, which arrives some time after the
+        /// query ran, or GetUserDocSync's read, which takes no lock) takes the cached one's place
+        /// only when it is of a newer revision: the cached copy is the one this service's writers
+        /// change and save, so a copy read at its revision or an older one would put back what
+        /// they saved since, and the next save from it would drop it.
+        /// </summary>
+        static T Newer<T>(T read, T cached) where T : DocBaseModel
+        {
+            return read == null || cached?.Rev == null || read.Id != cached.Id ||
+                   (read.Rev != cached.Rev && Generation(read.Rev) >= Generation(cached.Rev))
+                ? read
+                : cached;
+        }
+
+        static int Generation(string revision) =>
+            int.TryParse(revision?.Split('-')[0], out var generation) ? generation : 0;
 
         public IdmUser GetUserDocUnsafe()
         {
@@ -139,9 +157,9 @@ namespace LANBEREX.IDM.Mobile.Services.Users {
             return _cachedUserLookup;
         }
         /// <summary>
-        /// Runs without taking _getUserSemaphore, so it can overwrite _cachedUser and
-        /// _cachedUserLookup while an async load holds the lock. Unlike GetUserDoc it never sets
-        /// _unsafeCachedUser.
+        /// Runs without taking _getUserSemaphore, so it can overwrite _cachedUserLookup, and
+        /// _cachedUser with a newer revision, while an async load holds the lock. Unlike GetUserDoc
+        /// it never sets _unsafeCachedUser.
         /// </summary>
         public IdmUser GetUserDocSync()
         {
@@ -201,7 +219,7 @@ namespace LANBEREX.IDM.Mobile.Services.Users {
                         OnUserLookupChanged));
                 }
 
-                _cachedUser = user;
+                _cachedUser = Newer(user, _cachedUser);
             }
 
             return user;
