@@ -380,15 +380,13 @@ namespace Pelnoro.AndroidHost
         static (Shown, string) FindWithValue(string line)
         {
             var words = line.Split(' ');
-            for (var n = words.Length - 1; n > 0; n--)
+            // The longest leading words that leave a value first, then the whole line with none.
+            foreach (var n in Enumerable.Range(1, words.Length - 1).Reverse().Append(words.Length))
             {
                 var id = string.Join(' ', words.Take(n));
                 if (Screen().Any(s => s.Id == id || s.Text?.Trim() == id))
                     return (Find(id), string.Join(' ', words.Skip(n)));
             }
-            // An id alone: no value (an emptied field).
-            if (Screen().Any(s => s.Id == line || s.Text?.Trim() == line))
-                return (Find(line), "");
             throw new ArgumentException($"nothing shown is named in \"{line}\"");
         }
 

@@ -97,25 +97,20 @@ namespace Android.Speech
             if (!Utterances.TryDequeue(out var phrase))
             {
                 if (waited < SpeechTimeoutMillis)
+                {
                     Looper.MainLooper.PostDelayed(() => Hear(session, waited + HearMillis), HearMillis);
-                else
-                    End(() => _listener.OnError(SpeechRecognizerError.SpeechTimeout));
+                    return;
+                }
+                _listening = 0;
+                _listener.OnError(SpeechRecognizerError.SpeechTimeout);
                 return;
             }
+            _listening = 0;
+            _listener.OnBeginningOfSpeech();
+            _listener.OnEndOfSpeech();
             var results = new Bundle();
             results.PutStringArrayList(ResultsRecognition, new List<string> { phrase });
-            End(() =>
-            {
-                _listener.OnBeginningOfSpeech();
-                _listener.OnEndOfSpeech();
-                _listener.OnResults(results);
-            });
-        }
-
-        void End(System.Action tell)
-        {
-            _listening = 0;
-            tell();
+            _listener.OnResults(results);
         }
 
         /// <summary>Ends the listening going on; nothing was heard, so no speech matched.</summary>
