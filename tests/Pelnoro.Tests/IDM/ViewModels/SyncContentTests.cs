@@ -95,7 +95,8 @@ namespace Pelnoro.Tests.IDM.ViewModels
 
         /// <summary>
         /// The reference lookup's texts: the Dashboard's greeting (read again each time the user
-        /// comes back to it), Discover's content library card, and a scanned code's workflow.
+        /// comes back to it), Discover's content library card, and a scanned code's workflow, which
+        /// its answer leaves.
         /// </summary>
         [Fact]
         public async Task TheReferenceLookupGreetsTheUserTextsTheLibraryCardAndOpensACodesWorkflow()
@@ -105,7 +106,8 @@ namespace Pelnoro.Tests.IDM.ViewModels
             var repo = AppHost.Locate<IRepositoryService>();
             await Shipped<ReferenceLookup>(repo, "lut..US");
             await Shipped<ContentMasterLookup>(repo, "cma..US");
-            await Shipped<WorkflowDoc>(repo, "wrk..en-US..goals-assess-bg");
+            await Shipped<WorkflowDoc>(repo, "wrk..en-US..check-bg");
+            await Shipped<Extension>(repo, "ext..home-open-article");
 
             var dashboard = AppHost.Open<DashboardHomeViewModel>();
             await AppHost.Until(() => dashboard.GreetingText == "Hi Ann");
@@ -115,7 +117,13 @@ namespace Pelnoro.Tests.IDM.ViewModels
 
             await AppHost.Locate<IQRCodeHandler>().HandleQRCodeAction("PELNORO-CHECK-BG");
             var opened = (Dictionary<WorkflowNavigationParameters, object>)app.Navigations.Last(n => n.To == nameof(WorkflowPageViewModel)).Parameter;
-            Assert.Equal("goals-assess-bg", ((DisplayedQuiz)opened[WorkflowNavigationParameters.Workflow]).Workflow.ContentId);
+            var quiz = ((DisplayedQuiz)opened[WorkflowNavigationParameters.Workflow]).Workflow.Root;
+            // The page opened can't be gone back from: its answer leaves, home and on to the article.
+            var state = new WorkflowModelState { Dialog = quiz, SelectedChoices = new ObservableCollection<DynamicChoice>(quiz.Choices.Take(1)) };
+            var extensions = AppHost.Locate<IExtensionProcessingService>();
+            await extensions.EnqueueAllProcessors(new List<BaseWorkflowNode> { quiz, state.SelectedChoices[0] }, state);
+            await extensions.ExecuteAllProcessors(state);
+            Assert.Equal("article-checking-blood-glucose", app.Navigation.CallsTo("PopToHomeThenNavigateTo").Single()[0]);
         }
 
         /// <summary>
