@@ -41,8 +41,9 @@ namespace LANBEREX.IDM.Mobile.ViewModel.Goals
                 if (param is List<GoalHistoryHeader>)
                 {
                     // OrderBy on a bool puts inactive goals (false) before active ones, and the
-                    // stable sort keeps the given order within each group. Items are added to the
-                    // list, never cleared, so navigating here again adds duplicates.
+                    // stable sort keeps the given order within each group. The list is cleared
+                    // first, so a visit shows only the headers it is given.
+                    GoalHistory.Clear();
                     foreach (var item in (param as List<GoalHistoryHeader>).OrderBy(x => x.IsGoalActive))
                     {
                         GoalHistory.Add(item);

@@ -55,6 +55,23 @@ namespace Pelnoro.Tests.IDM.ViewModels
             Assert.Equal(("Check your blood sugar", 1), (done.Description, done.NumDays));
         }
 
+        /// <summary>A goal history opened again, for another category, lists only the headers it is given.</summary>
+        [Fact]
+        public async Task AGoalHistoryOpenedAgainListsOnlyTheHeadersItIsGiven()
+        {
+            await using var app = await AppHost.Start();
+            var bg = new GoalHistoryHeader { Title = "Check your blood sugar", HistoryItems = new() { new() { Title = "March 3" } } };
+            var history = AppHost.Open<GoalHistoryViewModel>(new List<GoalHistoryHeader> { bg });
+            await AppHost.Until(() => history.GoalHistory.Count == 1);
+            history.ItemTapped(bg);
+
+            var food = new GoalHistoryHeader { Title = "Eat a vegetable", HistoryItems = new() };
+            // The page keeps its view model, so the next visit starts the same one.
+            history.OnNavigationStarted(new List<GoalHistoryHeader> { food });
+            await AppHost.Until(() => history.GoalHistory.Contains(food));
+            Assert.Equal(new object[] { food }, history.GoalHistory);
+        }
+
         static LANBEREX.Content.Models.Contentful Entry(string id, string type, string fields, params ContentTag[] tags) => new LANBEREX.Content.Models.Contentful
         {
             Locale = "en-US",
