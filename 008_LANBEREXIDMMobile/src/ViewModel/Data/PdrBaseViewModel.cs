@@ -62,9 +62,10 @@ namespace LANBEREX.IDM.Mobile.ViewModel.Data
 
                 SelectedDateRange = range;
 
-                // Both data sets load in parallel before the base class builds the report.
+                // Both data sets load in parallel before the base class builds the report. Insulin
+                // reaches the To day's last second, as the summary range does for BG and steps.
                 await Task.WhenAll(RefreshLoggingSummaryData(SelectedDateRange.StartDateTime.DateTime, SelectedDateRange.EndDateTime.DateTime),
-                    RefreshInsulinDoseLogData(SelectedDateRange.StartDateTime.DateTime, SelectedDateRange.EndDateTime.DateTime));
+                    RefreshInsulinDoseLogData(SelectedDateRange.StartDateTime.DateTime, SelectedDateRange.EndDateTime.DateTime.Date.AddDays(1).AddSeconds(-1)));
 
                 return await base.GeneratePatientReportData();
             }

@@ -11,6 +11,7 @@ using LANBEREX.Docstore.Models;
 using LANBEREX.IDM.Mobile.Model.DataVis;
 using LANBEREX.IDM.Mobile.Resources.Bundles;
 using LANBEREX.IDM.Mobile.Services.Data;
+using LANBEREX.IDM.Mobile.Services.DoseCapture;
 using LANBEREX.IDM.Mobile.ViewModel;
 using LANBEREX.IDM.Mobile.ViewModel.Data;
 using Xunit;
@@ -32,6 +33,11 @@ namespace Pelnoro.Tests.IDM.ViewModels
                 await data.LogBloodGlucoseLevel(new BDQuantity(value, UnitOfMeasure.MilligramsPerDeciliter), new DateTimeOffset(today.AddDays(-daysAgo).AddHours(9)));
             }
 
+            // A dose today, after the To day's midnight: the report covers all of that day.
+            await SyncContentTests.Shipped<IdmMedication>(AppHost.Locate<IRepositoryService>(), "med..en-US..insulin-long");
+            var doses = AppHost.Locate<IDoseLoggingService>();
+            await doses.SaveInjection((await doses.GetMedicationList()).Single(), 4, UnitOfMeasure.InsulinUnit, DateTimeOffset.Now, DateTimeOffset.Now, InjectionSite.InjectionSites.LeftThighTopInner);
+
             var format = AppHost.Open<PdrFormatViewModel>(new[] { today.AddDays(-7), today });
             Assert.Equal(new[] { "PDF", "CSV" }, format.FormatOptions.Select(f => f.Label));
             format.UpdateFormatCommand.Execute(format.FormatOptions[1]);
@@ -42,6 +48,7 @@ namespace Pelnoro.Tests.IDM.ViewModels
             var readings = report.BGHistoryData.SelectMany(d => d.BloodGlucoseLoggingEntries ?? new List<BloodGlucoseLogEntry>()).ToList();
             Assert.Equal(new[] { 90m, 130m }, readings.Select(r => r.Quantity.Value).OrderBy(v => v));
             Assert.Equal(110m, report.BloodGlucoseData.Average.Value);
+            Assert.Single(report.InsulinHistoryData);
 
             // The report page writes the readings as CSV rows under the app's column names.
             var csv = new MemoryStream();
