@@ -48,7 +48,9 @@ namespace Pelnoro.Pages
 									BGCleanupInProgressView?.UpdateStatus(ViewModel.BGStatus, ViewModel.MigrationStatusInPercentage, false);
 										break;
 								case nameof(ViewModel.IsPromoVisible):
-										TopTitleView.IsPromoVisible = ViewModel.IsPromoVisible;
+										// Set off the main thread with the promo's fetch; the view is set on the
+										// main thread, like the Promo case's tile.
+										Device.BeginInvokeOnMainThread(() => TopTitleView.IsPromoVisible = ViewModel.IsPromoVisible);
 										break;
 								case nameof(ViewModel.RecentInsulinData):
 										RenderInjectionTrackingShortcut(); break;
