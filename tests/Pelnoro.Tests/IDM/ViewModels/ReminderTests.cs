@@ -60,7 +60,7 @@ namespace Pelnoro.Tests.IDM.ViewModels
 
         /// <summary>
         /// Custom days: the page shows the weekdays once Custom is chosen, and two tapped there
-        /// are the reminder's days.
+        /// are the reminder's days, which the list shows with its time.
         /// </summary>
         [Fact]
         public async Task ACustomReminderForTwoWeekdaysTappedOnThePageIsSavedForThoseDays()
@@ -89,6 +89,8 @@ namespace Pelnoro.Tests.IDM.ViewModels
             await AppStart.Until(() => start.CurrentPage is NotificationsRemindersPage && start.Find<Label>("ReminderName") != null);
             var saved = IoCRegistry.Locate<IRemindersManager>().GetRemindersByType(ReminderTypes.LogBloodSugar).Single();
             Assert.Equal(new[] { DayOfWeek.Monday, DayOfWeek.Thursday }, saved.DayOfWeek.OrderBy(d => d));
+            // Its row in the list tells its days and time under its name.
+            Assert.Equal(("Monday, Thursday", "08:30"), await AppStart.OnMainLoop(() => (start.Find<Label>("ReminderDays").Text, start.Find<Label>("ReminderTimes").Text)));
         }
 
         static IEnumerable<Element> All(Element element) =>
