@@ -1,5 +1,6 @@
 using System.IO;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 using Android.App;
 using LANBEREX.Common.Mobile.Core.Services.SystemService;
@@ -11,16 +12,28 @@ namespace LANBEREX.Common.Droid.Services.SystemService
     /// </summary>
     public class InternalStorageService : IInternalStorageService
     {
+        // Writes run one at a time: callers save without awaiting each other (the reminders'
+        // settings), and two writes of one file at once leave it holding parts of both.
+        static readonly SemaphoreSlim writing = new SemaphoreSlim(1, 1);
+
         public async Task WriteASCIIAsync(string fileName, string data, FileWriteMode writeMode = FileWriteMode.REPLACE)
         {
             var path = GetResourceFilePath(fileName);
-            if (writeMode == FileWriteMode.APPEND)
+            await writing.WaitAsync();
+            try
             {
-                await File.AppendAllTextAsync(path, data, Encoding.ASCII);
+                if (writeMode == FileWriteMode.APPEND)
+                {
+                    await File.AppendAllTextAsync(path, data, Encoding.ASCII);
+                }
+                else
+                {
+                    await File.WriteAllTextAsync(path, data, Encoding.ASCII);
+                }
             }
-            else
+            finally
             {
-                await File.WriteAllTextAsync(path, data, Encoding.ASCII);
+                writing.Release();
             }
         }
 
