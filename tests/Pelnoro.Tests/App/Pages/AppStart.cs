@@ -154,7 +154,26 @@ namespace Pelnoro.Tests.App.Pages
                 IdmServices.ResetContainer();
             });
             await servers.StopAsync();
-            Directory.Delete(Folder, true);
+            await DeleteFolder(Folder);
+        }
+
+        /// <summary>
+        /// Deletes the app's folder once the app has stopped writing into it: a save it started
+        /// before its services were reset may still be ending.
+        /// </summary>
+        internal static async Task DeleteFolder(string folder)
+        {
+            for (var attempt = 0; Directory.Exists(folder); attempt++)
+            {
+                try
+                {
+                    Directory.Delete(folder, true);
+                }
+                catch (IOException) when (attempt < 50)
+                {
+                    await Task.Delay(100);
+                }
+            }
         }
     }
 }

@@ -261,7 +261,7 @@ namespace Pelnoro.Tests.IDM.ViewModels
             {
                 await servers.StopAsync();
                 IdmServices.ResetContainer();
-                Directory.Delete(Folder, true);
+                await AppStart.DeleteFolder(Folder);
             }
         }
     }
