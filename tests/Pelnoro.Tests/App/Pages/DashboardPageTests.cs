@@ -37,7 +37,11 @@ namespace Pelnoro.Tests.App.Pages
             await MainLoop.Run(() => start.Find<Button>("DashboardInsightButton").SendClicked());
             await AppStart.Until(() => PopupNavigation.Instance.PopupStack.LastOrDefault() is LearnArticleDetails details
                 && ((ArticleDetailsViewModel)details.BindingContext).Article?.Title == "Low blood glucose");
-            // Once viewed, the insight is not shown again.
+            // Once viewed, the insight is not shown again: the next poll shows another (a poll the
+            // Dashboard began before the tap may still put it back until then).
+            var insights = IoCRegistry.Locate<DashboardHomeViewModel>().InsightViewModel;
+            for (var polls = 0; polls < 10 && await AppStart.OnMainLoop(() => start.Find<Label>("DashboardInsightTitle").Text) == "Know the signs of a low"; polls++)
+                await MainLoop.Run(() => insights.PollInsights());
             Assert.NotEqual("Know the signs of a low", await AppStart.OnMainLoop(() => start.Find<Label>("DashboardInsightTitle").Text));
             await MainLoop.Run(() => PopupNavigation.Instance.PopAsync());
 

@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using System.Threading.Tasks;
 using LANBEREX.IDM.Mobile.ViewModel;
@@ -17,8 +18,19 @@ namespace Pelnoro.Tests.IDM.ViewModels
 
             chat.PostMessageCommand.Execute("How do I log insulin?");
 
-            await AppHost.Until(() => chat.Conversation?.Messages?.Any(m => !m.IsUserMessage && m.Attachments.Any(a => a.Text?.Contains("How do I log insulin?") == true)) == true);
-            Assert.Contains(chat.Conversation.Messages, m => m.IsUserMessage && m.Attachments.Single().Text == "How do I log insulin?");
+            // The app adds to the conversation off this thread: a read that meets an addition is read again.
+            await AppHost.Until(() =>
+            {
+                try
+                {
+                    return chat.Conversation?.Messages?.Any(m => !m.IsUserMessage && m.Attachments.Any(a => a.Text?.Contains("How do I log insulin?") == true)) == true
+                        && chat.Conversation.Messages.Any(m => m.IsUserMessage && m.Attachments.Single().Text == "How do I log insulin?");
+                }
+                catch (InvalidOperationException)
+                {
+                    return false;
+                }
+            });
         }
     }
 }
