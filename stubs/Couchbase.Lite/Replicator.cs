@@ -3,7 +3,9 @@
 // URL can't be reached. It pulls the documents of the configured channels (all when none are given)
 // and pushes every local change; a conflict goes to the deleted side, else the higher generation.
 // A checkpoint file in the database folder keeps the revision last synced for each document, so a
-// purged document comes back only when it changes on the server. Credentials are carried but not
+// purged document comes back only when it changes on the server. Where the folder has a sessions/
+// folder (the servers' stand-in writes it), a session cookie reads only the channels that its file
+// sessions/ID.json lists, and nothing once that file is gone; other credentials are carried but not
 // checked. Not Couchbase's code.
 using System;
 using System.Collections.Generic;
@@ -15,6 +17,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Couchbase.Lite.Logging;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 
 namespace Couchbase.Lite.Sync
 {
@@ -286,6 +289,11 @@ namespace Couchbase.Lite.Sync
             var checkpointChanged = false;
             var local = database.Snapshot().ToDictionary(d => d.Id);
             var channels = Config.Channels?.Where(c => c != null).ToList() ?? new List<string>();
+            var readable = ReadableChannels(folder);
+            if (readable != null)
+            {
+                channels = channels.Count > 0 ? channels.Intersect(readable).ToList() : readable;
+            }
             var push = Config.ReplicatorType != ReplicatorType.Pull;
             var pull = Config.ReplicatorType != ReplicatorType.Push;
 
@@ -296,7 +304,7 @@ namespace Couchbase.Lite.Sync
                 local.TryGetValue(remote.Id, out var mine);
                 var synced = checkpoint.GetValueOrDefault(remote.Id);
                 if (synced == remote.RevisionID ||
-                    (channels.Count > 0 && (remote.Deleted ? mine == null : !ChannelsOf(remote).Intersect(channels).Any())))
+                    ((channels.Count > 0 || readable != null) && (remote.Deleted ? mine == null : !ChannelsOf(remote).Intersect(channels).Any())))
                 {
                     continue;
                 }
@@ -355,7 +363,7 @@ namespace Couchbase.Lite.Sync
 
             if (checkpointChanged)
             {
-                File.WriteAllText(checkpointFile, JsonConvert.SerializeObject(checkpoint));
+                Json.WriteFile(checkpointFile, JsonConvert.SerializeObject(checkpoint));
             }
             var moved = pulled.Count + pushed.Count;
             if (moved == 0)
@@ -369,6 +377,21 @@ namespace Couchbase.Lite.Sync
             _progress.Completed += (ulong)moved;
             SetStatus(ReplicatorActivityLevel.Busy, null);
             return true;
+        }
+
+        /// <summary>
+        /// The channels the server lets the session's user read, none for a session it has ended; null
+        /// when the server keeps no sessions.
+        /// </summary>
+        private List<string> ReadableChannels(string folder)
+        {
+            var sessions = Path.Combine(folder, "sessions");
+            if (!(Config.Authenticator is SessionAuthenticator session) || !Directory.Exists(sessions))
+            {
+                return null;
+            }
+            var file = Path.Combine(sessions, session.SessionID + ".json");
+            return File.Exists(file) ? JObject.Parse(File.ReadAllText(file))["channels"].ToObject<List<string>>() : new List<string>();
         }
 
         /// <summary>

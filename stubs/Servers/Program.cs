@@ -7,14 +7,16 @@
 //   in the content root, which is stubs/Servers under dotnet run);
 // --sync: the folder standing for the sync server, where documents are counted and the content of
 //   sync-content is published at start (default: pelnoro/sync in the temp folder, as flags.json's
-//   sync-gateway-options url says);
+//   sync-gateway-options url says); its sessions/ folder holds the live sync sessions, each with the
+//   channels its user may read, for the sync stand-in's replicator;
 // --region: the country answered for the caller's IP (there is no geo-IP lookup on loopback).
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
+using System.Text.Json;
+using System.Text.Json.Nodes;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.Logging;
 
@@ -61,10 +63,11 @@ namespace Pelnoro.Servers
 
             var flagsFile = Path.GetFullPath(config["flags"] ?? "flags.json", builder.Environment.ContentRootPath);
             var syncFolder = config["sync"] ?? Path.Combine(Path.GetTempPath(), "pelnoro", "sync");
-            var sessions = new SyncSessions();
+            var region = config["region"] ?? "US";
+            var sessions = new SyncSessions(syncFolder, region);
             PublishContent(syncFolder);
 
-            var backend = new Backend(sessions, flagsFile, syncFolder, config["region"] ?? "US", app.Logger);
+            var backend = new Backend(sessions, flagsFile, syncFolder, region, app.Logger);
             new Authority(sessions, backend.CreateAccount, app.Logger).Map(app);
             backend.Map(app);
             return app;
@@ -73,7 +76,10 @@ namespace Pelnoro.Servers
 
     /// <summary>
     /// Sync sessions started for signed-in users. A session is known to others only by its id
-    /// string, which the app hands to the sync stand-in's replicator as its session cookie.
+    /// string, which the app hands to the sync stand-in's replicator as its session cookie. Each
+    /// live session is a file in the sync folder's sessions/ folder, named by its id, with the user
+    /// lookup id and the channels the user may read: the user's own (the user lookup id) and the
+    /// region's content channels.
     /// </summary>
     public sealed class SyncSessions
     {
@@ -81,13 +87,25 @@ namespace Pelnoro.Servers
 
         static readonly TimeSpan Ttl = TimeSpan.FromHours(24);
 
-        readonly ConcurrentDictionary<string, string> live = new ConcurrentDictionary<string, string>();
+        readonly string folder;
+        readonly string region;
+
+        public SyncSessions(string syncFolder, string region)
+        {
+            folder = Path.Combine(syncFolder, "sessions");
+            this.region = region;
+        }
 
         /// <summary>Starts a session and answers it in the app's SyncSessionCookie JSON shape.</summary>
         public Dictionary<string, object> Start(string userLookupId)
         {
             var sessionId = RandomNumberGenerator.GetHexString(40, true);
-            live[sessionId] = userLookupId;
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, sessionId + ".json"), JsonSerializer.Serialize(new Dictionary<string, object>
+            {
+                ["userlookup_id"] = userLookupId,
+                ["channels"] = new[] { userLookupId, "content-" + region, "content_startup-" + region }
+            }));
             return new Dictionary<string, object>
             {
                 ["cookie_name"] = CookieName,
@@ -101,8 +119,11 @@ namespace Pelnoro.Servers
         /// <summary>Ends every session of the user; answers how many were ended.</summary>
         public int End(string userLookupId)
         {
-            var ended = live.Where(s => s.Value == userLookupId).Select(s => s.Key).ToList();
-            ended.ForEach(id => live.TryRemove(id, out _));
+            var ended = Directory.Exists(folder)
+                ? Directory.GetFiles(folder, "*.json")
+                    .Where(f => JsonNode.Parse(File.ReadAllText(f))?["userlookup_id"]?.GetValue<string>() == userLookupId).ToList()
+                : new List<string>();
+            ended.ForEach(File.Delete);
             return ended.Count;
         }
     }

@@ -817,9 +817,10 @@ namespace LANBEREX.IDM.Mobile.ViewModel
                         start = new DateTime(start.Year, start.Month, start.Day, 0, 0, 0);
                         end = new DateTime(date.Year, date.Month, date.Day, 23, 59, 59);
                         break;
+                    // A custom range runs to its To day's last second, as the report asks for it.
                     case DateRange.DateRangeType.Custom:
                         start = dateRange.StartDateTime.DateTime;
-                        end = dateRange.EndDateTime.DateTime;
+                        end = dateRange.EndDateTime.DateTime.Date.AddDays(1).AddSeconds(-1);
                         break;
                     // Month ranges cover day 1 through the last day of the month, for example 1 to
                     // 29 February in a leap year.

@@ -143,10 +143,17 @@ namespace Pelnoro.Tests.IDM
         /// <summary>
         /// Empties the app's container. The app keeps its services for its whole life; the user
         /// profile service looks the repository up in the container when it is finalized, which an
-        /// emptied one cannot answer, so the one created is not finalized.
+        /// emptied one cannot answer, so the one created is not finalized. A reminders manager
+        /// loads its settings in the background (an async void, whose failure ends the process),
+        /// so that load ends first, while the container can answer it.
         /// </summary>
         public static void ResetContainer()
         {
+            foreach (var reminders in SimpleIoc.Default.GetAllCreatedInstances<IRemindersManager>())
+            {
+                Task.Run(reminders.GetUserReminderSettings).Wait(TimeSpan.FromSeconds(5));
+            }
+
             foreach (var profile in SimpleIoc.Default.GetAllCreatedInstances<IIdmUserProfileService>())
             {
                 GC.SuppressFinalize(profile);

@@ -55,6 +55,7 @@ namespace Pelnoro.Tests.IDM.ViewModels
             e.Buttons.FirstOrDefault(b => b.ButtonType == AlertButtonType.Confirm) ?? e.Buttons.FirstOrDefault();
 
         readonly WebApplication servers;
+        LdClient startFlags;
 
         AppHost(WebApplication servers, string folder)
         {
@@ -106,6 +107,7 @@ namespace Pelnoro.Tests.IDM.ViewModels
             Xamarin.Forms.Application.Current.Resources["StandardFont"] = 16.0;
             host.Register();
             Locate<IConfigBuilder>().Build();
+            host.startFlags = (Locate<LANBEREX.Common.Mobile.Core.Services.FeatureFlag.IFeatureFlagService>() as FeatureFlagService)?.Instance;
             // The app's strings take the phone's culture when first read (MainApplication reads its
             // notification channel names).
             LANBEREX.IDM.Mobile.Resources.BundleResourceManager.ResetCultureInfo();
@@ -242,7 +244,16 @@ namespace Pelnoro.Tests.IDM.ViewModels
         {
             try
             {
-                (IoCRegistry.Locate<LANBEREX.Common.Mobile.Core.Services.FeatureFlag.IFeatureFlagService>() as FeatureFlagService)?.Instance?.Dispose();
+                // The flags client the app started with, which a log out leaves behind, and the one it holds now.
+                startFlags?.Dispose();
+                try
+                {
+                    (IoCRegistry.Locate<LANBEREX.Common.Mobile.Core.Services.FeatureFlag.IFeatureFlagService>() as FeatureFlagService)?.Instance?.Dispose();
+                }
+                catch (Exception)
+                {
+                    // After a log out the app's services hold none.
+                }
                 // A save the app started in the background may still be writing: let it end.
                 for (var attempt = 0; ; attempt++)
                 {

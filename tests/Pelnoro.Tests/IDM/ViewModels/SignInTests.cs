@@ -6,10 +6,14 @@ using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
 using IdentityModel.OidcClient.Browser;
+using LANBEREX.BLE.Mobile.Integration.Devices;
 using LANBEREX.Docstore;
+using LANBEREX.Docstore.Fhir;
 using LANBEREX.Docstore.Mobile;
 using LANBEREX.Docstore.Models;
 using LANBEREX.IDM.Mobile.Model.Landing;
+using LANBEREX.IDM.Mobile.Services.Auth;
+using LANBEREX.IDM.Mobile.Services.Data;
 using LANBEREX.IDM.Mobile.Utils.MVVMLight;
 using LANBEREX.IDM.Mobile.ViewModel;
 using Pelnoro.Servers;
@@ -26,7 +30,9 @@ namespace Pelnoro.Tests.IDM.ViewModels
             await using var app = await AppHost.Start();
             await AppHost.RegionChosen();
             var lookupId = Authority.UserLookupId("alice@example.com");
-            await ServerAccount(app, new UserLookup(lookupId, "alice"), new IdmUser("alice") { NickName = "Alice", OnboardingCompletedOn = DateTimeOffset.Now.AddDays(-3) });
+            var channel = new List<string> { lookupId };
+            await ServerAccount(app, new UserLookup(lookupId, "alice") { Channels = channel },
+                new IdmUser("alice") { NickName = "Alice", OnboardingCompletedOn = DateTimeOffset.Now.AddDays(-3), Channels = channel });
             IoCRegistry.Register<IBrowser>(() => new FollowingBrowser("alice@example.com"));
 
             AppHost.Open<AuthViewModel>(new AuthModel { IsNewUser = false, SupportedLocales = new List<string> { "en-US" } });
@@ -34,6 +40,47 @@ namespace Pelnoro.Tests.IDM.ViewModels
             await AppHost.Until(() => app.Navigations.Any(), 30);
             Assert.Equal(nameof(DashboardHomeViewModel), app.Navigations.Single().To);
             Assert.Equal("Alice", (await AppHost.Locate<LANBEREX.IDM.Mobile.Services.Users.IIdmUserProfileService>().GetUserDoc()).NickName);
+        }
+
+        /// <summary>
+        /// A user who signs in on a phone after another user logged out there sees their own
+        /// greeting and readings: the sync server gives a session none of another user's documents,
+        /// such as the newer user lookup of the user who signed in before.
+        /// </summary>
+        [Fact]
+        public async Task AUserSigningInAfterAnotherLoggedOutSeesTheirOwnGreetingAndReadings()
+        {
+            await using var app = await AppHost.Start();
+            await AppHost.RegionChosen();
+            foreach (var user in new[] { "bob", "alice" })
+            {
+                var lookupId = Authority.UserLookupId(user + "@example.com");
+                var channel = new List<string> { lookupId };
+                await ServerAccount(app, new UserLookup(lookupId, user) { Channels = channel },
+                    new IdmUser(user) { NickName = user, OnboardingCompletedOn = DateTimeOffset.Now.AddDays(-3), Channels = channel });
+            }
+
+            async Task<DashboardHomeViewModel> SignIn(string user)
+            {
+                var navigations = app.Navigations.Count;
+                IoCRegistry.Register<IBrowser>(() => new FollowingBrowser(user + "@example.com"));
+                AppHost.Open<AuthViewModel>(new AuthModel { IsNewUser = false, SupportedLocales = new List<string> { "en-US" } });
+                await AppHost.Until(() => app.Navigations.Count > navigations, 30);
+                Assert.Equal(nameof(DashboardHomeViewModel), app.Navigations.Last().To);
+                return AppHost.Open<DashboardHomeViewModel>();
+            }
+
+            (await SignIn("alice")).OnPageDisappearing();
+            await AppHost.Locate<IPersonalDataService>().LogBloodGlucoseLevel(new BDQuantity(222, UnitOfMeasure.MilligramsPerDeciliter), DateTimeOffset.Now);
+            Assert.False(await AppHost.Locate<IRepositoryService>().SyncToServer());
+            // The profile service that the log out lets go looks the repository up when it is
+            // finalized, which the emptied container of a later test cannot answer.
+            GC.SuppressFinalize(AppHost.Locate<LANBEREX.IDM.Mobile.Services.Users.IIdmUserProfileService>());
+            await AppHost.Locate<IAuthService>().Logout();
+
+            var dashboard = await SignIn("bob");
+            await AppHost.Until(() => dashboard.GreetingText == "Hi bob" && dashboard.IsDataLoadingCompleted, 20);
+            Assert.Equal("-", dashboard.BGValue);
         }
 
         /// <summary>
