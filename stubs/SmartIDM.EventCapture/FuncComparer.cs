@@ -1,4 +1,4 @@
-// Stand-in for SmartIDM.EventCapture.FuncComparer, which 002 uses to order its sorted sets: a
+// Stand-in for SmartIDM.EventCapture.FuncComparer, which LANBEREX.BLE.Mobile uses to order its sorted sets: a
 // comparer that calls the given function. Written from its callers; not the library's code.
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,5 @@
-// Stand-in for the meter maker's Java SDK (the com.caldara.mobile classes that 012 and 013 bind) as the host
-// JVM holds it, with only the members that 010's CaldaraNativeService calls: PassiveBluetoothManager (its one
+// Stand-in for the meter maker's Java SDK (the com.caldara.mobile classes that TalreDex.Android.BLE and TalreDex.Android.Core bind) as the host
+// JVM holds it, with only the members that Pelnoro.Droid's CaldaraNativeService calls: PassiveBluetoothManager (its one
 // instance, holding the Bluetooth listener it is given), Session (its one instance, holding the User it is
 // started with until it is ended, and its session listener) and User (holding its organization id, user id and
 // mobile token). No meter is here: no peripheral is found and no record is yielded, so no listener is called.

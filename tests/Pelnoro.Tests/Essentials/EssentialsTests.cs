@@ -18,7 +18,7 @@ using Xunit;
 namespace Pelnoro.Tests.Essentials
 {
     /// <summary>The app's services over Xamarin.Essentials, on the Android stand-in.</summary>
-    [Collection("Droid010")]
+    [Collection("Pelnoro.Droid")]
     public class EssentialsTests
     {
         static EssentialsTests()

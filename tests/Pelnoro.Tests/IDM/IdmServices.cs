@@ -34,7 +34,7 @@ using Xunit;
 namespace Pelnoro.Tests.IDM
 {
     /// <summary>
-    /// The app's 008 services registered in SimpleIoc as App.InitCriticalServices and
+    /// The app's LANBEREX.IDM.Mobile services registered in SimpleIoc as App.InitCriticalServices and
     /// InitOtherServices register them, over a real repository in a temporary folder, the
     /// shipped flags file and the shipped Contentful entries; the device's own services (preferences, files, notifications,
     /// locale, device info, the Android head's event log) are in-memory doubles made by <see cref="Device"/>.

@@ -40,7 +40,7 @@ namespace Pelnoro.Tests.IDM.ViewModels
     /// <summary>
     /// The app's services registered by MainApplication and App themselves, against the servers
     /// stand-in started in-process, the LaunchDarkly stand-in reading a copy of its flags file and
-    /// the Contentful stand-in reading its content folder, with 003's platform services on the
+    /// the Contentful stand-in reading its content folder, with LANBEREX.Common.Droid's platform services on the
     /// Android stand-in. What the user and the Forms pages do (answering alerts, page navigation),
     /// the network state and the activity's status bar are recording fakes.
     /// </summary>
@@ -200,7 +200,7 @@ namespace Pelnoro.Tests.IDM.ViewModels
 
         void Register()
         {
-            // The phone: MainApplication's services (003's platform ones on the Android stand-in),
+            // The phone: MainApplication's services (LANBEREX.Common.Droid's platform ones on the Android stand-in),
             // with the app's data in this host's folder, then App.InitCriticalServices.
             Android.Content.Context.DataDirectory = Folder;
             AppStart.NewProcess();

@@ -4,7 +4,7 @@ using LANBEREX.Common.Droid;
 using LANBEREX.Common.Mobile.Core;
 using Xunit;
 
-namespace Pelnoro.Tests.Droid010
+namespace Pelnoro.Tests.PelnoroDroid
 {
     public class LocalizeTests
     {

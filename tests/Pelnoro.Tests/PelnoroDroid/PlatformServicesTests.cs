@@ -12,15 +12,15 @@ using LANBEREX.Common.Mobile.Core.Services.SystemService;
 using LANBEREX.Common.Mobile.Services.SystemService;
 using Xunit;
 
-namespace Pelnoro.Tests.Droid010
+namespace Pelnoro.Tests.PelnoroDroid
 {
-    /// <summary>The Android platform services of 003, on the Android stand-in, with the app's data in a folder of their own.</summary>
-    [Collection("Droid010")]
+    /// <summary>The Android platform services of LANBEREX.Common.Droid, on the Android stand-in, with the app's data in a folder of their own.</summary>
+    [Collection("Pelnoro.Droid")]
     public class PlatformServicesTests
     {
         static PlatformServicesTests()
         {
-            Context.DataDirectory = Path.Combine(Path.GetTempPath(), "pelnoro-droid010-" + Guid.NewGuid().ToString("N"));
+            Context.DataDirectory = Path.Combine(Path.GetTempPath(), "pelnoro-droidPelnoro.Droid-" + Guid.NewGuid().ToString("N"));
         }
 
         [Fact]

@@ -6,9 +6,9 @@ using IdentityModel.OidcClient.Browser;
 using Pelnoro.Droid.Auth;
 using Xunit;
 
-namespace Pelnoro.Tests.Droid010
+namespace Pelnoro.Tests.PelnoroDroid
 {
-    [Collection("Droid010")]
+    [Collection("Pelnoro.Droid")]
     public class ChromeCustomBrowserTests
     {
         [Fact]

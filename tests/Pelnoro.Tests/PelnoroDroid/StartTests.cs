@@ -14,7 +14,7 @@ using Pelnoro.Tests.Droid;
 using Rg.Plugins.Popup.Services;
 using Xunit;
 
-namespace Pelnoro.Tests.Droid010
+namespace Pelnoro.Tests.PelnoroDroid
 {
     [Collection("View models")]
     public class StartTests
