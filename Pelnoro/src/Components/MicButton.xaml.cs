@@ -256,7 +256,7 @@ namespace Pelnoro.Components {
             float height = (float)backgroundCanvas.Height;
             float width = (float)backgroundCanvas.Width;
 
-            float maxRadius = (float)(height / 2.6f);
+            float maxRadius = height / 2.6f;
 
             // t runs 0..1 over every 2000 ms: the first half grows the arc to 300 degrees, the
             // second half moves its start up to meet its end.
@@ -281,7 +281,7 @@ namespace Pelnoro.Components {
             path1.Close();
 
             // The whole spinner also turns once every 4000 ms around the centre.
-            canvas.RotateDegrees( 360 * ((float) Interpolate(DateTimeOffset.Now.ToUnixTimeMilliseconds() - start, 4000)), (float)width / 2,  (float)height / 2);
+            canvas.RotateDegrees( 360 * ((float) Interpolate(DateTimeOffset.Now.ToUnixTimeMilliseconds() - start, 4000)), width / 2,  height / 2);
 
             canvas.DrawPath(path1, spinnerPaint);
         }
