@@ -117,8 +117,7 @@ namespace Pelnoro.PdfView
 
         private SKTypeface GetTypeface(string name)
         {
-            var typeface = SKTypeface.FromStream(Assembly.GetExecutingAssembly().GetManifestResourceStream($"Pelnoro.Branding.Fonts.{name}"));
-            return typeface;
+            return SKTypeface.FromStream(Assembly.GetExecutingAssembly().GetManifestResourceStream($"Pelnoro.Branding.Fonts.{name}"));
         }
 
         protected SKPaint GetPaint(SKColor color, SKFontStyle style, float pointSize)
