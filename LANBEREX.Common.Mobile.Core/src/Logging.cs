@@ -301,7 +301,7 @@ namespace LANBEREX.Common.Mobile.Core
                 // ensure the minimum log level is accepted.
                 if (level >= k.MinLevel)
                 {
-                    (k as ILogSink).WriteOut(entry);
+                    k.WriteOut(entry);
                 }
             }
 

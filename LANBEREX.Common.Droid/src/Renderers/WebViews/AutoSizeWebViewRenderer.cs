@@ -44,7 +44,7 @@ namespace LANBEREX.Common.Droid.Renderers.WebViews
 
             if (e.NewElement != null)
             {
-                var htmlWebView = (AutoSizeWebView)(e.NewElement as AutoSizeWebView);
+                var htmlWebView = e.NewElement as AutoSizeWebView;
 
                 if (!string.IsNullOrEmpty(htmlWebView.HtmlString))
                 {
