@@ -37,12 +37,12 @@ namespace LANBEREX.Common.Mobile.Core.Services.Auth
         /// <summary>
         /// Copies the session id and expiration from syncSession, which must not be null.
         /// </summary>
-        public SyncSessionCookie(SyncSession syncSession, bool isAuth, string userLookupId)
+        public SyncSessionCookie(SyncSession syncSession, bool isAnonymous, string userLookupId)
         {
             CookieName = SyncGatewaySessionName;
             Expires = syncSession.Expiration;
             UserLookupId = userLookupId;
-            IsAnonymous = isAuth;
+            IsAnonymous = isAnonymous;
             SessionId = syncSession.Id;
         }
 

@@ -230,10 +230,10 @@ namespace LANBEREX.Common.Mobile.Core.Services.FeatureFlag
 
             // Keeps the original variation index and reason, so GetReturnValue can still see error
             // reasons for the JSON value.
-            var typedM = new LaunchDarkly.Sdk.EvaluationDetail<T>(deserializeValue, evaluation.VariationIndex, evaluation.Reason);
+            var typedEvaluation = new LaunchDarkly.Sdk.EvaluationDetail<T>(deserializeValue, evaluation.VariationIndex, evaluation.Reason);
 
             //get value
-            return GetReturnValue(key, userDefault, typedM);
+            return GetReturnValue(key, userDefault, typedEvaluation);
         }
 
         /// <summary>

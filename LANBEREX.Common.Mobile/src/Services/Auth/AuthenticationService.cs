@@ -269,9 +269,9 @@ namespace LANBEREX.Common.Mobile.Services.Auth
       // Tokens that are not readable JWTs are kept as raw strings with no claims parsed.
       if (idhandler.CanReadToken(authToken?.IdToken))
       {
-        JwtSecurityToken idjwt2 = idhandler.ReadJwtToken(authToken.IdToken);
+        JwtSecurityToken idJwt = idhandler.ReadJwtToken(authToken.IdToken);
         bool? tmpVerified;
-        if (TryParseBoolValue(idjwt2, "email_verified", out tmpVerified))
+        if (TryParseBoolValue(idJwt, "email_verified", out tmpVerified))
         {
           authToken.IsEmailVerified = tmpVerified;
         }
@@ -279,56 +279,56 @@ namespace LANBEREX.Common.Mobile.Services.Auth
         // Parse the custom claims from IdToken
         string authPropertyBase = clientConfig.AuthIdTokenPropertyBase;
         bool? tmpRememberMe;
-        if (TryParseBoolValue(idjwt2, $"{authPropertyBase}rememberme", out tmpRememberMe))
+        if (TryParseBoolValue(idJwt, $"{authPropertyBase}rememberme", out tmpRememberMe))
         {
           authToken.IsRememberMeEnabled = tmpRememberMe;
         }
 
         bool? tmpEmailOptIn;
-        if (TryParseBoolValue(idjwt2, $"{authPropertyBase}emailoptin", out tmpEmailOptIn))
+        if (TryParseBoolValue(idJwt, $"{authPropertyBase}emailoptin", out tmpEmailOptIn))
         {
           authToken.IsEmailOptInEnabled = tmpEmailOptIn;
         }
 
         string tmpEmailDomain;
-        if (TryParseStringValue(idjwt2, $"{authPropertyBase}email_domain", out tmpEmailDomain))
+        if (TryParseStringValue(idJwt, $"{authPropertyBase}email_domain", out tmpEmailDomain))
         {
           authToken.EmailDomain = tmpEmailDomain;
         }
 
         string tmpNickname;
-        if (TryParseStringValue(idjwt2, $"{authPropertyBase}nickname", out tmpNickname))
+        if (TryParseStringValue(idJwt, $"{authPropertyBase}nickname", out tmpNickname))
         {
           authToken.UserNickname = tmpNickname;
         }
 
         List<string> tmpRoles;
-        if (TryParseJsonValue(idjwt2, $"{authPropertyBase}roles", out tmpRoles))
+        if (TryParseJsonValue(idJwt, $"{authPropertyBase}roles", out tmpRoles))
         {
           authToken.Roles = tmpRoles;
         }
 
         string tmpSupportIdentifier;
-        if (TryParseStringValue(idjwt2, $"{authPropertyBase}supportidentifier", out tmpSupportIdentifier))
+        if (TryParseStringValue(idJwt, $"{authPropertyBase}supportidentifier", out tmpSupportIdentifier))
         {
           authToken.SupportIdentifier = tmpSupportIdentifier;
         }
 
         SyncSessionCookie tmpSessionCookie;
-        if (TryParseJsonValue(idjwt2, $"{authPropertyBase}syncsession", out tmpSessionCookie))
+        if (TryParseJsonValue(idJwt, $"{authPropertyBase}syncsession", out tmpSessionCookie))
         {
           authToken.SessionCookie = tmpSessionCookie;
         }
       }
 
       // Access Token
-      var acehandler = new JwtSecurityTokenHandler();
-      if (acehandler.CanReadToken(authToken?.AccessToken))
+      var accessHandler = new JwtSecurityTokenHandler();
+      if (accessHandler.CanReadToken(authToken?.AccessToken))
       {
-        JwtSecurityToken ajwt2 = acehandler.ReadJwtToken(authToken.AccessToken);
+        JwtSecurityToken accessJwt = accessHandler.ReadJwtToken(authToken.AccessToken);
 
         //check expiration
-        if (ajwt2.Payload.TryGetValue("exp", out object tmpExp) && tmpExp is long)
+        if (accessJwt.Payload.TryGetValue("exp", out object tmpExp) && tmpExp is long)
         {
           DateTimeOffset date = ((long)tmpExp).ConvertEpochTime();
           authToken.Expiration = date;
@@ -338,10 +338,10 @@ namespace LANBEREX.Common.Mobile.Services.Auth
       return authToken;
     }
 
-    private static bool TryParseJsonValue<T>(JwtSecurityToken idjwt2, string key, out T result)
+    private static bool TryParseJsonValue<T>(JwtSecurityToken idJwt, string key, out T result)
     {
       // Ensure token has key
-      if (idjwt2.Payload.TryGetValue(key, out var tmp))
+      if (idJwt.Payload.TryGetValue(key, out var tmp))
       {
         string value = null;
         try
@@ -372,9 +372,9 @@ namespace LANBEREX.Common.Mobile.Services.Auth
       return false;
     }
 
-    private static bool TryParseBoolValue(JwtSecurityToken idjwt2, string key, out bool? result)
+    private static bool TryParseBoolValue(JwtSecurityToken idJwt, string key, out bool? result)
     {
-      if (idjwt2.Payload.TryGetValue(key, out var tmp))
+      if (idJwt.Payload.TryGetValue(key, out var tmp))
       {
         // Only values that parse as "true" or "false" (case-insensitive) count as present.
         if (bool.TryParse(tmp?.ToString(), out bool value))
@@ -387,9 +387,9 @@ namespace LANBEREX.Common.Mobile.Services.Auth
       return false;
     }
 
-    private static bool TryParseStringValue(JwtSecurityToken idjwt2, string key, out string result)
+    private static bool TryParseStringValue(JwtSecurityToken idJwt, string key, out string result)
     {
-      if (idjwt2.Payload.TryGetValue(key, out var value))
+      if (idJwt.Payload.TryGetValue(key, out var value))
       {
         // A key that is present always counts as found, even if its value is null.
         result = value?.ToString();
