@@ -68,7 +68,7 @@ namespace LANBEREX.Docstore.Content
             Title = JsonParser.GetString(rawContent, "fields.title", JsonParser.GetString(rawContent,"title", string.Empty));
             // Only the "fields" form is read here. A value that is missing, non-numeric or null
             // makes TryParse leave wkId at 0.
-            int.TryParse((string) rawContent["fields"]?[(object) "workflowId"],  out int wkId);
+            int.TryParse((string) rawContent["fields"]?["workflowId"],  out int wkId);
             WorkflowId = wkId;
             StarterText = JsonParser.GetString(rawContent, "fields.starterText", JsonParser.GetString(rawContent, "starterText", string.Empty));
             SummaryText = JsonParser.GetString(rawContent, "fields.starterTextFollowup",JsonParser.GetString(rawContent,"starterTextFollowup", string.Empty));

@@ -35,7 +35,7 @@ namespace LANBEREX.Docstore.Content
         {
             // The same workflow values are set again in SetRaw, so they survive deserialization
             // followed by SetRaw.
-            WorkflowId = (int)WorkflowIds.FollowupTip;
+            WorkflowId = WorkflowIds.FollowupTip;
             WorkflowContentId = "X8c1iPxdsqcs4coKm0sq6";
             ContentType = "tip";
         }
@@ -43,7 +43,7 @@ namespace LANBEREX.Docstore.Content
         public override void SetRaw(JObject rawContent, List<string> allCountries)
         {
             base.SetRaw(rawContent, allCountries);
-            WorkflowId = (int) WorkflowIds.FollowupTip;
+            WorkflowId = WorkflowIds.FollowupTip;
             WorkflowContentId = "X8c1iPxdsqcs4coKm0sq6";
             Title = rawContent.StringValue("fields.tipTitle", rawContent.StringValue("tipTitle", String.Empty));
             StarterText = rawContent.StringValue("fields.tipStarter", rawContent.StringValue("tipStarter", String.Empty));

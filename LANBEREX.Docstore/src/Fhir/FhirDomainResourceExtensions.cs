@@ -415,7 +415,7 @@ namespace LANBEREX.Docstore.Fhir
                 {
                     // Each reference's own Url is used as the item key; a reference without a Url
                     // will fail here.
-                    trg.Add(new FhirListExtensionItem<ResourceReference> { Uri = ((Uri)r.Url).ToString(), Element = r });
+                    trg.Add(new FhirListExtensionItem<ResourceReference> { Uri = r.Url.ToString(), Element = r });
                 }
             }
 

@@ -217,7 +217,7 @@ namespace LANBEREX.Docstore.Models
 	                }
                     // The untrimmed value is passed as the start here, while the end may be the
                     // trimmed start.
-                    FhirResource.Effective = (DataType)value.TimeStampToPeriod(existingEnd);
+                    FhirResource.Effective = value.TimeStampToPeriod(existingEnd);
 	            }
 	            else
 	            {
@@ -246,7 +246,7 @@ namespace LANBEREX.Docstore.Models
                 // a period that starts and ends at the same instant.
                 DateTimeOffset? utcStart = TimeStamp ?? utcEnd; // if incoming start is null, and our DateAsserted is null, default to the End
                 // This replaces the whole Effective element. DateAsserted is left untouched.
-                FhirResource.Effective = (DataType) utcStart.TimeStampToPeriod(utcEnd);
+                FhirResource.Effective = utcStart.TimeStampToPeriod(utcEnd);
             }
         }
 
@@ -538,7 +538,7 @@ namespace LANBEREX.Docstore.Models
                             // The double is converted to decimal, e.g. 4.5 units becomes 4.5m.
                             // Nothing here checks the value against MaximumInsulinDoseValue or
                             // MinimumInsulinDoseValue.
-                            Dose = (DataType) units.GetQuantity(Convert.ToDecimal(amountTaken))
+                            Dose = units.GetQuantity(Convert.ToDecimal(amountTaken))
                         }
                     },
                     Route = route

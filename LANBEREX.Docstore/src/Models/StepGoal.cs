@@ -43,7 +43,7 @@ namespace LANBEREX.Docstore.Models
         public int Target
         {
             // This throws if no minimum target has been set; a fractional target is truncated.
-            get => decimal.ToInt32((decimal)GetTargetMin().Value.Value);
+            get => decimal.ToInt32(GetTargetMin().Value.Value);
             set
             {
                 // Only a minimum is set; the second argument is null.

@@ -267,7 +267,7 @@ namespace LANBEREX.Docstore.Serialization
         /// <returns>The <see cref="IDictionary{String,Object}"/> instance.</returns>
         public static IDictionary<string, object> SerializeAllToJsonDictionaryLowercase(DocBaseModel docBaseModel)
         {
-            return ToJsonDictionary((object)docBaseModel, true, true);
+            return ToJsonDictionary(docBaseModel, true, true);
         }
 
         /// <summary>

@@ -40,7 +40,7 @@ namespace LANBEREX.Docstore.Content.Extensions
                 if (jToken != null && jToken.Type != JTokenType.Null)
                     val = jToken;
             }
-            return val != null ? val : (Object)defaultValue;
+            return val != null ? val : defaultValue;
         }
     }
 }
