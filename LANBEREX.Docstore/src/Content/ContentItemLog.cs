@@ -195,8 +195,7 @@ namespace LANBEREX.Docstore.Content
             {
                 // propName must name a bool property of ContentItemLogEntry, such as "IsSaved" or
                 // "IsLiked".
-                var list = Log?.Where(i => (bool)i.GetType().GetProperty(propName).GetValue(i, null) && i.ContentItemType == contentItemType)?.Select(i => i.ContentItemId);
-                return list;
+                return Log?.Where(i => (bool)i.GetType().GetProperty(propName).GetValue(i, null) && i.ContentItemType == contentItemType)?.Select(i => i.ContentItemId);
             }
             catch (Exception)
             {

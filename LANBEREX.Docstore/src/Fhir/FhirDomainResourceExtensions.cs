@@ -73,8 +73,7 @@ namespace LANBEREX.Docstore.Fhir
         {
             // Null when the extension is absent or its Integer holds no value; callers must handle
             // both as "not set".
-            var i = res.GetExtensionValue<Integer>(url)?.Value;
-            return i;
+            return res.GetExtensionValue<Integer>(url)?.Value;
         }
 
         /// <summary>
@@ -105,8 +104,7 @@ namespace LANBEREX.Docstore.Fhir
         {
             // Returns null for absent, unlike GetWasManuallyRecorded which collapses that case to
             // false.
-            var i = res.GetExtensionValue<FhirBoolean>(url)?.Value;
-            return i;
+            return res.GetExtensionValue<FhirBoolean>(url)?.Value;
         }
 
         /// <summary>
@@ -135,8 +133,7 @@ namespace LANBEREX.Docstore.Fhir
         {
             // Stored as FhirDecimal, so the decimal's scale travels with it; 1.50 and 1.5 may not
             // read back identically as text.
-            var i = res.GetExtensionValue<FhirDecimal>(url)?.Value;
-            return i;
+            return res.GetExtensionValue<FhirDecimal>(url)?.Value;
         }
 
         /// <summary>

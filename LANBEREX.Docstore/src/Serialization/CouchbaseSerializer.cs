@@ -716,9 +716,7 @@ namespace LANBEREX.Docstore.Serialization
         static object SlowConvertToJObjectAndBack(object fromValue, Type toType, Newtonsoft.Json.JsonSerializer customCbSerializer)
         {
             var objAsJToken = JToken.FromObject(fromValue, customCbSerializer);
-            var converted = objAsJToken?.ToObject(toType, customCbSerializer);
-
-            return converted;
+            return objAsJToken?.ToObject(toType, customCbSerializer);
         }
     }
 }

@@ -98,8 +98,7 @@ namespace LANBEREX.Docstore.Serialization
             // Without settings, the FHIR write settings are used so the resource is emitted in
             // FHIR JSON form.
             JsonSerializer serializer = JsonSerializer.Create(jsonSettings ?? FhirJsonConverter.CreateFhirJsonSerializerSettingsWrite());
-            JToken jToken =  JToken.FromObject(o, serializer);
-            return jToken;
+            return JToken.FromObject(o, serializer);
         }
     }
 }
