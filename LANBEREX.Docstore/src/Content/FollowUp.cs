@@ -38,9 +38,9 @@ namespace LANBEREX.Docstore.Content
                     case ContentTypes.ContentTypeInsight: //"insights"
                         // Only WorkflowId 19 or 20 select an id here. For any other number the
                         // cached or previously set value is returned unchanged.
-                        if(WorkflowId == 19)
+                        if(WorkflowId == WorkflowIds.InsightTemplate1)
                             _workflowContentId = "2ZEAsjbPUAIGKoQwESq8EA";
-                        else if(WorkflowId == 20)
+                        else if(WorkflowId == WorkflowIds.InsightTemplate2)
                             _workflowContentId = "1kB6O8MPSgyMiEmCS8QeIq";
                         break;
                     default:

@@ -29,12 +29,12 @@ namespace LANBEREX.Docstore.Content
             // an empty one, leaves the workflow fields unset.
             if (ruleId.Equals("I01"))
             {
-                WorkflowId = 19;
+                WorkflowId = WorkflowIds.InsightTemplate1;
                 WorkflowContentId = ReservedContentIds.WorkflowFollowup1Bg;
             }
             else if (ruleId.Equals("I02"))
             {
-                WorkflowId = 20;
+                WorkflowId = WorkflowIds.InsightTemplate2;
                 WorkflowContentId = ReservedContentIds.WorkflowFollowup3Bg;
             }
 

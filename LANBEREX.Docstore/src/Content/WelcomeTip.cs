@@ -23,9 +23,8 @@ namespace LANBEREX.Docstore.Content
         public WelcomeTip()
         {
             // Set default workflowId
-            this.WorkflowId = 18;
-            // The workflow id and content type together mark this document as a welcome tip; 18
-            // matches WorkflowIds.FollowupTip.
+            this.WorkflowId = WorkflowIds.FollowupTip;
+            // The workflow id and content type together mark this document as a welcome tip.
             this.ContentType = "welcomeTip";
         }
 
@@ -36,7 +35,7 @@ namespace LANBEREX.Docstore.Content
 
             // Set again after the base parse so that any workflow id read by base.SetRaw cannot
             // replace the welcome-tip value.
-            this.WorkflowId = 18;
+            this.WorkflowId = WorkflowIds.FollowupTip;
             // Each field is read from "fields.<name>" first and falls back to the top-level
             // "<name>", so both nested and flattened raw shapes parse.
             this.Title = JsonParser.GetString(rawContent, "fields.tipTitle", JsonParser.GetString(rawContent, "tipTitle", String.Empty));
