@@ -40,11 +40,11 @@ namespace LANBEREX.Docstore.Content
 
             if (!string.IsNullOrEmpty(lastUpdated))
             {
-                DateTimeOffset out1;
+                DateTimeOffset parsedLastUpdated;
                 // The parse result is ignored, so an unparsable date stores DateTimeOffset's
                 // default value instead of staying null.
-                DateTimeOffset.TryParse(lastUpdated, out out1);
-                LastUpdated = out1;
+                DateTimeOffset.TryParse(lastUpdated, out parsedLastUpdated);
+                LastUpdated = parsedLastUpdated;
             }
 
             Body = JsonParser.GetString(rawContent, "fields.body");

@@ -160,10 +160,10 @@ namespace LANBEREX.Docstore.Fhir
         /// <param name="url"></param>
         public static string GetStringExtension(this DomainResource res, string url)
         {
-            var i = res.GetExtensionValue<FhirString>(url);
+            var extensionValue = res.GetExtensionValue<FhirString>(url);
             // ToString on the FhirString rather than .Value; an absent extension still yields
             // null.
-            return i?.ToString();
+            return extensionValue?.ToString();
         }
 
         /// <summary>
@@ -244,10 +244,10 @@ namespace LANBEREX.Docstore.Fhir
         /// <param name="url"></param>
         public static T GetJsonExtension<T>(this DomainResource res, string url)
         {
-            var i = res.GetExtensionValue<FhirString>(url);
+            var extensionValue = res.GetExtensionValue<FhirString>(url);
             // Absent extension gives default(T), which is null for reference types and zero-like
             // for structs; malformed JSON throws from Json.NET.
-            return i == null ? default(T) : JsonConvert.DeserializeObject<T>(i.ToString());
+            return extensionValue == null ? default(T) : JsonConvert.DeserializeObject<T>(extensionValue.ToString());
         }
 
         /// <summary>
@@ -255,9 +255,9 @@ namespace LANBEREX.Docstore.Fhir
         /// </summary>
         public static DateTimeOffset? GetDateTimeOffsetExtension(this DomainResource res, string url)
         {
-            var i = res.GetExtensionValue<FhirDateTime>(url);
+            var extensionValue = res.GetExtensionValue<FhirDateTime>(url);
             // Null only when the extension is absent.
-            return i?.ToDateTimeOffset(TimeZoneInfo.Local.GetUtcOffset(DateTime.UtcNow));
+            return extensionValue?.ToDateTimeOffset(TimeZoneInfo.Local.GetUtcOffset(DateTime.UtcNow));
         }
 
 

@@ -108,9 +108,9 @@ namespace LANBEREX.Docstore.Models
             {
                 // Each setter rebuilds the target from both bounds, so setting the minimum keeps
                 // the current maximum.
-                var q = Units.GetQuantity(value);
-                var x = GetTargetMax();
-                SetTarget(q, x);
+                var min = Units.GetQuantity(value);
+                var max = GetTargetMax();
+                SetTarget(min, max);
             }
         }
 
@@ -120,9 +120,9 @@ namespace LANBEREX.Docstore.Models
             get => GetTargetMax()?.Value;
             set
             {
-                var q = GetTargetMin();
-                var x = Units.GetQuantity(value);
-                SetTarget(q, x);
+                var min = GetTargetMin();
+                var max = Units.GetQuantity(value);
+                SetTarget(min, max);
             }
         }
     }

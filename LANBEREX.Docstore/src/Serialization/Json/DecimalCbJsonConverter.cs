@@ -19,8 +19,8 @@ namespace LANBEREX.Docstore.Serialization.Json
         public override object ReadJson(JsonReader reader, Type objectType, object existingValue,
             JsonSerializer serializer)
         {
-            var t = objectType == typeof(decimal);
-            var u = objectType == typeof(decimal?);
+            var isDecimal = objectType == typeof(decimal);
+            var isNullableDecimal = objectType == typeof(decimal?);
 
             // An existing value of any type other than decimal is rejected.
             if (existingValue != null && !(existingValue is decimal || existingValue is decimal?))
@@ -33,16 +33,16 @@ namespace LANBEREX.Docstore.Serialization.Json
             // A JSON null becomes null for decimal? and 0 for decimal.
             if (reader.TokenType == JsonToken.Null)
             {
-                if (u)
+                if (isNullableDecimal)
                     return null;
                 return 0m;
             }
 
             CultureInfo culture = serializer.Culture;
 
-            var jToken = reader.TokenType;
-            var vToken = reader.Value;
-            if (jToken == JsonToken.String)
+            var tokenType = reader.TokenType;
+            var tokenValue = reader.Value;
+            if (tokenType == JsonToken.String)
             {
                 try
                 {
@@ -51,7 +51,7 @@ namespace LANBEREX.Docstore.Serialization.Json
                     // An empty or blank string is treated the same as null.
                     if (string.IsNullOrWhiteSpace(str))
                     {
-                        if (u)
+                        if (isNullableDecimal)
                             return null;
                         return 0m;
                     }
@@ -68,12 +68,12 @@ namespace LANBEREX.Docstore.Serialization.Json
                             CultureInfo.InvariantCulture), ex);
                 }
             }
-            else if (jToken == JsonToken.Integer || jToken == JsonToken.Float)
+            else if (tokenType == JsonToken.Integer || tokenType == JsonToken.Float)
             {
                 try
                 {
                     // Convert.ToDecimal throws an erro out of range for double.MinValue and MaxValue
-                    if (jToken == JsonToken.Float)
+                    if (tokenType == JsonToken.Float)
                     {
                         var dbl = Convert.ToDouble(reader.Value);
                         if (dbl > (double)decimal.MaxValue)
@@ -88,14 +88,14 @@ namespace LANBEREX.Docstore.Serialization.Json
                 } catch (Exception ex) {
                     throw new JsonSerializationException(
                         string.Format(
-                            "Error converting numerical token to decimal. Type: {0}  Value: {1}", jToken, vToken,
+                            "Error converting numerical token to decimal. Type: {0}  Value: {1}", tokenType, tokenValue,
                             CultureInfo.InvariantCulture), ex);
                 }
             }
             else
             {
                 throw new JsonSerializationException(string.Format(
-                    "Unexpected token or value when parsing version. Token: {0}, Value: {1}", jToken, vToken,
+                    "Unexpected token or value when parsing version. Token: {0}, Value: {1}", tokenType, tokenValue,
                     CultureInfo.InvariantCulture));
             }
         }
