@@ -86,7 +86,7 @@ namespace LANBEREX.Docstore.Fhir
             base.Modify(modifier);
 
             // The base modification runs first, then the resource is touched with upVersion: true.
-            _wrapper.o.Touch(upVersion: true);
+            _wrapper.WrappedResource.Touch(upVersion: true);
         }
 
         /// <summary>
@@ -107,7 +107,7 @@ namespace LANBEREX.Docstore.Fhir
 
         public ResourceReference GetFhirResourceReference(string displayName = null)
         {
-            return _wrapper.o.GetResourceReference(displayName);
+            return _wrapper.WrappedResource.GetResourceReference(displayName);
         }
     }
 }

@@ -31,13 +31,13 @@ namespace LANBEREX.Docstore.Fhir
         /// </summary>
         public override Resource GetWrapped()
         {
-            return o;
+            return WrappedResource;
         }
 
         public override void SetWrapped(Resource r)
         {
             // Cast throws InvalidCastException if the resource is not a T.
-            o = (T)r;
+            WrappedResource = (T)r;
         }
     }
 }

@@ -12,11 +12,11 @@ namespace LANBEREX.Docstore.Fhir
     public abstract class FhirWrapper<T> : IFhirWrapper where T : Resource
     {
         [JsonProperty(PropertyName = "fhirobject")]
-        public virtual T o { get; set; }
+        public virtual T WrappedResource { get; set; }
         public FhirWrapper() { }
-        public FhirWrapper(T fhir) { this.o = fhir; }
+        public FhirWrapper(T fhir) { this.WrappedResource = fhir; }
         /// <summary>
-        /// Subclasses map these methods to o, so the converter can reach the resource without
+        /// Subclasses map these methods to WrappedResource, so the converter can reach the resource without
         /// knowing T.
         /// </summary>
         public abstract Resource GetWrapped();
