@@ -41,8 +41,8 @@ namespace LANBEREX.Docstore.Models
             {
                 new Observation.ReferenceRangeComponent()
                 {
-                    Low = FhirHelperObservation.Quantity.A1c.PercentQuantity(0),
-                    High = FhirHelperObservation.Quantity.A1c.PercentQuantity(100)
+                    Low = FhirHelperObservation.Quantity.A1c.PercentQuantity(MinimumValue),
+                    High = FhirHelperObservation.Quantity.A1c.PercentQuantity(MaximumValue)
                 }
             };
         }
@@ -165,9 +165,9 @@ namespace LANBEREX.Docstore.Models
 
                     var range = FhirHelperObservation.Quantity.A1c.PercentQuantity(value.Min, value.Max);
                     // Only the bounds present are checked; a null Min or Max passes the check.
-                    if ((range.Low?.Value < Decimal.Zero) || (range.High?.Value > 100))
+                    if ((range.Low?.Value < Decimal.Zero) || (range.High?.Value > MaximumValue))
                     {
-                        throw new ArgumentOutOfRangeException("value", string.Format("A1c must be between {0} and {1}", Decimal.Zero, 100));
+                        throw new ArgumentOutOfRangeException("value", string.Format("A1c must be between {0} and {1}", Decimal.Zero, MaximumValue));
                     }
 
                     // A value needs a subject reference, so values cannot be set before the
@@ -208,9 +208,9 @@ namespace LANBEREX.Docstore.Models
                     }
 
                     var quantity = FhirHelperObservation.Quantity.A1c.PercentQuantity(value);
-                    if (quantity.Value != null && (quantity.Value < Decimal.Zero || quantity.Value > 100))
+                    if (quantity.Value != null && (quantity.Value < Decimal.Zero || quantity.Value > MaximumValue))
                     {
-                        throw new ArgumentOutOfRangeException("value", string.Format("A1c must be between {0} and {1}", Decimal.Zero, 100));
+                        throw new ArgumentOutOfRangeException("value", string.Format("A1c must be between {0} and {1}", Decimal.Zero, MaximumValue));
                     }
 
                     if ((this.FhirResource.Subject == null) || (this.FhirResource.Subject.Reference == null))
