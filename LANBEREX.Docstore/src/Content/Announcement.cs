@@ -57,22 +57,22 @@ namespace LANBEREX.Docstore.Content
                 this.SummaryText = JsonParser.GetString(rawContent, "fields.summaryText", JsonParser.GetString(rawContent, "summaryText", string.Empty));
                 this.Link = JsonParser.GetString(rawContent, "fields.link", JsonParser.GetString(rawContent, "link", string.Empty));
 
-                // temp is shared by both date parses below.
-                DateTimeOffset temp;
-                var dt = JsonParser.GetString(rawContent, "fields.startDate", JsonParser.GetString(rawContent, "startDate", string.Empty));
-                if (!string.IsNullOrEmpty(dt))
+                // parsedDate is shared by both date parses below.
+                DateTimeOffset parsedDate;
+                var dateText = JsonParser.GetString(rawContent, "fields.startDate", JsonParser.GetString(rawContent, "startDate", string.Empty));
+                if (!string.IsNullOrEmpty(dateText))
                 {
-                    // If the parse fails, temp becomes default(DateTimeOffset) and is still
+                    // If the parse fails, parsedDate becomes default(DateTimeOffset) and is still
                     // assigned, so a malformed date ends up as the minimum value, not null.
-                    DateTimeOffset.TryParse(dt, out temp);
-                    this.StartDate = temp;
+                    DateTimeOffset.TryParse(dateText, out parsedDate);
+                    this.StartDate = parsedDate;
                 }
 
-                dt = JsonParser.GetString(rawContent, "fields.expireDate", JsonParser.GetString(rawContent, "expireDate", string.Empty));
-                if (!string.IsNullOrEmpty(dt))
+                dateText = JsonParser.GetString(rawContent, "fields.expireDate", JsonParser.GetString(rawContent, "expireDate", string.Empty));
+                if (!string.IsNullOrEmpty(dateText))
                 {
-                    DateTimeOffset.TryParse(dt, out temp);
-                    this.ExpireDate = temp;
+                    DateTimeOffset.TryParse(dateText, out parsedDate);
+                    this.ExpireDate = parsedDate;
                 }
             }
 

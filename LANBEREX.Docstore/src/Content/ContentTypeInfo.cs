@@ -608,10 +608,10 @@ namespace LANBEREX.Docstore.Content
                 string sMaxLaunchCount = JsonParser.GetString(json, "maxLaunchCount", null);
                 if (sMaxLaunchCount != null)
                 {
-                    int num;
+                    int maxLaunchCount;
                     // A present but non-numeric value sets MaxLaunchCount to 0.
-                    int.TryParse(sMaxLaunchCount, out num);
-                    MaxLaunchCount = num;
+                    int.TryParse(sMaxLaunchCount, out maxLaunchCount);
+                    MaxLaunchCount = maxLaunchCount;
                 }   
             }
 

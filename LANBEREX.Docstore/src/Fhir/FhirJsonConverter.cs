@@ -43,16 +43,16 @@ namespace LANBEREX.Docstore.Fhir
         /// </summary>
         public static JsonSerializerSettings CreateFhirJsonSerializerSettingsWrite()
         {
-            var ass = new JsonSerializerSettings();
-            ass.Converters = new List<JsonConverter>() { new FhirJsonConverter() };
-            ass.DateParseHandling = DateParseHandling.DateTimeOffset;
-            ass.DateTimeZoneHandling = DateTimeZoneHandling.RoundtripKind;
+            var settings = new JsonSerializerSettings();
+            settings.Converters = new List<JsonConverter>() { new FhirJsonConverter() };
+            settings.DateParseHandling = DateParseHandling.DateTimeOffset;
+            settings.DateTimeZoneHandling = DateTimeZoneHandling.RoundtripKind;
             // By default, the JsonConvert.SerializeObject function formats datetimes according to the IsoDateFormat.
             // use this to format for Iso8601
-            ass.DateFormatHandling = DateFormatHandling.IsoDateFormat;
+            settings.DateFormatHandling = DateFormatHandling.IsoDateFormat;
             // hack to get round an FhirResource/Time deserailization exception that is thrown, but doesn't seem to affect the processing
-            ass.Culture = new System.Globalization.CultureInfo("en-US");
-            return ass;
+            settings.Culture = new System.Globalization.CultureInfo("en-US");
+            return settings;
         }
         /// <summary>
         /// Settings for reading; the same as the write settings except that the culture follows the
@@ -60,16 +60,16 @@ namespace LANBEREX.Docstore.Fhir
         /// </summary>
         public static JsonSerializerSettings CreateFhirJsonSerializerSettingsRead()
         {
-            var ass = new JsonSerializerSettings();
-            ass.Converters = new List<JsonConverter>() { new FhirJsonConverter() };
-            ass.DateParseHandling = DateParseHandling.DateTimeOffset;
-            ass.DateTimeZoneHandling = DateTimeZoneHandling.RoundtripKind;
+            var settings = new JsonSerializerSettings();
+            settings.Converters = new List<JsonConverter>() { new FhirJsonConverter() };
+            settings.DateParseHandling = DateParseHandling.DateTimeOffset;
+            settings.DateTimeZoneHandling = DateTimeZoneHandling.RoundtripKind;
             // By default, the JsonConvert.SerializeObject function formats datetimes according to the IsoDateFormat.
             // use this to format for Iso8601
-            ass.DateFormatHandling = DateFormatHandling.IsoDateFormat;
+            settings.DateFormatHandling = DateFormatHandling.IsoDateFormat;
             // hack to get round an FhirResource/Time deserailization exception that is thrown, but doesn't seem to affect the processing
-            ass.Culture = CultureInfo.CurrentCulture;
-            return ass;
+            settings.Culture = CultureInfo.CurrentCulture;
+            return settings;
         }
         
         /// <summary>
@@ -184,13 +184,13 @@ namespace LANBEREX.Docstore.Fhir
             if (value.GetType().IsAssignableToGenericType(typeof(FhirWrapper<>)))
             {
                 // its of one of the Fhir wrapper classes
-                var assWrap = value as IFhirWrapper;
+                var wrapper = value as IFhirWrapper;
                 // A wrapper around a null resource writes nothing; this is not the same as writing
                 // a JSON null.
-                if (asEmbedded != null && assWrap.GetWrapped() != null)
+                if (asEmbedded != null && wrapper.GetWrapped() != null)
                 {
                     // SummaryType.False writes the full resource, not a summary.
-                    writer.WriteRawValue(new FhirJsonSerializer().SerializeToString(assWrap.GetWrapped(), Hl7.Fhir.Rest.SummaryType.False));
+                    writer.WriteRawValue(new FhirJsonSerializer().SerializeToString(wrapper.GetWrapped(), Hl7.Fhir.Rest.SummaryType.False));
                 }
             }
         }

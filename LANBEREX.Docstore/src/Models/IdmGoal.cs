@@ -196,23 +196,23 @@ namespace LANBEREX.Docstore.Models
         /// </summary>
         private DateTimeOffset? DateTimeOffsetFromElement(object element)
         {
-            DateTimeOffset? stuff = null;
+            DateTimeOffset? date = null;
 
-            if (DateTimeOffset.TryParse(element?.ToString(), out var v))
+            if (DateTimeOffset.TryParse(element?.ToString(), out var parsed))
             {
                 // Keeps only the calendar date, and the result carries the local offset of the
                 // machine.
-                stuff = v.DateTime.Date;
+                date = parsed.DateTime.Date;
             }
 
-            if(stuff == null && (element is Goal.TargetComponent target))
+            if(date == null && (element is Goal.TargetComponent target))
             {
-                DateTimeOffset.TryParse(target.Detail?.ToString(), out var t);
-                // A Detail that does not parse leaves t at DateTimeOffset.MinValue, not null.
-                stuff = t;
+                DateTimeOffset.TryParse(target.Detail?.ToString(), out var detailDate);
+                // A Detail that does not parse leaves detailDate at DateTimeOffset.MinValue, not null.
+                date = detailDate;
             }
 
-            return stuff;
+            return date;
         }
 
 
