@@ -272,7 +272,6 @@ namespace LANBEREX.Docstore.Models
 
 		public string SerializeWithLegacyConverter()
 		{
-			DynaDictionary obj = this;
 			var settings = new JsonSerializerSettings()
 			{
 				ContractResolver = new DynaDictionaryLegacyContractResolver(),
@@ -280,7 +279,7 @@ namespace LANBEREX.Docstore.Models
 			};
 			// The resolver and the legacy converter are set together. The result is wrapped as
 			// {"dict": {...}}, which ReadJson detects.
-			return JsonConvert.SerializeObject(obj, settings);
+			return JsonConvert.SerializeObject(this, settings);
 		}
     }
 }
