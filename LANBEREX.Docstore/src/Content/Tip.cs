@@ -58,21 +58,21 @@ namespace LANBEREX.Docstore.Content
                 rawContent.StringValue("minSupportedAppVersion"));
             // This reads only the nested path. If it is absent, the sort order is 99.
             SortOrder = rawContent.IntValue("fields.sortOrder", 99);
-            var d = rawContent.StringValue("fields.startdate", rawContent.StringValue("startdate", string.Empty));
-            if (!string.IsNullOrEmpty(d))
+            var dateText = rawContent.StringValue("fields.startdate", rawContent.StringValue("startdate", string.Empty));
+            if (!string.IsNullOrEmpty(dateText))
             {
                 DateTimeOffset dt;
                 // An unparseable date is not skipped. TryParse leaves dt as default, and StartDate
                 // is set to that value instead of null.
-                DateTimeOffset.TryParse(d, out dt);
+                DateTimeOffset.TryParse(dateText, out dt);
                 StartDate = dt;
             }
 
-            d = rawContent.StringValue("fields.expiredate", rawContent.StringValue("expiredate", string.Empty));
-            if (!string.IsNullOrEmpty(d))
+            dateText = rawContent.StringValue("fields.expiredate", rawContent.StringValue("expiredate", string.Empty));
+            if (!string.IsNullOrEmpty(dateText))
             {
                 DateTimeOffset dt;
-                DateTimeOffset.TryParse(d, out dt);
+                DateTimeOffset.TryParse(dateText, out dt);
                 ExpireDate = dt;
             }
         }
