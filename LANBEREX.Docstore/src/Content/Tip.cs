@@ -35,7 +35,7 @@ namespace LANBEREX.Docstore.Content
         {
             // The same workflow values are set again in SetRaw, so they survive deserialization
             // followed by SetRaw.
-            WorkflowId = (int)WorkflowIds.FollowupTip;
+            WorkflowId = WorkflowIds.FollowupTip;
             WorkflowContentId = "X8c1iPxdsqcs4coKm0sq6";
             ContentType = "tip";
         }
@@ -43,7 +43,7 @@ namespace LANBEREX.Docstore.Content
         public override void SetRaw(JObject rawContent, List<string> allCountries)
         {
             base.SetRaw(rawContent, allCountries);
-            WorkflowId = (int) WorkflowIds.FollowupTip;
+            WorkflowId = WorkflowIds.FollowupTip;
             WorkflowContentId = "X8c1iPxdsqcs4coKm0sq6";
             Title = rawContent.StringValue("fields.tipTitle", rawContent.StringValue("tipTitle", String.Empty));
             StarterText = rawContent.StringValue("fields.tipStarter", rawContent.StringValue("tipStarter", String.Empty));
@@ -58,21 +58,21 @@ namespace LANBEREX.Docstore.Content
                 rawContent.StringValue("minSupportedAppVersion"));
             // This reads only the nested path. If it is absent, the sort order is 99.
             SortOrder = rawContent.IntValue("fields.sortOrder", 99);
-            var d = rawContent.StringValue("fields.startdate", rawContent.StringValue("startdate", string.Empty));
-            if (!string.IsNullOrEmpty(d))
+            var dateText = rawContent.StringValue("fields.startdate", rawContent.StringValue("startdate", string.Empty));
+            if (!string.IsNullOrEmpty(dateText))
             {
                 DateTimeOffset dt;
                 // An unparseable date is not skipped. TryParse leaves dt as default, and StartDate
                 // is set to that value instead of null.
-                DateTimeOffset.TryParse(d, out dt);
+                DateTimeOffset.TryParse(dateText, out dt);
                 StartDate = dt;
             }
 
-            d = rawContent.StringValue("fields.expiredate", rawContent.StringValue("expiredate", string.Empty));
-            if (!string.IsNullOrEmpty(d))
+            dateText = rawContent.StringValue("fields.expiredate", rawContent.StringValue("expiredate", string.Empty));
+            if (!string.IsNullOrEmpty(dateText))
             {
                 DateTimeOffset dt;
-                DateTimeOffset.TryParse(d, out dt);
+                DateTimeOffset.TryParse(dateText, out dt);
                 ExpireDate = dt;
             }
         }

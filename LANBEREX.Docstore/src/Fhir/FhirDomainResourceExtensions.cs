@@ -73,8 +73,7 @@ namespace LANBEREX.Docstore.Fhir
         {
             // Null when the extension is absent or its Integer holds no value; callers must handle
             // both as "not set".
-            var i = res.GetExtensionValue<Integer>(url)?.Value;
-            return i;
+            return res.GetExtensionValue<Integer>(url)?.Value;
         }
 
         /// <summary>
@@ -105,8 +104,7 @@ namespace LANBEREX.Docstore.Fhir
         {
             // Returns null for absent, unlike GetWasManuallyRecorded which collapses that case to
             // false.
-            var i = res.GetExtensionValue<FhirBoolean>(url)?.Value;
-            return i;
+            return res.GetExtensionValue<FhirBoolean>(url)?.Value;
         }
 
         /// <summary>
@@ -135,8 +133,7 @@ namespace LANBEREX.Docstore.Fhir
         {
             // Stored as FhirDecimal, so the decimal's scale travels with it; 1.50 and 1.5 may not
             // read back identically as text.
-            var i = res.GetExtensionValue<FhirDecimal>(url)?.Value;
-            return i;
+            return res.GetExtensionValue<FhirDecimal>(url)?.Value;
         }
 
         /// <summary>
@@ -163,10 +160,10 @@ namespace LANBEREX.Docstore.Fhir
         /// <param name="url"></param>
         public static string GetStringExtension(this DomainResource res, string url)
         {
-            var i = res.GetExtensionValue<FhirString>(url);
+            var extensionValue = res.GetExtensionValue<FhirString>(url);
             // ToString on the FhirString rather than .Value; an absent extension still yields
             // null.
-            return i?.ToString();
+            return extensionValue?.ToString();
         }
 
         /// <summary>
@@ -247,10 +244,10 @@ namespace LANBEREX.Docstore.Fhir
         /// <param name="url"></param>
         public static T GetJsonExtension<T>(this DomainResource res, string url)
         {
-            var i = res.GetExtensionValue<FhirString>(url);
+            var extensionValue = res.GetExtensionValue<FhirString>(url);
             // Absent extension gives default(T), which is null for reference types and zero-like
             // for structs; malformed JSON throws from Json.NET.
-            return i == null ? default(T) : JsonConvert.DeserializeObject<T>(i.ToString());
+            return extensionValue == null ? default(T) : JsonConvert.DeserializeObject<T>(extensionValue.ToString());
         }
 
         /// <summary>
@@ -258,9 +255,9 @@ namespace LANBEREX.Docstore.Fhir
         /// </summary>
         public static DateTimeOffset? GetDateTimeOffsetExtension(this DomainResource res, string url)
         {
-            var i = res.GetExtensionValue<FhirDateTime>(url);
+            var extensionValue = res.GetExtensionValue<FhirDateTime>(url);
             // Null only when the extension is absent.
-            return i?.ToDateTimeOffset(TimeZoneInfo.Local.GetUtcOffset(DateTime.UtcNow));
+            return extensionValue?.ToDateTimeOffset(TimeZoneInfo.Local.GetUtcOffset(DateTime.UtcNow));
         }
 
 
@@ -415,7 +412,7 @@ namespace LANBEREX.Docstore.Fhir
                 {
                     // Each reference's own Url is used as the item key; a reference without a Url
                     // will fail here.
-                    trg.Add(new FhirListExtensionItem<ResourceReference> { Uri = ((Uri)r.Url).ToString(), Element = r });
+                    trg.Add(new FhirListExtensionItem<ResourceReference> { Uri = r.Url.ToString(), Element = r });
                 }
             }
 

@@ -267,7 +267,7 @@ namespace LANBEREX.Docstore.Serialization
         /// <returns>The <see cref="IDictionary{String,Object}"/> instance.</returns>
         public static IDictionary<string, object> SerializeAllToJsonDictionaryLowercase(DocBaseModel docBaseModel)
         {
-            return ToJsonDictionary((object)docBaseModel, true, true);
+            return ToJsonDictionary(docBaseModel, true, true);
         }
 
         /// <summary>
@@ -716,9 +716,7 @@ namespace LANBEREX.Docstore.Serialization
         static object SlowConvertToJObjectAndBack(object fromValue, Type toType, Newtonsoft.Json.JsonSerializer customCbSerializer)
         {
             var objAsJToken = JToken.FromObject(fromValue, customCbSerializer);
-            var converted = objAsJToken?.ToObject(toType, customCbSerializer);
-
-            return converted;
+            return objAsJToken?.ToObject(toType, customCbSerializer);
         }
     }
 }
