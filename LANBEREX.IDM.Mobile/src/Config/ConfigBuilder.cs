@@ -758,12 +758,12 @@ namespace LANBEREX.IDM.Mobile.Config
 
         private void ConvertInt64ToInt32(KeyValuePair<string, object> item)
         {
-            var result32 = (long)item.Value;
+            var int64Value = (long)item.Value;
             // The value round-trips through text, so a number outside the Int32 range makes
             // int.Parse throw an OverflowException, which reaches the caller's catch and stops the
             // rest of the loop.
-            int num32 = int.Parse(result32.ToString());
-            _featureFlagService.SetDefaultValue(item.Key, num32);
+            int int32Value = int.Parse(int64Value.ToString());
+            _featureFlagService.SetDefaultValue(item.Key, int32Value);
         }
 
         private void ConvertJArrayToList(KeyValuePair<string, object> item)

@@ -416,22 +416,22 @@ namespace LANBEREX.IDM.Mobile.ViewModel
                 preferredMedications = await AppPreferencesService.GetPreferredMedications();
 
                 // Get a the medication docs based on the preferred medication ids
-                var preferredMedications2 = (await doseLoggingService.GetMedicationList())
+                var preferredMedicationDocs = (await doseLoggingService.GetMedicationList())
                     .Where(x => preferredMedications.Contains(x.Id)).ToList();
                 // Ordering is by translated name, to match the order UpdateUserInsulinList
                 // produces.
-                preferredMedications2 = preferredMedications2.OrderBy(o => o.TranslateName()).ToList();
+                preferredMedicationDocs = preferredMedicationDocs.OrderBy(o => o.TranslateName()).ToList();
 
                 // C3P-9610: Do not show change if supressChangeEvent=true, e.g.: When adding new medication item 
                 if (!supressChangeEvent)
                 {
-                    Set(() => UserInsulinList, ref _userInsulinList, preferredMedications2);
+                    Set(() => UserInsulinList, ref _userInsulinList, preferredMedicationDocs);
                 }
                 else
                 {
                     // Writing the field directly skips the change notification when suppression is
                     // requested.
-                    _userInsulinList = preferredMedications2;
+                    _userInsulinList = preferredMedicationDocs;
                 }
 
                 try
@@ -439,7 +439,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
                     // The analytics entry names every med in the saved list, not only the newly
                     // added one. Failures while building or sending it are swallowed, so they
                     // never undo the saved preferences.
-                    var meds = preferredMedications2.Where(i => ((List<string>) medicationIds).Contains(i.Id))
+                    var meds = preferredMedicationDocs.Where(i => ((List<string>) medicationIds).Contains(i.Id))
                         .ToList();
                     var listOfLoggedMedsMessage = "";
                     foreach (var med in meds)

@@ -292,11 +292,11 @@ namespace LANBEREX.IDM.Mobile.Services.Content
 					if (selected != null && selected.Count > 0)
 					{
 						result = new List<EngagementStarter>();
-						foreach (var selected1 in selected)
+						foreach (var selectedStarter in selected)
 						{
-							if (selected1.HasNestedContent())
+							if (selectedStarter.HasNestedContent())
 							{
-                                var content = selected1.GetNestedContent()?.Cast<EngagementStarter>().ToList();
+                                var content = selectedStarter.GetNestedContent()?.Cast<EngagementStarter>().ToList();
 								// Nested children are selected by the same rules. When none
 								// qualify, the nested list is cleared rather than left holding
 								// stale children.
@@ -304,12 +304,12 @@ namespace LANBEREX.IDM.Mobile.Services.Content
 
                                 // set the content to the nested content we found, or clear it out
                                 if (nestedContent != null && nestedContent.Any())
-									selected1.SetNestedContent(nestedContent);
+									selectedStarter.SetNestedContent(nestedContent);
 								else
-									selected1.SetNestedContent(null);
+									selectedStarter.SetNestedContent(null);
 							}
 
-							result.Add(selected1);
+							result.Add(selectedStarter);
 						}
 					}
 				}

@@ -783,14 +783,14 @@ namespace LANBEREX.IDM.Mobile.ViewModel.Goals
                 var title = BundleResourceManager.Translate("GoalsErrorTitle");
                 var message = BundleResourceManager.Translate("GoalsPollError");
                 var button = BundleResourceManager.Translate("GoalsOkButton");
-                var message2 = new AlertEventArgs
+                var alert = new AlertEventArgs
                 {
                     Title = title,
                     Message = message,
                     AlertType = AlertEventType.Error,
                 };
-                message2.Buttons.Add(new AlertButtonConfig(AlertButtonType.Cancel, button, null));
-                notificationService.Alert(message2);
+                alert.Buttons.Add(new AlertButtonConfig(AlertButtonType.Cancel, button, null));
+                notificationService.Alert(alert);
 
                 return;
             }
