@@ -689,9 +689,7 @@ namespace LANBEREX.IDM.Mobile.Services
             var user = await UserProfileService.GetUserDoc();
             if (user != null)
             {
-                var getData = Repo.GetAllDocumentsOfType<PatientDataReport>(int.MaxValue);
-
-                return getData;
+                return Repo.GetAllDocumentsOfType<PatientDataReport>(int.MaxValue);
             }
 
             return new List<PatientDataReport>();

@@ -1273,10 +1273,7 @@ namespace LANBEREX.IDM.Mobile.Services.Auth
             var client = new OidcClient(options);
 
             var logoutRequest = new LogoutRequest();
-            var dataLogout2 = await client.LogoutAsync(logoutRequest);
-
-
-            return dataLogout2;
+            return await client.LogoutAsync(logoutRequest);
         }
 
 

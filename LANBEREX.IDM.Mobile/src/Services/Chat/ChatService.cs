@@ -57,8 +57,7 @@ namespace LANBEREX.IDM.Mobile.Services.Chat
             await Lock();
             try
             {
-                var res = await GetConversationDoc();
-                return res;
+                return await GetConversationDoc();
             }
             catch (AssertFailureException assertEx)
             {

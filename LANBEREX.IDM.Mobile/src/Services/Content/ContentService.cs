@@ -242,8 +242,7 @@ namespace LANBEREX.IDM.Mobile.Services.Content
                     var localeId = locale;
                     var text = await Task.Run(() =>
                     {
-                        var result = Repo.GetJson(localeId);
-                        return result;
+                        return Repo.GetJson(localeId);
                     }).ConfigureAwait(false);
 
                     // A locale with no stored JSON is skipped, and the next preferred locale is

@@ -176,8 +176,7 @@ namespace LANBEREX.IDM.Mobile.Services.ThirdParties
         {
             var DevicesAndApps = await GetConnectedDevicesAndApps();
             // Despite the name, only connected BGM entries are kept.
-            var HKAndBGM = DevicesAndApps?.Where(device => device != null && device.DetailedType == ThirdPartySupportedDevicesApps.BGM && device.Status == ThirdPartyDeviceAppStatus.Connected).ToList();
-            return HKAndBGM;
+            return DevicesAndApps?.Where(device => device != null && device.DetailedType == ThirdPartySupportedDevicesApps.BGM && device.Status == ThirdPartyDeviceAppStatus.Connected).ToList();
         }
 
         public async Task SyncAll()
