@@ -1194,7 +1194,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
                             // in local preferences; a zero total yields 0 and the ratio is capped
                             // at 100. Example: 30 of 120 processed gives 25, and 130 of 120 gives
                             // 100 rather than 108.3.
-                            MigrationStatusInPercentage = (totalProgress != 0) ? ((double)((double)currentProgress / (double)totalProgress) * 100) > 100 ? 100 : (double)((double)currentProgress / (double)totalProgress) * 100 : 0;
+                            MigrationStatusInPercentage = (totalProgress != 0) ? (((double)currentProgress / (double)totalProgress) * 100) > 100 ? 100 : ((double)currentProgress / (double)totalProgress) * 100 : 0;
                             _bgEventDataService.BGMigrationProgress = MigrationStatusInPercentage;
                         }
 

@@ -465,7 +465,7 @@ namespace LANBEREX.IDM.Mobile.Services.Data
                     LocalPreferences.Set($"DocProcessed{idmUser.Id}", docsProcessed);
                     // A percentage of the server count, capped at 100. For example, 30 of 25 gives
                     // 100. A count of 0 gives infinity or NaN, and those pass the cap unchanged.
-                    BGMigrationProgress = ((double)docsProcessed / (double)_countDoc) * 100 > 100 ? 100 : (double)((docsProcessed / (double)_countDoc) * 100);
+                    BGMigrationProgress = ((double)docsProcessed / (double)_countDoc) * 100 > 100 ? 100 : ((docsProcessed / (double)_countDoc) * 100);
                     Progress?.Invoke(BGMigrationProgress);
                 }
 
@@ -560,7 +560,7 @@ namespace LANBEREX.IDM.Mobile.Services.Data
                     }
                     docsProcessed += documentFetched;
                     LocalPreferences.Set($"DocProcessed{idmUser.Id}", docsProcessed);
-                    BGMigrationProgress = ((double)docsProcessed / (double)_countDoc) * 100 > 100 ? 100 : (double)((docsProcessed / (double)_countDoc) * 100);
+                    BGMigrationProgress = ((double)docsProcessed / (double)_countDoc) * 100 > 100 ? 100 : ((docsProcessed / (double)_countDoc) * 100);
                     Progress?.Invoke(BGMigrationProgress);
                 }
 

@@ -418,7 +418,7 @@ namespace LANBEREX.IDM.Mobile.Services.Data
             var range = ConfigBuilder.GetAppConfiguration().GetJson<LogDataInputRange>("insulin-input-range");
             // This throws if the insulin range is missing or Max is unset. The range is read from
             // configuration on every call and not cached.
-            return (double)range.Max;
+            return range.Max;
         }
 
         /// <summary>
@@ -427,7 +427,7 @@ namespace LANBEREX.IDM.Mobile.Services.Data
         public double GetMinInsulin()
         {
             var range = ConfigBuilder.GetAppConfiguration().GetJson<LogDataInputRange>("insulin-input-range");
-            return (double)range.Min;
+            return range.Min;
         }
 
         /// <summary>
