@@ -151,10 +151,10 @@ namespace LANBEREX.IDM.Mobile.ViewModel
         public override void OnPageDisappearing()
         {
             base.OnPageDisappearing();
-            // NGHIDM-1212 - Send message to home if user re-routed into workflow tab
+            // Send message to home if user re-routed into workflow tab
             messageQueue.Send(new PopupPageDismissalMessage());
 
-            // DB-1577 - If content is removed then notify users via message queue
+            // If content is removed then notify users via message queue
             if (!this.IsArticleSaved)
             {
                 // Sent whenever the article ends up unsaved, including when it was never saved, so

@@ -218,7 +218,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
                 }
                 else if(this.RefreshHasInternetAccess())
                 {
-                    // NGDPMCL-1475: Launch front-end revocation with A0 Revocation API
+                    // Launch front-end revocation with A0 Revocation API
                     await _authService.RevokeSession(false, false);
                 }
             }

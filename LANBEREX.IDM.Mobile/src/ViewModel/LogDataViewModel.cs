@@ -422,7 +422,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
                 // produces.
                 preferredMedicationDocs = preferredMedicationDocs.OrderBy(o => o.TranslateName()).ToList();
 
-                // C3P-9610: Do not show change if supressChangeEvent=true, e.g.: When adding new medication item 
+                // Do not show change if supressChangeEvent=true, e.g.: When adding new medication item 
                 if (!supressChangeEvent)
                 {
                     Set(() => UserInsulinList, ref _userInsulinList, preferredMedicationDocs);

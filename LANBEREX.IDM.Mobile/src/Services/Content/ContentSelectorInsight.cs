@@ -70,7 +70,7 @@ namespace LANBEREX.IDM.Mobile.Services.Content
 
 		protected override bool CanShowContent(SelectionData selectionData, ContentItem contentItem, System.TimeSpan? timeToHideAfterView = null)
 		{
-			// [BB-1903] Only show a max of 1 insight per distribution.
+			// Only show a max of 1 insight per distribution.
 			var lastViewed = selectionData.Log?.LastViewed(contentItem.ContentId);
 			// Hidden when the last view has no instance id or matches this instance, and happened
 			// at or after this item's timestamp. A view of an older version or of another instance

@@ -70,7 +70,7 @@ namespace LANBEREX.IDM.Mobile.Services.Content
 			if(!Logging.Assert(selectionData is object, $"Selection data was null") || !Logging.Assert(contentItem is object, $"contentItem was null"))
 				return false;
 
-			// [BB-1899] Quizzes can only be seen once every GetLastDisplayed < LocalTime (current)
+			// Quizzes can only be seen once every GetLastDisplayed < LocalTime (current)
 			var lastViewed = selectionData.Log?.LastViewed(contentItem.ContentId);
 			var lastDismissed = selectionData.Log?.LastDismissed(contentItem.ContentId);
 			// Picks the later of last view and last dismiss; when both exist and the view time is
