@@ -296,7 +296,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
                 message.ActionType = ActionType.ADD;
                 var secondTick = 0;
                 var tasks = new List<Task>();
-                var insulinDoses = new List<string>();
+                var entryDescriptions = new List<string>();
                 foreach (var item in data)
                 {
                     // Timestamps are added for every entry, including entries that the
@@ -325,11 +325,10 @@ namespace LANBEREX.IDM.Mobile.ViewModel
                             break;
                     }
 
-                    // Despite its name, this list describes every entry, not only insulin doses.
-                    insulinDoses.Add($"{item.Type} date/time {item.DateTime}");
+                    entryDescriptions.Add($"{item.Type} date/time {item.DateTime}");
                 }
 
-                eventProps.Add("Items", DelimiterHelper.DelimitList(insulinDoses));
+                eventProps.Add("Items", DelimiterHelper.DelimitList(entryDescriptions));
                 // All saves run concurrently. The change message is sent only after every save has
                 // finished, so listeners refresh once the data is stored.
                 await Task.WhenAll(tasks);

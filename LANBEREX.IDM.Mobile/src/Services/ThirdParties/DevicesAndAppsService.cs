@@ -172,10 +172,9 @@ namespace LANBEREX.IDM.Mobile.Services.ThirdParties
         }
 
 
-        private async Task<List<ThirdPartyDeviceApp>> GetConnectedHkandBGM()
+        private async Task<List<ThirdPartyDeviceApp>> GetConnectedBgmDevices()
         {
             var DevicesAndApps = await GetConnectedDevicesAndApps();
-            // Despite the name, only connected BGM entries are kept.
             return DevicesAndApps?.Where(device => device != null && device.DetailedType == ThirdPartySupportedDevicesApps.BGM && device.Status == ThirdPartyDeviceAppStatus.Connected).ToList();
         }
 
@@ -191,13 +190,13 @@ namespace LANBEREX.IDM.Mobile.Services.ThirdParties
                     Logger.Error("DevicesAndAppsService attempt to sync uninitialized service");
                     return;
                 }
-                var HkAndBHM = await GetConnectedHkandBGM();
-                if (HkAndBHM == null)
+                var connectedBgmDevices = await GetConnectedBgmDevices();
+                if (connectedBgmDevices == null)
                 {
                     return;
                 }
 
-                foreach (var device in HkAndBHM)
+                foreach (var device in connectedBgmDevices)
                 {
                     try
                     {
