@@ -296,7 +296,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
                 message.ActionType = ActionType.ADD;
                 var secondTick = 0;
                 var tasks = new List<Task>();
-                var insulinDoses = new List<string>();
+                var entryDescriptions = new List<string>();
                 foreach (var item in data)
                 {
                     // Timestamps are added for every entry, including entries that the
@@ -325,11 +325,10 @@ namespace LANBEREX.IDM.Mobile.ViewModel
                             break;
                     }
 
-                    // Despite its name, this list describes every entry, not only insulin doses.
-                    insulinDoses.Add($"{item.Type} date/time {item.DateTime}");
+                    entryDescriptions.Add($"{item.Type} date/time {item.DateTime}");
                 }
 
-                eventProps.Add("Items", DelimiterHelper.DelimitList(insulinDoses));
+                eventProps.Add("Items", DelimiterHelper.DelimitList(entryDescriptions));
                 // All saves run concurrently. The change message is sent only after every save has
                 // finished, so listeners refresh once the data is stored.
                 await Task.WhenAll(tasks);
@@ -416,22 +415,22 @@ namespace LANBEREX.IDM.Mobile.ViewModel
                 preferredMedications = await AppPreferencesService.GetPreferredMedications();
 
                 // Get a the medication docs based on the preferred medication ids
-                var preferredMedications2 = (await doseLoggingService.GetMedicationList())
+                var preferredMedicationDocs = (await doseLoggingService.GetMedicationList())
                     .Where(x => preferredMedications.Contains(x.Id)).ToList();
                 // Ordering is by translated name, to match the order UpdateUserInsulinList
                 // produces.
-                preferredMedications2 = preferredMedications2.OrderBy(o => o.TranslateName()).ToList();
+                preferredMedicationDocs = preferredMedicationDocs.OrderBy(o => o.TranslateName()).ToList();
 
-                // C3P-9610: Do not show change if supressChangeEvent=true, e.g.: When adding new medication item 
+                // Do not show change if supressChangeEvent=true, e.g.: When adding new medication item 
                 if (!supressChangeEvent)
                 {
-                    Set(() => UserInsulinList, ref _userInsulinList, preferredMedications2);
+                    Set(() => UserInsulinList, ref _userInsulinList, preferredMedicationDocs);
                 }
                 else
                 {
                     // Writing the field directly skips the change notification when suppression is
                     // requested.
-                    _userInsulinList = preferredMedications2;
+                    _userInsulinList = preferredMedicationDocs;
                 }
 
                 try
@@ -439,7 +438,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
                     // The analytics entry names every med in the saved list, not only the newly
                     // added one. Failures while building or sending it are swallowed, so they
                     // never undo the saved preferences.
-                    var meds = preferredMedications2.Where(i => ((List<string>) medicationIds).Contains(i.Id))
+                    var meds = preferredMedicationDocs.Where(i => ((List<string>) medicationIds).Contains(i.Id))
                         .ToList();
                     var listOfLoggedMedsMessage = "";
                     foreach (var med in meds)
