@@ -8,7 +8,7 @@ namespace LANBEREX.BLE.Mobile.Core.Dispatch.ReportBuilders
 {
     public class CancelBolusCallBackReportBuilder : CommandWithResponseReportBuilder
     {
-        public CancelBolusCallBackReportBuilder(IInsulinServiceUtil serviceUtil, IddConfiguration config) : base(serviceUtil, config, config.CharacteristicOptions.IddCommandControlPointId, 0x1178, 0x1187, 0x0F55)
+        public CancelBolusCallBackReportBuilder(IInsulinServiceUtil serviceUtil, IddConfiguration config) : base(serviceUtil, config, config.CharacteristicOptions.IddCommandControlPointId, (ushort)CCPOpCode.CancelBolus, (ushort)CCPOpCode.CancelBolusRsp, (ushort)CCPOpCode.ResponseCode)
         {
             Console.WriteLine($"{this}: CancelBolusCallBackReportBuilder");
             

@@ -11,7 +11,7 @@ namespace LANBEREX.BLE.Mobile.Core.Dispatch.ReportBuilders
         /// The expected response equals the error code, so completion is decided only by a Success
         /// response code for 0x1111.
         /// </summary>
-        public CancelTBRAdjustmentReportBuilder(IInsulinServiceUtil serviceUtil, IddConfiguration config) : base(serviceUtil, config, config.CharacteristicOptions.IddCommandControlPointId, 0x1111, 0x0F55, 0x0F55)
+        public CancelTBRAdjustmentReportBuilder(IInsulinServiceUtil serviceUtil, IddConfiguration config) : base(serviceUtil, config, config.CharacteristicOptions.IddCommandControlPointId, (ushort)CCPOpCode.CancelTbrAdjustment, (ushort)CCPOpCode.ResponseCode, (ushort)CCPOpCode.ResponseCode)
         {
             Console.WriteLine($"{this}: CancelTBRAdjustmentReportBuilder");
         }

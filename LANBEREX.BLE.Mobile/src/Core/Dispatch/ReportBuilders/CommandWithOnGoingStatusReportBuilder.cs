@@ -23,7 +23,7 @@ namespace LANBEREX.BLE.Mobile.Core.Dispatch.ReportBuilders
         /// only a Success response code for this command counts as ongoing.
         /// </summary>
         public CommandWithOnGoingStatusReportBuilder(IInsulinServiceUtil serviceUtil, IddConfiguration config, CCPOpCode command, CCPOpCode expectedResponse, IddOperationalState onGoingState, IddOperationalState completionState) 
-        : base(serviceUtil, config, config.CharacteristicOptions.IddCommandControlPointId, (ushort) command, (ushort) expectedResponse, 0x0F55)
+        : base(serviceUtil, config, config.CharacteristicOptions.IddCommandControlPointId, (ushort) command, (ushort) expectedResponse, (ushort)CCPOpCode.ResponseCode)
         {
             _onGoingState = onGoingState;
             _completionState = completionState;
@@ -56,7 +56,7 @@ namespace LANBEREX.BLE.Mobile.Core.Dispatch.ReportBuilders
             {
                 // Here a Success response code means the pump accepted the command, not that it
                 // finished; completion comes later through a status update.
-                if (_expectedResponse == 0x0F55) // error code
+                if (_expectedResponse == (ushort)CCPOpCode.ResponseCode) // error code
                 {
                     ResponseCode responseCode = _serviceUtil.DecodeResponseCode(controlData.Operand);
                     

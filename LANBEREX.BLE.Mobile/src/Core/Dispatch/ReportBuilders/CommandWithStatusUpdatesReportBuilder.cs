@@ -16,7 +16,7 @@ namespace LANBEREX.BLE.Mobile.Core.Dispatch.ReportBuilders
         /// Control point replies are judged by the base class, and every status update is forwarded
         /// as ongoing.
         /// </summary>
-        public CommandWithStatusUpdatesReportBuilder(IInsulinServiceUtil serviceUtil, IddConfiguration config, CCPOpCode command, CCPOpCode expectedResponse) : base(serviceUtil, config, config.CharacteristicOptions.IddCommandControlPointId, (ushort)command, (ushort)expectedResponse, 0x0F55)
+        public CommandWithStatusUpdatesReportBuilder(IInsulinServiceUtil serviceUtil, IddConfiguration config, CCPOpCode command, CCPOpCode expectedResponse) : base(serviceUtil, config, config.CharacteristicOptions.IddCommandControlPointId, (ushort)command, (ushort)expectedResponse, (ushort)CCPOpCode.ResponseCode)
         {
 
         }

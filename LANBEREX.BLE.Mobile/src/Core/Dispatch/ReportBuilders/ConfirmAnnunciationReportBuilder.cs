@@ -13,7 +13,7 @@ namespace LANBEREX.BLE.Mobile.Core.Dispatch.ReportBuilders
         /// </summary>
         public const int OperandLengthBytes = 2;
 
-        public ConfirmAnnunciationReportBuilder(IInsulinServiceUtil serviceUtil, IddConfiguration config) : base(serviceUtil, config, config.CharacteristicOptions.IddCommandControlPointId, 0x0F99, 0x0FA5, 0x0F55)
+        public ConfirmAnnunciationReportBuilder(IInsulinServiceUtil serviceUtil, IddConfiguration config) : base(serviceUtil, config, config.CharacteristicOptions.IddCommandControlPointId, (ushort)CCPOpCode.ConfirmAnnunciation, (ushort)CCPOpCode.ConfirmAnnunciationRsp, (ushort)CCPOpCode.ResponseCode)
         {
             
             Console.WriteLine($"{this}: ConfirmAnnunciationReportBuilder");

@@ -9,7 +9,7 @@ namespace LANBEREX.BLE.Mobile.Core.Dispatch.ReportBuilders
         /// <summary>
         /// Completion is signalled only by a Success response code whose request opcode is 0x150E.
         /// </summary>
-        public DeactivateDeviceReportBuilder(IInsulinServiceUtil serviceUtil, IddConfiguration config) : base(serviceUtil, config, config.CharacteristicOptions.IddCommandControlPointId, 0x150E, 0x0F55, 0x0F55)
+        public DeactivateDeviceReportBuilder(IInsulinServiceUtil serviceUtil, IddConfiguration config) : base(serviceUtil, config, config.CharacteristicOptions.IddCommandControlPointId, (ushort)CCPOpCode.DeactivateDevice, (ushort)CCPOpCode.ResponseCode, (ushort)CCPOpCode.ResponseCode)
         {
             Console.WriteLine($"{this}: DeactivateDeviceReportBuilder");
         }

@@ -11,7 +11,7 @@ namespace LANBEREX.BLE.Mobile.Core.Dispatch.ReportBuilders
         /// Completion is signalled only by a Success response code naming 0x128B, not by a
         /// dedicated response opcode.
         /// </summary>
-        public FillReservoirCallbackReportBuilder(IInsulinServiceUtil serviceUtil, IddConfiguration config) : base(serviceUtil, config, config.CharacteristicOptions.IddCommandControlPointId, 0x128B, 0x0F55, 0x0F55)
+        public FillReservoirCallbackReportBuilder(IInsulinServiceUtil serviceUtil, IddConfiguration config) : base(serviceUtil, config, config.CharacteristicOptions.IddCommandControlPointId, (ushort)CCPOpCode.SetInitialReservoirFillLevel, (ushort)CCPOpCode.ResponseCode, (ushort)CCPOpCode.ResponseCode)
         {
             Console.WriteLine($"{this}: FillReservoirReportBuilder");
         }

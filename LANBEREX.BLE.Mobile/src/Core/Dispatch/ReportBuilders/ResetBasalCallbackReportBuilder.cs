@@ -10,7 +10,7 @@ namespace LANBEREX.BLE.Mobile.Core.Dispatch.ReportBuilders
         /// <summary>
         /// Success is recognised only from a response code that names 0x121D.
         /// </summary>
-        public ResetBasalCallBackReportBuilder(IInsulinServiceUtil serviceUtil, IddConfiguration config) : base(serviceUtil, config, config.CharacteristicOptions.IddCommandControlPointId, 0x121D, 0x0F55, 0x0F55)
+        public ResetBasalCallBackReportBuilder(IInsulinServiceUtil serviceUtil, IddConfiguration config) : base(serviceUtil, config, config.CharacteristicOptions.IddCommandControlPointId, (ushort)CCPOpCode.ResetTemplateStatus, (ushort)CCPOpCode.ResponseCode, (ushort)CCPOpCode.ResponseCode)
         {
             BleLogger.Debug($"{this}: ResetBasalCallBackReportBuilder");
         }

@@ -12,7 +12,7 @@ namespace LANBEREX.BLE.Mobile.Core.Dispatch.ReportBuilders
         /// <summary>
         /// Completion comes only from a Success response code naming 0x0F5A.
         /// </summary>
-        public ResumeInsulinReportBuilder(IInsulinServiceUtil serviceUtil, IddConfiguration config) : base(serviceUtil, config, config.CharacteristicOptions.IddCommandControlPointId, 0x0F5A, 0x0F55, 0x0F55)
+        public ResumeInsulinReportBuilder(IInsulinServiceUtil serviceUtil, IddConfiguration config) : base(serviceUtil, config, config.CharacteristicOptions.IddCommandControlPointId, (ushort)CCPOpCode.SetTherapyControlState, (ushort)CCPOpCode.ResponseCode, (ushort)CCPOpCode.ResponseCode)
         {
             Console.WriteLine($"{this}: ResumeInsulinReportBuilder");
         }

@@ -29,7 +29,7 @@ namespace LANBEREX.BLE.Mobile.Devices.IDD.Payload
 
             for (var i = 1; i <= createPacketCount; i++)
             {
-                var ipayload = BitConverter.GetBytes((UInt16)0xFCC);
+                var ipayload = BitConverter.GetBytes((UInt16)CCPOpCode.WriteBasalRateProfileTemplate);
 
                 byte flags = (byte)0x00;
 
@@ -87,7 +87,7 @@ namespace LANBEREX.BLE.Mobile.Devices.IDD.Payload
             byte flags = 0x01;
             byte templateIndex = 0x01;
 
-            var opcode = BitConverter.GetBytes((UInt16)0x122E);
+            var opcode = BitConverter.GetBytes((UInt16)CCPOpCode.ActivateProfileTemplates);
             var buildPayload = new byte[] { flags, templateIndex };
 
             return opcode.Concat(buildPayload).ToArray();
@@ -99,7 +99,7 @@ namespace LANBEREX.BLE.Mobile.Devices.IDD.Payload
             byte flags = 0x01;
             byte templateIndex = 0x01; // set to global template
 
-            var opcode = BitConverter.GetBytes((UInt16)0x121D);
+            var opcode = BitConverter.GetBytes((UInt16)CCPOpCode.ResetTemplateStatus);
             var buildPayload = new byte[] { flags, templateIndex };
 
             return opcode.Concat(buildPayload).ToArray();
@@ -137,7 +137,7 @@ namespace LANBEREX.BLE.Mobile.Devices.IDD.Payload
 
             var adjustment = GetAdjustment(config);
 
-            var opcode = BitConverter.GetBytes((ushort)0x0FFF);
+            var opcode = BitConverter.GetBytes((ushort)CCPOpCode.SetTbrAdjustment);
             var placeholder = new byte[] { 0 };
             // Only the value type reaches the wire; the Flags and Context set by GetAdjustment are
             // not written to this payload.
@@ -157,7 +157,7 @@ namespace LANBEREX.BLE.Mobile.Devices.IDD.Payload
 
         public byte[] BuildCancelTemporaryBasalPayload()
         {
-            var opcode = BitConverter.GetBytes((ushort)0x1111);
+            var opcode = BitConverter.GetBytes((ushort)CCPOpCode.CancelTbrAdjustment);
 
             return opcode;
         }

@@ -1,3 +1,4 @@
+using LANBEREX.BLE.Mobile.Core.Services;
 using LANBEREX.BLE.Mobile.Devices.IDD.Configuration;
 using System;
 using System.Linq;
@@ -17,7 +18,7 @@ namespace LANBEREX.BLE.Mobile.Devices.IDD.Payload
 
         public byte[] BuildCancelBolusPayload(int id)
         {
-            var opcode = BitConverter.GetBytes((UInt16)0x1178);
+            var opcode = BitConverter.GetBytes((UInt16)CCPOpCode.CancelBolus);
             // The id is truncated to 16 bits, so ids above 65535 wrap.
             var idPayload = BitConverter.GetBytes((UInt16)id);
             var buildIDPayload = new byte[] { idPayload[0], idPayload[1] };
@@ -30,7 +31,7 @@ namespace LANBEREX.BLE.Mobile.Devices.IDD.Payload
         /// <inheritdoc/>
         public byte[] BuildSetBolusPayload(float amount)
         {
-            byte[] ipayload = BitConverter.GetBytes((UInt16)0x114B);
+            byte[] ipayload = BitConverter.GetBytes((UInt16)CCPOpCode.SetBolus);
             byte[] flags = new byte[1];
 
             byte[] typePayload = new byte[] { 0x33 }; // 0x33 normal bolus

@@ -1,3 +1,4 @@
+using LANBEREX.BLE.Mobile.Core.Services;
 using System;
 using System.Linq;
 
@@ -9,7 +10,7 @@ namespace LANBEREX.BLE.Mobile.Devices.IDD.Payload
         /// <inheritdoc/>
         public byte[] BuildFillDevicePayload(ushort units)
         {
-            var i = BitConverter.GetBytes((UInt16)0x128B);
+            var i = BitConverter.GetBytes((UInt16)CCPOpCode.SetInitialReservoirFillLevel);
             // Units are sent unscaled, unlike the low reservoir and bolus amounts.
             var u = BitConverter.GetBytes(units);
 

@@ -1,3 +1,4 @@
+using LANBEREX.BLE.Mobile.Core.Services;
 using System;
 using System.Linq;
 
@@ -9,7 +10,7 @@ namespace LANBEREX.BLE.Mobile.Devices.IDD.Payload
         /// <inheritdoc/>
         public byte[] BuildStartPrimingPayload(UInt16 units)
         {
-            var i = BitConverter.GetBytes((UInt16)0x127B);
+            var i = BitConverter.GetBytes((UInt16)CCPOpCode.StartPriming);
             // The priming amount is sent as given, without the unit multiplier.
             var u = BitConverter.GetBytes(units);
 
@@ -22,7 +23,7 @@ namespace LANBEREX.BLE.Mobile.Devices.IDD.Payload
         /// <inheritdoc/>
         public byte[] BuildStopPrimingPayload()
         {
-            var i = BitConverter.GetBytes((UInt16)0x1284);
+            var i = BitConverter.GetBytes((UInt16)CCPOpCode.StopPriming);
 
             return i;
         }

@@ -1,3 +1,4 @@
+using LANBEREX.BLE.Mobile.Core.Services;
 using LANBEREX.BLE.Mobile.Devices.IDD.Configuration;
 using System;
 using System.Linq;
@@ -20,7 +21,7 @@ namespace LANBEREX.BLE.Mobile.Devices.IDD.Payload
             // ushort cast.
             var amount = (ushort)(units * _config.UnitMultiplier);
 
-            var i = BitConverter.GetBytes((UInt16)0x1717);
+            var i = BitConverter.GetBytes((UInt16)CCPOpCode.SetLowReservoirLevel);
             var u = BitConverter.GetBytes(amount);
 
             var p = i.Concat(u.ToArray())

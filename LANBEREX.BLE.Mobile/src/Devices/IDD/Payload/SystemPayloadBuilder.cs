@@ -1,3 +1,4 @@
+using LANBEREX.BLE.Mobile.Core.Services;
 using System;
 using System.Linq;
 
@@ -9,7 +10,7 @@ namespace LANBEREX.BLE.Mobile.Devices.IDD.Payload
         /// <inheritdoc/>
         public byte[] BuildConfirmAnnunciationPayload(ushort instanceId)
         {
-            var opcode = BitConverter.GetBytes((UInt16)0xF99);
+            var opcode = BitConverter.GetBytes((UInt16)CCPOpCode.ConfirmAnnunciation);
             // The annunciation instance id is appended as two bytes after the opcode.
             var buildInstanceId = BitConverter.GetBytes(instanceId);
 
@@ -23,7 +24,7 @@ namespace LANBEREX.BLE.Mobile.Devices.IDD.Payload
         /// <inheritdoc/>
         public byte[] BuildSnoozeAnnunciationPayload(ushort instanceId)
         {
-            var opcode = BitConverter.GetBytes((UInt16)0xF69);
+            var opcode = BitConverter.GetBytes((UInt16)CCPOpCode.SnoozeAnnunciation);
             var buildInstanceId = BitConverter.GetBytes(instanceId);
 
             var p = opcode
@@ -36,7 +37,7 @@ namespace LANBEREX.BLE.Mobile.Devices.IDD.Payload
         /// <inheritdoc/>
         public byte[] BuildDeactivateDevicePayload()
         {
-            var opcode = BitConverter.GetBytes((UInt16)0x150E);
+            var opcode = BitConverter.GetBytes((UInt16)CCPOpCode.DeactivateDevice);
 
             return opcode;
         }
