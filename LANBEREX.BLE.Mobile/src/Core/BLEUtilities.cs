@@ -113,7 +113,7 @@ namespace LANBEREX.BLE.Mobile.Core
                 mantissa = -(0x0FFF + 0x0001 - mantissa);
             }
 
-            double magnitude = Math.Pow(10f, (double)exponent);
+            double magnitude = Math.Pow(10f, exponent);
             // Example: raw 0xF06E has exponent -1 and mantissa 110, giving 11.0.
             output = (mantissa * magnitude);
 

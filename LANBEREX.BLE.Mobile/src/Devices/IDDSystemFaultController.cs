@@ -256,7 +256,7 @@ namespace LANBEREX.BLE.Mobile.Devices
             {
                 // Blacklisting depends on the current device's service template flag; a failure is
                 // logged and does not stop the device being marked inactive.
-                if (((IBLEDevice) _iddDeviceFactory.GetCurrentDevice()).ServiceTemplate.ApplyBlackListToOldDevices)
+                if (_iddDeviceFactory.GetCurrentDevice().ServiceTemplate.ApplyBlackListToOldDevices)
                     try
                     {
                         _bleDeviceDoorMan.RegisterDeviceToBlackList(currentDevice.OsIdentifier);

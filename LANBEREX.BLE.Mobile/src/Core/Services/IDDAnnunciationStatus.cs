@@ -63,7 +63,7 @@ namespace LANBEREX.BLE.Mobile.Core.Services
             // With bit 0 clear, the args come back with all fields at their defaults.
             if ((firstByte & annunciationFlagPresentField) == 0b00000001)
             {
-                eventArgs.Flags = (byte)firstByte;
+                eventArgs.Flags = firstByte;
                 // BitConverter uses the host byte order; this little-endian read matches the "lsb
                 // first" note only on little-endian hosts, as phones usually are.
                 eventArgs.InstanceId = BitConverter.ToUInt16(data,1); //lsb first

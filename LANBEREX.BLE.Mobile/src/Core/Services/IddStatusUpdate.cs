@@ -42,7 +42,7 @@ namespace LANBEREX.BLE.Mobile.Core.Services
                 TherapyState = (IDDTherapyControlState)data[0];
                 OperationalState = (IddOperationalState)data[1];
                 ReserviorRemaining = BitConverter.ToUInt16(data, 2);
-                Flags = (byte)data[4];
+                Flags = data[4];
             }
             else
             {

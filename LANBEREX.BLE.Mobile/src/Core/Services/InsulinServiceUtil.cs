@@ -73,7 +73,7 @@ namespace LANBEREX.BLE.Mobile.Core.Services
                 status.TherapyState = (IDDTherapyControlState)data[0];
                 status.OperationalState = (IddOperationalState)data[1];
                 status.ReserviorRemaining = BitConverter.ToUInt16(new[] { data[2], data[3] }, 0);
-                status.Flags = (byte)data[4];
+                status.Flags = data[4];
             }
 
             return status;

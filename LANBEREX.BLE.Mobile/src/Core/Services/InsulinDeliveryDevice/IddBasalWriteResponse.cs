@@ -47,7 +47,7 @@ namespace LANBEREX.BLE.Mobile.Core.Services.InsulinDeliveryDevice
         {
             // Sends the three fields in the order they are read, so a decoded response encodes
             // back to the same bytes.
-            return new[] { (byte)Flags }.Concat(new[] { (byte)TemplateNumber }).Concat(new[] { (byte)FirstTimeBlockNumberIndex }).ToArray();
+            return new[] { Flags }.Concat(new[] { TemplateNumber }).Concat(new[] { FirstTimeBlockNumberIndex }).ToArray();
         }
     }
 }
