@@ -15,10 +15,8 @@ namespace LANBEREX.BLE.Mobile.Devices.IDD.Payload
             var u = BitConverter.GetBytes(units);
 
 
-            var p = i.Concat((u.ToArray()))
+            return i.Concat((u.ToArray()))
                 .ToArray();
-
-            return p;
         }
     }
 }

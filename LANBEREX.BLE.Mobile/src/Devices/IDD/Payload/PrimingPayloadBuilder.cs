@@ -14,10 +14,8 @@ namespace LANBEREX.BLE.Mobile.Devices.IDD.Payload
             // The priming amount is sent as given, without the unit multiplier.
             var u = BitConverter.GetBytes(units);
 
-            var p = i.Concat(u.ToArray())
+            return i.Concat(u.ToArray())
                 .ToArray();
-
-            return p;
         }
 
         /// <inheritdoc/>

@@ -24,10 +24,8 @@ namespace LANBEREX.BLE.Mobile.Devices.IDD.Payload
             var i = BitConverter.GetBytes((UInt16)CCPOpCode.SetLowReservoirLevel);
             var u = BitConverter.GetBytes(amount);
 
-            var p = i.Concat(u.ToArray())
+            return i.Concat(u.ToArray())
                 .ToArray();
-
-            return p;
         }
     }
 }

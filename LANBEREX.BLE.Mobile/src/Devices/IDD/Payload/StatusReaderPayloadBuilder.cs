@@ -28,11 +28,9 @@ namespace LANBEREX.BLE.Mobile.Devices.IDD.Payload
             // The id is truncated to 16 bits before being sent.
             var idBdt = BitConverter.GetBytes((UInt16)id);
 
-            var i = opcode.Concat(idBdt)
+            return opcode.Concat(idBdt)
                 .Concat(new byte[] { (byte)valueSelection })
                 .ToArray();
-
-            return i;
         }
 
         public byte[] BuildGetActiveBasalRateDelivery()
@@ -71,11 +69,9 @@ namespace LANBEREX.BLE.Mobile.Devices.IDD.Payload
             // The status mask is sent as two bytes in BitConverter order.
             var statusOption = BitConverter.GetBytes((UInt16)bit);
 
-            var p = opcode
+            return opcode
                 .Concat(statusOption)
                 .ToArray();
-
-            return p;
         }
 
         public byte[] BuildResetStatusPayload(IEnumerable<StatusChangedBit> bits)
@@ -85,11 +81,9 @@ namespace LANBEREX.BLE.Mobile.Devices.IDD.Payload
             // duplicate adds its value twice and corrupts the mask. An empty list yields zero.
             var statusOption = BitConverter.GetBytes(bits.Aggregate((ushort)0, (ushort current, StatusChangedBit option) => (ushort)(current + (ushort)option)));
 
-            var p = opcode
+            return opcode
                 .Concat(statusOption)
                 .ToArray();
-
-            return p;
         }
     }
 }

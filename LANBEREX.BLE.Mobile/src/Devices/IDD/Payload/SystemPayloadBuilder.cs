@@ -14,11 +14,9 @@ namespace LANBEREX.BLE.Mobile.Devices.IDD.Payload
             // The annunciation instance id is appended as two bytes after the opcode.
             var buildInstanceId = BitConverter.GetBytes(instanceId);
 
-            var p = opcode
+            return opcode
                 .Concat(buildInstanceId)
                 .ToArray();
-
-            return p;
         }
 
         /// <inheritdoc/>
@@ -27,11 +25,9 @@ namespace LANBEREX.BLE.Mobile.Devices.IDD.Payload
             var opcode = BitConverter.GetBytes((UInt16)CCPOpCode.SnoozeAnnunciation);
             var buildInstanceId = BitConverter.GetBytes(instanceId);
 
-            var p = opcode
+            return opcode
                 .Concat(buildInstanceId)
                 .ToArray();
-
-            return p;
         }
 
         /// <inheritdoc/>
