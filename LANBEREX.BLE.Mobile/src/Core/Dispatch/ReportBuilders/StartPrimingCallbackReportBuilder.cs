@@ -69,20 +69,20 @@ namespace LANBEREX.BLE.Mobile.Core.Dispatch.ReportBuilders
         private IIddRequestReport OnStatusUpdate(byte[] data)
         {
             IIddRequestReport report = null;
-            var su = _serviceUtil.DecodeStatusUpdate(data);
+            var statusUpdate = _serviceUtil.DecodeStatusUpdate(data);
             // Priming means it is still running and Waiting means it finished, while Standby is an
             // error. Any other state falls through to an error report too.
-            if (su.OperationalState == IddOperationalState.Priming)
+            if (statusUpdate.OperationalState == IddOperationalState.Priming)
             {
-                report = new StatusUpdateReport(su, IddOperationStatus.OperationOnGoing, data);
+                report = new StatusUpdateReport(statusUpdate, IddOperationStatus.OperationOnGoing, data);
             }
-            else if (su.OperationalState == IddOperationalState.Waiting)
+            else if (statusUpdate.OperationalState == IddOperationalState.Waiting)
             {
-                report = new StatusUpdateReport(su, IddOperationStatus.OperationComplete, data);
+                report = new StatusUpdateReport(statusUpdate, IddOperationStatus.OperationComplete, data);
             }
-            else if (su.OperationalState == IddOperationalState.Standby)
+            else if (statusUpdate.OperationalState == IddOperationalState.Standby)
             {
-                report = new StatusUpdateReport(su, IddOperationStatus.OperationError, data);
+                report = new StatusUpdateReport(statusUpdate, IddOperationStatus.OperationError, data);
             }
 
             if (report == null)

@@ -10,12 +10,12 @@ namespace LANBEREX.BLE.Mobile.Devices.IDD.Payload
         /// <inheritdoc/>
         public byte[] BuildFillDevicePayload(ushort units)
         {
-            var i = BitConverter.GetBytes((UInt16)CCPOpCode.SetInitialReservoirFillLevel);
+            var opcode = BitConverter.GetBytes((UInt16)CCPOpCode.SetInitialReservoirFillLevel);
             // Units are sent unscaled, unlike the low reservoir and bolus amounts.
-            var u = BitConverter.GetBytes(units);
+            var unitsBytes = BitConverter.GetBytes(units);
 
 
-            return i.Concat((u.ToArray()))
+            return opcode.Concat((unitsBytes.ToArray()))
                 .ToArray();
         }
     }

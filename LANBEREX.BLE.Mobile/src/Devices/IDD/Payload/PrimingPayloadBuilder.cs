@@ -10,20 +10,20 @@ namespace LANBEREX.BLE.Mobile.Devices.IDD.Payload
         /// <inheritdoc/>
         public byte[] BuildStartPrimingPayload(UInt16 units)
         {
-            var i = BitConverter.GetBytes((UInt16)CCPOpCode.StartPriming);
+            var opcode = BitConverter.GetBytes((UInt16)CCPOpCode.StartPriming);
             // The priming amount is sent as given, without the unit multiplier.
-            var u = BitConverter.GetBytes(units);
+            var unitsBytes = BitConverter.GetBytes(units);
 
-            return i.Concat(u.ToArray())
+            return opcode.Concat(unitsBytes.ToArray())
                 .ToArray();
         }
 
         /// <inheritdoc/>
         public byte[] BuildStopPrimingPayload()
         {
-            var i = BitConverter.GetBytes((UInt16)CCPOpCode.StopPriming);
+            var opcode = BitConverter.GetBytes((UInt16)CCPOpCode.StopPriming);
 
-            return i;
+            return opcode;
         }
     }
 }

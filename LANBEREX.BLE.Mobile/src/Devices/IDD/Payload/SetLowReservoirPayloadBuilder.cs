@@ -21,10 +21,10 @@ namespace LANBEREX.BLE.Mobile.Devices.IDD.Payload
             // ushort cast.
             var amount = (ushort)(units * _config.UnitMultiplier);
 
-            var i = BitConverter.GetBytes((UInt16)CCPOpCode.SetLowReservoirLevel);
-            var u = BitConverter.GetBytes(amount);
+            var opcode = BitConverter.GetBytes((UInt16)CCPOpCode.SetLowReservoirLevel);
+            var amountBytes = BitConverter.GetBytes(amount);
 
-            return i.Concat(u.ToArray())
+            return opcode.Concat(amountBytes.ToArray())
                 .ToArray();
         }
     }
