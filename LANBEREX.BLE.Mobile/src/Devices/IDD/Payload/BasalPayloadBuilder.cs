@@ -20,7 +20,7 @@ namespace LANBEREX.BLE.Mobile.Devices.IDD.Payload
                 throw new ArgumentException("Basal template cannot have empty blocks");
             }
 
-            var indexList = new List<byte[]>();
+            var packets = new List<byte[]>();
 
             // Each packet carries at most three blocks, so 7 blocks need Ceiling(7 / 3) = 3
             // packets.
@@ -29,7 +29,7 @@ namespace LANBEREX.BLE.Mobile.Devices.IDD.Payload
 
             for (var i = 1; i <= createPacketCount; i++)
             {
-                var ipayload = BitConverter.GetBytes((UInt16)CCPOpCode.WriteBasalRateProfileTemplate);
+                var opcode = BitConverter.GetBytes((UInt16)CCPOpCode.WriteBasalRateProfileTemplate);
 
                 byte flags = (byte)0x00;
 
@@ -60,7 +60,7 @@ namespace LANBEREX.BLE.Mobile.Devices.IDD.Payload
                 // The third byte is the 1-based index of the first block in this packet, e.g. 1,
                 // 4, 7 for three packets.
                 var flagsPayload = new byte[] { flags, template.Id, (byte)(blocksProcessed + 1) };
-                var blocksPayload = ipayload.Concat(flagsPayload).ToArray();
+                var blocksPayload = opcode.Concat(flagsPayload).ToArray();
 
                 foreach (var b in selectedBlocks)
                 {
@@ -73,12 +73,12 @@ namespace LANBEREX.BLE.Mobile.Devices.IDD.Payload
                     blocksPayload = blocksPayload.Concat(block).ToArray();
                 }
 
-                indexList.Add(blocksPayload);
+                packets.Add(blocksPayload);
                 // Advancing by three even on the last packet is harmless because the loop ends
                 // after it.
                 blocksProcessed += 3;
             }
-            return indexList;
+            return packets;
         }
 
         /// <inheritdoc/>

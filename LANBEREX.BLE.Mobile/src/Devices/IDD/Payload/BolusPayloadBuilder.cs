@@ -31,7 +31,7 @@ namespace LANBEREX.BLE.Mobile.Devices.IDD.Payload
         /// <inheritdoc/>
         public byte[] BuildSetBolusPayload(float amount)
         {
-            byte[] ipayload = BitConverter.GetBytes((UInt16)CCPOpCode.SetBolus);
+            byte[] opcode = BitConverter.GetBytes((UInt16)CCPOpCode.SetBolus);
             byte[] flags = new byte[1];
 
             byte[] typePayload = new byte[] { 0x33 }; // 0x33 normal bolus
@@ -46,7 +46,7 @@ namespace LANBEREX.BLE.Mobile.Devices.IDD.Payload
             byte[] bolusDelivered = new byte[2]; // 2 bytes
             byte[] bolusDuration = new byte[2];
 
-            return ipayload
+            return opcode
                 .Concat(flags)
                 .Concat(typePayload)
                 .Concat(amountPayload)

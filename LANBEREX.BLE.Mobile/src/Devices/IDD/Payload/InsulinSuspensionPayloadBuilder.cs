@@ -10,11 +10,11 @@ namespace LANBEREX.BLE.Mobile.Devices.IDD.Payload
         /// <inheritdoc/>
         public byte[] BuildSuspendInsulinPayload(byte Duration)
         {
-            var assemble = BitConverter.GetBytes((UInt16)CCPOpCode.SetTherapyControlState);
+            var opcode = BitConverter.GetBytes((UInt16)CCPOpCode.SetTherapyControlState);
             // Suspend and resume share one opcode; the byte after it, 0x33 or 0x55, selects the
             // action.
             var flags = new byte[] { 0x33, Duration };
-            var payload = assemble.Concat(flags)
+            var payload = opcode.Concat(flags)
                 .ToArray();
 
             return payload;
@@ -22,11 +22,11 @@ namespace LANBEREX.BLE.Mobile.Devices.IDD.Payload
 
         public byte[] BuildResumeInsulinPayload()
         {
-            var assemble = BitConverter.GetBytes((UInt16)CCPOpCode.SetTherapyControlState);
+            var opcode = BitConverter.GetBytes((UInt16)CCPOpCode.SetTherapyControlState);
             // A short gives two bytes, 0x55 then 0x00 on little-endian hosts, so this payload is
             // four bytes long, where suspend's action and duration also make four.
             var flags = BitConverter.GetBytes((short)0x55);
-            var payload = assemble.Concat(flags)
+            var payload = opcode.Concat(flags)
                 .ToArray();
 
             return payload;
