@@ -119,7 +119,7 @@ namespace LANBEREX.BLE.Mobile.Devices
                 {
                     Action = new IDDControllerAction() { Command = IDDCommand.MonitorBasalRateChanges, State = IDDCommandState.OnGoing },
                     IsTBRActive = IsTBRActive,
-                    RateValue = (decimal)(rateValue / 20d),
+                    RateValue = (decimal)(rateValue / _multiplier),
                     Status = IDDControllerStatus.Success 
                 });
             }

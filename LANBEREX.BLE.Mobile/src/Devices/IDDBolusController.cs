@@ -104,7 +104,7 @@ namespace LANBEREX.BLE.Mobile.Devices
                 _iddDeviceFactory.CreateCommandControlPoint().RegisterForIndications();
 
                 //we send units * 20 because of Resolution 0.05 units per increment
-                bool command = _iddDeviceFactory.CreateCommandControlPoint().WriteSetBolus((ushort)(amount * 20d));
+                bool command = _iddDeviceFactory.CreateCommandControlPoint().WriteSetBolus((ushort)(amount * _multiplier));
 
                 // The stored amount is truncated to whole units, so 2.5 is kept as 2 while the
                 // device receives 50 increments.

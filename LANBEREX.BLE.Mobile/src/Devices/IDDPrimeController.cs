@@ -106,7 +106,7 @@ namespace LANBEREX.BLE.Mobile.Devices
                  _commandControlPoint.OnIDDCommandControlPointEvent += OnCommandControlPoint;
                 _commandControlPoint.RegisterForIndications();
                 // Units are scaled by 20 and truncated to ushort, e.g. 1 unit becomes 20.
-                if (_commandControlPoint.WriteStartPriming((ushort)(_primingDefaultUinits * 20d)))
+                if (_commandControlPoint.WriteStartPriming((ushort)(_primingDefaultUinits * _multiplier)))
                 {
                     _status.OnIDDStatusUpdate += OnStatusUpdate;
                     _status.RegisterForIndications();

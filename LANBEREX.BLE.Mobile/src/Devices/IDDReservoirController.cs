@@ -95,7 +95,7 @@ namespace LANBEREX.BLE.Mobile.Devices
 
                     // Units are scaled by 20 and truncated to ushort, e.g. 150.5 units becomes
                     // 3010.
-                    if (_commandControlPoint.WriteSetInitialReservoirFillLevel((ushort)(units * 20d)))
+                    if (_commandControlPoint.WriteSetInitialReservoirFillLevel((ushort)(units * _multiplier)))
                     {
                         // The command is recorded only after a successful write, so responses
                         // arriving earlier are ignored by the handler.
