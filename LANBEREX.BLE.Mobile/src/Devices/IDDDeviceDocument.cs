@@ -411,8 +411,7 @@ namespace LANBEREX.BLE.Mobile.Devices
             {
                 // The recent index is tried first, and a hit returns at once. A miss throws, is
                 // logged as a warning, and the search goes on in the full history.
-                var doseFromRecents = _recentDoses[id];
-                return doseFromRecents;
+                return _recentDoses[id];
             }
             catch (Exception ex)
             {
@@ -421,8 +420,7 @@ namespace LANBEREX.BLE.Mobile.Devices
             try
             {
                 // Returns null when no dose in the history has this id.
-                var doseFromRecent = _doses.Where(x => x.BolusId == id).FirstOrDefault();
-                return doseFromRecent;
+                return _doses.Where(x => x.BolusId == id).FirstOrDefault();
             }
             catch (Exception ex)
             {

@@ -22,8 +22,7 @@ namespace LANBEREX.BLE.Mobile.Core.Dispatch.ReportBuilders
 
         public override IIddRequestReport BuildReportFromCallback(CharacteristicChangedCallback callback)
         {
-            var report = base.BuildReportFromCallback(callback);
-            return report;
+            return base.BuildReportFromCallback(callback);
         }
 
         public override IIddRequestReport OnControlPoint(byte[] byteStream)

@@ -89,18 +89,15 @@ namespace LANBEREX.BLE.Mobile.Core.Services.DeviceInformationService
 
             var bleEvent = await ReadCharacteristic();
 
-            var result = ParseDeviceProperty(propertyCharacteristicUuid, bleEvent.Data);
-            return result;
+            return ParseDeviceProperty(propertyCharacteristicUuid, bleEvent.Data);
         }
 
         private string ParseDeviceProperty(string propertyCharacteristicUuid, byte[] data)
         {
             // The System ID is rendered as dash-separated hex; every other property is decoded as
             // ASCII text.
-            var result = propertyCharacteristicUuid.Equals(SystemIdUuid) ? data.ToHexString("-")
+            return propertyCharacteristicUuid.Equals(SystemIdUuid) ? data.ToHexString("-")
                 : data.ToAsciiString();
-
-            return result;
         }
     }
 }

@@ -108,9 +108,7 @@ namespace LANBEREX.BLE.Mobile.Devices.IDD.Payload
         /// <inheritdoc/>
         public IEnumerable<byte[]> BuildWriteBasalPayload(IDDTemplate template)
         {
-            var payload = BuildSetActiveBasalPayload(template);
-
-            return payload;
+            return BuildSetActiveBasalPayload(template);
         }
 
         /// <inheritdoc/>

@@ -14,10 +14,8 @@ namespace LANBEREX.BLE.Mobile.Devices.IDD.Payload
             // Suspend and resume share one opcode; the byte after it, 0x33 or 0x55, selects the
             // action.
             var flags = new byte[] { 0x33, Duration };
-            var payload = opcode.Concat(flags)
+            return opcode.Concat(flags)
                 .ToArray();
-
-            return payload;
         }
 
         public byte[] BuildResumeInsulinPayload()
@@ -26,10 +24,8 @@ namespace LANBEREX.BLE.Mobile.Devices.IDD.Payload
             // A short gives two bytes, 0x55 then 0x00 on little-endian hosts, so this payload is
             // four bytes long, where suspend's action and duration also make four.
             var flags = BitConverter.GetBytes((short)0x55);
-            var payload = opcode.Concat(flags)
+            return opcode.Concat(flags)
                 .ToArray();
-
-            return payload;
         }
 
     }
