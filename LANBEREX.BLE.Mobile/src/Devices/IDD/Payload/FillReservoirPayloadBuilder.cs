@@ -1,3 +1,4 @@
+using LANBEREX.BLE.Mobile.Core.Services;
 using System;
 using System.Linq;
 
@@ -9,15 +10,13 @@ namespace LANBEREX.BLE.Mobile.Devices.IDD.Payload
         /// <inheritdoc/>
         public byte[] BuildFillDevicePayload(ushort units)
         {
-            var i = BitConverter.GetBytes((UInt16)0x128B);
+            var opcode = BitConverter.GetBytes((UInt16)CCPOpCode.SetInitialReservoirFillLevel);
             // Units are sent unscaled, unlike the low reservoir and bolus amounts.
-            var u = BitConverter.GetBytes(units);
+            var unitsBytes = BitConverter.GetBytes(units);
 
 
-            var p = i.Concat((u.ToArray()))
+            return opcode.Concat((unitsBytes.ToArray()))
                 .ToArray();
-
-            return p;
         }
     }
 }

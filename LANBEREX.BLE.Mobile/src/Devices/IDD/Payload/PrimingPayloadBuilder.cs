@@ -1,3 +1,4 @@
+using LANBEREX.BLE.Mobile.Core.Services;
 using System;
 using System.Linq;
 
@@ -9,22 +10,20 @@ namespace LANBEREX.BLE.Mobile.Devices.IDD.Payload
         /// <inheritdoc/>
         public byte[] BuildStartPrimingPayload(UInt16 units)
         {
-            var i = BitConverter.GetBytes((UInt16)0x127B);
+            var opcode = BitConverter.GetBytes((UInt16)CCPOpCode.StartPriming);
             // The priming amount is sent as given, without the unit multiplier.
-            var u = BitConverter.GetBytes(units);
+            var unitsBytes = BitConverter.GetBytes(units);
 
-            var p = i.Concat(u.ToArray())
+            return opcode.Concat(unitsBytes.ToArray())
                 .ToArray();
-
-            return p;
         }
 
         /// <inheritdoc/>
         public byte[] BuildStopPrimingPayload()
         {
-            var i = BitConverter.GetBytes((UInt16)0x1284);
+            var opcode = BitConverter.GetBytes((UInt16)CCPOpCode.StopPriming);
 
-            return i;
+            return opcode;
         }
     }
 }
