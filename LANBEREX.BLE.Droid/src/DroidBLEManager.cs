@@ -518,9 +518,7 @@ namespace LANBEREX.BLE.Droid
                 }
             }
 
-            var advert = new BLEAdvertisementData(uuids, manufacturerData);
-
-            return advert;
+            return new BLEAdvertisementData(uuids, manufacturerData);
         }
 
         private BLEAdvertisementData? ParseNewAdvertisementData(ScanRecord scanRecord)
@@ -548,9 +546,7 @@ namespace LANBEREX.BLE.Droid
                     var macAddress = new byte[7];
                     Array.Copy(scanRecordBytes, 23, macAddress, 0, 7);
 
-                    var bleAdvertisementData = new BLEAdvertisementData(deviceName, deviceIp, advertisedDeviceModes, firmware, macAddress);
-
-                    return bleAdvertisementData;
+                    return new BLEAdvertisementData(deviceName, deviceIp, advertisedDeviceModes, firmware, macAddress);
                 }
             }
             catch (System.Exception e)
@@ -651,8 +647,7 @@ namespace LANBEREX.BLE.Droid
 
             
             
-            var result = await _removeBondTaskCompletionSource!.Task;
-            return result;
+            return await _removeBondTaskCompletionSource!.Task;
         }
 
         #endregion

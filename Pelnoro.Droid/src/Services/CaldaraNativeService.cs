@@ -266,8 +266,7 @@ namespace Pelnoro.Droid.Services
 
                     // The wait is bounded at 61 s, so a listener that never calls back cannot hang
                     // the caller indefinitely.
-                    var result = await connectTask.Task.WithTimeout(TimeSpan.FromSeconds(61));
-                    return result;                    
+                    return await connectTask.Task.WithTimeout(TimeSpan.FromSeconds(61));
                 }
                 else
                 {
