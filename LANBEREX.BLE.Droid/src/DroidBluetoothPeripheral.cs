@@ -425,7 +425,7 @@ namespace LANBEREX.BLE.Droid
                 // brand new Device object.
                 //
                 // An exception is set to notify the user
-                if ((int)status == 133 && CurrentStatus == PeripheralStatus.Disconnected)
+                if ((BleGattStatus)status == BleGattStatus.Error && CurrentStatus == PeripheralStatus.Disconnected)
                 {
                     // Faults the pending Connect, so its awaiter receives an exception rather than
                     // a status event.
@@ -436,7 +436,7 @@ namespace LANBEREX.BLE.Droid
                     return;
                 }
                 // psdk 8에서 Power Mode 변경시 발생하는 GatT Error
-                else if (DeveloperOptions.UseNewHardware && (int)status == 19 && CurrentStatus == PeripheralStatus.Disconnected)
+                else if (DeveloperOptions.UseNewHardware && (BleGattStatus)status == BleGattStatus.ConnectionTerminatedPeerUser && CurrentStatus == PeripheralStatus.Disconnected)
                 {
                     // Only taken when DeveloperOptions.UseNewHardware is set. It releases the
                     // power-mode change wait held by BLEDeviceManager.

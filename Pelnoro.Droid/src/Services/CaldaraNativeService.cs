@@ -161,7 +161,7 @@ namespace Pelnoro.Droid.Services
         {
             Android.App.Activity activity = Platform.CurrentActivity;
             // Runtime permissions only exist from API 23, so older versions count as granted.
-            if ((int)Android.OS.Build.VERSION.SdkInt < 23)
+            if (Android.OS.Build.VERSION.SdkInt < Android.OS.BuildVersionCodes.M)
             {
                 return true;
             }
