@@ -152,12 +152,12 @@ namespace LANBEREX.BLE.Droid
                 {
                     var settings = SetScanSettings(scanConfig.PowerOptimized);
 
-                    var settingsParams2 = new List<ScanFilter>
+                    var scanFilters = new List<ScanFilter>
                     {
                         SetScanFilter(scanConfig.Filter)
                     };
 
-                    _scanner!.StartScan(settingsParams2, settings, this);
+                    _scanner!.StartScan(scanFilters, settings, this);
                 }
                 else
                 {

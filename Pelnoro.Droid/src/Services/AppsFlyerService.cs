@@ -50,38 +50,38 @@ namespace Pelnoro.Droid.Services
                 System.Console.WriteLine("AppsFlyerConversionDelegate called");
             }
 
-            public void OnAppOpenAttribution(IDictionary<string, string> p0)
+            public void OnAppOpenAttribution(IDictionary<string, string> attributionData)
             {
-                System.Console.WriteLine("OnAppOpenAttribution = " + p0);
+                System.Console.WriteLine("OnAppOpenAttribution = " + attributionData);
             }
 
-            public void OnAttributionFailure(string p0)
+            public void OnAttributionFailure(string errorMessage)
             {
-                System.Console.WriteLine("OnAttributionFailure = " + p0);
+                System.Console.WriteLine("OnAttributionFailure = " + errorMessage);
             }
 
-            public void OnConversionDataFail(string p0)
+            public void OnConversionDataFail(string errorMessage)
             {
-                System.Console.WriteLine("OnConversionDataFail = " + p0);
+                System.Console.WriteLine("OnConversionDataFail = " + errorMessage);
             }
 
-            public void OnConversionDataSuccess(IDictionary<string, Java.Lang.Object> p0)
+            public void OnConversionDataSuccess(IDictionary<string, Java.Lang.Object> conversionData)
             {
-                System.Console.WriteLine("OnInstallConversionFailure = " + p0);
+                System.Console.WriteLine("OnInstallConversionFailure = " + conversionData);
             }
 
-            public void OnInstallConversionDataLoaded(IDictionary<string, string> p0)
+            public void OnInstallConversionDataLoaded(IDictionary<string, string> conversionData)
             {
-                foreach (var item in p0)
+                foreach (var item in conversionData)
                 {
                     System.Console.WriteLine(item.Key + " = " + item.Value);
                 }
 
             }
 
-            public void OnInstallConversionFailure(string p0)
+            public void OnInstallConversionFailure(string errorMessage)
             {
-                System.Console.WriteLine("OnInstallConversionFailure = " + p0);
+                System.Console.WriteLine("OnInstallConversionFailure = " + errorMessage);
             }
         }
     }

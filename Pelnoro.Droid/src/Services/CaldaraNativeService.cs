@@ -315,9 +315,9 @@ namespace Pelnoro.Droid.Services
                 _connectCompletionSource = connectCompletionSource;
             }
 
-            public bool OnSuccess(BluetoothPeripheralController p0, BluetoothPeripheral p1, IList<BaseRecord> p2)
+            public bool OnSuccess(BluetoothPeripheralController controller, BluetoothPeripheral peripheral, IList<BaseRecord> records)
             {
-                string message = p1.Name + ", Pairing Successful.";
+                string message = peripheral.Name + ", Pairing Successful.";
                 Android.Util.Log.Info(LogSinkDroid.TAG, message);
 
                 _connectCompletionSource?.TrySetResult(new DevicePairingResult(DevicePairingResult.StatusCode.Success));
@@ -326,16 +326,16 @@ namespace Pelnoro.Droid.Services
 
                 // After a successful pairing, passive reading is set to exactly this one
                 // peripheral.
-                _service.EnsurePassiveReading(new List<int> { p1.PeripheralID });
+                _service.EnsurePassiveReading(new List<int> { peripheral.PeripheralID });
 
                 _service.OnStatusUpdate?.Invoke(ThirdPartyDeviceAppStatusUI.Connected, null);
 
                 return false;
             }
 
-            public void OnFail(BluetoothPeripheralController p0, BluetoothPeripheral p1, BluetoothError p2)
+            public void OnFail(BluetoothPeripheralController controller, BluetoothPeripheral peripheral, BluetoothError error)
             {
-                var message = p1.Name + ", Pairing failed: " + p2.Message;
+                var message = peripheral.Name + ", Pairing failed: " + error.Message;
                 Android.Util.Log.Error(LogSinkDroid.TAG, message);
 
                 if (_connectCompletionSource != null)
@@ -343,11 +343,11 @@ namespace Pelnoro.Droid.Services
                     // Communication failures and timeouts are reported as Timeout,
                     // pairing failure or cancellation as PinFailure, and any other error as
                     // UnknownError.
-                    if (p2 == BluetoothError.CommunicationFailure || p2 == BluetoothError.ConnectionTimeout)
+                    if (error == BluetoothError.CommunicationFailure || error == BluetoothError.ConnectionTimeout)
                     {
                         _connectCompletionSource?.TrySetResult(new DevicePairingResult(DevicePairingResult.StatusCode.Timeout));
                     }
-                    else if (p2 == BluetoothError.PairingFailure || p2 == BluetoothError.Cancelled)
+                    else if (error == BluetoothError.PairingFailure || error == BluetoothError.Cancelled)
                     {
                         _connectCompletionSource?.TrySetResult(new DevicePairingResult(DevicePairingResult.StatusCode.PinFailure));
                     }
@@ -360,9 +360,9 @@ namespace Pelnoro.Droid.Services
                 _service.Logger?.LogWarning(this, message);
             }
 
-            public void OnPeripheralDiscovered(BluetoothPeripheralController p0, BluetoothPeripheral p1)
+            public void OnPeripheralDiscovered(BluetoothPeripheralController controller, BluetoothPeripheral peripheral)
             {
-                var message = p1.Name + " OnPeripheralDiscovered()";
+                var message = peripheral.Name + " OnPeripheralDiscovered()";
                 Android.Util.Log.Info(LogSinkDroid.TAG, message);
                 _service.Logger.LogInfo(this, message); 
                 _service.OnStatusUpdate?.Invoke(ThirdPartyDeviceAppStatusUI.Found, null);
@@ -371,9 +371,9 @@ namespace Pelnoro.Droid.Services
 
         #region session listener
 
-        public void DidFailToSubmitRecord(BaseRecord p0, Java.Lang.Error p1)
+        public void DidFailToSubmitRecord(BaseRecord record, Java.Lang.Error error)
         {
-            string message = "DidFailToSubmitRecord, " + p1.Message + ", " + p1.StackTrace;
+            string message = "DidFailToSubmitRecord, " + error.Message + ", " + error.StackTrace;
             Android.Util.Log.Error(LogSinkDroid.TAG, message);
             Logger?.LogWarning(this, message, null);
         }
@@ -382,11 +382,11 @@ namespace Pelnoro.Droid.Services
         /// Records submitted by the session go through the same batching as records from pairing.
         /// The peripheral is passed as null, so logs use the fallback device name.
         /// </summary>
-        public void DidSubmitRecord(BaseRecord p0)
+        public void DidSubmitRecord(BaseRecord record)
         {
-            string message = $"DidSubmitRecord, {p0.Timestamp}, {p0.Source}";
+            string message = $"DidSubmitRecord, {record.Timestamp}, {record.Source}";
             Logger?.LogInfo(this, message, null);
-            ProcessRecords(null, new List<BaseRecord> { p0 });
+            ProcessRecords(null, new List<BaseRecord> { record });
         }
         #endregion
 

@@ -23,7 +23,7 @@ namespace Pelnoro.Droid.Services
             Service = service;
         }
 
-        public void OnBackgroundScanStart(ICollection<TalreDex.Android.BLE.BluetoothPeripheral> p0)
+        public void OnBackgroundScanStart(ICollection<TalreDex.Android.BLE.BluetoothPeripheral> peripherals)
         {
             Log.Info(LogSinkDroid.TAG, "PassiveBluetoothListener.OnBackgroundScanStart()");
         }
@@ -33,10 +33,10 @@ namespace Pelnoro.Droid.Services
             Log.Info(LogSinkDroid.TAG, "PassiveBluetoothListener.OnBackgroundScanStop()");
         }
 
-        public void OnFail(TalreDex.Android.BLE.BluetoothPeripheral p0, BluetoothError p1)
+        public void OnFail(TalreDex.Android.BLE.BluetoothPeripheral peripheral, BluetoothError error)
         {
             string msg = "PassiveBluetoothListener - Reading Failed - peripheral: " +
-                p0.Name + ", error: " + p1.Message;
+                peripheral.Name + ", error: " + error.Message;
 
             Log.Error(LogSinkDroid.TAG, msg);
             Service.Logger?.LogError(this, msg, null);
@@ -48,19 +48,19 @@ namespace Pelnoro.Droid.Services
             Service.InvokeStatusUpdateEvent(ThirdPartyDeviceAppStatusUI.ReadingFailed, new KeyValuePair<string, string>("ReadingFailureReason", reason));
         }
 
-        public void OnPeripheralDiscovered(TalreDex.Android.BLE.BluetoothPeripheral p0)
+        public void OnPeripheralDiscovered(TalreDex.Android.BLE.BluetoothPeripheral peripheral)
         {
-            string msg = $"PassiveBluetoothListener.OnPeripheralDiscovered() - peripheral {p0.Name}";
+            string msg = $"PassiveBluetoothListener.OnPeripheralDiscovered() - peripheral {peripheral.Name}";
             Service.Logger.LogInfo(this, msg);
             Log.Info(LogSinkDroid.TAG, msg);
             // Discovering a peripheral is already reported to the UI as being connected.
             Service.InvokeStatusUpdateEvent(ThirdPartyDeviceAppStatusUI.Connected, null);
         }
 
-        public void OnSuccess(TalreDex.Android.BLE.BluetoothPeripheral p0, IList<BaseRecord> p1)
+        public void OnSuccess(TalreDex.Android.BLE.BluetoothPeripheral peripheral, IList<BaseRecord> records)
         {
             // Parsed records pass straight to the service, which owns their handling.
-            Service.ProcessRecords(p0, p1);
+            Service.ProcessRecords(peripheral, records);
         }
     }
 }
