@@ -17,7 +17,7 @@ namespace Pelnoro.Droid.Services.Alerts
             int resourceId = incomingNotification.SmallIcon.ResId;
             // Compared directly against SmallIcon.ResId, so it must equal the resource id the
             // app's build generates.
-            int idToMatch = 2131165341;
+            int idToMatch = Resource.Drawable.Ic_notification;
 
             if (resourceId != idToMatch)
             {
