@@ -26,7 +26,7 @@ namespace Pelnoro.Droid.Renderers
                 // A long selection stays on one line and is cut with an ellipsis.
                 Control.Ellipsize = TextUtils.TruncateAt.End;
                 Control.SetSingleLine(true);
-                Control.SetBackgroundColor(Android.Graphics.Color.Argb(0, 0, 0, 0));
+                Control.SetBackgroundColor(Android.Graphics.Color.Transparent);
 
 
                 // Center and End map directly. Any other alignment, Start included, falls back to
