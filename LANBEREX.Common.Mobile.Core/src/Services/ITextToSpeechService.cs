@@ -6,7 +6,7 @@ namespace LANBEREX.Common.Mobile.Core.Services
 	public interface ITextToSpeechService
 	{
 		/// <summary>
-		/// AD-847: Speak a string of text
+		/// Speak a string of text
 		/// </summary>
 		/// <remarks>Product currently only supports English, but some languages use dates with
 		/// dashes instead of 'SLASH', etc.Currently this is not localized in the PlatformSpeechProvider

@@ -180,7 +180,7 @@ namespace LANBEREX.Docstore.Serialization
                 // JsonIgnore only excludes a property when serializeAll is false.
                 if (property.GetCustomAttribute(typeof(JsonIgnoreAttribute)) != null && !serializeAll) continue;
 
-                // NDTP-986: Indexing Fix
+                // Indexing Fix
                 var jsonPropertyAttr = property.GetCustomAttribute(typeof(JsonPropertyAttribute)) as JsonPropertyAttribute;
 
                 // The JsonProperty name takes precedence, so the stored key can differ from the C#
@@ -311,7 +311,7 @@ namespace LANBEREX.Docstore.Serialization
                 string propertyName = "";
                 object dictValue = null;
 
-                // NDTP-986: Indexing Fix
+                // Indexing Fix
                 var jsonPropertyAttr = property.GetCustomAttribute(typeof(JsonPropertyAttribute)) as JsonPropertyAttribute;
 
                 if (jsonPropertyAttr != null && jsonPropertyAttr.PropertyName != null)
@@ -353,11 +353,11 @@ namespace LANBEREX.Docstore.Serialization
                     }
 
                     #region R4 conversion for known failed objects (DoseEvent,
-                    // NDTP-494  Update DoseInsulinOrder for insulin dose command changes.
+                    // Update DoseInsulinOrder for insulin dose command changes.
                     // *ONLY* used when reading from database fails.
                     if (IsFhirR4UpgradeRequired || IsFhirR4UpgradeRequiredForFailedDocs)
                     {
-                        // NDTP-2114 R4 Document Read Failures
+                        // R4 Document Read Failures
                         if (docBaseModel is DoseEvent)
                         {
                             // R3: Point to the Patient resource related to the dose event. Must exist.
@@ -409,7 +409,7 @@ namespace LANBEREX.Docstore.Serialization
                             }
                         }   // if(docBaseModel is DoseEvent)
 
-                        // NDTP-2540  Syncing Products Issue
+                        // Syncing Products Issue
                         if (docBaseModel is IdmMedication && (dictValue != null) && (dictValue is Dictionary<string, object>))
                         {
                             if ((dictValue as Dictionary<string, object>).ContainsKey("isBrand"))
@@ -472,7 +472,7 @@ namespace LANBEREX.Docstore.Serialization
                             }
                         }
 
-                        // NDTP-2986 Syncing Products Issue
+                        // Syncing Products Issue
                         if (docBaseModel is IdmGoal && propertyName == "fhirobject")
                         {
                             if ((dictValue != null) && (dictValue is Dictionary<string, object>))
@@ -538,7 +538,6 @@ namespace LANBEREX.Docstore.Serialization
                             }
                         }
 
-                        // NDTP-2476
                         // https://hl7.org/fhir/R3/medicationorder.html#MedicationOrder
                         // https://hl7.org/fhir/R4/medicationorder.html#MedicationOrder  Does not exist
                         // https://hl7.org/fhir/R4/medicationrequest        Not equivalent : https://hl7.org/fhir/R4/medicationrequest.html#MedicationRequest
@@ -590,7 +589,7 @@ namespace LANBEREX.Docstore.Serialization
                             }
                         }   //if(docBaseModel is IdmMedicationOrder)
 
-                        //NDTP-2808 Standardize on R4: SurveyResponse
+                        //Standardize on R4: SurveyResponse
                         if ((docBaseModel is SurveyResponse) && (dictValue != null) && (dictValue is Dictionary<string, object>))
                         {
                             if ((dictValue as Dictionary<string, object>).ContainsKey("group"))

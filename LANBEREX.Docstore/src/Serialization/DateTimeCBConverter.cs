@@ -43,7 +43,7 @@ namespace LANBEREX.Docstore.Serialization
                 {
                     if(value is DateTimeOffset)
                     {
-                        // NDTP-776 Exception converting from DateTimeOffset to DateTime - out of range
+                        // Exception converting from DateTimeOffset to DateTime - out of range
                         DateTime converted = ((DateTimeOffset)value).ConvertToDateTime();
                         // Rejects results outside the DateTime tick range rather than storing a
                         // wrapped value.

@@ -153,7 +153,7 @@ namespace Pelnoro.Droid.Renderers
         public class PhoneProfile
         {
             public string Manufacturer { get; set; }
-            public string Model { get; set; } // added logic to accept wildcards for model, ap-#120261657
+            public string Model { get; set; } // added logic to accept wildcards for model
             public BuildVersionCodes ApiVersion { get; set; }
             public PhoneProfile()
             {

@@ -122,7 +122,6 @@ namespace Pelnoro.Droid.Services
         {
             try
             {
-                // OZ-11665
                 // android < 23 does not need runtime permissions, API 23+ does not need this until App's target API is 23
                 if (!CheckPermissions())
                 {

@@ -209,7 +209,7 @@ namespace LANBEREX.Docstore.Models.Analytics
         public const string BGRangeSet = "BG Range - Initial Set";
         public const string BGRangeUpdate = "BG Range - Update";
 
-        // Legal Docs AL-1784 
+        // Legal Docs
         public const string LegalDocAlert = "Legal Documents Alert Displayed";
         public const string TermsAlert = "Terms And Conditions Alert Displayed";
         public const string PrivacyAlert = "Privacy Notice Alert Displayed";
@@ -217,7 +217,7 @@ namespace LANBEREX.Docstore.Models.Analytics
         public const string TermsViewed = "Terms And Conditions Document Viewed";
         public const string LegalDocsViewed = "Legal Documents Viewed";
 
-        // Pre-Login AL-1837
+        // Pre-Login
         public const string WelcomePageView = "Welcome Page - View";
         public const string GettingStartedClicked = "Getting Started on Welcome Page - Clicked";
         public const string CreateAccountSuccessful = "Create Account - Successful";
