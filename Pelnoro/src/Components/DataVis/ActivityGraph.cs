@@ -64,14 +64,14 @@ namespace Pelnoro.Components.DataVis
         ((NumericalAxis) this.SecondaryAxis).MaximumLabels = 5;
         // The axis maximum is raised to the largest point value, truncated to an int, so no bar
         // runs past the top of the axis.
-        double? nullable = ((NumericalAxis) this.SecondaryAxis).Maximum;
-        int num1 = (int) nullable.Value;
+        double? axisValue = ((NumericalAxis) this.SecondaryAxis).Maximum;
+        int axisMaximum = (int) axisValue.Value;
         foreach (ChartDataPoint chartDataPoint in source)
         {
-          if (chartDataPoint.YValue > num1)
-            num1 = (int) chartDataPoint.YValue;
+          if (chartDataPoint.YValue > axisMaximum)
+            axisMaximum = (int) chartDataPoint.YValue;
         }
-        ((NumericalAxis) this.SecondaryAxis).Maximum = new double?((double) num1);
+        ((NumericalAxis) this.SecondaryAxis).Maximum = new double?((double) axisMaximum);
         this.tool = new ChartTooltipBehavior();
         this.tool.BackgroundColor = Color.White;
         this.tool.BorderWidth = 1.0;
@@ -79,7 +79,7 @@ namespace Pelnoro.Components.DataVis
         this.tool.Duration = 10.0;
         this.tool.TextColor = (Color) Application.Current.Resources["DefaultTextColor"];
         this.ChartBehaviors.Add(this.tool);
-        double num2 = 12.0;
+        double cornerRadius = 12.0;
         double width = 0.35;
         TimeSpan timeSpan = daterange.End.Subtract(daterange.Start);
         switch (daterange.SpecialDateRange)
@@ -106,23 +106,23 @@ namespace Pelnoro.Components.DataVis
             // For longer ranges the width is 0.08 per primary-axis interval, rounded up: 30 days
             // with an interval of 7 gives ceil(4.29) = 5, so the width is 0.4. Interval must be
             // set, or reading Value throws and the catch logs the error.
-            double num3 = daterange.End.Subtract(daterange.Start).Days;
-            DateTimeAxis local = this.PrimaryAxis as DateTimeAxis;
-            nullable = local.Interval;
-            double? nullable1 = nullable.HasValue ? new double?(num3 / nullable.GetValueOrDefault()) : null;
-            width = (int) Math.Ceiling((decimal) nullable1.Value) * 0.08;
+            double customRangeDays = daterange.End.Subtract(daterange.Start).Days;
+            DateTimeAxis customPrimaryAxis = this.PrimaryAxis as DateTimeAxis;
+            axisValue = customPrimaryAxis.Interval;
+            double? customIntervalCount = axisValue.HasValue ? new double?(customRangeDays / axisValue.GetValueOrDefault()) : null;
+            width = (int) Math.Ceiling((decimal) customIntervalCount.Value) * 0.08;
             break;
           case DateRange.DateRangeType.Monthly:
-            double num5 = daterange.End.Subtract(daterange.Start).Days;
-            DateTimeAxis local1 = this.PrimaryAxis as DateTimeAxis;
-            nullable = local1.Interval;
-            double? nullable2 = nullable.HasValue ? new double?(num5 / nullable.GetValueOrDefault()) : null;
-            width = (int) Math.Ceiling((decimal) nullable2.Value) * 0.08;
+            double monthRangeDays = daterange.End.Subtract(daterange.Start).Days;
+            DateTimeAxis monthPrimaryAxis = this.PrimaryAxis as DateTimeAxis;
+            axisValue = monthPrimaryAxis.Interval;
+            double? monthIntervalCount = axisValue.HasValue ? new double?(monthRangeDays / axisValue.GetValueOrDefault()) : null;
+            width = (int) Math.Ceiling((decimal) monthIntervalCount.Value) * 0.08;
             break;
         }
         this.Series.Clear();
         ColumnSeries columnSeries = new ColumnSeries();
-        columnSeries.CornerRadius = new ChartCornerRadius(num2, num2, 0.0, 0.0);
+        columnSeries.CornerRadius = new ChartCornerRadius(cornerRadius, cornerRadius, 0.0, 0.0);
         columnSeries.ItemsSource = source;
         columnSeries.Width = width;
         columnSeries.EnableTooltip = true;
@@ -134,12 +134,12 @@ namespace Pelnoro.Components.DataVis
         this.AreaBorderColor = (Color) Application.Current.Resources["Gray10Color"];
         this.AreaBorderWidth = 2.0;
         DateTimeOffset dateTimeOffset = daterange.EndDateTime;
-        DateTime dateTime1 = dateTimeOffset.DateTime;
+        DateTime endDateTime = dateTimeOffset.DateTime;
         dateTimeOffset = daterange.StartDateTime;
-        DateTime dateTime2 = dateTimeOffset.DateTime;
+        DateTime startDateTime = dateTimeOffset.DateTime;
         // Over 8 days is titled weekly, between 3 and 8 days daily, and anything else hourly;
         // exactly 8 days falls through to hourly.
-        double totalDays = (dateTime1 - dateTime2).TotalDays;
+        double totalDays = (endDateTime - startDateTime).TotalDays;
         if (totalDays > 8.0)
           this.PrimaryAxis.Title.Text = AppResources.GraphWeeklyText;
         else if (totalDays < 8.0 && totalDays > 3.0)
@@ -175,7 +175,7 @@ namespace Pelnoro.Components.DataVis
     public List<ChartDataPoint> GenerateActivityPoints(DateTimeOffset start, TimeSpan resolution, DateRange daterange, IList<DailyLoggingSummary> bloodGlucoseHistory, out double maxStepCountInstance)
     {
       List<ChartDataPoint> chartDataPointList = new List<ChartDataPoint>();
-      Dictionary<DateTimeOffset, double> dictionary1 = new Dictionary<DateTimeOffset, double>();
+      Dictionary<DateTimeOffset, double> stepsByTime = new Dictionary<DateTimeOffset, double>();
       if (bloodGlucoseHistory != null)
       {
         foreach (DailyLoggingSummary loggingSummary in bloodGlucoseHistory)
@@ -196,39 +196,36 @@ namespace Pelnoro.Components.DataVis
               {
                 foreach (EventTimeseriesLogEntry<int> logEntry in stepCountEntry.LogEntries)
                 {
-                  DateTimeOffset key1 = new DateTimeOffset(logEntry.TimeStart.Year, logEntry.TimeStart.Month, logEntry.TimeStart.Day, logEntry.TimeStart.Hour, 0, 0, logEntry.TimeStart.Offset);
-                  if (dictionary1.ContainsKey(key1))
+                  DateTimeOffset hourKey = new DateTimeOffset(logEntry.TimeStart.Year, logEntry.TimeStart.Month, logEntry.TimeStart.Day, logEntry.TimeStart.Hour, 0, 0, logEntry.TimeStart.Offset);
+                  if (stepsByTime.ContainsKey(hourKey))
                   {
-                    double num2 = dictionary1[key1];
-                    dictionary1[key1] = num2 + logEntry.Value;
+                    stepsByTime[hourKey] += logEntry.Value;
                   }
                   else
                   {
-                    dictionary1.Add(key1, (double) logEntry.Value);
+                    stepsByTime.Add(hourKey, (double) logEntry.Value);
                   }
                 }
               }
               else if (stepCountEntry.StepCount > 0)
               {
-                if (dictionary1.ContainsKey(stepCountEntry.DateTime))
+                if (stepsByTime.ContainsKey(stepCountEntry.DateTime))
                 {
-                  double num5 = dictionary1[stepCountEntry.DateTime];
-                  dictionary1[stepCountEntry.DateTime] = num5 + stepCountEntry.StepCount;
+                  stepsByTime[stepCountEntry.DateTime] += stepCountEntry.StepCount;
                 }
                 else
                 {
-                  dictionary1.Add(stepCountEntry.DateTime, (double) stepCountEntry.StepCount);
+                  stepsByTime.Add(stepCountEntry.DateTime, (double) stepCountEntry.StepCount);
                 }
               }
             }
-            else if (dictionary1.ContainsKey(key))
+            else if (stepsByTime.ContainsKey(key))
             {
-              double num8 = dictionary1[key];
-              dictionary1[key] = num8 + stepCountEntry.StepCount;
+              stepsByTime[key] += stepCountEntry.StepCount;
             }
             else
             {
-              dictionary1.Add(key, (double) stepCountEntry.StepCount);
+              stepsByTime.Add(key, (double) stepCountEntry.StepCount);
             }
           }
         }
@@ -236,19 +233,19 @@ namespace Pelnoro.Components.DataVis
       maxStepCountInstance = 0.0;
       // This second pass drops the offset and merges keys with the same local clock time but
       // different offsets into one bar.
-      Dictionary<DateTime, double> dictionary3 = new Dictionary<DateTime, double>();
-      foreach (KeyValuePair<DateTimeOffset, double> keyValuePair in dictionary1)
+      Dictionary<DateTime, double> stepsByClockTime = new Dictionary<DateTime, double>();
+      foreach (KeyValuePair<DateTimeOffset, double> keyValuePair in stepsByTime)
       {
-        if (!dictionary3.ContainsKey(keyValuePair.Key.DateTime))
+        if (!stepsByClockTime.ContainsKey(keyValuePair.Key.DateTime))
         {
-          dictionary3.Add(keyValuePair.Key.DateTime, keyValuePair.Value);
+          stepsByClockTime.Add(keyValuePair.Key.DateTime, keyValuePair.Value);
         }
         else
         {
-          dictionary3[keyValuePair.Key.DateTime] = dictionary3[keyValuePair.Key.DateTime] + keyValuePair.Value;
+          stepsByClockTime[keyValuePair.Key.DateTime] = stepsByClockTime[keyValuePair.Key.DateTime] + keyValuePair.Value;
         }
       }
-      foreach (KeyValuePair<DateTime, double> keyValuePair in dictionary3)
+      foreach (KeyValuePair<DateTime, double> keyValuePair in stepsByClockTime)
       {
         if (keyValuePair.Value > maxStepCountInstance)
           maxStepCountInstance = keyValuePair.Value;
