@@ -63,13 +63,13 @@ namespace LANBEREX.Docstore.Auth
 		/// Builds the cookie from a sync session. The cookie shares the session's id and expiry, so
 		/// both lapse together.
 		/// </summary>
-		public SyncSessionCookie(SyncSession syncSession, bool isAuth, string userLookupId)
+		public SyncSessionCookie(SyncSession syncSession, bool isAnonymous, string userLookupId)
 		{
 			// The cookie name is always the fixed sync gateway session name.
 			this.CookieName = SyncGatewaySessionName;
 			this.Expires = syncSession.Expiration;
 			this.UserLookupId = userLookupId;
-			this.IsAnonymous = isAuth;
+			this.IsAnonymous = isAnonymous;
 			this.SessionId = syncSession.Id;
 		}
 	}
