@@ -79,7 +79,7 @@ namespace Pelnoro.Droid
             // Attach must run before the cast and subscription below, because RaygunClient.Current
             // is only set by Attach.
             RaygunClient.Attach(LANBEREX.Common.Droid.Services.Reporting.RaygunService.APP_KEY);
-            ((RaygunClientBase)RaygunClient.Current).SendingMessage += RaygunClient_SendingMessage;
+            RaygunClient.Current.SendingMessage += RaygunClient_SendingMessage;
 
             RegisterActivityLifecycleCallbacks(this);
 

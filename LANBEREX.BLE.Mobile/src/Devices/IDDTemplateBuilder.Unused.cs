@@ -148,7 +148,7 @@ namespace LANBEREX.BLE.Mobile.Devices
 
                 ushort rate = (ushort)(b + 1);
 
-                var block = new BasalTimeBlock(dur, (decimal)rate);
+                var block = new BasalTimeBlock(dur, rate);
                 template.Blocks.Add(block);
                 if (rateDurationExceed)
                     break;

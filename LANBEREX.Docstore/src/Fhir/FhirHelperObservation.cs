@@ -116,7 +116,7 @@ namespace LANBEREX.Docstore.Fhir
                     // value.
                     if (value.HasValue && value.HasValue)
                     {
-                        d = (decimal)value.Value;
+                        d = value.Value;
                     }
 
                     return UnitCodes.Count.GetQuantity(d);

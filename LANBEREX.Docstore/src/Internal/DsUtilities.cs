@@ -39,7 +39,7 @@ namespace LANBEREX.Docstore.Internal
         /// </summary>
         public static TOut? LetAs<TIn, TOut>(this TIn? value, Func<TIn, TOut> f) where TIn : struct where TOut : struct
         {
-            return value.HasValue ? f(value.Value) : (TOut?)null;
+            return value.HasValue ? f(value.Value) : null;
         }
 
         public static DateTimeOffset TrimMilliseconds(this DateTimeOffset dt)

@@ -218,7 +218,7 @@ namespace LANBEREX.Docstore.Models
                 quantityUnit.Equals(MillimolesPerLiter))
             {
                 var q = quantity?.Value;
-                return q.HasValue? (decimal?) (MilligramPerDeciliterToMillimolesPerLiterDivisor * q) : null;
+                return q.HasValue? MilligramPerDeciliterToMillimolesPerLiterDivisor * q : null;
             }
 
             if (desiredUnit.Equals(FhirHelperObservation.Quantity.Glucose.UnitCodes.MillimolesPerLiter) &&
@@ -345,7 +345,7 @@ namespace LANBEREX.Docstore.Models
         public MealType? MealType
         {
             get { return FhirResource.GetIntExtension(UriMealType).LetAs(x => (MealType) x); }
-            set { FhirResource.SetIntExtension(UriMealType, value == null ? (int?) null : (int) value); }
+            set { FhirResource.SetIntExtension(UriMealType, value == null ? null : (int) value); }
         }
     }
     

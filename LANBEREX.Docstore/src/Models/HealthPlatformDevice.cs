@@ -68,7 +68,7 @@ namespace LANBEREX.Docstore.Models
         public PlatformType? Platform
         {
             get => FhirResource.GetIntExtension(UriPlatformType).LetAs(x => (PlatformType)x);
-            set => FhirResource.SetIntExtension(UriPlatformType, value == null ? (int?)null : (int)value);
+            set => FhirResource.SetIntExtension(UriPlatformType, value == null ? null : (int)value);
         }
 
         /// <summary>
@@ -78,7 +78,7 @@ namespace LANBEREX.Docstore.Models
         public ConnectionStatusType? ConnectionStatus
         {
             get => FhirResource.GetIntExtension(UriConnectionStatus).LetAs(x => (ConnectionStatusType)x);
-            set => FhirResource.SetIntExtension(UriConnectionStatus, value == null ? (int?)null : (int)value);
+            set => FhirResource.SetIntExtension(UriConnectionStatus, value == null ? null : (int)value);
         }
 
 

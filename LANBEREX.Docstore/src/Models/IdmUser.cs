@@ -475,7 +475,7 @@ namespace LANBEREX.Docstore.Models
                 // The copy keeps use, period, prefix and suffix while given and family are
                 // replaced. The new entry goes to the end of the list, so the order of names
                 // shifts on every edit.
-                var newName = (HumanName)hName.DeepCopy();
+                var newName = hName.DeepCopy();
                 newName.Given = new List<string> { given };
                 newName.Family = family;
                 FhirResource.Name.Remove(hName);

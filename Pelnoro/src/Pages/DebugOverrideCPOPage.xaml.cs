@@ -27,7 +27,7 @@ namespace Pelnoro.Pages
         /// </summary>
         private void AddContentClickedHandler(object sender, EventArgs args)
         {
-            ((RelayCommand<DebugOverrideCpoViewModel.Content>)ViewModel.AddContenToCPODocumentCommand)
+            ViewModel.AddContenToCPODocumentCommand
                 .Execute(new DebugOverrideCpoViewModel.Content{ContentId = TextEntry.Text} );
         }
 
@@ -37,7 +37,7 @@ namespace Pelnoro.Pages
         /// </summary>
         private void HandleEnabledToggled(object sender, ToggledEventArgs e)
         {
-            ((RelayCommand<bool>) ViewModel.EnabledCommand).Execute(e.Value);
+            ViewModel.EnabledCommand.Execute(e.Value);
         }
     }
 }

@@ -42,10 +42,10 @@ namespace Pelnoro.Pages
         {
             // Focus events can fire during layout, so removing focus is queued on the main thread
             // instead of done inside the handler.
-            Device.BeginInvokeOnMainThread((Action)(() =>
+            Device.BeginInvokeOnMainThread(() =>
             {
                 logEntry.SetFocus(false);
-            }));
+            });
 
         }
 
@@ -56,7 +56,7 @@ namespace Pelnoro.Pages
             var action = await this.DisplayActionSheet(null, AppResources.CancelText, AppResources.DeleteText);
             if (action == AppResources.DeleteText)
             {
-                ((RelayCommand)ViewModel.DeleteLogCommand).Execute(null);
+                ViewModel.DeleteLogCommand.Execute(null);
             }
         }
     }

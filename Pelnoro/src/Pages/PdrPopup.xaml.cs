@@ -102,7 +102,7 @@ namespace Pelnoro.Pages {
                 ViewModel.LogWarn("No report was generated", null);
                 return;
             }
-            ((RelayCommand<MemoryStream>)ViewModel.OnPatientDataReportCompleteCommand).Execute(arg.Result);
+            ViewModel.OnPatientDataReportCompleteCommand.Execute(arg.Result);
         }
     }
 }

@@ -177,7 +177,7 @@ namespace LANBEREX.Docstore.Models.Zodiac
         /// </summary>
         [JsonIgnore]
         public ZodiacSystemError? ErrorCode => (ErrorCodeInt.HasValue && Enum.IsDefined(typeof(ZodiacSystemError), ErrorCodeInt))
-                                                ? (ZodiacSystemError)ErrorCodeInt.Value : (ZodiacSystemError?)null;
+                                                ? (ZodiacSystemError)ErrorCodeInt.Value : null;
 
         /// <summary>
         /// A successful dose stores the delivered units as the requested amount as well.
@@ -287,7 +287,7 @@ namespace LANBEREX.Docstore.Models.Zodiac
         private void ValidateDosage(BDQuantity value)
         {
             // Compares by reference, so an equal but separate unit instance is still rejected.
-            if (value != null && (object)value.TheUnit() != (object)UnitOfMeasure.InsulinUnit)
+            if (value != null && value.TheUnit() != UnitOfMeasure.InsulinUnit)
             {
                 throw new ArgumentException("UnitOfMeasure must be InsulinUnit");
             }

@@ -59,7 +59,7 @@ namespace LANBEREX.IDM.Mobile.Model.Content
             }
 
             // Also compares the base fields, then the display fields a thumbnail adds.
-            return base.Equals((DisplayedContent)c)
+            return base.Equals(c)
                    && this.ImageUrl == c.ImageUrl
                    && this.Title == c.Title
                    && this.ExternalUrl == c.ExternalUrl;

@@ -114,7 +114,7 @@ namespace LANBEREX.IDM.Mobile.Services.Data
                 if (moodEvent != null)
                 {
                     LoggingEntryValue value = LoggingEntryValue.NONE;
-                    switch ((MoodEvent.SadnessLevel?)moodEvent.Sadness)
+                    switch (moodEvent.Sadness)
                     {
                         case MoodEvent.SadnessLevel.MostHappy:
                         case MoodEvent.SadnessLevel.Happy:
@@ -810,7 +810,7 @@ namespace LANBEREX.IDM.Mobile.Services.Data
             if (moodEvent != null)
             {
                 var value = LoggingEntryValue.NONE;
-                switch ((MoodEvent.SadnessLevel?)moodEvent.Sadness)
+                switch (moodEvent.Sadness)
                 {
                     case MoodEvent.SadnessLevel.MostHappy:
                     case MoodEvent.SadnessLevel.Happy:

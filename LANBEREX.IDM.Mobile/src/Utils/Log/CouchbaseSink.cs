@@ -72,7 +72,7 @@ namespace LANBEREX.IDM.Mobile.Utils.Log
             if (entry.Properties != null)
             {
                 // The SendToCB property only marks the entry as forced and is not stored with it.
-                foreach (KeyValuePair<string, object> keyValue in (entry.Properties as IDictionary).AsObjectDictionary() ?? new Dictionary<string, object>())
+                foreach (KeyValuePair<string, object> keyValue in entry.Properties.AsObjectDictionary() ?? new Dictionary<string, object>())
                 {
                     if (keyValue.Key == ToCouchbaseKey)
                     {

@@ -37,7 +37,7 @@ namespace LANBEREX.IDM.Mobile.Utils.Log
             string cleanedMsg = RaygunSink.RemoveToRGParam(entry.Message);
 
             //Protect against null properties
-            Dictionary<string, object> copyProps = new Dictionary<string, object>((entry.Properties as IDictionary)?.AsObjectDictionary() ?? new Dictionary<string, object>());
+            Dictionary<string, object> copyProps = new Dictionary<string, object>(entry.Properties?.AsObjectDictionary() ?? new Dictionary<string, object>());
             //Somehow it is possible to add NULL to the list
             bool? removeResult = copyProps?.Remove(ToRaygunKey);
 

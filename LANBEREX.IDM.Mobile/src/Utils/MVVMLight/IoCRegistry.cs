@@ -98,7 +98,7 @@ namespace LANBEREX.IDM.Mobile.Utils.MVVMLight
             Logging.Info("Registering " + typeof(TInterface).Name + " Service as " + typeof(TClass).Name);
             SimpleIoc.Default.Register<TClass>();
 
-            SimpleIoc.Default.Register<TInterface>(() => (TInterface)SimpleIoc.Default.GetInstance<TClass>(), name);
+            SimpleIoc.Default.Register<TInterface>(() => SimpleIoc.Default.GetInstance<TClass>(), name);
         }
 
         public static void Unregister<TInterface>() where TInterface : class

@@ -78,8 +78,8 @@ namespace LANBEREX.IDM.Mobile.ViewModel.Goals
             // GoalSelected is sent before the goal is actually started, so listeners get it even
             // if StartGoal then fails.
             messageQueue.Send<GoalMessage>(new GoalMessage { MessageType = GoalMessage.GoalMessageType.GoalSelected });
-			ContentItem selectedItem = new ContentItem(((ContentDocument)Goal).ContentId);
-			selectedItem.ContentType = ((ContentDocument)Goal).ContentType;
+			ContentItem selectedItem = new ContentItem(Goal.ContentId);
+			selectedItem.ContentType = Goal.ContentType;
 			await IoCRegistry.Locate<IGoalsService>().StartGoal(selectedItem.ContentId);
 
 			//Close Goal Detail Page after starting goal so the starting page is the Goal List

@@ -49,7 +49,7 @@ namespace Pelnoro.Components.Content
         }
         public dynamic TopicDoc
         {
-            get { return (dynamic) GetValue(TopicDoc); }
+            get { return GetValue(TopicDoc); }
             set{ SetValue(TopicDoc, value); }
         }
 

@@ -708,7 +708,7 @@ namespace Pelnoro.Components.DataVis
                 var actualPoint = drawingValue.point;
                 var actualSize = drawingValue.size;
                 // Radius in pixels of a reading's dot; the hit box is 2r square, 48 by 48.
-                var graphicsValueRawData = (int) 24;
+                var graphicsValueRawData = 24;
                 if (DateRangeType == DateRange.DateRangeType.Today)
                 {
                     _index = _index + 1;

@@ -793,7 +793,7 @@ namespace Pelnoro.Components.DataVis
             float toolTipWidth = 0f;
             float toolTipHeight = 0f;
 
-            var chart = (chartView as ChartView).Chart;
+            var chart = chartView.Chart;
 
             var minX = (float) Bars.Min(x => x.BarLayout.X);
             var maxX = (float) Bars.Max(x => x.BarLayout.X);

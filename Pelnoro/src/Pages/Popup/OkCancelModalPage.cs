@@ -63,7 +63,7 @@ namespace Pelnoro.Pages.Popup
             // The cast requires BackButtonCommand to be a RelayCommand.
             if (ViewModel.IsBackButtonEnabled && ViewModel.BackButtonCommand != null)
             {
-                ((RelayCommand)ViewModel.BackButtonCommand).Execute(null);
+                ViewModel.BackButtonCommand.Execute(null);
                 return true;
             }
             return base.OnBackButtonPressed();

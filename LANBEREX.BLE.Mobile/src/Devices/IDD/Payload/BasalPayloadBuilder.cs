@@ -31,13 +31,13 @@ namespace LANBEREX.BLE.Mobile.Devices.IDD.Payload
             {
                 var opcode = BitConverter.GetBytes((UInt16)CCPOpCode.WriteBasalRateProfileTemplate);
 
-                byte flags = (byte)0x00;
+                byte flags = 0x00;
 
                 // Flag 0x01 marks the last packet of the template, so only the final packet
                 // carries it.
                 if (i == createPacketCount)
                 {
-                    flags |= (byte)0x01;
+                    flags |= 0x01;
                 }
 
                 var selectedBlocks = template.Blocks.Skip(blocksProcessed).Take(3);
@@ -47,11 +47,11 @@ namespace LANBEREX.BLE.Mobile.Devices.IDD.Payload
                 switch (selectedBlocks.Count())
                 {
                     case 2:
-                        flags |= (byte)0x02;
+                        flags |= 0x02;
                         break;
                     case 3:
-                        flags |= (byte)0x02;
-                        flags |= (byte)0x04;
+                        flags |= 0x02;
+                        flags |= 0x04;
                         break;
                     default:
                         break;
@@ -165,7 +165,7 @@ namespace LANBEREX.BLE.Mobile.Devices.IDD.Payload
             var adjustment = new TBRAdjustment();
             // Bit 0x02 is always set; bit 0x04 is added only when the current temporary basal
             // should be overridden.
-            adjustment.Flags |= (byte)0x02;
+            adjustment.Flags |= 0x02;
 
             if (config.Source == IDDBasalSetSource.ClosedLoopCGM)
             {
@@ -190,7 +190,7 @@ namespace LANBEREX.BLE.Mobile.Devices.IDD.Payload
             }
 
             if (config.OverrideCurrentTBR)
-                adjustment.Flags |= (byte)0x04;
+                adjustment.Flags |= 0x04;
 
             adjustment.Value = config.Value;
             adjustment.Duration = config.Duration;
