@@ -125,8 +125,7 @@ namespace LANBEREX.IDM.Mobile.Resources
 
         public static string TranslateTime24Hour(System.DateTimeOffset inputDate)
         {
-            var timeString = inputDate.ToString("H:mm", CI);
-            return timeString;
+            return inputDate.ToString("H:mm", CI);
         }
 
 		public static string GetLongTimePattern()

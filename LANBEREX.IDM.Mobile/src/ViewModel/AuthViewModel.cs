@@ -311,8 +311,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
                         return false;
                     }
 
-                    var status =  await this.RetrySync();
-                    return status;
+                    return await this.RetrySync();
                 }
             }
             

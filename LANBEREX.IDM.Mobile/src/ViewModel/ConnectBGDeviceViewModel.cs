@@ -285,8 +285,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
                 // not.
                 if (shouldRetry == true)
                 {
-                    bool retry = await DoConnectWithRetry();
-                    return retry;
+                    return await DoConnectWithRetry();
                 }
                 else if (shouldRetry == false || !_isErrorShown)
                 {

@@ -314,8 +314,7 @@ namespace LANBEREX.IDM.Mobile.Managers.Reminders
         {
             try
             {
-                var reminders = _userReminderSettings?.Reminders.Where(r => r.IsEnabled && r.ReminderType == reminderType).ToList();
-                return reminders;
+                return _userReminderSettings?.Reminders.Where(r => r.IsEnabled && r.ReminderType == reminderType).ToList();
             }
             catch (Exception e)
             {

@@ -138,8 +138,7 @@ namespace LANBEREX.IDM.Mobile.Services.Content
         {
             try
             {
-                var doc = await GetArticleDocById(ConfigBuilder.GetAppConfiguration().GetString("contributors-content-id"));
-                return doc;
+                return await GetArticleDocById(ConfigBuilder.GetAppConfiguration().GetString("contributors-content-id"));
             }
             catch (Exception exc)
             {

@@ -54,8 +54,7 @@ namespace LANBEREX.IDM.Mobile.Services.Content
                                                                 "contentful-preview-api-key"),
                                                             ConfigBuilder.GetAppConfiguration().GetString("contentful-space-id"),
                                                             isPreview);
-                var response = await contentfulClient.GetEntry<ContentfulArticle>(entryID).ConfigureAwait(false);
-                return response;
+                return await contentfulClient.GetEntry<ContentfulArticle>(entryID).ConfigureAwait(false);
             }
         }
 

@@ -172,8 +172,7 @@ namespace Pelnoro.Components.DataVis
             {
                 dailyRanges = temp.GroupBy(x => x.DateTimeOffset.Date, (key, g) =>
                     {
-                        var result = g.OrderByDescending(e => e.DateTimeOffset).FirstOrDefault();
-                        return result;
+                        return g.OrderByDescending(e => e.DateTimeOffset).FirstOrDefault();
                     }
                 ).ToList();
                 newTargetRanges = dailyRanges.Count == 0 || dailyRanges.Count > 0 && dailyRanges[0].DateTimeOffset.Date != startTime.Date;
