@@ -76,7 +76,7 @@ namespace Pelnoro.Droid
             //       that would have been logged in the Raygun constructor.
             Logging.AddSinkStatic(new LANBEREX.Common.Droid.LogSinkDroid());
 
-            // Attach must run before the cast and subscription below, because RaygunClient.Current
+            // Attach must run before the subscription below, because RaygunClient.Current
             // is only set by Attach.
             RaygunClient.Attach(LANBEREX.Common.Droid.Services.Reporting.RaygunService.APP_KEY);
             RaygunClient.Current.SendingMessage += RaygunClient_SendingMessage;

@@ -22,8 +22,7 @@ namespace Pelnoro.Pages
         }
 
         /// <summary>
-        /// Entry text is passed unchecked, possibly null or empty. The cast throws if the view
-        /// model exposes a different command type.
+        /// Entry text is passed unchecked, possibly null or empty.
         /// </summary>
         private void AddContentClickedHandler(object sender, EventArgs args)
         {

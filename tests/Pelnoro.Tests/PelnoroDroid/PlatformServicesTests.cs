@@ -20,7 +20,7 @@ namespace Pelnoro.Tests.PelnoroDroid
     {
         static PlatformServicesTests()
         {
-            Context.DataDirectory = Path.Combine(Path.GetTempPath(), "pelnoro-droidPelnoro.Droid-" + Guid.NewGuid().ToString("N"));
+            Context.DataDirectory = Path.Combine(Path.GetTempPath(), "pelnoro-droid-" + Guid.NewGuid().ToString("N"));
         }
 
         [Fact]

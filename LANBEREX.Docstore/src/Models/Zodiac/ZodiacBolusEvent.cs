@@ -287,7 +287,7 @@ namespace LANBEREX.Docstore.Models.Zodiac
         private void ValidateDosage(BDQuantity value)
         {
             // Compares by reference, so an equal but separate unit instance is still rejected.
-            if (value != null && value.TheUnit() != UnitOfMeasure.InsulinUnit)
+            if (value != null && (object)value.TheUnit() != (object)UnitOfMeasure.InsulinUnit)
             {
                 throw new ArgumentException("UnitOfMeasure must be InsulinUnit");
             }

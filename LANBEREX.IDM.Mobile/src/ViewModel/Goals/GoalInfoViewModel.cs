@@ -70,8 +70,8 @@ namespace LANBEREX.IDM.Mobile.ViewModel.Goals
         }
 
         /// <summary>
-        /// Goal is cast to ContentDocument without a check, so this command expects a Goal to have
-        /// been passed in through navigation.
+        /// Goal is read without a null check, so this command expects a Goal to have been passed in
+        /// through navigation.
         /// </summary>
         private async Task OnGoalSelected(object parameter)
         {

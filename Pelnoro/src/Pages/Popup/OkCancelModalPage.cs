@@ -60,7 +60,6 @@ namespace Pelnoro.Pages.Popup
         protected override bool OnBackButtonPressed()
         {
             // Returning true consumes the back press; otherwise the base popup handling applies.
-            // The cast requires BackButtonCommand to be a RelayCommand.
             if (ViewModel.IsBackButtonEnabled && ViewModel.BackButtonCommand != null)
             {
                 ViewModel.BackButtonCommand.Execute(null);
