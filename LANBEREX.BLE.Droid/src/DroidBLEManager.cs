@@ -82,8 +82,6 @@ namespace LANBEREX.BLE.Droid
             _settingsNavigation = settingsNavigation;
 
             BluetoothReceiver.DroidManager = this;
-
-            _adapter?.Disable();
         }
 
         #endregion
@@ -102,7 +100,8 @@ namespace LANBEREX.BLE.Droid
         /// <returns>The Connected.</returns>
         public bool IsConnected()
         {
-            if (_adapter!.State == State.Connected || _adapter.State == State.Connecting)
+            var gattDevices = _manager!.GetDevicesMatchingConnectionStates(ProfileType.Gatt, new[] { (int)State.Connected, (int)State.Connecting });
+            if (gattDevices is not null && gattDevices.Count > 0)
             {
                 return true;
             }

@@ -129,6 +129,9 @@ namespace Android.Bluetooth
 
         public ProfileState GetConnectionState(BluetoothDevice device, ProfileType profile) =>
             device.Peripheral.IsConnected ? ProfileState.Connected : ProfileState.Disconnected;
+
+        public IList<BluetoothDevice> GetDevicesMatchingConnectionStates(ProfileType profile, int[] states) =>
+            Adapter.Peripherals.Select(p => p.Device).Where(d => states.Contains((int)GetConnectionState(d, profile))).ToList();
     }
 
     public sealed class BluetoothAdapter : Java.Lang.Object

@@ -32,6 +32,8 @@ namespace Pelnoro.Tests.Droid
         public void Dispose()
         {
             BluetoothAdapter.DefaultAdapter.RemovePeripheral(meter);
+            // The phone's Bluetooth as the stand-in starts it: off.
+            BluetoothAdapter.DefaultAdapter.Disable();
         }
 
         [Fact]
