@@ -213,6 +213,12 @@ namespace LANBEREX.BLE.Droid
         {
             BleLogger.Debug($"{DbgUtil.Now()} :: Connect on Instance ID {id}");
 
+            if (_disposed)
+            {
+                GATT = null;
+                InitializeGatt();
+            }
+
 
             // A pending connect is reused, so concurrent callers await the same result. A
             // completed one is replaced, so a new attempt never returns the old result.
@@ -245,8 +251,8 @@ namespace LANBEREX.BLE.Droid
                 });
             }
 
-            // Completed with a result only by OnConnected. It is faulted on status 133 while
-            // disconnected. Other connection errors do not complete it.
+            // Completed with a result by OnConnected or by an unhandled connection error. It is
+            // faulted on status 133 while disconnected.
             return await _connectTaskCompletionSource.Task;
         }
 
@@ -356,11 +362,11 @@ namespace LANBEREX.BLE.Droid
             else
             {
                 be = new BleEvent(BleStatus.AlreadyInRequestedState, "Disconnect");
+                _disConnectTaskCompletionSource.TrySetResult(be);
             }
 
-            // Waits for OnDisconnectedSuccess, which only a Disconnected callback with Success
-            // status reaches. The returned event is fixed before this await, so the callback's
-            // status is not returned.
+            // Waits for a Disconnected callback, with any status. The returned event is fixed
+            // before this await, so the callback's status is not returned.
             await _disConnectTaskCompletionSource!.Task;
 
             return be;
@@ -448,6 +454,7 @@ namespace LANBEREX.BLE.Droid
 
                 // We've got no idea how to handle this, so log it
                 BleLogger.Critical($"{this} | OnConnectionError: Unhandled GATT error! GATT Status: {(int)status}", new BLEException(BleStatus.NotReady, "Unhandled GATT Error"));
+                _connectTaskCompletionSource?.TrySetResult(new BleEvent(GetBleStatusFromGattStatus((int)status), "Connect", (BleGattStatus)status));
 
             }
             catch (Exception ex)
@@ -465,10 +472,10 @@ namespace LANBEREX.BLE.Droid
         {
             BleLogger.Debug($"{DbgUtil.Now()} :: DiscoverServices on Instance ID {id}  Discovery State {_isDiscoveringServices}");
 
-            // Always replaced, unlike Connect, so each call gets its own source.
-            _discoverServicesTaskCompletionSource = new TaskCompletionSource<IBleEvent>(TaskCreationOptions.RunContinuationsAsynchronously);
             if (!_isDiscoveringServices)
             {
+                // Replaced only when no discovery is active, so a pending caller keeps its source.
+                _discoverServicesTaskCompletionSource = new TaskCompletionSource<IBleEvent>(TaskCreationOptions.RunContinuationsAsynchronously);
                 // When not connected, the call completes at once with NotReady and no native call
                 // is made.
                 if (!IsConnected())
@@ -501,7 +508,7 @@ namespace LANBEREX.BLE.Droid
             }
             else
             {
-                CleanUpServiceDiscovery(new BleServiceDiscoveryEvent(BleStatus.Busy, $"{this} Service Discovery currently active"));
+                return new BleServiceDiscoveryEvent(BleStatus.Busy, $"{this} Service Discovery currently active");
             }
 
             return await _discoverServicesTaskCompletionSource.Task;
@@ -1036,6 +1043,10 @@ namespace LANBEREX.BLE.Droid
                 // In any case we need to send disconnect notification in case there was an error while connect e.g. LinkLayer encryption is not finished.
                 // In case of e.g. 133 error then previous status will be Connecting! 
                 this.OnConnectionError(e.Status);
+                if (e.NewState == ProfileState.Disconnected)
+                {
+                    _disConnectTaskCompletionSource?.TrySetResult(new BleEvent(GetBleStatusFromGattStatus((int)e.Status), "Disconnected", (BleGattStatus)e.Status));
+                }
                 // OnConnectionError is not awaited, so this event can fire before its disconnect
                 // handling has finished.
                 ConnectionStateChanged?.Invoke(this, new OnConnectionStateChangedEventArgs(CurrentStatus));
@@ -1068,9 +1079,9 @@ namespace LANBEREX.BLE.Droid
                 case ConnectionPriority.Low:
                     return GattConnectionPriority.LowPower;
                 case ConnectionPriority.Medium:
-                    return GattConnectionPriority.High;
-                case ConnectionPriority.High:
                     return GattConnectionPriority.Balanced;
+                case ConnectionPriority.High:
+                    return GattConnectionPriority.High;
                 default:
                     throw new ArgumentException();
             }

@@ -91,6 +91,22 @@ namespace Pelnoro.Tests.Droid
             await peripheral.Disconnect(true).WaitAsync(Wait);
         }
 
+        [Fact]
+        public async Task AMeterDisconnectedHardConnectsAgain()
+        {
+            BluetoothAdapter.DefaultAdapter.Enable();
+            var native = new DroidQueueingPeripheral(new DroidBluetoothPeripheral(meter.Device));
+            var peripheral = new BLEPeripheral(native, new ServicesStore(native));
+            Assert.Equal(BleStatus.AlreadyInRequestedState, (await peripheral.Disconnect(true).WaitAsync(Wait)).Status);
+
+            Assert.True(await peripheral.Connect(30000).WaitAsync(Wait));
+            await peripheral.Disconnect(true).WaitAsync(Wait);
+            Assert.True(await peripheral.Connect(30000).WaitAsync(Wait));
+
+            Assert.Equal(PeripheralStatus.Connected, peripheral.CurrentStatus);
+            await peripheral.Disconnect(true).WaitAsync(Wait);
+        }
+
         /// <summary>A glucose meter that answers "report all records" with one record.</summary>
         sealed class SimulatedMeter : SimulatedPeripheral
         {
