@@ -229,24 +229,20 @@ namespace LANBEREX.BLE.Mobile.Core
                         {
                             // This call can itself fail and re-enter RetryConnectionFlow, sharing
                             // the same tryCount.
-                            await SetupPostConnection(registerForNotifyIndicate);
-                            return true;
+                            return await SetupPostConnection(registerForNotifyIndicate);
                         }
                         else
                         {
                             BleLogger.Debug($"{this} | Connect failed on retry count {tryCount} at {DbgUtil.Now()}");
-                            // A nested retry's result is ignored; this level reports true even if
-                            // the nested attempts failed.
-                            await RetryConnectionFlow(registerForNotifyIndicate, delayMillisecond, e);
-                            return true;
+                            // A nested retry's result is returned as this level's result.
+                            return await RetryConnectionFlow(registerForNotifyIndicate, delayMillisecond, e);
                         }
 
                     }
                     else
                     {
                         BleLogger.Debug($"{this} | Disconnection failed on retry count {tryCount} at {DbgUtil.Now()}");
-                        await RetryConnectionFlow(registerForNotifyIndicate, delayMillisecond, e);
-                        return true;
+                        return await RetryConnectionFlow(registerForNotifyIndicate, delayMillisecond, e);
                     }
 
                 }
@@ -359,12 +355,10 @@ namespace LANBEREX.BLE.Mobile.Core
                 //if not found in service and optial continue, otherwise;
                 if (!service.Characteristics.Any(x => x.UUID == charDefinition.UUID))
                 {
-                    // The index is taken from the peripheral's list, which the check above found
-                    // has no matching UUID.
-                    var charIndex = service.Characteristics.IndexOf(charDefinition);
+                    // Optionality is taken from the template definition itself.
 
                     //optional and not found, continue.
-                    if (charIndex == -1 || !service.Characteristics[charIndex].IsOptional)
+                    if (!charDefinition.IsOptional)
                         return false;
 
                 }
@@ -479,7 +473,14 @@ namespace LANBEREX.BLE.Mobile.Core
             {
                 //resume connection flow async
                 //we will not wait for the result
-                await SetupPostConnection(true);
+                try
+                {
+                    await SetupPostConnection(true);
+                }
+                catch (Exception ex)
+                {
+                    BleLogger.Error($"{this} | Reconnect setup failed", ex);
+                }
             }
         }
         /// <summary>
