@@ -260,15 +260,15 @@ namespace LANBEREX.BLE.Mobile.Core
                 characteristic = _serviceStore.FindCharacteristic(characteristicUuid);
                 if (characteristic == null)
                 {
-                    // An unknown characteristic yields a null Task, not an event; callers must
-                    // test for null before awaiting, unlike ReadCharacteristic.
-                    return null;
+                    // An unknown characteristic yields a completed task carrying CharacteristicNull,
+                    // as in ReadCharacteristic.
+                    return Task.FromResult((IBleEvent)new BleEvent(BleStatus.CharacteristicNull, $"None", BleGattStatus.None));
                 }
             }
             catch (Exception ex)
             {
                 BleLogger.Error(Errors.Characteristic.WriteCharacteristicFailure, new Dictionary<string, string>() { { "{characteristicUuid}", characteristicUuid.ToString() } }, ex, null);
-                return null;
+                return Task.FromResult((IBleEvent)new BleEvent(BleStatus.Unknown, ex.Message, BleGattStatus.None));
             }
             // The native call is outside the try, so its exceptions reach the caller without being
             // logged here.
@@ -289,7 +289,7 @@ namespace LANBEREX.BLE.Mobile.Core
                 characteristic = _serviceStore.FindCharacteristic(characteristicUuid);
                 if (characteristic == null)
                 {
-                    // Unlike the write and notification methods, a missing characteristic returns
+                    // Unlike DeregisterNotification, a missing characteristic returns
                     // a completed task carrying CharacteristicNull.
                     return Task.FromResult((IBleEvent)new BleEvent(BleStatus.CharacteristicNull, $"None", BleGattStatus.None));
                 }
@@ -318,16 +318,17 @@ namespace LANBEREX.BLE.Mobile.Core
             try
             {
                 // The characteristic must be found before the descriptor is looked up, and the
-                // descriptor is searched by both UUIDs; a miss at either step returns a null Task.
+                // descriptor is searched by both UUIDs; a miss at either step returns a completed
+                // task carrying a failure event.
                 characteristic = _serviceStore.FindCharacteristic(characteristicUuid);
                 if (characteristic == null)
                 {
-                    return null;
+                    return Task.FromResult((IBleEvent)new BleEvent(BleStatus.CharacteristicNull, $"None", BleGattStatus.None));
                 }
                 descriptor = _serviceStore.FindDescriptor(characteristicUuid, descriptorUuid);
                 if (descriptor == null)
                 {
-                    return null;
+                    return Task.FromResult((IBleEvent)new BleEvent(BleStatus.Unknown, $"Descriptor not found", BleGattStatus.None));
                 }
             }
             catch (Exception ex)
@@ -335,7 +336,7 @@ namespace LANBEREX.BLE.Mobile.Core
                 // Lookup failures for both the characteristic and the descriptor are logged under
                 // FindCharacteristicFailure, with both UUIDs.
                 BleLogger.Error(Errors.Characteristic.FindCharacteristicFailure, new Dictionary<string, string>() { { "{characteristicUuid}", characteristicUuid.ToString() }, { "{descriptorUuid}", descriptorUuid.ToString() } }, ex, null);
-                return null;
+                return Task.FromResult((IBleEvent)new BleEvent(BleStatus.Unknown, ex.Message, BleGattStatus.None));
             }
             // The native call is outside the try, so its exceptions are neither logged nor caught
             // here.
