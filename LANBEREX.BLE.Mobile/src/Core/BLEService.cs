@@ -43,8 +43,8 @@ namespace LANBEREX.BLE.Mobile.Core
         public BLEService Copy()
         {
             // The copy gets a new list but shares the same characteristic objects; a null
-            // Characteristics makes this constructor throw.
-            return new BLEService(UUID, Characteristics);
+            // Characteristics stays null in the copy.
+            return Characteristics == null ? new BLEService(UUID) : new BLEService(UUID, Characteristics);
         }
     }
 }
