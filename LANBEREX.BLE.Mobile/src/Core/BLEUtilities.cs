@@ -96,7 +96,7 @@ namespace LANBEREX.BLE.Mobile.Core
             double output = 0;
             // Special values are checked before the mantissa sign fix, since 0x0800 to 0x0802
             // would otherwise read as negative numbers.
-            if (mantissa >= (ushort)FIRST_S_RESERVED_VALUE && mantissa <= 0x0802)
+            if (exponent == 0 && mantissa >= (ushort)FIRST_S_RESERVED_VALUE && mantissa <= 0x0802)
             {
                 switch (mantissa)
                 {
