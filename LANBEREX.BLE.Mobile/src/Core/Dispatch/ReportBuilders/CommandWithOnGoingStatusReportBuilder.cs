@@ -66,9 +66,13 @@ namespace LANBEREX.BLE.Mobile.Core.Dispatch.ReportBuilders
                     {
                         if (responseCode.Value == (ushort)ControlPointResponseCode.Success)
                         {
-                            // A failure response code for this command also falls through to null
-                            // here, so no error report is produced on the control point path.
+                            // A failure response code for this command produces an error report
+                            // on the control point path.
                             report = new IddRequestReport(IddOperationStatus.OperationOnGoing, data);
+                        }
+                        else
+                        {
+                            report = new IddErrorReport(IddOperationStatus.OperationError, data, null, null, default(IddStatusUpdate));
                         }
                     }
                 }
