@@ -37,9 +37,9 @@ namespace LANBEREX.BLE.Mobile.Core.Dispatch.ReportBuilders
                 var reqCode = _serviceUtil.DecodeResponseCode(controlPointData.Operand)?.Value;
                 if (reqCode == (int)ControlPointResponseCode.NoActiveBolusForBolusId)
                 {
-                    // This branch is given the full reply bytes rather than just the operand, so
-                    // the response parses the whole frame.
-                    report = new IddActiveBolusDeliveryReport(new ActiveBolusDeliveryResponse(requestReport.Data), requestReport.OperationStatus);
+                    // This branch is given just the operand, so
+                    // the response parses the operand only.
+                    report = new IddActiveBolusDeliveryReport(new ActiveBolusDeliveryResponse(controlPointData.Operand), requestReport.OperationStatus);
                 }
                 else if (requestReport.OperationStatus == IddOperationStatus.OperationComplete)
                 {
