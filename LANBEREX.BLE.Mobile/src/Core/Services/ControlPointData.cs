@@ -36,9 +36,9 @@ namespace LANBEREX.BLE.Mobile.Core.Services
                 throw new ArgumentNullException("data argument cannot be null");
 
             RawBytes = data;
-            // Exactly two bytes, an op code with no operand, does not take this branch, so OpCode
-            // stays 0 and Operand null while RawBytes still holds the data.
-            if (data.Length > 2)
+            // Exactly two bytes, an op code with no operand, also takes this branch, so OpCode
+            // is read and Operand is empty while RawBytes still holds the data.
+            if (data.Length >= 2)
             {
                 OpCode = BitConverter.ToUInt16(data, 0);
                 Operand = new byte[data.Length - 2];
