@@ -69,10 +69,13 @@ namespace Pelnoro.Tests.BLE
 
             peripheral.Notify(BGMDevice.RECORD_ACCESS_CONTROL, 0x06, 0x00, 0x01, 0x07, 0x00);
             Assert.False(meter.ReadRecordsGreaterThanOrEqual(1));
-
-            // invalid operand
-            peripheral.Notify(BGMDevice.RECORD_ACCESS_CONTROL, 0x06, 0x00, 0x01, 0x05);
             Assert.Empty(completed);
+
+            // invalid operand: the sync ends, reported as failed
+            peripheral.Notify(BGMDevice.RECORD_ACCESS_CONTROL, 0x06, 0x00, 0x01, 0x05);
+            var ended = Assert.Single(completed);
+            Assert.False(ended.Success);
+            Assert.False(ended.Saved);
             Assert.Empty(service.Saved);
             Assert.True(meter.ReadRecordsGreaterThanOrEqual(1));
         }

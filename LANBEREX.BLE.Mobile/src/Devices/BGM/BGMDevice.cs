@@ -99,12 +99,15 @@ namespace LANBEREX.BLE.Mobile.Devices.BGM
 
         /// <summary>
         /// This is an async void event handler, so every exception has to be caught in this method;
-        /// otherwise it would escape onto the event's thread. Errors are logged at debug level and
-        /// the notification is dropped.
+        /// otherwise it would escape onto the event's thread. Errors are logged at debug level; if
+        /// the error ended a running sync (a refused request, or a failed save), the buffers are
+        /// cleared and the sync is reported as failed. An error that leaves the sync open is only
+        /// logged.
         /// </summary>
         private async void PeripheralOnCharacteristicChanged(Object sender,
             OnCharacteristicChangedEventArgs onCharacteristicChangedEventArgs)
         {
+            var wasSyncing = _synchroInProgress;
             try
             {
                 // Each notification is routed by characteristic UUID. Measurements and contexts
@@ -150,6 +153,24 @@ namespace LANBEREX.BLE.Mobile.Devices.BGM
                 };
 
                 BleLogger.Debug(ex, errorDetails);
+
+                if (wasSyncing && !_synchroInProgress)
+                {
+                    try
+                    {
+                        _deviceDocument?.CleanUp();
+                    }
+                    catch (Exception cleanupEx)
+                    {
+                        BleLogger.Debug(cleanupEx, errorDetails);
+                    }
+
+                    SynchronizationCompleted?.Invoke(this, new SynchronizationCompletedEventArgs()
+                    {
+                        Success = false,
+                        Saved = false
+                    });
+                }
             }
         }
 
@@ -287,7 +308,8 @@ namespace LANBEREX.BLE.Mobile.Devices.BGM
         /// <summary>
         /// Every handled response code clears the in-progress flag. Success, no records found and
         /// procedure not completed all finalize the sync. The error codes throw, and the
-        /// characteristic handler logs the exception. Unlisted codes leave the flag set.
+        /// characteristic handler logs the exception and reports the sync failed. Unlisted codes
+        /// leave the flag set.
         /// </summary>
         private async Task RACPResponseCodeReceived(uint opcode, uint response)
         {
