@@ -81,6 +81,17 @@ namespace Pelnoro.Tests.BLE
         }
 
         [Fact]
+        public void ANewMeterWithNoRecordsEndsTheSyncAsSuccessful()
+        {
+            Assert.True(meter.ReadRecordsGreaterThanOrEqual(1));
+            // no records found
+            peripheral.Notify(BGMDevice.RECORD_ACCESS_CONTROL, 0x06, 0x00, 0x01, 0x06);
+
+            Assert.True(completed.Single().Success);
+            Assert.Empty(service.Saved);
+        }
+
+        [Fact]
         public void AMeasurementWithATimeOffsetInMolPerLitreIsConverted()
         {
             // time offset -30 min, 0.0055 mol/L (SFLOAT mantissa 55, exponent -4), status word 0x0001

@@ -112,8 +112,9 @@ namespace LANBEREX.BLE.Mobile.Devices.BGM
 
                 var returnSet = _recentMeasurements.Values;
                 // MaxSequenceNumber throws if no measurement has ever been stored, because
-                // SortedSet.Max is then the default null. An empty sync will therefore fail here.
-                LastSequenceNumber = MaxSequenceNumber();
+                // SortedSet.Max is then the default null, so it is only called on a non-empty set.
+                if (_measurements.Count > 0)
+                    LastSequenceNumber = MaxSequenceNumber();
                 return returnSet;
             }
         }
