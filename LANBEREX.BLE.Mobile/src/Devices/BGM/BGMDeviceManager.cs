@@ -56,11 +56,12 @@ namespace LANBEREX.BLE.Mobile.Devices.BGM
 		{
             var success = false;
 
-			// When a different device is passed in, the held device is disposed, but the connect
-			// below still runs on _bgmDevice, not on the argument.
+			// When a different device is passed in, the held device is disposed and the argument
+			// is held in its place, so the connect below runs on the argument.
 			if(_bgmDevice != device && _bgmDevice != null)
 			{
                 _bgmDevice.Dispose();
+                BleDevice = device;
 			}
 
 			// Returns false both when the device is already connected and when the connect fails.
