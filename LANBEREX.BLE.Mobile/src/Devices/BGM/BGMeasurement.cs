@@ -144,10 +144,10 @@ namespace LANBEREX.BLE.Mobile.Devices.BGM
                 measurement.GlucoseConcentrationUnit = glucoseUnit;
                 var types = notificationData[readPos + sizeof(UInt16)];
 
-                // High nibble is the type and low nibble is the sample location; for example, 0x12
-                // gives type 1, location 2.
-                measurement.Type = ((types & 0xF0) >> 4);
-                measurement.SampleLocation = (types & 0x0F);
+                // Low nibble is the type and high nibble is the sample location; for example, 0x12
+                // gives type 2, location 1.
+                measurement.Type = (types & 0x0F);
+                measurement.SampleLocation = ((types & 0xF0) >> 4);
 
                 readPos += sizeof(UInt16) + sizeof(byte);
             }
