@@ -88,10 +88,10 @@ namespace LANBEREX.BLE.Mobile.Devices.BGM
             if (testHealthPresent)
             {
                 var tester = notificationData[readPos];
-                // High nibble is the tester and low nibble is health; for example, 0x21 gives
-                // tester 2, health 1.
-                context.Tester = ((0xF0 & tester) >> 4);
-                context.Health = 0x0F & tester;
+                // Low nibble is the tester and high nibble is health; for example, 0x21 gives
+                // tester 1, health 2.
+                context.Tester = 0x0F & tester;
+                context.Health = ((0xF0 & tester) >> 4);
 
 
                 readPos += 1;
