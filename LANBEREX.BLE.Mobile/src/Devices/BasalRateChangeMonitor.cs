@@ -75,14 +75,14 @@ namespace LANBEREX.BLE.Mobile.Devices
         void OnActiveBasalRateStatusChanged()
         {
             BleLogger.Debug($"BasalRateChangeMonitor OnActiveBasalRateStatusChanged");
-            // Each change subscribes the handler again, so repeated changes may add it more than
-            // once and raise duplicate events.
+            // Each change replaces any earlier subscription of the handler, so it is added only once.
             var srcpService = _iddDeviceFactory.CreateStatusReaderControlPoint();
             try
             {
                 // When the controller is not Ready, the read is skipped and no event is raised.
                 if (IsControllerReady == IDDControllerStatus.Ready)
                 {
+                    srcpService.StatusReaderControlPointEvent -= OnStatusReaderControlPoint;
                     srcpService.StatusReaderControlPointEvent += OnStatusReaderControlPoint;
                     srcpService.RegisterForIndications();
                     srcpService.WriteGetActiveBasalRateDelivery();
