@@ -235,9 +235,11 @@ namespace LANBEREX.BLE.Mobile.Devices
 
                     CurrentAction.State = IDDCommandState.Pending;
 
+                    _iddDeviceFactory.CreateCommandControlPoint().OnIDDCommandControlPointEvent -= OnCommandControlPoint;
                     _iddDeviceFactory.CreateCommandControlPoint().OnIDDCommandControlPointEvent += OnCommandControlPoint;
-                    // Handlers are attached again without being removed first, so a handler can be
-                    // subscribed more than once until ControllerReset detaches one copy.
+                    // Handlers are removed before being attached again, so each stays subscribed
+                    // once until ControllerReset detaches it.
+                    _iddDeviceFactory.CreateIddStatus().OnIDDStatusUpdate -= OnStatusUpdate;
                     _iddDeviceFactory.CreateIddStatus().OnIDDStatusUpdate += OnStatusUpdate;
 
                     // The cancel uses the device id saved from the set bolus response. It is read
