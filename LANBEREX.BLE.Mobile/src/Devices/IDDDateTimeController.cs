@@ -34,10 +34,10 @@ namespace LANBEREX.BLE.Mobile.Devices
                 SetControllerCommand(IDDCommand.SetCurrentTime);
                 CurrentAction.State = IDDCommandState.Pending;
 
-                // The offset is rebuilt from the local DateTime part, so the value written carries
-                // the system's local offset rather than the caller's.
+                // The caller's instant is converted to the local offset, as the clock time is
+                // written without its offset.
                 if (_iddDeviceFactory.CreateCurrentTime()
-                    .WriteCurrentTime(new DateTimeOffset(dateTime.DateTime)))
+                    .WriteCurrentTime(dateTime.ToLocalTime()))
                 {
                     status = IDDControllerStatus.Success;
                     CurrentAction.State = IDDCommandState.Complete;
@@ -68,14 +68,9 @@ namespace LANBEREX.BLE.Mobile.Devices
                 returnVal = _iddDeviceFactory.CreateCurrentTime()
                     .ReadCurrentTime();
                 CurrentAction.State = IDDCommandState.Complete;
-            }
-            else
-            {
-                CurrentAction.State = IDDCommandState.Error;
+                ControllerReset();
             }
             
-            // Runs on both paths, including when no command was set.
-            ControllerReset();
             return returnVal;
         }
     }
