@@ -255,7 +255,7 @@ namespace LANBEREX.BLE.Mobile.Devices
         public void AddDoseEvent(IDDBolusDose bolusDose)
         {
             // Both collections change under one lock so they stay in step. The update and lookup
-            // methods below do not take this lock.
+            // methods below take this lock as well.
             lock (locker)
             {
                 _doses.Add(bolusDose);
@@ -282,99 +282,105 @@ namespace LANBEREX.BLE.Mobile.Devices
 
         public bool UpdateBolusEndTime(string id, DateTime endTime)
         {
-            var updated = false;
+            lock (locker)
+            {
+                var updated = false;
 
-            try
-            {
-                // The search is linear over the whole history, matching on BolusId. If no dose
-                // matches, the ?. skips the update and nothing is logged.
-                var found = _doses?.Where(x => x.BolusId == id)?.FirstOrDefault();
-                found?.UpdateEndTime(endTime);
-            }
-            catch (NullReferenceException exNoDosesFound)
-            {
-                BleLogger.Warn("Could not find dose with id " + id + " to update end time", exNoDosesFound);
-            }
-            catch (Exception ex)
-            {
-                BleLogger.Error(Services.FindAndSaveBolusDoseEndTimeFromAllFailure, new Dictionary<string, string>()
+                try
                 {
-                    { "{id}", id }
-                }, ex);
-            }
-
-            try
-            {
-                // The indexer throws KeyNotFoundException for an id missing from the recent set.
-                // That is caught by the general handler and logged as an error, not as the
-                // warning.
-                var dose = _recentDoses[id];
-                dose.UpdateEndTime(endTime);
-                // Writing the same reference back leaves the dictionary as it was. updated becomes
-                // true only when the recent entry was found.
-                _recentDoses[id] = dose;
-                updated = true;
-            }
-            catch (NullReferenceException exNoDosesFound)
-            {
-                BleLogger.Warn("No recent doses to query, could not update bolus with id " + id, exNoDosesFound);
-            }
-            catch (Exception ex)
-            {
-                BleLogger.Error(Services.FindAndSaveBolusDoseEndTimeFromRecentFailure, new Dictionary<string, string>()
+                    // The search is linear over the whole history, matching on BolusId. If no dose
+                    // matches, the ?. skips the update and nothing is logged.
+                    var found = _doses?.Where(x => x.BolusId == id)?.FirstOrDefault();
+                    found?.UpdateEndTime(endTime);
+                }
+                catch (NullReferenceException exNoDosesFound)
                 {
-                    { "{id}", id }
-                }, ex);
-            }
+                    BleLogger.Warn("Could not find dose with id " + id + " to update end time", exNoDosesFound);
+                }
+                catch (Exception ex)
+                {
+                    BleLogger.Error(Services.FindAndSaveBolusDoseEndTimeFromAllFailure, new Dictionary<string, string>()
+                    {
+                        { "{id}", id }
+                    }, ex);
+                }
 
-            // The result reflects the recent set alone. A dose updated only in the full history
-            // still returns false.
-            return updated;
+                try
+                {
+                    // The indexer throws KeyNotFoundException for an id missing from the recent set.
+                    // That is caught by the general handler and logged as an error, not as the
+                    // warning.
+                    var dose = _recentDoses[id];
+                    dose.UpdateEndTime(endTime);
+                    // Writing the same reference back leaves the dictionary as it was. updated becomes
+                    // true only when the recent entry was found.
+                    _recentDoses[id] = dose;
+                    updated = true;
+                }
+                catch (NullReferenceException exNoDosesFound)
+                {
+                    BleLogger.Warn("No recent doses to query, could not update bolus with id " + id, exNoDosesFound);
+                }
+                catch (Exception ex)
+                {
+                    BleLogger.Error(Services.FindAndSaveBolusDoseEndTimeFromRecentFailure, new Dictionary<string, string>()
+                    {
+                        { "{id}", id }
+                    }, ex);
+                }
+
+                // The result reflects the recent set alone. A dose updated only in the full history
+                // still returns false.
+                return updated;
+            }
 
         }
 
         public bool UpdateDoseStatus(string id, IDDBolusDoseStatus.CompleteStatus completeStatus, double amountDelivered = 0, Exception exception = null, string errorMessage = null, int errorCode = 0)
         {
-            var updated = false;
-            try
+            lock (locker)
             {
-                // When no dose matches, FirstOrDefault returns null and UpdateStatus throws
-                // NullReferenceException, which is logged as the "could not find" warning.
-                var found = _doses?.Where(x => x.BolusId == id)?.FirstOrDefault().UpdateStatus(completeStatus, amountDelivered, exception, errorMessage, errorCode);
-                // This result is overwritten with true when the recent entry updates, so false
-                // comes back only when both lookups fail, or when the history result was false and
-                // the recent lookup failed.
-                updated = found.Value;
-            }
-            catch (NullReferenceException exNoDosesFound)
-            {
-                BleLogger.Warn("Could not find dose with id " + id + " to update dose status", exNoDosesFound);
-            }
-            catch(Exception ex)
-            {
-                BleLogger.Error(Services.FindAndSaveBolusDoseStatusFromAllFailure, new Dictionary<string, string>() { { "{id}", id } }, ex);
-            }
-
-            try
-            {
-                var dose = _recentDoses[id];
-                dose.UpdateStatus(completeStatus, amountDelivered, exception, errorMessage, errorCode);
-                _recentDoses[id] = dose;
-                updated = true;
-            }
-            catch (NullReferenceException exNoDosesFound)
-            {
-                BleLogger.Warn("No recent doses to query, could not update bolus with id " + id, exNoDosesFound);
-            }
-            catch (Exception ex)
-            {
-                BleLogger.Error(Services.FindAndSaveBolusDoseStatusFromRecentFailure, new Dictionary<string, string>()
+                var updated = false;
+                try
                 {
-                    { "{id}", id }
-                }, ex);
-            }
+                    // When no dose matches, FirstOrDefault returns null and UpdateStatus throws
+                    // NullReferenceException, which is logged as the "could not find" warning.
+                    var found = _doses?.Where(x => x.BolusId == id)?.FirstOrDefault().UpdateStatus(completeStatus, amountDelivered, exception, errorMessage, errorCode);
+                    // This result is overwritten with true when the recent entry updates, so false
+                    // comes back only when both lookups fail, or when the history result was false and
+                    // the recent lookup failed.
+                    updated = found.Value;
+                }
+                catch (NullReferenceException exNoDosesFound)
+                {
+                    BleLogger.Warn("Could not find dose with id " + id + " to update dose status", exNoDosesFound);
+                }
+                catch(Exception ex)
+                {
+                    BleLogger.Error(Services.FindAndSaveBolusDoseStatusFromAllFailure, new Dictionary<string, string>() { { "{id}", id } }, ex);
+                }
 
-            return updated;
+                try
+                {
+                    var dose = _recentDoses[id];
+                    dose.UpdateStatus(completeStatus, amountDelivered, exception, errorMessage, errorCode);
+                    _recentDoses[id] = dose;
+                    updated = true;
+                }
+                catch (NullReferenceException exNoDosesFound)
+                {
+                    BleLogger.Warn("No recent doses to query, could not update bolus with id " + id, exNoDosesFound);
+                }
+                catch (Exception ex)
+                {
+                    BleLogger.Error(Services.FindAndSaveBolusDoseStatusFromRecentFailure, new Dictionary<string, string>()
+                    {
+                        { "{id}", id }
+                    }, ex);
+                }
+
+                return updated;
+            }
         }
 
         #endregion
@@ -383,50 +389,56 @@ namespace LANBEREX.BLE.Mobile.Devices
 
         public IEnumerable<IDDBolusDose> GetRecentDoses()
         {
-            var ret = new List<IDDBolusDose>();
-            // Returns null only when the index itself is null. An empty index gives an empty list.
-            if (_recentDoses == null)
+            lock (locker)
             {
-                return null;
+                var ret = new List<IDDBolusDose>();
+                // Returns null only when the index itself is null. An empty index gives an empty list.
+                if (_recentDoses == null)
+                {
+                    return null;
+                }
+                try
+                {
+                    // The list is a snapshot, so later changes to the index do not show in it.
+                    ret = _recentDoses?.Values?.ToList();
+                }
+                catch (Exception ex)
+                {
+                    BleLogger.Warn("Unable to list recent dose values", ex);
+                }
+                return ret;
             }
-            try
-            {
-                // The list is a snapshot, so later changes to the index do not show in it.
-                ret = _recentDoses?.Values?.ToList();
-            }
-            catch (Exception ex)
-            {
-                BleLogger.Warn("Unable to list recent dose values", ex);
-            }
-            return ret;
         }
 
         public IDDBolusDose GetBolusById(string id)
         {
-            if (_recentDoses == null)
+            lock (locker)
             {
+                if (_recentDoses == null)
+                {
+                    return null;
+                }
+                try
+                {
+                    // The recent index is tried first, and a hit returns at once. A miss throws, is
+                    // logged as a warning, and the search goes on in the full history.
+                    return _recentDoses[id];
+                }
+                catch (Exception ex)
+                {
+                    BleLogger.Warn("Could not find recent bolus with " + id, ex);
+                }
+                try
+                {
+                    // Returns null when no dose in the history has this id.
+                    return _doses.Where(x => x.BolusId == id).FirstOrDefault();
+                }
+                catch (Exception ex)
+                {
+                    BleLogger.Warn("Could not find recent bolus with " + id, ex);
+                }
                 return null;
             }
-            try
-            {
-                // The recent index is tried first, and a hit returns at once. A miss throws, is
-                // logged as a warning, and the search goes on in the full history.
-                return _recentDoses[id];
-            }
-            catch (Exception ex)
-            {
-                BleLogger.Warn("Could not find recent bolus with " + id, ex);
-            }
-            try
-            {
-                // Returns null when no dose in the history has this id.
-                return _doses.Where(x => x.BolusId == id).FirstOrDefault();
-            }
-            catch (Exception ex)
-            {
-                BleLogger.Warn("Could not find recent bolus with " + id, ex);
-            }
-            return null;
 
         }
         public DeviceInformation GetDeviceInfo()
