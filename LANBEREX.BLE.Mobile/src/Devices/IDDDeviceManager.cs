@@ -76,11 +76,12 @@ namespace LANBEREX.BLE.Mobile.Devices
         // Here you can add anything that needs to happen before performing operations after connecting to the Device
         public override async Task<bool> ConnectToServer(IBLEDevice device)
         {
-            // A different device instance replaces the held one; the old one is disposed, but the
-            // connect below still uses the held field.
+            // A different device instance replaces the held one; the old one is disposed and the
+            // new one is held for the connect below.
             if (_iddDevice != device)
             {
                 _iddDevice?.Dispose();
+                _iddDevice = device as IIDDDevice;
             }
 
             if (!_iddDevice.IsConnected)
@@ -180,16 +181,20 @@ namespace LANBEREX.BLE.Mobile.Devices
         // For Reconnects Only
         private void WaitForReconnection()
         {
+            // Each watchdog keeps its own pairing's completion source, so one left over from an
+            // earlier pairing cannot fail a later one. The token is read inside the task, as it
+            // may already be disposed when the pairing completed first.
+            var pairCompletionSource = _pairCompletionSource;
             _ = Task.Run(() =>
             {
                 // Waits DisconnectRadioPowerTimeout (30000 ms) unless the token is cancelled.
                 Task.Delay(DisconnectRadioPowerTimeout, _timeoutTaskCancellationToken.Token).Wait();
-                BleLogger.Debug($"Pair Completion Source Timedout with Task Status: {_pairCompletionSource.Task.IsCompleted}");
+                BleLogger.Debug($"Pair Completion Source Timedout with Task Status: {pairCompletionSource.Task.IsCompleted}");
                 // An active reconnect holds off the timeout, so a slow reconnect does not fail
                 // pairing.
-                if (!_pairCompletionSource.Task.IsCompleted && !IsReconnecting)
+                if (!pairCompletionSource.Task.IsCompleted && !IsReconnecting)
                 {
-                    _pairCompletionSource.SetException(new TimeoutException($"Timed out waiting for event _finalizeConnectionCompletionSource to be raised"));
+                    pairCompletionSource.TrySetException(new TimeoutException($"Timed out waiting for event _finalizeConnectionCompletionSource to be raised"));
                 }
             });
         }
