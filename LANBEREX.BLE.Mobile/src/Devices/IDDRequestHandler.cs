@@ -43,6 +43,10 @@ namespace LANBEREX.BLE.Mobile.Devices
             try
             {
                 _bolusController.IDDBolusEvent -= eventHandler;
+                if (_bolusController is IDDController iddController)
+                {
+                    iddController.IDDReservoirStatusEvent -= eventHandler;
+                }
                 // Bolus cleanup runs between unsubscriptions, so an exception there skips the
                 // basal, priming, reservoir and fault unsubscriptions.
                 _bolusController.CleanUp();
