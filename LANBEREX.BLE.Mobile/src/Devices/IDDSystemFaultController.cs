@@ -321,6 +321,7 @@ namespace LANBEREX.BLE.Mobile.Devices
                     _systemFaultAction.State = IDDCommandState.Error;
                     OnControllerError(_systemFaultAction);
                 }
+                _systemFaultAction = null;
             }
             else
             {
@@ -350,7 +351,7 @@ namespace LANBEREX.BLE.Mobile.Devices
             {
                 await OnDeactivateCCP((CCPOpCode)eventArgs.Data.OpCode, eventArgs.Data.Operand);
             }
-            else if (_systemFaultAction.Command == IDDCommand.AcknowledgeAlarm)
+            else if (_systemFaultAction?.Command == IDDCommand.AcknowledgeAlarm)
             {
                 OnAcknowledgeAlarmCCP((CCPOpCode) eventArgs.Data.OpCode, eventArgs.Data.Operand);
             }
