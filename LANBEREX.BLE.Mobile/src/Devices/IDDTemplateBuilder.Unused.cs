@@ -46,7 +46,10 @@ namespace LANBEREX.BLE.Mobile.Devices
                 status = BuilderStatusCheck(block);
 
                 if (status == IddBasalTemplateStatus.Success)
+                {
                     Blocks.Add(block);
+                    DurationRemaining -= block.Duration;
+                }
             }
             else
             {
@@ -68,6 +71,7 @@ namespace LANBEREX.BLE.Mobile.Devices
                 if (status == IddBasalTemplateStatus.Success)
                 {
                     Blocks.Add(block);
+                    DurationRemaining -= block.Duration;
                 }
             }
             catch (Exception e)
@@ -92,7 +96,7 @@ namespace LANBEREX.BLE.Mobile.Devices
             {
                 try
                 {
-                    // Only compares the duration with DurationRemaining; nothing here subtracts an
+                    // Only compares the duration with DurationRemaining; AddTimeBlock subtracts an
                     // accepted block from it.
                     if (Durationcheck(block.Duration))
                         status = IddBasalTemplateStatus.Success;

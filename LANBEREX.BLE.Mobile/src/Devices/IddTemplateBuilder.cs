@@ -45,7 +45,7 @@ namespace LANBEREX.BLE.Mobile.Devices
 
         /// <summary>
         /// Static, so all builder instances share it, and every new builder resets it to 1440.
-        /// Nothing shown subtracts from it.
+        /// Each added block subtracts its duration from it.
         /// </summary>
         public static int DurationRemaining { get; protected set; }
 
@@ -64,6 +64,7 @@ namespace LANBEREX.BLE.Mobile.Devices
             if (statusCheck == IddBasalTemplateStatus.Success)
             {
                 Blocks.Add(block);
+                DurationRemaining -= block.Duration;
             }
 
             return statusCheck;
@@ -88,6 +89,7 @@ namespace LANBEREX.BLE.Mobile.Devices
                 if (statusCheck == IddBasalTemplateStatus.Success)
                 {
                     Blocks.Add(newBlock);
+                    DurationRemaining -= newBlock.Duration;
                 }
                 return statusCheck;
             }
@@ -103,8 +105,8 @@ namespace LANBEREX.BLE.Mobile.Devices
         {
             if (_isStarted)
             {
-                // With TemplateNumber 1, 1 + 1 <= 2 passes; with 2, 3 <= 2 fails.
-                if (TemplateNumber + 1 <= MaxTemplates)
+                // With TemplateNumber 1 or 2 this passes; with 3, 3 <= 2 fails.
+                if (TemplateNumber <= MaxTemplates)
                 {
                     if (Blocks.Count + 1 <= MaxTimeBlocks)
                     {
