@@ -78,7 +78,10 @@ namespace LANBEREX.Common.Mobile.Components
 
         private void OnItemSelected(object sender, SelectedItemChangedEventArgs e)
         {
-            if (this.ItemSelectedCommand != null)
+            if (e?.SelectedItem == null)
+                return;
+
+            if (this.ItemSelectedCommand != null && this.ItemSelectedCommand.CanExecute(e.SelectedItem))
             {
                 this.ItemSelectedCommand.Execute(e.SelectedItem);
                 SelectedItem = null;
