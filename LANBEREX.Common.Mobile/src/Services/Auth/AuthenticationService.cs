@@ -235,7 +235,7 @@ namespace LANBEREX.Common.Mobile.Services.Auth
         catch (Exception ex)
         {
           //Locale from claims shouldn't throw an error because of access token validation
-          throw new AuthenticationException { InnerType = Errors.Auth.MalformedAccessToken };
+          locale = null;
         }
 
         // Both the access and identity tokens must be present; otherwise null is returned.
