@@ -9,7 +9,7 @@ namespace LANBEREX.Common.Mobile.Core.Services.Auth
         /// When the caller omits defaultValue, it is default(T), for example null or zero.
         /// </summary>
         T GetValue<T>(string key, T defaultValue = default);
-        void SetDefaultValue<T>(string key, Task defaultValue);
+        void SetDefaultValue<T>(string key, T defaultValue);
         void SetOfflineMode(bool isOffline);
     }
 }

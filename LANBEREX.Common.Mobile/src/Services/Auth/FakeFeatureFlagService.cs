@@ -39,7 +39,7 @@ namespace LANBEREX.Common.Mobile.Services.Auth
             return Task.CompletedTask;
         }
 
-        public void SetDefaultValue<T>(string key, Task defaultValue)
+        public void SetDefaultValue<T>(string key, T defaultValue)
         {
             if (_defaults.ContainsKey(key))
                 _defaults[key] = defaultValue;
