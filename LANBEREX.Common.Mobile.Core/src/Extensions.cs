@@ -81,7 +81,7 @@ namespace LANBEREX.Common.Mobile.Core
                      source.GetType().GetRuntimeProperties().Where(x => !x.GetIndexParameters().Any()))
             {
                 // only get public getters.
-                if (prop.GetMethod.IsPublic)
+                if (prop.GetMethod != null && prop.GetMethod.IsPublic)
                 {
                     // A getter that throws during GetValue is propagated. The silenceErrors flag
                     // in AsStringDictionary does not cover that stage.
