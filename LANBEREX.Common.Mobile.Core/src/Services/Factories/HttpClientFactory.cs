@@ -13,6 +13,8 @@ namespace LANBEREX.Common.Mobile.Core.Services.Factories
         /// so 30 s and 30000 ms return the same client.
         /// </summary>
         private static Dictionary<double, HttpClient> _httpClients = new Dictionary<double, HttpClient>();
+
+        private static readonly object _httpClientsLock = new object();
         #endregion
 
         #region Public Methods and Operators
@@ -40,16 +42,19 @@ namespace LANBEREX.Common.Mobile.Core.Services.Factories
                 timeout = TimeSpan.FromSeconds(100);
             }
 
-            if (_httpClients.ContainsKey(timeout.Value.TotalSeconds))
+            lock (_httpClientsLock)
             {
-                return _httpClients[timeout.Value.TotalSeconds];
-            }
+                if (_httpClients.ContainsKey(timeout.Value.TotalSeconds))
+                {
+                    return _httpClients[timeout.Value.TotalSeconds];
+                }
             
-            HttpClient client = BuildHttpClient();
-            client.Timeout = (TimeSpan) timeout;
-            _httpClients.Add(timeout.Value.TotalSeconds, client);
+                HttpClient client = BuildHttpClient();
+                client.Timeout = (TimeSpan) timeout;
+                _httpClients.Add(timeout.Value.TotalSeconds, client);
 
-            return client;
+                return client;
+            }
         }
 
         /// <summary>
@@ -57,11 +62,16 @@ namespace LANBEREX.Common.Mobile.Core.Services.Factories
         /// </summary>
         public void Dispose()
         {
-            if (_httpClients != null)
+            lock (_httpClientsLock)
             {
-                foreach (var item in _httpClients)
+                if (_httpClients != null)
                 {
-                    item.Value.Dispose();
+                    foreach (var item in _httpClients)
+                    {
+                        item.Value.Dispose();
+                    }
+
+                    _httpClients.Clear();
                 }
             }
         }
