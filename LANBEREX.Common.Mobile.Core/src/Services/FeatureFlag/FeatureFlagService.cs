@@ -75,6 +75,7 @@ namespace LANBEREX.Common.Mobile.Core.Services.FeatureFlag
             {
                 if (ldClient != null)
                 {
+                    userAttributes = userAttributes ?? new Dictionary<string, string>();
                     userAttributes.Add(Instance.User.GetUserAttributes());
                 }
 
@@ -107,6 +108,7 @@ namespace LANBEREX.Common.Mobile.Core.Services.FeatureFlag
             {
                 if (ldClient != null)
                 {
+                    userAttributes = userAttributes ?? new Dictionary<string, string>();
                     userAttributes.Add(Instance.User.GetUserAttributes());
                 }
 
