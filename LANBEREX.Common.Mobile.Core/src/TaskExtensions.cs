@@ -69,11 +69,12 @@ namespace LANBEREX.Common.Mobile.Core
             else
             {
                 // here we have a timeout passed to the call
-                task.Wait(timeout.Value);
+                if (!task.Wait(timeout.Value))
+                    throw new TimeoutException("The operation has timed out.");
             }
 
-            // A timeout leaves the task unfaulted, and then task.Result blocks with no limit. The
-            // timeout therefore does not bound the total wait.
+            // A timeout leaves the task unfaulted and still running, and the call throws. The
+            // timeout therefore bounds the total wait.
             if (task.IsFaulted)
             {
                 if (null != task.Exception)
