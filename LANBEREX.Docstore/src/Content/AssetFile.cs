@@ -30,7 +30,12 @@ namespace LANBEREX.Docstore.Content
                 this.Url = JsonParser.GetString(o, "fields.file.url", string.Empty);
             }
 
-            this.ContentType = JsonParser.GetString(o, "fields.file.contentType", string.Empty);
+            this.ContentType = JsonParser.GetString(o, "contentType", string.Empty);
+
+            if (string.IsNullOrEmpty(this.ContentType))
+            {
+                this.ContentType = JsonParser.GetString(o, "fields.file.contentType", string.Empty);
+            }
         }
 
         #endregion
