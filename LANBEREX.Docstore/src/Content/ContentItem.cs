@@ -84,10 +84,10 @@ namespace LANBEREX.Docstore.Content
         /// </summary>
         public void AddInnerContent(ContentItem item)
         {
-            _innerContentItems.Add(item);
             item.IsChildContent = true;
             item.TriggeredBy = ContentId;
             item.TriggeredByContentType = ContentType;
+            _innerContentItems.Add(item);
         }
 
         public HashSet<ContentItem> GetInnerItems()
@@ -164,8 +164,7 @@ namespace LANBEREX.Docstore.Content
         public string Language { get; set; }
 
         /// <summary>
-        /// The clone shares the tag list with the source, so AddTag or RemoveTag on either changes
-        /// both; inner items are not copied.
+        /// The clone gets its own copy of the tag list; inner items are not copied.
         /// </summary>
         public ContentItem CloneForUser(string userId, int instanceId)
         {
@@ -176,7 +175,7 @@ namespace LANBEREX.Docstore.Content
                 Expiration = this.Expiration,
                 ContentType = this.ContentType,
                 StartDate = this.StartDate,
-                _contentTags = this.Tags,
+                _contentTags = new List<string>(this.Tags),
                 StartLaunchCount = this.StartLaunchCount,
                 Timestamp = DateTimeOffset.UtcNow,
                 InstanceId = instanceId,
