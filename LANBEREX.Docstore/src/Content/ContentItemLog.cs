@@ -87,9 +87,9 @@ namespace LANBEREX.Docstore.Content
 
         /// <summary>
         /// ViewHistory is sorted newest first, so this returns the most recent view time. It is
-        /// null when the item has never been logged.
+        /// null when the item has never been viewed.
         /// </summary>
-        public DateTimeOffset? FirstViewedTimestamp(string contentItemId) => ViewHistory(contentItemId)?.FirstOrDefault();
+        public DateTimeOffset? FirstViewedTimestamp(string contentItemId) => ViewHistory(contentItemId)?.Select((t) => (DateTimeOffset?)t).FirstOrDefault();
 
         /// <summary>
         ///  Virtual content interactions

@@ -56,6 +56,15 @@ namespace Pelnoro.Tests.Docstore
         }
 
         [Fact]
+        public void ContentItemLog_AnItemDisplayedButNeverViewed_HasNoFirstViewTime()
+        {
+            var log = new ContentItemLog("u1");
+            log.DisplayContent(new ContentItem("c1"));
+
+            Assert.Null(DocstoreTestStore.SaveAndLoad(log).FirstViewedTimestamp("c1"));
+        }
+
+        [Fact]
         public void UserTag_AntiFormReplacesThePlainTag_AndSurvivesTheStore()
         {
             var user = new IdmUser("u1");
