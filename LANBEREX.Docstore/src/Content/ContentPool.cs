@@ -286,7 +286,7 @@ namespace LANBEREX.Docstore.Content
             {
                 // Order-insensitive comparison: ["a","b"] and ["b","a"] are equal, so no change is
                 // flagged.
-                HasBeenModified = !Channels.OrderBy(x => x).SequenceEqual(channels.OrderBy(x => x));
+                HasBeenModified |= !Channels.OrderBy(x => x).SequenceEqual(channels.OrderBy(x => x));
             }
 
             if (HasBeenModified)
