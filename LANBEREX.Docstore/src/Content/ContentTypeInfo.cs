@@ -92,8 +92,12 @@ namespace LANBEREX.Docstore.Content
                 ContentType = inDoc.ContentType;
                 DefaultIcon = inDoc.DefaultIcon;
                 // The list is assigned by reference, so both instances share it afterwards.
-                // Countries are not merged.
                 NestedContentTypes = inDoc.NestedContentTypes;
+                // Countries are copied into a new list, so the two instances do not share it.
+                if (inDoc.Countries != null)
+                {
+                    Countries = new List<string>(inDoc.Countries);
+                }
 
                 // A null dictionary on inDoc keeps this instance's current value. The scalar
                 // fields above are overwritten even when inDoc's value is null.
