@@ -66,9 +66,9 @@ namespace LANBEREX.Docstore.Content
             }
             else
             {
-                // This assignment can clear a true flag set by earlier changes, because it
-                // overwrites rather than ORs.
-                HasBeenModified = !this.Channels.OrderBy(x => x).SequenceEqual(channels.OrderBy(x => x));
+                // This assignment keeps a true flag set by earlier changes, because it ORs rather
+                // than overwrites.
+                HasBeenModified |= !this.Channels.OrderBy(x => x).SequenceEqual(channels.OrderBy(x => x));
             }
 
             if (HasBeenModified)
@@ -168,8 +168,8 @@ namespace LANBEREX.Docstore.Content
 
             foreach (var gItem in gItems)
             {
-                // Each item overwrites the flag, so the last item's result decides it.
-                HasBeenModified = gItem.MarkGoalCompleted(ruleId, nowUserTime.ToUniversalTime());
+                // The OR keeps an earlier true flag even when this item did not change.
+                HasBeenModified = gItem.MarkGoalCompleted(ruleId, nowUserTime.ToUniversalTime()) || HasBeenModified;
             }
         }
 
@@ -235,6 +235,7 @@ namespace LANBEREX.Docstore.Content
             // Moving the end to now makes the item stop matching lookups at this instant and lets
             // IsTimedOut become true immediately after.
             gItem.EndUTC = whenInUserTime.ToUniversalTime();
+            HasBeenModified = true;
             return true;
         }
 
