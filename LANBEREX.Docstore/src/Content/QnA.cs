@@ -67,9 +67,9 @@ namespace LANBEREX.Docstore.Content
         private void SetQuestions(JObject rawContent)
         {
             // Questions are separated by newlines, and blank lines are dropped. For example,
-            // "a\n\n \nb" becomes ["a", "b"]. Split throws if both keys are missing and
-            // StringValue returns null.
-            Questions = rawContent.StringValue("fields.questions", rawContent.StringValue(QuestionsPropertyName)).Split(new[] { "\n" }, System.StringSplitOptions.RemoveEmptyEntries).Where(s => !string.IsNullOrWhiteSpace(s)).ToList();
+            // "a\n\n \nb" becomes ["a", "b"]. If both keys are missing, the list is
+            // empty.
+            Questions = (rawContent.StringValue("fields.questions", rawContent.StringValue(QuestionsPropertyName)) ?? string.Empty).Split(new[] { "\n" }, System.StringSplitOptions.RemoveEmptyEntries).Where(s => !string.IsNullOrWhiteSpace(s)).ToList();
         }
 
         private void SetAnswerDialogFromJson(JObject rawContent)
