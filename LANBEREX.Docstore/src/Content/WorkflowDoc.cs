@@ -126,7 +126,7 @@ namespace LANBEREX.Docstore.Content
             if (wfd == null)
                 return;
 
-            this.ContentRevision = wfd.ContentRevision;
+            this._contentRevision = wfd.ContentRevision;
             // The incoming preload flag is written to both this document and the incoming root
             // before Root is assigned, so the setter copies that same flag back.
             wfd.Root.Preload = this.Preload = wfd.Preload;
