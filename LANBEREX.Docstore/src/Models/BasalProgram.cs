@@ -39,11 +39,12 @@ namespace LANBEREX.Docstore.Models
 
         /// <summary>
         /// Sums rate times hours per segment; for example 0.5 U/h from 00:00 to 06:00 gives 3.0
-        /// units. An end before start gives a negative part.
+        /// units. An end of 00:00 counts as midnight at the end of the day; any other end before
+        /// start gives a negative part.
         /// </summary>
         public static double UnitsToBeAdministered(IEnumerable<BasalRate> rates)
         {
-            return rates.Sum(x => (double)x.UnitsPerHour * (x.EndTime - x.StartTime).TotalHours);
+            return rates.Sum(x => (double)x.UnitsPerHour * ((x.EndTime == TimeSpan.Zero ? TimeSpan.FromDays(1) : x.EndTime) - x.StartTime).TotalHours);
         }
     }
 }
