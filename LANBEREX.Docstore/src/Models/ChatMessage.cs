@@ -162,6 +162,15 @@ namespace LANBEREX.Docstore.Models
             // Explicitly set the UTC time as dictated at function call, noting that FHIR Parsing Exception is thrown with nanosecond-precise timestamps
             com.SentElement = new FhirDateTime(timestamp.TrimNanoseconds());
 
+            if (cyrSource != null)
+            {
+                com.SetStringExtension(UriCyranoSourceRule, JsonConvert.SerializeObject(cyrSource));
+            }
+            if (cyrSequenceNumber != null)
+            {
+                com.SetIntExtension(UriCyranoSequenceNumber, cyrSequenceNumber.Value);
+            }
+
             return com;
         }
 
@@ -378,13 +387,14 @@ namespace LANBEREX.Docstore.Models
         {
             get
             {
-                return FhirResource.GetStringExtension(UriCyranoSourceRule);
+                var jsonAsString = FhirResource.GetStringExtension(UriCyranoSourceRule);
+                return jsonAsString == null ? null : JsonConvert.DeserializeObject<string>(jsonAsString);
             }
 
             set
             {
                 // The value is stored JSON-encoded, so a rule "abc" is saved as "\"abc\"", while
-                // the getter returns that encoded text without decoding it.
+                // the getter decodes it back to the original value.
                 var jsonAsString = value == null ? null : JsonConvert.SerializeObject(value);
                 FhirResource?.SetStringExtension(UriCyranoSourceRule, jsonAsString);
             }
