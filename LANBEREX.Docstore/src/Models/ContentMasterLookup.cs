@@ -16,7 +16,7 @@ namespace LANBEREX.Docstore.Models
         public const string ContentMasterType = "contentMaster";
 
         [JsonProperty("country")]
-        public string Country { get; }
+        public string Country { get; private set; }
         [JsonProperty("lut")]
         public Dictionary<string, ContentEntry> LUT { get; set; } = new Dictionary<string, ContentEntry>(); //<old:new>
         [JsonProperty("cmLut")]
@@ -224,6 +224,15 @@ namespace LANBEREX.Docstore.Models
             {
                 cmEntry = new ContentEntry();
                 CMLUT.Add(masterId, cmEntry);
+            }
+            foreach (string oldChildId in cmEntry.PeerIds)
+            {
+                ContentEntry oldEntry;
+                if (LUT.TryGetValue(oldChildId, out oldEntry) && oldEntry.ContentMasterId == masterId)
+                {
+                    oldEntry.PeerIds.Clear();
+                    oldEntry.ContentMasterId = null;
+                }
             }
             // Throws NullReferenceException if childrenIds is null, so the later null check has no
             // effect.
