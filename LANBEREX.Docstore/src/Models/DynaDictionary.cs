@@ -94,6 +94,10 @@ namespace LANBEREX.Docstore.Models
 
             public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
             {
+                if (reader.TokenType == JsonToken.Null)
+                {
+                    return null;
+                }
                 var dict = new DynaDictionary();
                 // wrapped in legacy format {"dict" : {"key" : "serialized"}}
                 var wrapper = JObject.Load(reader);
