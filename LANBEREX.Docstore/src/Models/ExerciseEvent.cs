@@ -48,10 +48,10 @@ namespace LANBEREX.Docstore.Models
         }
 
         /// <summary>
-        /// The id uses the untrimmed UtcTicks, while the static CreateId(userId, DateTimeOffset)
-        /// trims first, so the two can produce different ids for the same instant.
+        /// The id uses the trimmed UtcTicks, like the static CreateId(userId, DateTimeOffset), so
+        /// both produce the same id for the same instant.
         /// </summary>
-        public ExerciseEvent(IdmUser user, DateTimeOffset timestamp) : this(user, timestamp.UtcTicks.ToString())
+        public ExerciseEvent(IdmUser user, DateTimeOffset timestamp) : this(user, DsUtilities.TrimNanoseconds(timestamp).UtcTicks.ToString())
         {
             this.TimeStamp = timestamp;
         }
