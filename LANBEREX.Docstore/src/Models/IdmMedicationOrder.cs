@@ -135,7 +135,7 @@ namespace LANBEREX.Docstore.Models
 
 
         /// <summary>
-        /// Returns null unless PeriodUnit and Period are both set; year and month units throw, as
+        /// Returns null unless PeriodUnit and the given period value are both set; year and month units throw, as
         /// their length varies.
         /// </summary>
         private static TimeSpan? GetPeriodAsTimeSpan(Timing.RepeatComponent repeat, decimal? periodValue)
@@ -144,9 +144,8 @@ namespace LANBEREX.Docstore.Models
             {
                 if(repeat.PeriodUnit!=null)
                 {
-                    // This checks Period even when PeriodMax is converted, so a PeriodMax without
-                    // a Period gives null, and a Period without a PeriodMax throws on Value.
-                    if(repeat.Period != null)
+                    // This checks the value being converted, so a missing Period or PeriodMax gives null.
+                    if(periodValue != null)
                     {
                         switch(repeat.PeriodUnit)
                         {
