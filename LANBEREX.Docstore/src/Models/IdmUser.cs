@@ -66,10 +66,10 @@ namespace LANBEREX.Docstore.Models
         public const string PhiIdPrefix = "phi-";
         public IdmUser(Patient pat) : base(pat)
         {
-            // The subject id is the patient's resource id at construction time. The user type is
-            // written into the extension at once.
+            // The subject id is the patient's resource id at construction time. The stored user
+            // type is kept, and Default is written into the extension when none is stored.
             SubjectId = pat.Id;
-            this.UserType = IdmUserType.Default;
+            this.UserType = this.UserType;
         }
         /// <summary>
         /// Here, id can be phi-value or value.
@@ -470,6 +470,23 @@ namespace LANBEREX.Docstore.Models
             {
                 FhirResource.Name.Remove(hName);
             }
+            else if (!FhirResource.Name.Any(n => ReferenceEquals(n, hName)))
+            {
+                // A merged informal name is not stored itself, so each changed part is written to
+                // the entry it is read from.
+                if (given != hName.Given?.FirstOrDefault())
+                {
+                    var entry = InformalEntry(n => n.Given != null && n.Given.Any()) ?? InformalEntry(n => true);
+                    if (entry != null)
+                        entry.Given = new List<string> { given };
+                }
+                if (family != hName.Family)
+                {
+                    var entry = InformalEntry(n => n.Family != null && n.Family.Any()) ?? InformalEntry(n => true);
+                    if (entry != null)
+                        entry.Family = family;
+                }
+            }
             else
             {
                 // The copy keeps use, period, prefix and suffix while given and family are
@@ -481,6 +498,19 @@ namespace LANBEREX.Docstore.Models
                 FhirResource.Name.Remove(hName);
                 FhirResource.Name.Add(newName);
             }
+        }
+
+        private HumanName InformalEntry(Func<HumanName, bool> hasPart)
+        {
+            foreach (var use in InformalNameUsePriority)
+            {
+                var hName = NamesByUse(FhirResource.Name, use).FirstOrDefault();
+                if (hName != null && hasPart(hName) &&
+                    !(hName.Period != null && hName.Period.EndElement != null &&
+                      hName.Period.EndElement.ToDateTimeOffset(TimeSpan.Zero).DateTime < DateTime.UtcNow))
+                    return hName;
+            }
+            return null;
         }
 
         protected List<string> GetInformalGivenName()
