@@ -27,7 +27,7 @@ namespace LANBEREX.Docstore.Models
             // The id is the prefix, the separator and the country, so each country has exactly one
             // lookup document.
             Id = CreateId(country);
-            Channels = new List<string>() { "content-", "content_startup-" + country };
+            Channels = new List<string>() { "content-" + country, "content_startup-" + country };
         }
 
         public static string CreateId(string country)
