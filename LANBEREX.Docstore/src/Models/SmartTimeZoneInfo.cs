@@ -96,9 +96,17 @@ namespace LANBEREX.Docstore.Models
 #pragma warning disable S1206
         public override int GetHashCode()
         {
-            // This returns the reference hash, so two equal instances usually hash differently and
-            // hash-based collections will not find them as duplicates.
-            return base.GetHashCode(); // Just to remove the warning - we don't need a 100% bulletproof hash code.
+            // Combines the same fields that Equals compares, so equal instances hash alike.
+            unchecked
+            {
+                int hash = 17;
+                hash = hash * 23 + (DisplayName != null ? DisplayName.GetHashCode() : 0);
+                hash = hash * 23 + (DaylightName != null ? DaylightName.GetHashCode() : 0);
+                hash = hash * 23 + (StandardName != null ? StandardName.GetHashCode() : 0);
+                hash = hash * 23 + SupportsDaylightSavingsTime.GetHashCode();
+                hash = hash * 23 + UtcOffset.GetHashCode();
+                return hash;
+            }
         }
 #pragma warning restore S1206
     }
