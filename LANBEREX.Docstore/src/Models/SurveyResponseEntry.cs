@@ -110,6 +110,10 @@ namespace LANBEREX.Docstore.Models
                 {
                     return false;
                 }
+                if (CustomData.Count != obj.CustomData.Count)
+                {
+                    return false;
+                }
                 // Every key of this instance must exist in the other entry with an equal value.
                 foreach (KeyValuePair<string, object> kv in CustomData)
                 {
