@@ -40,6 +40,11 @@ namespace LANBEREX.Docstore.Models.Zodiac.Activity
 
         public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
         {
+            if (reader.TokenType == JsonToken.Null)
+            {
+                return null;
+            }
+
             var item = JObject.Load(reader);
 
             // A missing Type field looks up the key "Type", and any unregistered name throws
