@@ -22,9 +22,9 @@ namespace LANBEREX.Docstore.Models.Zodiac.EventLogs
                 if (IDDPayload != null)
                 {
                     byte[] decoded = Convert.FromBase64String(IDDPayload);
-                    // The second and third decoded bytes are added, not combined; this throws on
+                    // The second and third decoded bytes form a little-endian 16-bit number; this throws on
                     // invalid base64 or a payload shorter than three bytes.
-                    SequenceNumber = decoded[1] + decoded[2];
+                    SequenceNumber = decoded[1] | (decoded[2] << 8);
                 }
             }
         }
