@@ -389,12 +389,9 @@ namespace LANBEREX.Docstore.Serialization
                                             (d as Dictionary<string, object>).Add("doseAndRate", new List<Dictionary<string, object>>() {
                                                 new Dictionary<string, object>()
                                                 {
-                                                    { "doseQuantity", new Dictionary<string, object>() {
-                                                        { "value", (quantityQuantity as Dictionary<string, object>)["value"] },
-                                                        { "unit", (quantityQuantity as Dictionary<string, object>)["unit"] },
-                                                        { "system", (quantityQuantity as Dictionary<string, object>)["system"] },
-                                                        { "code", (quantityQuantity as Dictionary<string, object>)["code"] }
-                                                        }
+                                                    { "doseQuantity", (quantityQuantity as Dictionary<string, object>)
+                                                        .Where(kv => kv.Key == "value" || kv.Key == "unit" || kv.Key == "system" || kv.Key == "code")
+                                                        .ToDictionary(kv => kv.Key, kv => kv.Value)
                                                     }
                                                 }
                                             });
@@ -572,9 +569,10 @@ namespace LANBEREX.Docstore.Serialization
                                         if ((d is Dictionary<string, object>) && (d as Dictionary<string, object>).ContainsKey("timing"))
                                         {
                                             // Previously, timing as a list attribute
-                                            var timings = (((d as Dictionary<string, object>)["timing"] as Dictionary<string, object>)["repeat"] as Dictionary<string, object>);
+                                            var timing = (d as Dictionary<string, object>)["timing"] as Dictionary<string, object>;
+                                            var timings = (timing != null && timing.ContainsKey("repeat")) ? timing["repeat"] as Dictionary<string, object> : null;
 
-                                            if (timings.ContainsKey("periodUnits"))
+                                            if (timings != null && timings.ContainsKey("periodUnits"))
                                             {
                                                 var periodUnit = timings["periodUnits"];
                                                 timings.Add("periodUnit", periodUnit);
