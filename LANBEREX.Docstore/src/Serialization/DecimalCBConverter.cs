@@ -69,9 +69,9 @@ namespace LANBEREX.Docstore.Serialization
                 return null;
 
             decimal dValue = (decimal)o;
-            // Decimals are stored as strings, which keeps full precision; without a culture in the
-            // settings the current culture decides the separator.
-            var culture = jsonSettings?.Culture;
+            // Decimals are stored as strings, which keeps full precision; the invariant culture
+            // writes the same separator that ConvertToDecimal reads back.
+            var culture = CultureInfo.InvariantCulture;
             if(culture != null)
                 return dValue.ToString(culture);
             else return dValue.ToString();
