@@ -56,9 +56,10 @@ namespace LANBEREX.Docstore.Serialization.Json
                         return 0m;
                     }
 
-                    // Leading signs and exponents are not among the allowed styles, so "-1.5" and
-                    // "1e3" fail to parse and are rethrown below.
+                    // Exponents are not among the allowed styles, so "1e3" fails to parse and is
+                    // rethrown below.
                     return decimal.Parse(str,
+                        NumberStyles.AllowLeadingSign |
                         NumberStyles.AllowDecimalPoint | NumberStyles.AllowLeadingWhite |
                         NumberStyles.AllowThousands | NumberStyles.AllowTrailingWhite,
                         culture);
