@@ -253,12 +253,12 @@ namespace LANBEREX.IDM.Mobile.Config
 
         public async Task SetUser(string userID, List<KeyValuePair<string, string>> attributes)
         {
-            // The id is saved before identify runs, so it persists even if identify throws, for
-            // example when a user id is set while no country is held.
+            // The id is saved only after identify runs, so it does not persist if identify throws,
+            // for example when a user id is set while no country is held.
+            // Set the user ID and rebuild the configuration
+            await ConfigureFeatureFlagServiceAsync(userID, _featureFlagCountry);
             _localPrefs.Set(FeatureFlagUserIdKey, userID);
             _featureFlagUserId = userID;
-            // Set the user ID and rebuild the configuration
-            await ConfigureFeatureFlagServiceAsync(_featureFlagUserId, _featureFlagCountry);
 
 
             // Add user attributes
@@ -273,7 +273,7 @@ namespace LANBEREX.IDM.Mobile.Config
 
             // LdOutageStatus is only set by the status-changed event, which is subscribed in Build
             // and not in BuildAsync, so here it may still be null.
-            if (!LdOutageStatus.IsLdClientInitialized) 
+            if (LdOutageStatus?.IsLdClientInitialized != true) 
             {
                 // The country must be stored before this call, because SetRegionalValue reads it
                 // from preferences rather than from the field.
@@ -586,12 +586,13 @@ namespace LANBEREX.IDM.Mobile.Config
 
         public Task ClearRegion()
         {
+            var configureTask = ConfigureFeatureFlagServiceAsync(_featureFlagUserId, null);
             _featureFlagCountry = null;
             // Storing null clears the saved country, so the next Build identifies without a
             // country.
             _localPrefs.Set(FeatureFlagCountryKey, _featureFlagCountry);
 
-            return ConfigureFeatureFlagServiceAsync(_featureFlagUserId, _featureFlagCountry);
+            return configureTask;
         }
 
         public bool IsRegionConfigured()

@@ -1,8 +1,11 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using LANBEREX.Common.Mobile.Core.Services.Factories;
 using LANBEREX.Common.Mobile.Core.Services.Net;
 using LANBEREX.Docstore.Models;
+using LANBEREX.IDM.Mobile.Config;
 using LANBEREX.IDM.Mobile.Services.Data;
 using LANBEREX.IDM.Mobile.Utils.MVVMLight;
 using Pelnoro.Servers;
@@ -35,6 +38,18 @@ namespace Pelnoro.Tests.IDM
             {
                 await server.StopAsync();
             }
+        }
+
+        [Fact]
+        public async Task AUserSetBeforeAnyRegionIsRefusedAndTheNextStartStillBuildsTheConfiguration()
+        {
+            using var services = new IdmServices();
+            var config = services.Get<IConfigBuilder>();
+            Assert.False(config.IsRegionConfigured());
+
+            await Assert.ThrowsAsync<Exception>(() => config.SetUser("support-1", new List<KeyValuePair<string, string>>()));
+            // The next start builds from the stored preferences again.
+            config.Build();
         }
     }
 }
