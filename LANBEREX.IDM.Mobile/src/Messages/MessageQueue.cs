@@ -39,6 +39,8 @@ namespace LANBEREX.IDM.Mobile.Messages
                 return;
             }
 
+            List<TMessageType> messages;
+
             lock (mutex)
             {
                 var type = typeof(TMessageType);
@@ -57,11 +59,11 @@ namespace LANBEREX.IDM.Mobile.Messages
 
                 // Registering the same callback twice adds it twice, so it runs twice per message.
                 subscriptions[subscriber].Add(callback);
+                messages = DequeuePendingMessages<TMessageType>().ToList();
             }
 
             // Runs after the lock is released. The new subscriber now exists, so each held message
             // is delivered instead of being queued again.
-            var messages = DequeuePendingMessages<TMessageType>();
             foreach (var message in messages)
             {
                 Send(message);
