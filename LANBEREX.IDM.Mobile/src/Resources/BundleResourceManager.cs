@@ -111,7 +111,7 @@ namespace LANBEREX.IDM.Mobile.Resources
             var timeString = string.Empty;
             // An "H" in the long time pattern marks a 24-hour culture, which gets "14:05". Others
             // get the culture's short time pattern.
-            if (CI.DateTimeFormat.LongTimePattern.Contains("H"))
+            if ((CI ?? CultureInfo.CurrentCulture).DateTimeFormat.LongTimePattern.Contains("H"))
             {
                 timeString = inputDate.ToString("H:mm", CI);
             }
@@ -130,17 +130,17 @@ namespace LANBEREX.IDM.Mobile.Resources
 
 		public static string GetLongTimePattern()
 		{
-			return CI.DateTimeFormat.LongTimePattern;
+			return (CI ?? CultureInfo.CurrentCulture).DateTimeFormat.LongTimePattern;
 		}
 
 		public static string GetShortTimePattern()
 		{
-			return CI.DateTimeFormat.ShortTimePattern;
+			return (CI ?? CultureInfo.CurrentCulture).DateTimeFormat.ShortTimePattern;
 		}
 
 		public static string GetCurrentCultureTimeFormat()
 		{
-			if (CI.DateTimeFormat.LongTimePattern.Contains("H"))
+			if ((CI ?? CultureInfo.CurrentCulture).DateTimeFormat.LongTimePattern.Contains("H"))
 			{
 				return "H:mm";
 			}
