@@ -54,33 +54,33 @@ namespace LANBEREX.IDM.Mobile.Services.Auth
         /// Passing doForceLoginPage skips the cached-token check, so the browser page always opens
         /// unless forceRefreshSession still triggers a refresh.
         /// </summary>
-        public virtual Task<AuthToken> ShowLogin(bool doForceLoginPage, bool forceRefreshSession = false)
+        public virtual async Task<AuthToken> ShowLogin(bool doForceLoginPage, bool forceRefreshSession = false)
         {
-            // The catch only sees exceptions thrown before the first await; once ShowAuthPage
-            // awaits, a WebException faults the returned task instead.
+            // ShowAuthPage is awaited here, so a WebException raised after its first await is
+            // also caught.
             try
             {
                 IDMDefaults.ShowLogin = true;
-                return ShowAuthPage(PAGEVIEWLOGIN, !doForceLoginPage, forceRefreshSession);
+                return await ShowAuthPage(PAGEVIEWLOGIN, !doForceLoginPage, forceRefreshSession);
             }
             catch (WebException)
             {
-                return Task.FromResult((AuthToken)null);
+                return null;
             }
         }
 
-        public virtual Task<AuthToken> ShowSignUp()
+        public virtual async Task<AuthToken> ShowSignUp()
         {
             try
             {
                 AmplitudeService.SaveAmplitudeEntry("Auth - Open Signup");
                 IDMDefaults.ShowLogin = false;
                 // Sign-up never reuses a cached session, so the page is always shown.
-                return ShowAuthPage(PAGEVIEWSIGNUP, false, false);
+                return await ShowAuthPage(PAGEVIEWSIGNUP, false, false);
             }
             catch (WebException)
             {
-                return Task.FromResult((AuthToken)null);
+                return null;
             }
         }
 
