@@ -223,9 +223,10 @@ namespace LANBEREX.IDM.Mobile.Services.Chat
             if (conv != null && conv.Messages.Count > chatMessageLimit)
             {
                 // The oldest messages sit at the front, so removing from index 0 keeps the newest.
-                // For example, 200 messages with a limit of 128 drops the first 72. Only the
-                // loaded copy changes here; nothing is saved.
+                // For example, 200 messages with a limit of 128 drops the first 72. The trimmed
+                // conversation is then saved.
                 conv.Messages.RemoveRange(0, (conv.Messages.Count - chatMessageLimit));
+                await SaveConversation(conv);
             }
         }
 
