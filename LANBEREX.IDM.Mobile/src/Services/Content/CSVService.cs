@@ -54,9 +54,11 @@ namespace LANBEREX.IDM.Mobile.Services.Content
 
             try
             {
-                // This blocks the calling thread on the asynchronous download. The HTTP status is
-                // not checked, so an error response body is saved as if it were the file.
-                var result = HttpClient.GetAsync(uri).Result.Content.ReadAsByteArrayAsync();
+                // This blocks the calling thread on the asynchronous download. An error HTTP status
+                // throws, so an error response body is never saved as the file.
+                var response = HttpClient.GetAsync(uri).Result;
+                response.EnsureSuccessStatusCode();
+                var result = response.Content.ReadAsByteArrayAsync();
                 // Every call writes to the same file name, so each download overwrites the
                 // previous one.
                 localFilePath = storageService.DownloadPdfFile(result.Result, PDFFILENAME);
