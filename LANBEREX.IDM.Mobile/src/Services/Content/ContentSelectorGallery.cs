@@ -75,9 +75,9 @@ namespace LANBEREX.IDM.Mobile.Services.Content
 			if (MaxQueueLength > 0 && currentQueue is object && currentQueue.Count >= MaxQueueLength)
 				return null;
 			List<ContentThumbnail> filteredAvailableItems;
-			// Only the wildcard type filters by type here; every other type keeps all available
+			// Only a specific type filters by type here; the wildcard type keeps all available
 			// items. Both branches sort by distance, nearest first.
-			if (typeInfo.Type == "*")
+			if (typeInfo.Type != "*")
 			{
 				filteredAvailableItems = availableItems.Where(t => t.ContentItem.ContentType == typeInfo.Type).OrderBy(t => t.ContentItem.Distance).ToList();
 			}
