@@ -69,7 +69,7 @@ namespace LANBEREX.IDM.Mobile.Services.Content
 						iceContent = tip;
 						// Tip-like documents below the required app version are rejected along
 						// with missing ones, so the caller receives null and the item is dropped.
-						if (iceContent == null || iceContent.MinimumAppVersion != "2.0")
+						if (iceContent == null || IsBelowRequiredAppVersion(iceContent.MinimumAppVersion))
                         {
                             Logging.Warn($"Could not load content for tip {item?.ContentId}");
                             return null;
@@ -159,6 +159,12 @@ namespace LANBEREX.IDM.Mobile.Services.Content
 
 		}
 
+		private static bool IsBelowRequiredAppVersion(string minimumAppVersion)
+		{
+			Version parsed;
+			return Version.TryParse(minimumAppVersion, out parsed) && parsed < new Version("2.0");
+		}
+
 		protected override bool CanShowContent(SelectionData selectionData, ContentItem contentItem, TimeSpan? timeToHideAfterView)
 		{
             
@@ -223,10 +229,8 @@ namespace LANBEREX.IDM.Mobile.Services.Content
 
 			if (filteredAvailableItems.Count > 0)
 			{
-				// Operator precedence makes this (MaxDefaultQueueLength - currentQueue?.Count) ??
-				// 0, so a null queue gives 0 rather than 5, and no selection-limited content is
-				// added in that case.
-				var remainingQueueForDefaults = MaxDefaultQueueLength - currentQueue?.Count ?? 0;
+				// A null queue counts as empty, so the full default queue length remains.
+				var remainingQueueForDefaults = MaxDefaultQueueLength - (currentQueue?.Count ?? 0);
 
                 // Only selection-limited types are capped to the remaining default queue space.
                 // Unlimited types keep numberToSelect at the matched count.
