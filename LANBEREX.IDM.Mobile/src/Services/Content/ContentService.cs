@@ -103,7 +103,7 @@ namespace LANBEREX.IDM.Mobile.Services.Content
             if (String.IsNullOrWhiteSpace(id))
             {
                 LogError("Cannot retrieve content for empty ID.", null);
-                return null;
+                return Task.FromResult<T>(null);
             }
             // The repository picks the first locale in this list that has a localized version of
             // the id.
