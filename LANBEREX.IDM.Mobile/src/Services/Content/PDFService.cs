@@ -54,9 +54,11 @@ namespace LANBEREX.IDM.Mobile.Services.Content
 
             try
             {
-                // This blocks the calling thread on the download. The HTTP status is not checked
+                // This blocks the calling thread on the download. The HTTP status is checked
                 // before the bytes are saved.
-                var result = HttpClient.GetAsync(uri).Result.Content.ReadAsByteArrayAsync();
+                var response = HttpClient.GetAsync(uri).Result;
+                response.EnsureSuccessStatusCode();
+                var result = response.Content.ReadAsByteArrayAsync();
                 // Every call writes to the same file name, so each new PDF replaces the previous
                 // one.
                 localFilePath = storageService.DownloadPdfFile(result.Result, PDFFILENAME);
