@@ -714,9 +714,8 @@ namespace LANBEREX.IDM.Mobile.Services.Data
 
                 //Get times of all logs
                 summary.DatesOfEntries = bloodGlucoseLogs.Where(bg => bg.DateTime.Date.Equals(date)).Select(bg => bg.DateTime); //BG log times
-                // This overwrites the BG times assigned just above, so DatesOfEntries holds only
-                // the step-count times.
-                summary.DatesOfEntries = stepCountEntryLogs.Where(bg => bg.DateTime.Date.Equals(date)).Select(steps => steps.DateTime); //step-count log times
+                // The step-count times are appended to the BG times assigned just above.
+                summary.DatesOfEntries = summary.DatesOfEntries.Concat(stepCountEntryLogs.Where(bg => bg.DateTime.Date.Equals(date)).Select(steps => steps.DateTime)); //step-count log times
 
                 summaries.Add(summary);
             }
@@ -972,17 +971,17 @@ namespace LANBEREX.IDM.Mobile.Services.Data
         /// <returns></returns>
         public async Task<DateTimeOffset> GetLatestTocReadDate()
         {
-            // The lock is taken before the try. If the user lookup throws, the lock is never
-            // released.
+            // The lock is taken before the try, and the finally block releases it.
             await Lock();
 
-            var user = await UserProfileService?.GetUserDoc();
-
-            // The default chain is the account creation date, then now. A read error returns now,
-            // so no update is reported as required.
-            var returnedDateTime = user?.CreatedOn ?? DateTimeOffset.Now;
+            var returnedDateTime = DateTimeOffset.Now;
             try
             {
+                var user = await UserProfileService?.GetUserDoc();
+
+                // The default chain is the account creation date, then now. A read error returns now,
+                // so no update is reported as required.
+                returnedDateTime = user?.CreatedOn ?? DateTimeOffset.Now;
                 var stats = await GetUserStats();
                 if (stats != null && stats.TocReadDates != null && stats.TocReadDates.Count > 0)
                 {
@@ -1059,11 +1058,12 @@ namespace LANBEREX.IDM.Mobile.Services.Data
         {
             await Lock();
 
-            var user = await UserProfileService?.GetUserDoc();
-
-            var returnedDateTime = user?.CreatedOn ?? DateTimeOffset.Now;
+            var returnedDateTime = DateTimeOffset.Now;
             try
             {
+                var user = await UserProfileService?.GetUserDoc();
+
+                returnedDateTime = user?.CreatedOn ?? DateTimeOffset.Now;
                 var stats = await GetUserStats();
                 if (stats != null && stats.PrivacyReadDates != null && stats.PrivacyReadDates.Count > 0)
                 {
