@@ -528,9 +528,9 @@ namespace LANBEREX.IDM.Mobile.Services.Docstore
             lock (startSyncLock)
             {
                 syncStatus = e.DirectionalStatus;
-                // Completion counts only when the reported channels overlap the stored slim
-                // channels. Status events from other channel sets do not end this stage.
-                if (e.DirectionalStatus.Channels.Any(x => _slimSyncChannels.Any(y => y == x)) && RepoSyncStatus.IsSyncCompleted(syncStatus))
+                // When slim channels are stored, completion counts only when the reported channels
+                // overlap them. Status events from other channel sets do not end this stage.
+                if ((!_slimSyncChannels.Any() || e.DirectionalStatus.Channels.Any(x => _slimSyncChannels.Any(y => y == x))) && RepoSyncStatus.IsSyncCompleted(syncStatus))
                 {
 
                     this.Set(nameof(SlimSyncEnd), ref this._slimSyncCompletedTimeStamp, DateTimeOffset.Now);
