@@ -24,7 +24,7 @@ namespace LANBEREX.IDM.Mobile.Services
 			{
 				// Duplicate keys are merged with commas, and a value that contains '=' is
 				// rejoined, so "af_dp=a=b" yields "a=b".
-				var parameters = targetUrl.TrimStart('?')
+				var parameters = targetUrl.Substring(targetUrl.IndexOf('?') + 1)
                     .Split(new[] { '&', ';' }, StringSplitOptions.RemoveEmptyEntries)
                     .Select(parameter => parameter.Split(new[] { '=' }, StringSplitOptions.RemoveEmptyEntries))
                     .GroupBy(parts => parts[0],
