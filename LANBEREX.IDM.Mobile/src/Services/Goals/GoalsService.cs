@@ -257,7 +257,7 @@ namespace LANBEREX.IDM.Mobile.Services.Goals
                 Logging.Error("Error getting goal history", ex);
             }
 
-            // Returns null on error, which CancelGoal and StartGoal would then dereference.
+            // Returns null on error. CancelGoal and StartGoal check for it.
             return null;
         }
 
@@ -278,6 +278,10 @@ namespace LANBEREX.IDM.Mobile.Services.Goals
         public async Task<bool> CancelGoal(string goalId)
         {
             GoalHistory gh = await GetGoalHistory();
+            if (gh == null)
+            {
+                return false;
+            }
             DateTimeOffset now = DateTimeOffset.Now;
 
             // Uses local DateTimeOffset.Now, not the time provider used by the step-goal tracker.
@@ -289,6 +293,10 @@ namespace LANBEREX.IDM.Mobile.Services.Goals
         public async Task<GoalHistory> StartGoal(string goalId)
         {
             GoalHistory gh = await GetGoalHistory();
+            if (gh == null)
+            {
+                return null;
+            }
             // A null result for an unknown id is dereferenced below.
             Goal goal = await ContentService.FindContentById<Goal>(goalId);
 
