@@ -140,6 +140,7 @@ namespace LANBEREX.IDM.Mobile.Services.Net
         private async Task<T> DoHttp<T>(HttpMethod method, string url, bool isForm, Dictionary<string, string> headers, object data = null, int retry = 1, RestOptions option = RestOptions.IgnoreFailure, TimeSpan? timeout = default)
         {
             var shouldRetry = false;
+            Exception retryException = null;
             var retryCount = 0; // for reporting to our error-logging service
 
             // The connectivity check happens before any request is built, so offline calls never
@@ -425,11 +426,12 @@ namespace LANBEREX.IDM.Mobile.Services.Net
             catch (Exception e)
             {
                 // Platform I/O and SSL failures are recognised by type name, since those types are
-                // not referenced here. They are not reported; instead the request is retried
-                // below.
+                // not referenced here. The request is retried below, and the failure is reported
+                // once no retries are left.
                 if (e.GetType().FullName.Contains("Java.IO") || e.GetType().FullName.Contains("SSLException"))
                 {
                     shouldRetry = true;
+                    retryException = e;
                 }
                 else
                 {
@@ -466,10 +468,18 @@ namespace LANBEREX.IDM.Mobile.Services.Net
             // SSL failure, and each new attempt goes through the offline check again.
             if (shouldRetry && retry > 0)
             {
-                return await DoHttp<T>(method, url, isForm, data: data, retry: retry - 1);
+                return await DoHttp<T>(method, url, isForm, headers, data, retry - 1, option, timeout);
             }
             else
             {
+                if (shouldRetry && !IsIgnoredService(url) && !option.HasFlag(RestOptions.IgnoreFailure))
+                {
+                    if (!option.HasFlag(RestOptions.DoNotHandleExceptions))
+                    {
+                        OnServiceRequestFailure(method.Method, url, typeof(T), retryException, retryCount, request, response);
+                    }
+                    throw new HttpRequestException($"Unsuccessful {method.Method} against {url}", retryException);
+                }
                 return default(T);
             }
         }
