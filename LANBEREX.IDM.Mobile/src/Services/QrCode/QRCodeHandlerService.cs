@@ -35,8 +35,7 @@ namespace LANBEREX.IDM.Mobile.Services.QrCode
         {
             // ParseQRCode logs its own failures and returns null for them, so null here covers
             // every failure reason alike.
-            DisplayedQuiz qrDisplayDialog = await ParseQRCode(scannedQRValue)
-                .ConfigureAwait(false);
+            DisplayedQuiz qrDisplayDialog = await ParseQRCode(scannedQRValue);
 
             if (qrDisplayDialog == null)
             {
