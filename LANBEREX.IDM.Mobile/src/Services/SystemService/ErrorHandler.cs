@@ -57,11 +57,11 @@ namespace LANBEREX.IDM.Mobile.Services.SystemService
                 e = new Exception("[" + callerName + "] - " + message);
             }
 
-            // Data.Add throws if these keys already exist, so passing the same exception in twice
-            // fails.
-            e.Data.Add("RetryCount", retryCount);
-            e.Data.Add("Request", parsedRequest);
-            e.Data.Add("Response", parsedResponse);
+            // The indexer overwrites keys that already exist, so the same exception may be passed in
+            // more than once.
+            e.Data["RetryCount"] = retryCount;
+            e.Data["Request"] = parsedRequest;
+            e.Data["Response"] = parsedResponse;
 
             Logging.Error("[" + callerName + "] - " + message, e);
         }
@@ -103,11 +103,11 @@ namespace LANBEREX.IDM.Mobile.Services.SystemService
             var messageQueue = IoCRegistry.Locate<IMessageQueue>(bestEffort:true);
             // If no message queue subscriber takes the fatal error, the handler navigates straight
             // to the fatal error page.
-            var sent = messageQueue.Send(message);
+            var sent = messageQueue?.Send(message) ?? false;
             if (!sent)
             {
                 var navigationService = IoCRegistry.Locate<IBDNavigationService>(bestEffort:true);
-                navigationService.NavigateTo<ViewModel.FatalErrorViewModel>();
+                navigationService?.NavigateTo<ViewModel.FatalErrorViewModel>();
             }
         }
 
