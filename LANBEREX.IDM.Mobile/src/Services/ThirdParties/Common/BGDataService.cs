@@ -60,19 +60,19 @@ namespace LANBEREX.IDM.Mobile.Services.ThirdParties.Common
                     }
                 }
 
-                // The sync time is set after all month batches have been queued but before they
-                // finish, so it is stored even if a batch later fails.
+                // Errors from any batch or from the device save end up in the catch below, are
+                // logged and passed on to the caller.
+                await Task.WhenAll(saveTasks);
+
+                // The sync time is set only after all month batches have finished.
                 source.BgLastSyncTimeStamp = TimeProvider.CurrentDateTime;
 
-                saveTasks.Add(Repo.SaveAsync(source));
-
-                // Errors from any batch or from the device save end up in the catch below and are
-                // only logged; the caller is not told.
-                await Task.WhenAll(saveTasks);
+                await Repo.SaveAsync(source);
             }
             catch(Exception ex)
             {
                 LogError($"error while saving BG records", ex);
+                throw;
             }
             finally
             {
