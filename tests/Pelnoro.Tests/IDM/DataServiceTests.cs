@@ -6,6 +6,7 @@ using LANBEREX.Docstore.Fhir;
 using LANBEREX.Docstore.Models;
 using LANBEREX.IDM.Mobile.Services.Data;
 using LANBEREX.IDM.Mobile.Services.DoseCapture;
+using LANBEREX.IDM.Mobile.Services.ThirdParties.Common;
 using Xunit;
 using static LANBEREX.Docstore.Models.InjectionSite;
 
@@ -51,6 +52,25 @@ namespace Pelnoro.Tests.IDM
 
             Assert.True(await activity.DeleteSteps(day.Id));
             Assert.Empty(await activity.GetStepsCountEntries(T0.Date, T0.Date.AddDays(1)));
+        }
+
+        [Fact]
+        public async Task TwoStoredStepEventsOfADayMatchingThePlatformsTotalAreKeptAsOneDay()
+        {
+            using var services = new IdmServices();
+            var device = new HealthPlatformDevice(services.User, "google-fit", "1", "Google");
+            var day = new DateTimeOffset(DateTime.Today);
+            foreach (var steps in new[] { 1200, 800 })
+            {
+                var stored = new StepCountEvent(services.User, day, device);
+                stored.SetValue(steps, day);
+                services.Repo.Save(stored);
+            }
+
+            var platform = new HealthPlatformDataModel { TimeStamp = day, Reading = new BDQuantity(2000, FhirHelperUnits.Count) };
+            Assert.True(await new StepsDataService().SaveThirdPartyReadings(new List<HealthPlatformDataModel> { platform }, device));
+
+            Assert.Equal(2000, (await services.Get<IActivityService>().GetStepsCountEntries(day, day.AddDays(1))).Single().StepCount);
         }
     }
 }

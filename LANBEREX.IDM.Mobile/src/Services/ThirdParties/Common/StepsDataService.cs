@@ -126,8 +126,8 @@ namespace LANBEREX.IDM.Mobile.Services.ThirdParties.Common
                         }
 
                         // Two or more stored events for the same day are all deleted. If the
-                        // platform value for that day differs from their total, one event holding
-                        // that total is saved.
+                        // platform has a value for that day, one event holding their total is
+                        // saved.
                         if (duplicates.Count() > 1)
                         {
                             var totalVal = duplicates.Sum(step => step.GetValue().GetValueOrDefault());
@@ -140,9 +140,9 @@ namespace LANBEREX.IDM.Mobile.Services.ThirdParties.Common
                             //Compare to third party event
                             var matchIntPartEvent = thirdPartyDataReadings.FirstOrDefault(read => read.TimeStamp.TrimTime() == dateTimeStamp);
 
-                            // When the platform value matches the total, the duplicates are still
-                            // deleted and no replacement is saved.
-                            if (matchIntPartEvent?.Reading != null && matchIntPartEvent.Reading.Value != totalVal)
+                            // The replacement is saved whether or not the platform value matches
+                            // the total.
+                            if (matchIntPartEvent?.Reading != null)
                             {
                                 var eventtosave = new StepCountEvent(activeUser, dateTimeStamp.Value, source);
                                 eventtosave.SetValue((int)totalVal, matchIntPartEvent.TimeStamp, matchIntPartEvent.HourlyActivityBreakdown);
