@@ -72,5 +72,22 @@ namespace Pelnoro.Tests.IDM
 
             Assert.Equal(2000, (await services.Get<IActivityService>().GetStepsCountEntries(day, day.AddDays(1))).Single().StepCount);
         }
+
+        [Fact]
+        public async Task APlatformsBloodGlucoseReadingStoredInAnotherTimeZoneIsKeptUnchangedWhenReadAgain()
+        {
+            using var services = new IdmServices();
+            var device = new HealthPlatformDevice(services.User, "google-fit", "1", "Google");
+            var offset = DateTimeOffset.Now.Offset == TimeSpan.FromHours(5) ? TimeSpan.Zero : TimeSpan.FromHours(5);
+            var at = DateTimeOffset.Now.AddHours(-1).ToOffset(offset);
+            at = at.AddTicks(-(at.Ticks % TimeSpan.TicksPerSecond));
+            var readings = new List<HealthPlatformDataModel> { new HealthPlatformDataModel { TimeStamp = at, Reading = new BDQuantity(126, GlucoseEvent.MilligramsPerDeciliter) } };
+            var platform = new BGDataService();
+
+            Assert.True(await platform.SaveThirdPartyReadings(readings, device));
+            // The same reading again: nothing has changed, so nothing is deleted or saved.
+            Assert.False(await platform.SaveThirdPartyReadings(readings, device));
+            Assert.Equal(126m, (await services.Get<IBGEventDataService>().GetAsync(at.AddHours(-1), at.AddHours(1), device)).Single().Quantity.Value);
+        }
     }
 }

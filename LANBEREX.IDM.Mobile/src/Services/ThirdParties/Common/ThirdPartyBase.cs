@@ -115,10 +115,9 @@ namespace LANBEREX.IDM.Mobile.Services.ThirdParties.Common
                 {
                     eventList.Add(eventDoc);
 
-                    // The lookup uses the event's clock time with its offset dropped, so a stored
-                    // event matches a reading only if their times are equal as instants when read
-                    // back.
-                    var timeStamp = eventDoc.TimeStamp.Value.DateTime;
+                    // The lookup uses the event's timestamp with its offset kept, so a stored
+                    // event matches a reading when their times are equal as instants.
+                    var timeStamp = eventDoc.TimeStamp.Value;
 
                     if (!dict.ContainsKey(timeStamp))
                     {
