@@ -367,11 +367,11 @@ namespace LANBEREX.IDM.Mobile.Services.ThirdParties.HealthKit
                 var sourcePhone = await Task.Run(() =>
                 {
                     var phoneDeviceId = SystemInfoService.GetDeviceId();
-                    // Phone documents are kept when Platform is unset or Android, and when
+                    // Phone documents are kept when Platform is unset or not Android, and when
                     // Identifier is unset or matches this phone's device id. The newest by
                     // ModifiedOn comes first, so FirstOrDefault picks the most recently modified
                     // match.
-                    var phones = Repo.GetAllDocumentsOfType<PhoneDevice>()?.Where(pd => (!pd.Platform.HasValue || pd.Platform == EnvironmentPlatform.Android) && (pd.Identifier == null || pd.Identifier == phoneDeviceId))?
+                    var phones = Repo.GetAllDocumentsOfType<PhoneDevice>()?.Where(pd => (!pd.Platform.HasValue || pd.Platform != EnvironmentPlatform.Android) && (pd.Identifier == null || pd.Identifier == phoneDeviceId))?
                         .OrderByDescending(pd => pd.ModifiedOn)?.ToList();
 
                     // With more than one candidate, a phone document whose Id contains the
