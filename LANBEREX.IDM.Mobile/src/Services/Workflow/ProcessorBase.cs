@@ -70,8 +70,8 @@ namespace LANBEREX.IDM.Mobile.Services.Workflow
             //choices
             List<Token> tokens = new List<Token>();
             
-            // With a null dictionary, GetProperty returns that null dictionary, and ToString on it
-            // throws. So choices only resolve when data is a DocBaseModel.
+            // With a null dictionary, GetProperty returns that null dictionary, so the replacement
+            // is null. So choices only resolve when data is a DocBaseModel.
             if (dialog.Choices != null && dialog.Choices.Count > 0)
             {
                 // Not read in the base implementation.
@@ -89,7 +89,7 @@ namespace LANBEREX.IDM.Mobile.Services.Workflow
                         
                         //replace the token with what we found in the data
                         //If we fail to find the token, the replacement will ==null and likewise the dialog text will remain unchanged
-                        token.Replacement = GetProperty(token.Value, userDictionary).ToString();
+                        token.Replacement = GetProperty(token.Value, userDictionary)?.ToString();
                         this.ReplaceAllOnChoice(token, item);
                     }
                 }
@@ -291,6 +291,7 @@ namespace LANBEREX.IDM.Mobile.Services.Workflow
                         defaultValue = replacedValue.Split(ReplacemenetDelimiter[0])[1];
                         //Search string will be replaced by default value
                         searchString = searchString.Replace(replacedValue,defaultValue);
+                        leftSearchStart = leftDelimFoundPos + defaultValue.Length + Delimiter.Length;
                      }
                 }
                 //Ensures token not replaced with default value are also updated
