@@ -77,10 +77,11 @@ namespace LANBEREX.IDM.Mobile.Services.Workflow.Processors
                     else
                     {
                         //all other tokens
-                        token.Replacement = GetProperty(token.Value, articleDictionary).ToString();
-                        // Leaves the choice after the first tag-free token without calling
-                        // ReplaceAllOnChoice, so that token is not replaced.
-                        break;
+                        token.Replacement = GetProperty(token.Value, articleDictionary)?.ToString();
+                        // Replaces the tag-free token on the choice, then moves on to the next
+                        // token.
+                        this.ReplaceAllOnChoice(token, item);
+                        continue;
                     }
                     this.ReplaceAllOnChoice(token, item);
                 }
