@@ -234,6 +234,7 @@ namespace LANBEREX.IDM.Mobile.Services.Workflow
                         defaultValue = replacedValue.Split(ProcessorBase.ReplacemenetDelimiter[0])[1];
                         //Search string will be replaced by default value
                         searchString = searchString.Replace(replacedValue, defaultValue);
+                        leftSearchStart = leftDelimFoundPos + defaultValue.Length + ProcessorBase.Delimiter.Length;
                     }
                 }
                 //Ensures token not replaced with default value are also updated
