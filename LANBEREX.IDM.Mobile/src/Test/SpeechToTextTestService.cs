@@ -68,8 +68,12 @@ namespace LANBEREX.IDM.Mobile.Test
             System.Console.WriteLine("Speech To Text Test Service : Cancel");
             // The callback receives null to signal cancellation; calling Cancel again, or before
             // Start, has no callback to invoke.
-            CallBack(null);
+            CallBack?.Invoke(null);
             CallBack = null;
+            if (_resultThread != null)
+            {
+                _resultThread.CallBack = null;
+            }
         }
 
         public void OnResult(IList<string> matches)
@@ -124,9 +128,10 @@ namespace LANBEREX.IDM.Mobile.Test
         public void Run()
         {
             Thread.Sleep(5000);
-            if (matches.Count != 0)
+            OnSpeechDelegate callBack = CallBack;
+            if (matches.Count != 0 && callBack != null)
             {
-                CallBack(matches[0]);
+                callBack(matches[0]);
                 CallBack = null;
             }
         }
