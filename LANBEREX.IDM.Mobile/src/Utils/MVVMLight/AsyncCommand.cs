@@ -45,8 +45,14 @@ namespace LANBEREX.IDM.Mobile.Utils.MVVMLight
             }
             // The flag stays false until the task completes, so taps made during the await return
             // at the check above.
-            await action();
-            _canExecute = true;
+            try
+            {
+                await action();
+            }
+            finally
+            {
+                _canExecute = true;
+            }
         }
     }
 
@@ -93,11 +99,16 @@ namespace LANBEREX.IDM.Mobile.Utils.MVVMLight
                 _canExecute = false;
             }
 
-            T parameterT = (T)Convert.ChangeType(parameter, typeof(T));
+            try
+            {
+                T parameterT = (T)parameter;
 
-            await action(parameterT);
-
-            _canExecute = true;
+                await action(parameterT);
+            }
+            finally
+            {
+                _canExecute = true;
+            }
         }
     }
 }
