@@ -226,14 +226,14 @@ namespace LANBEREX.IDM.Mobile.ViewModel
 
         /// <summary>
         /// This reads and deserialises the configuration JSON on every get. If the key is missing,
-        /// the default of null leaves healthKitSettings null, and the next line throws.
+        /// the default of null leaves healthKitSettings null, and the property returns false.
         /// </summary>
         public bool IsHealthKitStepsAvailable
         {
             get 
             {
                 var healthKitSettings = ConfigBuilder.GetAppConfiguration().GetJson<LANBEREX.Docstore.Auth.HealthKitOptions>("appconfiguration-healthkit-options", null);
-                var dataTypeSupported = healthKitSettings.SupportedDataTypes;
+                var dataTypeSupported = healthKitSettings?.SupportedDataTypes;
                 if (dataTypeSupported == null)
                     return false;
                return dataTypeSupported.Contains("steps");
@@ -248,7 +248,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
             get
             {
                 var healthKitSettings = ConfigBuilder.GetAppConfiguration().GetJson<LANBEREX.Docstore.Auth.HealthKitOptions>("appconfiguration-healthkit-options", null);
-                var dataTypeSupported = healthKitSettings.SupportedDataTypes;
+                var dataTypeSupported = healthKitSettings?.SupportedDataTypes;
 
                 if (dataTypeSupported == null)
                     return false;
