@@ -29,9 +29,15 @@ namespace LANBEREX.IDM.Mobile.ViewModel
             if (string.IsNullOrEmpty(externalDeepLink))
                 return;
 
-            // A non-empty link that is not an absolute URI makes the Uri constructor throw before
-            // Reset runs, so the link stays pending.
-            IoCRegistry.Locate<IDeepLinkHandler>().OnAppLinkReceived(new Uri(externalDeepLink));
+            // A non-empty link that is not an absolute URI is dropped, so it does not stay
+            // pending.
+            if (!Uri.TryCreate(externalDeepLink, UriKind.Absolute, out Uri deepLinkUri))
+            {
+                ExternalDeepLinker.Reset();
+                return;
+            }
+
+            IoCRegistry.Locate<IDeepLinkHandler>().OnAppLinkReceived(deepLinkUri);
             // Reset only after handing the link on, so a failure above leaves it for the next
             // appearing page.
             ExternalDeepLinker.Reset();
