@@ -38,7 +38,17 @@ namespace LANBEREX.IDM.Mobile.ViewModel
         {
             QuizSelectionsChangedCommand = new ExclusiveRelayCommand<WorkflowModelState>(QuizSelectionChanged);
             // Note that the arg object is ultimately the result of a WorkflowState (or here, WorkflowModelState)
-            SaveQuizSelectionsCommand = new ExclusiveAsyncCommand((arg) => { return Task.Run(() => { SaveQuizSelections(arg as WorkflowModelState); }); });
+            SaveQuizSelectionsCommand = new ExclusiveAsyncCommand(async (arg) =>
+            {
+                try
+                {
+                    await Task.Run(() => SaveQuizSelections(arg as WorkflowModelState));
+                }
+                catch (Exception e)
+                {
+                    LogError("Error saving quiz selections", e);
+                }
+            });
         }
 
         public override void OnNavigationStarted(object parameters)
