@@ -235,8 +235,14 @@ namespace LANBEREX.IDM.Mobile.ViewModel
                             break;
 
                         case CaldaraException.ErrorType.DeviceNotFound:
-                            // The early return skips the reset of _isDeviceConnectionInProcess and
-                            // the message that ends processing.
+                            // The early return resets _isDeviceConnectionInProcess and sends the
+                            // message that ends processing first.
+                            _isDeviceConnectionInProcess = false;
+                            messageQueue.Send(new BluetoothProcessingMessage()
+                            {
+                                IsProcessing = _isDeviceConnectionInProcess,
+                                DeviceName = Device?.Name
+                            });
                             return false;
                         case CaldaraException.ErrorType.Unknown:
                         default:
@@ -258,9 +264,10 @@ namespace LANBEREX.IDM.Mobile.ViewModel
             }
 
             // An exception that already showed a dialog leaves _isErrorShown set. In that case the
-            // dialogs below return null and keep the earlier choice in shouldRetry.
+            // dialogs below are skipped and the earlier choice in shouldRetry is kept.
             if (!_hasDisappeared  && pairingResult.Status != DevicePairingResult.StatusCode.Success)
             {
+                if (!_isErrorShown)
                 switch (pairingResult.Status)
                 {
                     case DevicePairingResult.StatusCode.CommunicationError:
