@@ -114,7 +114,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel.Content.Extensions
                     // a user tag with Type "goal" and Value "sleep".
                     var choices = state.Dialog.Choices.Where(choice => 
                         choice.Tags != null && choice.Tags.Any() &&
-                        (choice.Extensions?.Where(exId => actionableExtDictionary.ContainsKey(exId))?.Select(exId => actionableExtDictionary[exId])) != null &&
+                        (choice.Extensions?.Where(exId => actionableExtDictionary.ContainsKey(exId))?.Select(exId => actionableExtDictionary[exId])?.Any() ?? false) &&
                             // choice only contains tags where the user already has the corresponding type + value in its taglist
                             choice.Tags.All(tag => usertags.Any(utag => (utag.Value == tag.Name) && (utag.Type == tag.TagType))));
                     if (choices != null && choices.Any())
