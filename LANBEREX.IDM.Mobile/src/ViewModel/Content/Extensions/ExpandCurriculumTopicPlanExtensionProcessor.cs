@@ -52,7 +52,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel.Content.Extensions
 
             if (state.ContextData != null)
             {
-                // Only the first TopicPlanGroup in the context data is queued; the break below
+                // Only the first TopicPlanGroup with topic plans in the context data is queued; the break below
                 // stops the scan once one is found, so later groups in the same state are ignored.
                 foreach (var contextObj in state.ContextData)
                 {
@@ -65,8 +65,12 @@ namespace LANBEREX.IDM.Mobile.ViewModel.Content.Extensions
                         }
 
                         // The last topic plan id in the group is passed as the third argument. A
-                        // group whose TopicPlans list is empty would make Count - 1 equal -1 and
-                        // throw here.
+                        // group whose TopicPlans list is empty has no last id, so it is skipped.
+                        if (topicPlanIds.Count == 0)
+                        {
+                            continue;
+                        }
+
                         var stats = new CurriculumStats(
                             group.ContentId,
                             topicPlanIds,
