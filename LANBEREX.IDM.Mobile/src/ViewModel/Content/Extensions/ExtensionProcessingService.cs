@@ -212,9 +212,9 @@ namespace LANBEREX.IDM.Mobile.ViewModel.Content.Extensions
         /// <param name="state">The node that was selected in the UI.</param>
         public async Task ExecuteAllProcessors(WorkflowModelState state)
         {
-            // Returning here when the custom list is empty also skips the default processor's
-            // queue, even when a default processor exists.
-            if (Processors == null || Processors.Any() == false)
+            // Returning here only when there is neither a default processor nor any custom
+            // processor.
+            if (DefaultProcessor == null && (Processors == null || Processors.Any() == false))
             {
                 return;
             }
