@@ -135,6 +135,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel.Content
             // CurrentNode, and the later checks compare against where the user started.
             var sourceNode = CurrentNode;
             var sourceContinueChoice = ContinueChoice;
+            var targetNode = sourceNode;
             var state = GetCurrentState();
             // Selections are saved before any choice runs, so the saved state reflects the node
             // the user answered.
@@ -144,15 +145,17 @@ namespace LANBEREX.IDM.Mobile.ViewModel.Content
             foreach (var choice in new List<DynamicChoice>(SelectedChoices))
             {
                 ExecuteChoice(sourceNode, choice);
+                if (choice?.FollowUpId != null) targetNode = GetNode(choice.FollowUpId);
             }
             if (sourceContinueChoice != null)
             {
                 ExecuteChoice(sourceNode, sourceContinueChoice);
+                if (sourceContinueChoice.FollowUpId != null) targetNode = GetNode(sourceContinueChoice.FollowUpId);
             }
-            // The flow is treated as complete when there is no current node or it did not move off
-            // the source node; completion logs the content view.
-            if (CurrentNode == null || sourceNode == null || sourceNode?.ContentId == CurrentNode?.ContentId || 
-                (CurrentNode == null && sourceContinueChoice == null))
+            // The flow is treated as complete when there is no node to move to or the move does not
+            // leave the source node; completion logs the content view.
+            if (targetNode == null || sourceNode == null || sourceNode?.ContentId == targetNode?.ContentId || 
+                (targetNode == null && sourceContinueChoice == null))
             {
                 await Close(true);
             }
