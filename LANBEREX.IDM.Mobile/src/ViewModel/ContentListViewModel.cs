@@ -79,9 +79,9 @@ namespace LANBEREX.IDM.Mobile.ViewModel
                 SelectedCategory = parameValues[nameof(SelectedCategory)];
                 _selectedCategoryKey = parameValues["SelectedCategoryKey"];
             }
-            // Clears the list in place without notifying, so a list bound earlier may still show
-            // old items until new content arrives.
-            ContentArticles.Clear();
+            // Replaces the list with an empty one and notifies, so old items are not shown
+            // while new content loads.
+            Set(() => ContentArticles, ref _contentArticles, new List<ContentThumbnail>());
         }
         public async override void OnPageAppearing()
         {
