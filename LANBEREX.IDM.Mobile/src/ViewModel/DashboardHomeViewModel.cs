@@ -1237,7 +1237,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
                 {
                     // Guards against overlapping loads when change listeners, connectivity
                     // messages and page appearance all trigger this at once. The flag is reset on
-                    // every exit below except the exception path.
+                    // every exit below, including the exception path.
                     if (IsBgDataLoading)
                     {
                         return ;
@@ -1297,6 +1297,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
             }
             catch (Exception ex)
             {
+                IsBgDataLoading = false;
                 LogError("Error in UpdateLastBGLogAsync", ex);
             }
         }
