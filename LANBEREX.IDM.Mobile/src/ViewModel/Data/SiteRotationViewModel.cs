@@ -448,6 +448,8 @@ namespace LANBEREX.IDM.Mobile.ViewModel.Data
                 if (SelectedSite == null)
                 {
                     analyticsService.TrackEventInBackground("Insulin Logged - Logged", new Dictionary<string, string>() { { "Medication", Medication.Name } });
+                    IsSaving = true;
+                    lastInteractionTime = DateTimeOffset.Now.ToUnixTimeMilliseconds();
                     OnSaveAnimationsComplete(null, null);
                     return;
                 }
@@ -485,6 +487,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel.Data
 
                 // The save itself is deferred by 1000 ms so the selection animation can play.
                 // OnSaveAnimationsComplete then does the storing and navigation.
+                saveTimer?.Stop();
                 saveTimer = new Timer(1000);
                 saveTimer.Elapsed += OnSaveAnimationsComplete;
                 saveTimer.Start();
@@ -683,12 +686,13 @@ namespace LANBEREX.IDM.Mobile.ViewModel.Data
         }
 
         /// <summary>
-        /// Appends the front and back bodies to Groups without clearing it first. It relies on
-        /// ClearModel having reset Groups, otherwise every body would appear twice. Each fine
+        /// Replaces Groups with a fresh list holding the front and back bodies, so a reload never
+        /// shows a body twice. Each fine
         /// site's timeframe is fixed here from the map passed in and is not recomputed later.
         /// </summary>
         public void InitializeInjectionSites(Dictionary<InjectionSites, IDoseEvent> lastInjectionTimes)
         {
+            Groups = new List<BodyGroup>();
             BodyGroup frontBody = new BodyGroup(BodyId.FRONT);
             Groups.Add(frontBody);
 

@@ -108,8 +108,7 @@ namespace Pelnoro.Components.Data
             }
 
             var scene = new RenderNode { Data = new NodeData { Id = string.Empty, Enabled = true } };
-            // The Dashboard's view model appends its bodies again on every appearance; the
-            // latest of each body is shown.
+            // A body listed more than once is shown once, as its latest entry.
             foreach (var body in _viewModel.Groups.ToList().GroupBy(b => b.Id).Select(g => g.Last()))
             {
                 var bodyNode = new RenderNode { Data = new NodeData { Id = body.Id, Enabled = true } };

@@ -11,6 +11,7 @@ using LANBEREX.IDM.Mobile.Messages;
 using LANBEREX.IDM.Mobile.Services.Data;
 using LANBEREX.IDM.Mobile.Services.DoseCapture;
 using LANBEREX.IDM.Mobile.ViewModel;
+using LANBEREX.IDM.Mobile.ViewModel.Data;
 using LANBEREX.IDM.Mobile.ViewModel.Popup;
 using Xunit;
 using Task = System.Threading.Tasks.Task;
@@ -89,6 +90,22 @@ namespace Pelnoro.Tests.IDM.ViewModels
             // The day's count, stamped at the start of the day.
             var entries = await AppHost.Locate<IActivityService>().GetStepsCountEntries(at.AddDays(-1), at.AddDays(1));
             Assert.Equal(4200, entries.Single().StepCount);
+        }
+
+        [Fact]
+        public async Task ADoseWithoutASiteThatIsSavedTwiceInARowIsLoggedOnce()
+        {
+            await using var app = await AppHost.Start();
+            await app.SignedIn();
+            var siteRotation = AppHost.Open<SiteRotationViewModel>(await Insulin("Humalog"));
+            siteRotation.Value = "4";
+            // Past the pause in which the page ignores a save after it opened.
+            await Task.Delay(300);
+
+            siteRotation.SaveCommand.Execute(null);
+            siteRotation.SaveCommand.Execute(null);
+            // Each save that goes through stores the dose and closes the page.
+            Assert.Single(app.Navigation.CallsTo("GoBackModal"));
         }
 
         /// <summary>An insulin of the medication list that the sync server delivers.</summary>
