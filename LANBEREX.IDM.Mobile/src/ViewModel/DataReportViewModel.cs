@@ -430,18 +430,23 @@ namespace LANBEREX.IDM.Mobile.ViewModel
                         culture.IetfLanguageTag);
 
                     // The attachment is written only after the document itself saved; either
-                    // failure is just logged, yet IsSaved still becomes true below.
+                    // failure is logged and leaves the report unsaved so it can be saved again.
                     if (this.RepoService.Save(this.Report))
                     {
                         var success = await this.Report.SaveDocstoreAttachment(temp, this.RepoService);
                         if (!success)
                         {
                             Logger.Warn("Encountered error saving attachment");
+                            this.RepoService.Delete(this.Report, loggedInUser.Id);
+                            this.Report = null;
+                            return;
                         }
                     }
                     else
                     {
                         Logger.Warn("Encountered error generating document");
+                        this.Report = null;
+                        return;
                     }
                 }
 
