@@ -1207,11 +1207,11 @@ namespace LANBEREX.IDM.Mobile.ViewModel
                     }
 
                     var docDoundInDocstore = await _bgEventDataService.GetDocumentCountAsync();
-                    // No documents in the store yet (for example before sync), so cleanup cannot
-                    // start. The user is shown the WifiNeeded state instead.
+                    // No legacy documents are left to migrate, so cleanup does not start and the
+                    // banner returns to its default state.
                     if (docDoundInDocstore <= 0)
                     {
-                        BGStatus = MigrationStatusType.WifiNeeded;
+                        BGStatus = MigrationStatusType.Default;
                         IoCRegistry.Locate<IMessageQueue>()?.Send(new MigrationMessage()
                         {
                             Status = BGStatus,

@@ -504,9 +504,9 @@ namespace LANBEREX.IDM.Mobile.ViewModel
                     // if there is none left to migrate, Let's hide the top progress control
                     if (legacyDocumentCount <= 0)
                     {
-                        // No legacy documents are left, so the WifiNeeded status is sent with the
+                        // No legacy documents are left, so the Default status is sent with the
                         // current progress in place of starting a cleanup.
-                        BGStatus = MigrationStatusType.WifiNeeded;
+                        BGStatus = MigrationStatusType.Default;
                         IoCRegistry.Locate<IMessageQueue>()?.Send(new MigrationMessage { Status = BGStatus, MigrationStatusInPercentage = bgEventDataService.BGMigrationProgress });
                         return;
                     }
@@ -591,9 +591,8 @@ namespace LANBEREX.IDM.Mobile.ViewModel
             {
                 string exceptionMessage = "Error updating logged insulin";
 
-                // Unlike the blood glucose handler, this reads TimeStamp.Value without filtering,
-                // so every dose event is expected to carry a timestamp.
-                if (this.CheckUpdateDataRanges(insulinEventArgs.Results.Select(x => x.Value.TimeStamp.Value).ToList()))
+                // Like the blood glucose handler, only entries with a timestamp are considered.
+                if (this.CheckUpdateDataRanges(insulinEventArgs.Results.Where(x => x.Value != null && x.Value.TimeStamp.HasValue).Select(x => x.Value.TimeStamp.Value).ToList()))
                 {
                     this.PopulateDateRanges().ContinueWith((_) => { RaisePropertyChanged("SelectedDateRange"); GetLogDataForDateRange(null, LogDataType.INSULIN).ContinueWithExceptionLogging(exceptionMessage); });
                 }
@@ -611,7 +610,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
                 string exceptionMessage = "Error updating logged activity";
 
                 if (stepCountEventArgs.Results != null &&
-                    this.CheckUpdateDataRanges(stepCountEventArgs.Results.Select(x => x.Value.TimeStamp.Value).ToList()))
+                    this.CheckUpdateDataRanges(stepCountEventArgs.Results.Where(x => x.Value != null && x.Value.TimeStamp.HasValue).Select(x => x.Value.TimeStamp.Value).ToList()))
                 {
                     this.PopulateDateRanges().ContinueWith((_) => { RaisePropertyChanged("SelectedDateRange"); GetLogDataForDateRange(null, LogDataType.STEPS).ContinueWithExceptionLogging(exceptionMessage); });
                 }
