@@ -725,12 +725,13 @@ namespace LANBEREX.IDM.Mobile.ViewModel
             // the file is empty. The result is null only when no pool document exists.
             var fakeContent = await GetFakeCPODocument();
 
-            // With no document, contentpool is not rebuilt here, and the grouping below works on
-            // whatever the last sync left in it.
+            // With no document, the grouping below works on the embedded list and whatever
+            // earlier syncs added to it.
+            //syncs existing content
+            InitContentIds();
+
             if (fakeContent != null)
             {
-                //syncs existing content
-                InitContentIds();
 
                 //adds new content
                 foreach (var item in fakeContent.Pool)
@@ -906,8 +907,8 @@ namespace LANBEREX.IDM.Mobile.ViewModel
         /// <summary>
         /// The stored file takes precedence. The repository document is only fetched when the file
         /// read returns null or empty, and it is then written to the file, so all later calls edit
-        /// the local copy. If the repository returns null, Json.NET writes the text "null", which
-        /// reads back as a null document.
+        /// the local copy. If the repository returns null, nothing is written, so a later call
+        /// fetches the repository document again.
         /// </summary>
         private async Task<ContentPool> GetFakeCPODocument()
         {
@@ -926,7 +927,10 @@ namespace LANBEREX.IDM.Mobile.ViewModel
 
                 doc = await RepoService.GetAsync<ContentPool>(ContentPool.CreateId(user.Id));
 
-                await InternalStorageService.WriteASCIIAsync(FakeCPOPostfileName, JsonConvert.SerializeObject(doc));
+                if (doc != null)
+                {
+                    await InternalStorageService.WriteASCIIAsync(FakeCPOPostfileName, JsonConvert.SerializeObject(doc));
+                }
             }
             else
             {
