@@ -212,12 +212,18 @@ namespace LANBEREX.IDM.Mobile.ViewModel
                                 if (isDeviceSelected)
                                     return;
                                 
+                                isDeviceSelected = true;
                                 // user selected a specific device
                                 Task.Run(async () =>
                                 {
-                                    isDeviceSelected = true;
-                                    await DeviceCategoryViewModel.OnDeviceSelected(device, _locationServiceManager, _bleDialogs, _systemInfo);
-                                    isDeviceSelected = false;
+                                    try
+                                    {
+                                        await DeviceCategoryViewModel.OnDeviceSelected(device, _locationServiceManager, _bleDialogs, _systemInfo);
+                                    }
+                                    finally
+                                    {
+                                        isDeviceSelected = false;
+                                    }
                                 });
                             },
                             ActionDisplayName = string.IsNullOrEmpty(device.ActionDisplayName) ?
@@ -243,9 +249,9 @@ namespace LANBEREX.IDM.Mobile.ViewModel
             switch (category)
             {
                 case DeviceCategory.BLEBloodGlucoseMeter:
-                    return AppResources.DeviceCategoryInsulinPump;
-                case DeviceCategory.BLEInsulinPump:
                     return AppResources.DeviceCategoryBGM;
+                case DeviceCategory.BLEInsulinPump:
+                    return AppResources.DeviceCategoryInsulinPump;
                 case DeviceCategory.Provider:
                     return AppResources.DeviceCategoryApp;
                 default:
