@@ -37,11 +37,11 @@ namespace LANBEREX.IDM.Mobile.ViewModel
 
             base.OnNavigationStarted(parameters);
 
-            GreetingText = contentId;
+            GreetingText = String.Format(greeting, "");
 
             TitleText = title;
 
-            // If the user profile service is null, the greeting text is never formatted.
+            // If the user profile service is null, the greeting text keeps no name.
             UserProfileService?.GetUserDoc().ContinueWith(task =>
             {
                 if (task != null)
