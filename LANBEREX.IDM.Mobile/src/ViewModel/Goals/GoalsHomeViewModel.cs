@@ -798,6 +798,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel.Goals
             // fetches do not pile up.
             if (!isBusyPolling)
             {
+                isBusyPolling = true;
                 _goalsService.GetGoalHistory().ContinueWith(OnPollReturn);
             }
         }
