@@ -572,9 +572,9 @@ namespace LANBEREX.IDM.Mobile.ViewModel
                 List<IdmMedication> addedMedication = CompleteDoseMedicationList
                     .Where(x => preferredMedications.Contains(x.Id)).ToList();
 
-                // addedMed is null when the name is not among the non-preferred medications; that
+                // addedMed is null when the name is not in the complete medication list; that
                 // null is filtered out before saving.
-                var addedMed = dosemedicationList.FirstOrDefault(x => x.TranslateName() == medication?.Name);
+                var addedMed = CompleteDoseMedicationList.FirstOrDefault(x => x.TranslateName() == medication?.Name);
                 addedMedication.Add(addedMed);
                 // The change event is suppressed here, because UpdateUserInsulinList below
                 // rebuilds the list right afterwards.
@@ -684,6 +684,10 @@ namespace LANBEREX.IDM.Mobile.ViewModel
         {
             // Offers only the active medications that are not already preferred.
             var medication = await GetInsulinList();
+            if (medication == null)
+            {
+                return;
+            }
 
             var popup = new ListModalVmParameter
             {

@@ -27,12 +27,7 @@ namespace Pelnoro.Tests.IDM.ViewModels
             await using var app = await AppHost.Start();
             await app.SignedIn();
             var insulin = await Insulin("Humalog");
-            var logData = AppHost.Open<LogDataViewModel>();
-            // The user picks the insulin from the list the add button offers.
-            app.Navigation.Handlers["NavigateToModalForResult"] = a => System.Threading.Tasks.Task.FromResult(new ModalResultMessage(
-                ModalResultMessage.ModalResultStatus.Positive, ((ListModalViewModel.ListModalVmParameter)a[0]).ListItems.Where(i => i.Text == "Humalog").ToList()));
-            await AppHost.Tap(logData.ShowAddMedicationCommand);
-            await AppHost.Until(() => logData.UserInsulinList?.Count == 1);
+            var logData = await LogDataWithAddedInsulin(app, "Humalog");
             var at = DateTimeOffset.Now.AddMinutes(-5);
 
             await AppHost.Tap(logData.LogDataCommand, new List<DataLogProperties>
@@ -93,6 +88,22 @@ namespace Pelnoro.Tests.IDM.ViewModels
         }
 
         [Fact]
+        public async Task AnInsulinRemovedInTheCustomizeListAndAddedBackIsKept()
+        {
+            await using var app = await AppHost.Start();
+            await app.SignedIn();
+            var insulin = await Insulin("Humalog");
+            var logData = await LogDataWithAddedInsulin(app, "Humalog");
+            await logData.GetCustomizeMedicationList();
+            var humalog = logData.LogList.Single(l => l.Name == "Humalog");
+
+            await AppHost.Tap(logData.CustomizeMedicationCommand, humalog);
+            Assert.Empty(logData.UserInsulinList);
+            await AppHost.Tap(logData.CustomizeMedicationCommand, humalog);
+            Assert.Equal(insulin.Id, logData.UserInsulinList.Single().Id);
+        }
+
+        [Fact]
         public async Task ADoseWithoutASiteThatIsSavedTwiceInARowIsLoggedOnce()
         {
             await using var app = await AppHost.Start();
@@ -106,6 +117,17 @@ namespace Pelnoro.Tests.IDM.ViewModels
             siteRotation.SaveCommand.Execute(null);
             // Each save that goes through stores the dose and closes the page.
             Assert.Single(app.Navigation.CallsTo("GoBackModal"));
+        }
+
+        /// <summary>The log page, with the insulin that the user picks from the list the add button offers.</summary>
+        static async Task<LogDataViewModel> LogDataWithAddedInsulin(AppHost app, string name)
+        {
+            var logData = AppHost.Open<LogDataViewModel>();
+            app.Navigation.Handlers["NavigateToModalForResult"] = a => System.Threading.Tasks.Task.FromResult(new ModalResultMessage(
+                ModalResultMessage.ModalResultStatus.Positive, ((ListModalViewModel.ListModalVmParameter)a[0]).ListItems.Where(i => i.Text == name).ToList()));
+            await AppHost.Tap(logData.ShowAddMedicationCommand);
+            await AppHost.Until(() => logData.UserInsulinList?.Count == 1);
+            return logData;
         }
 
         /// <summary>An insulin of the medication list that the sync server delivers.</summary>
