@@ -384,6 +384,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
                     RaisePropertyChanged(nameof(CanViewDayType));
 
                     UpdateSelectionPhase();
+                    CheckFormValidity();
                 }
             }
             catch (Exception ex)
