@@ -151,9 +151,9 @@ namespace LANBEREX.IDM.Mobile.ViewModel
                 };
                 confirmDeleteConfig.Buttons.Add(new AlertButtonConfig(AlertButtonType.Confirm, AppResources.Ok, async () =>
                 {
-                    // After ConfigureAwait(false), GetUserSettings may run off the UI thread, and
-                    // it assigns a bound property there.
-                    await _remindersManager.DeleteRemindersAsync(new List<Reminder> { reminder }).ConfigureAwait(false);
+                    // The await resumes on the calling context, so GetUserSettings assigns the
+                    // bound property there.
+                    await _remindersManager.DeleteRemindersAsync(new List<Reminder> { reminder });
                     GetUserSettings();
                 })
                 );
