@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 using LANBEREX.Docstore.Content;
 using LANBEREX.IDM.Mobile.Enums;
@@ -108,9 +109,8 @@ namespace LANBEREX.IDM.Mobile.ViewModel
             }
 
             // The extension id is taken only from the first dialog's first choice's first
-            // extension. The ?. only guards nulls, so an empty list throws instead of returning
-            // null.
-            string onboardingextensionId = onBoardingQuiz.Workflow?.Dialogs[0]?.Choices[0]?.Extensions[0];
+            // extension. A null or empty list along the way yields null.
+            string onboardingextensionId = onBoardingQuiz.Workflow?.Dialogs?.FirstOrDefault()?.Choices?.FirstOrDefault()?.Extensions?.FirstOrDefault();
             if (onboardingextensionId == null)
             {
                 return default;
