@@ -158,13 +158,16 @@ namespace LANBEREX.IDM.Mobile.ViewModel.Popup
 
             if (!(parameters is BaseBDAlertModalVMParameter alertParameter)) return;
             // Values are assigned through Set into the backing fields, so the property setters
-            // never run, and the enable flags keep whatever values they held. No change
+            // never run, and the enable flags are updated explicitly below. No change
             // notification is raised, so the bindings pick up these values when the page first
             // reads them.
             Set(nameof(Title), ref _title, SetTitle(alertParameter.Title), false);
             Set(nameof(ConfirmButtonText), ref _confirmButtonText, SetConfirmButtonText(alertParameter.ConfirmButtonText), false);
             Set(nameof(CancelButtonText), ref _cancelButtonText, SetCancelButtonText(alertParameter.CancelButtonText), false);
             Set(nameof(DefaultButtonText), ref _defaultButtonText, SetDefaultButtonText(alertParameter.DefaultButtonText), false);
+            IsConfirmButtonEnabled = !string.IsNullOrEmpty(_confirmButtonText);
+            IsCancelButtonEnabled = !string.IsNullOrEmpty(_cancelButtonText);
+            IsDefaultButtonEnabled = !string.IsNullOrEmpty(_defaultButtonText);
         }
 
         /// <summary>
