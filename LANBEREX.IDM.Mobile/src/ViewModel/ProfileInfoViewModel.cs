@@ -255,7 +255,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
                 var settings = await _settingService.GetProfileList();
                 // A question missing from SelectedQuestion comes back expanded with its choices,
                 // while a known one keeps its stored state and gets choices only when expanded.
-                ProfileSource = new ObservableCollection<GroupedProfileQuestion>(settings.Select(x => new GroupedProfileQuestion(x.Question, x.Question == AppResources.BGTargetRange ? GetBGRange() : x.SelectedAnswer,
+                ProfileSource = new ObservableCollection<GroupedProfileQuestion>(settings.Where(x => IsA1CLevelAvailable || x.Question != AppResources.Onboarding4Title).Select(x => new GroupedProfileQuestion(x.Question, x.Question == AppResources.BGTargetRange ? GetBGRange() : x.SelectedAnswer,
                     SelectedQuestion.ContainsKey(x.Question) ? SelectedQuestion[x.Question] : true,
                     SelectedQuestion.ContainsKey(x.Question) ? SelectedQuestion[x.Question] ? x.Choices : null : x.Choices)));
 
@@ -331,7 +331,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
                 SelectedQuestion[question] = selectedQuestion;
 
             var settings = await _settingService.GetProfileList();
-            ProfileSource = new ObservableCollection<GroupedProfileQuestion>(settings.Select(x => new GroupedProfileQuestion(x.Question, x.Question == AppResources.BGTargetRange ? GetBGRange() : x.SelectedAnswer,
+            ProfileSource = new ObservableCollection<GroupedProfileQuestion>(settings.Where(x => IsA1CLevelAvailable || x.Question != AppResources.Onboarding4Title).Select(x => new GroupedProfileQuestion(x.Question, x.Question == AppResources.BGTargetRange ? GetBGRange() : x.SelectedAnswer,
                 SelectedQuestion[x.Question], SelectedQuestion[x.Question] ? x.Choices : null)));
             if (SelectedQuestion[question])
             {
