@@ -149,9 +149,9 @@ namespace LANBEREX.IDM.Mobile.ViewModel
                     SuggestedEndDateEntry = totalTimeWith90Days.ToString("d");
                 }
 
-                // The field is set directly, so no change notification is raised for Curriculumn
+                // The property is set, so a change notification is raised for Curriculumn
                 // here.
-                _curriculum = await programService.GetCurriculum(_program);
+                Curriculumn = await programService.GetCurriculum(_program);
             }
 
             // IsReady is set even when the program could not be loaded, so the page still leaves
@@ -365,7 +365,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
 
         public ExclusiveRelayCommand GoToProgramTopicHomepageCommand { get; private set; }
 
-        public ExclusiveRelayCommand<TopicPlanGroup> ViewCurriculumDetailsCommand;
+        public ExclusiveRelayCommand<TopicPlanGroup> ViewCurriculumDetailsCommand { get; private set; }
 
         /// <summary>
         /// A null curriculum does nothing; navigation errors are logged and not rethrown.
