@@ -120,7 +120,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
         /// </summary>
         private async Task GetRecipeCategories()
         {
-            CategoriesKeyValue.Clear();
+            CategoriesKeyValue?.Clear();
             Categories.Clear();
             // The property is replaced here, so the earlier Clear only matters if this call throws
             // or returns null.
