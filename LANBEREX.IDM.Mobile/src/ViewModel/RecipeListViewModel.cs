@@ -84,9 +84,9 @@ namespace LANBEREX.IDM.Mobile.ViewModel
                 SelectedCategory = castedParam["SelectedCategory"];
                 _selectedCategoryKey = castedParam["SelectedCategoryKey"];
             }
-            // Clears the old category's recipes before the new ones load, though without a change
+            // Clears the old category's recipes before the new ones load, with a change
             // notification.
-            ContentArticles.Clear();
+            Set(() => ContentArticles, ref _contentArticles, new List<ContentThumbnail>());
         }
 
         /// <summary>
