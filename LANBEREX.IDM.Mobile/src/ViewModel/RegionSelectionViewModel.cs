@@ -139,7 +139,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
                 {
                     foreach (var region in RegionList)
                     {
-                        if (region.Country == suggestion.Suggestion.Country)
+                        if (region != null && region.Country == suggestion.Suggestion.Country)
                         {
                             suggestedSelection = region;
                             break;
