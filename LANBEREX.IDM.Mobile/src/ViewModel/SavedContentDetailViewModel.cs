@@ -79,9 +79,9 @@ namespace LANBEREX.IDM.Mobile.ViewModel
                 {
                     sourceList = sourceList.OrderBy(x => x.Title).ToList();
                 }
-                // A null ContentCollection gives a null source, not an empty one;
-                // RefreshContentList would then throw on Where.
-                ContentDetailSource = (parameters as SavedContent).ContentCollection != null ? new ObservableCollection<ContentThumbnail>(sourceList) : null;
+                // A null ContentCollection gives an empty source, not a null one,
+                // so RefreshContentList can always filter it.
+                ContentDetailSource = new ObservableCollection<ContentThumbnail>(sourceList);
             }
         }
 
