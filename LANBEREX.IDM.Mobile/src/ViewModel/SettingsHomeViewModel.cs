@@ -102,15 +102,16 @@ namespace LANBEREX.IDM.Mobile.ViewModel
 				else if (setting.Name == AppResources.LoginSetting)
 				{
 					// The flag is set before awaiting so a second tap while the reset flow runs is
-					// ignored. It is cleared again only on failure, by the No button of the logout
-					// alert, or when the page reappears.
+					// ignored. It is cleared again only on failure, by the logout alert's No button
+					// or its Yes button without connectivity, or when the page reappears.
 					IsAlreadyClicked = true;
 					await GoToResetPassword();
 				}
 				else if (setting.Name == AppResources.SettingsLogoutTitle)
 				{
-					// Set before the confirmation alert is shown; choosing No clears it, while
-					// choosing Yes leaves it set until the page appears again.
+					// Set before the confirmation alert is shown; choosing No, or Yes without
+					// connectivity, clears it, while otherwise choosing Yes leaves it set until the
+					// page appears again.
 					IsAlreadyClicked = true;
 					await Logout();
 				}
@@ -249,9 +250,10 @@ namespace LANBEREX.IDM.Mobile.ViewModel
             alertEventArgs.Buttons.Add(new AlertButtonConfig(AlertButtonType.Confirm, AppResources.Yes, async () =>
             {
                 // Without connectivity the logout is not attempted and only an alert is shown; the
-                // tap guard is not cleared on this path.
+                // tap guard is cleared so logout can be tried again.
                 if (!RefreshHasInternetAccess())
                 {
+                    IsAlreadyClicked = false;
                     await notificationService.AlertAsync(AppResources.AuthConnectivityAlertTitle,
                         AppResources.AuthConnectivityAlertGenericMessage, AppResources.Ok);
                 }
