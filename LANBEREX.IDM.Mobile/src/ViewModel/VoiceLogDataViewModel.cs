@@ -675,13 +675,15 @@ namespace LANBEREX.IDM.Mobile.ViewModel
                                                         if (jdate != null)
                                                         {
                                                             var strDate = jdate.SelectToken("value").ToString();
-                                                            // When TryParse fails it resets date to its default
-                                                            // value. The FormatException is caught below, but
-                                                            // the reset date is still used for the entry.
-                                                            if (!DateTimeOffset.TryParse(strDate, out date))
+                                                            // When TryParse fails, date keeps its earlier value. The
+                                                            // FormatException is caught below, and that earlier date
+                                                            // is used for the entry.
+                                                            DateTimeOffset parsedDate;
+                                                            if (!DateTimeOffset.TryParse(strDate, out parsedDate))
                                                             {
                                                                 throw new FormatException("Could not parse datetime " + strDate);
                                                             }
+                                                            date = parsedDate;
                                                         }
                                                         else
                                                         {
