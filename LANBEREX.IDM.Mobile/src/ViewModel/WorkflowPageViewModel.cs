@@ -151,6 +151,9 @@ namespace LANBEREX.IDM.Mobile.ViewModel
             // over when a key is missing from the new dictionary.
             _canGoBack = true;
             _canEverGoBack = true;
+            _popOnDone = false;
+            _showCloseButton = false;
+            _popToRootOnDone = false;
             nextPage = null;
             nextParameters = null;
             if (ContextData != null) {
@@ -260,7 +263,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
                 {
                     if (((ContentDocument)WorkflowDisplayQuiz.Workflow)?.ContentType == "workflow")
                     {
-                        if (CurrentQuizState.SelectedChoices?[0].Tags.Count > 0)
+                        if (CurrentQuizState.SelectedChoices?.FirstOrDefault()?.Tags.Count > 0)
                         {
                             _dynamicChoice = CurrentQuizState.SelectedChoices.FirstOrDefault();
                         }
