@@ -89,9 +89,9 @@ namespace LANBEREX.IDM.Mobile.ViewModel
                 }
                 else
                 {
-                    // The lookup is not awaited; the continuation runs on whatever thread
-                    // completes the task and sets Article and IsReady from there.
-                    contentService.FindContentById<ArticleDoc>(article_id).ContinueWith(task =>
+                    // The lookup is not awaited; the continuation hands its work to the main
+                    // thread, which sets Article and IsReady.
+                    contentService.FindContentById<ArticleDoc>(article_id).ContinueWith(task => Device.BeginInvokeOnMainThread(() =>
                     {
                         if (task != null)
                         {
@@ -108,7 +108,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
                         // IsReady is set even when the lookup failed, so the page leaves its
                         // loading state with Article still null.
                         IsReady = true;
-                    });
+                    }));
                 }
             }
             else if (parameters is ArticleDoc)
