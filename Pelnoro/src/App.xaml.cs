@@ -162,7 +162,7 @@ namespace Pelnoro
             {
                 if (task?.Exception != null)
                 {
-                    throw task.Exception;
+                    Device.BeginInvokeOnMainThread(() => { throw task.Exception; });
                 }
 
             }); // treated as "Fire and Forget" - if there's an exception the app will crash as normal
