@@ -230,6 +230,7 @@ namespace Pelnoro.Components
         {
             // Validate runs first so text typed without leaving an entry is checked and stored
             // before saving.
+            this.IsUpdated = false;
             this.Validate();
             this.Save();
 

@@ -63,5 +63,25 @@ namespace Pelnoro.Tests.App.Pages
             var next = await Opened();
             await AppStart.Until(() => Entered(next) == ("70", "200"));
         }
+
+        /// <summary>
+        /// A range saved, then changed to one whose high is below its low, is not reported saved.
+        /// </summary>
+        [Fact]
+        public async Task ARangeMadeInvalidAfterASaveIsNotReportedSaved()
+        {
+            await using var start = await AppStart.Run();
+            await AppStart.Until(() => start.CurrentPage is WelcomePage, 30);
+            await start.SignIn();
+            var range = await AppStart.OnMainLoop(() => new ProfileInfoBGRangeViewCell().FindByName<BGRangeView>("viewBGRange"));
+            await AppStart.Until(() => range.FindByName<Entry>("entryRangeMax").Text == "180");
+
+            await MainLoop.Run(() =>
+            {
+                Assert.True(range.SaveRange());
+                range.FindByName<Entry>("entryRangeMax").Text = "60";
+                Assert.False(range.SaveRange());
+            });
+        }
     }
 }
