@@ -110,9 +110,9 @@ namespace Pelnoro.Components
         /// On Android the minimum height replaces one font-size worth of height with the text-based
         /// estimate. Example: minimum 40, font 16, estimate 104 gives 40 - 16 + 104 = 128.
         /// </summary>
-        public SizeRequest GetSizeRequest(double widthConstraint, double heightConstraint)
+        protected override SizeRequest OnMeasure(double widthConstraint, double heightConstraint)
         {
-            var result = base.GetSizeRequest(widthConstraint, heightConstraint);
+            var result = base.OnMeasure(widthConstraint, heightConstraint);
             if (Device.RuntimePlatform == Device.Android)
             {
                 var minimumSize = result.Minimum;
@@ -202,7 +202,7 @@ namespace Pelnoro.Components
             if (cachedHeight == -1)
             {
                 // Text takes precedence, and formatted text is measured only when Text is empty.
-                var text = string.IsNullOrEmpty(this.Text) ? FormattedText.ToString() : this.Text;
+                var text = string.IsNullOrEmpty(this.Text) ? (FormattedText?.ToString() ?? "") : this.Text;
 
                 cachedHeight = IoCRegistry.Locate<ITextSizeService>(true, false).MeasureTextSize(text, width, label.FontSize, label.FontFamily);
 
