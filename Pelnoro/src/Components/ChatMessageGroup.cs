@@ -139,7 +139,7 @@ namespace Pelnoro.Components
                         attachment.BindData.ContainsKey(enumBindingFields.Id.ToString()) &&
                         attachment.BindData.ContainsKey(enumBindingFields.TargetContentType.ToString()))
                     {
-                        attachment.BindData.TryGetValue(enumBindingFields.Id.ToString(), out var contentId);
+                        attachment.BindData.TryGetValue(enumBindingFields.TargetContentId.ToString(), out var contentId);
                         attachment.BindData.TryGetValue(enumBindingFields.IconFile.ToString(), out var iconFile);
                         attachment.BindData.TryGetValue(enumBindingFields.TargetContentType.ToString(), out var targetContentType);
                         
@@ -291,7 +291,9 @@ namespace Pelnoro.Components
             {
                 if (args.Type == TouchActionType.Released)
                 {
-                    OnUrlPressed.Invoke(link);
+                    var text = ((sender as ContentView).BindingContext as MessageAttachment)?.Text;
+                    var m = text != null ? FindUrl(text) : null;
+                    OnUrlPressed.Invoke(m != null && m.Success ? m.Value : link);
                 }
             }
         }
