@@ -39,6 +39,8 @@ namespace Pelnoro.Components.Content
                 ArticleTitleLabel.Text = newArticle.Title;
                 // The URL string goes through ImageSource's implicit conversion from string.
                 ArticleImage.Source = (ImageSource)newArticle.ImageUrl;
+                AuthorText.IsVisible = false;
+                AuthorImage.IsVisible = false;
                 if (!string.IsNullOrEmpty(newArticle.Author))
                 {
                     AuthorText.IsVisible = true;
@@ -52,6 +54,7 @@ namespace Pelnoro.Components.Content
 
                 // Reading time is shown only for a positive value, so zero or negative minutes
                 // keep the line hidden.
+                ReadingText.IsVisible = false;
                 if (newArticle.ReadingTime > 0)
                 {
                     ReadingText.IsVisible = true;
