@@ -45,12 +45,17 @@ namespace Pelnoro.Components.Content
 		{
 			ContentWrapper contentWrapper = (ContentWrapper)newProgramTopic;
 
-			// The new item must be non-null, because ContentType is read from it directly.
+			// A cleared item leaves the tile as it is, because ContentType is read from it directly.
+			if (newProgramTopic == null)
+			{
+				return;
+			}
+
 			switch (newProgramTopic.ContentType)
 			{
 				case "video":
 					VideoProgramType.IsVisible = true;
-					VideoProgramTypeTitle.Text = VideoProgramTypeTitle.Text;
+					VideoProgramTypeTitle.Text = newProgramTopic.Label;
 
 					if (!string.IsNullOrEmpty(VideoProgramTypeTitle.Text))
 					{
@@ -94,9 +99,9 @@ namespace Pelnoro.Components.Content
 
 						if (contentWrapper.Label != null)
 						{
-							// Any TopicTitle other than an empty string takes the place of the
+							// Any TopicTitle that is neither null nor empty takes the place of the
 							// wrapper Label.
-							TopicProgramTypeTitle.Text = _topicTitle != "" ? _topicTitle : contentWrapper.Label;
+							TopicProgramTypeTitle.Text = !string.IsNullOrEmpty(_topicTitle) ? _topicTitle : contentWrapper.Label;
 						}
 					}
 					break;
@@ -123,7 +128,7 @@ namespace Pelnoro.Components.Content
 						{
 							// When TopicTitle is non-empty, the item Label set above stays;
 							// otherwise the wrapper Label replaces it.
-							StarterTypeCurriculumTitleLabel.Text = _topicTitle != "" ? StarterTypeCurriculumTitleLabel.Text : contentWrapper.Label;
+							StarterTypeCurriculumTitleLabel.Text = !string.IsNullOrEmpty(_topicTitle) ? StarterTypeCurriculumTitleLabel.Text : contentWrapper.Label;
 						}
 					}
 					break;
