@@ -73,6 +73,7 @@ namespace Pelnoro.Components.Content {
         public void UpdateWorkflow(DisplayedQuiz newWorkflow) {
             // Assigning the same instance again does not restart the quiz.
             if (newWorkflow != null && newWorkflow != WorkflowDisplay) {
+                WorkflowPath.Clear();
                 WorkflowDisplay = newWorkflow;
 
                 var workflowState = new WorkflowModelState {
@@ -344,10 +345,11 @@ namespace Pelnoro.Components.Content {
 
         private void PrepareWebView() {
             // Set attribute 'Show Smile' 
-            var args = $"{{\"selectAllText\": \"{AppResources.SelectAllThatApply}\", \"showSmile\": {(ShowIxvinorLogo?"true":"false")}";
+            var args = $"{{\"selectAllText\": {JsonConvert.ToString(AppResources.SelectAllThatApply)}, \"showSmile\": {(ShowIxvinorLogo?"true":"false")}";
             // The closing brace is appended separately, outside the interpolated string.
             args += "}";
-            WebView.EvalJSFunction($"prepareView('{args}')");
+            var jsArgs = args.Replace("\\", "\\\\").Replace("'", "\\'");
+            WebView.EvalJSFunction($"prepareView('{jsArgs}')");
         }
         
         private void PrepareQuizSelections(ObservableCollection<DynamicChoice> selectedChoices) {
