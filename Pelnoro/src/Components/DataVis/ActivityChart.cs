@@ -27,6 +27,7 @@ namespace Pelnoro.Components.DataVis
         /// first caller's task is then never completed by a paint.
         /// </summary>
         private static TaskCompletionSource<SKImage> _tcs = null;
+        private static ChartView _imageChartView;
         /// <summary>
         /// Bars is static, so every ActivityChart instance shares one hit-test list and the last
         /// chart drawn decides which rectangles a touch can match.
@@ -340,10 +341,11 @@ namespace Pelnoro.Components.DataVis
         }
         private void OnPaintSurface(object sender, SKPaintSurfaceEventArgs args)
         {
-            // The snapshot is taken on every paint, before the early return, so an off-screen
-            // chart built by GetImage completes the pending task on its first paint; TrySetResult
-            // ignores later paints once the task is done.
-            _tcs?.TrySetResult(args.Surface.Snapshot());
+            // The snapshot is taken before the early return, so the off-screen chart built by
+            // GetImage, and only that view, completes the pending task on its first paint;
+            // TrySetResult ignores later paints once the task is done.
+            if (_imageChartView != null && ReferenceEquals(sender, _imageChartView))
+                _tcs?.TrySetResult(args.Surface.Snapshot());
             if (!_isGraphDrawn || _bar == null || !(sender is ChartView))
                 return;
 
@@ -421,6 +423,7 @@ namespace Pelnoro.Components.DataVis
                 {
                     var chart = new ActivityChart();
                     var chartView = new ChartView { Margin = 20 };
+                    _imageChartView = chartView;
                     chartView.Chart = chart.CreateChart(dateRange, logSummary, LogDataType.STEPS, chartView, true);
                     // Size is taken from the current main page, so it must already be laid out or
                     // the image will have zero size.

@@ -60,8 +60,8 @@ namespace Pelnoro.Components.DataVis
         private static BDQuantity GraphicalBgMax { get; set; }
 
         /// <summary>
-        /// Static, so only the most recent GetImage call can be completed; the next paint of any
-        /// chart view that has OnPaintSurface attached resolves it with a snapshot.
+        /// Not assigned by GetImage, which completes a task of its own per call from the paint of
+        /// the off-screen chart view it creates.
         /// </summary>
         static TaskCompletionSource<SKImage> _tcs = null;
 
@@ -374,8 +374,7 @@ namespace Pelnoro.Components.DataVis
                 var newSerieEntryList = hourlybgEntries?.Cast<BloodGlucoseLogEntry>().ToList();
                 var hours = Math.Ceiling((dateRange.End - dateRange.Start).TotalHours);
 
-                // Four hours per label group, and also the number of series; hours must be a
-                // multiple of it for the reorder below to include every hour.
+                // Four hours per label group, and also the number of series.
                 var hourInterval = 4;
                 var snippetCounter = 1;
                 var startTime = dateRange.Start.DateTime;
@@ -458,7 +457,7 @@ namespace Pelnoro.Components.DataVis
                 var entriesPerSnippet = hours / hourInterval;
                 for (var a = 0; a < hourInterval; a++)
                 {
-                    for (var b = 0; b < entriesPerSnippet; b++)
+                    for (var b = 0; b < entriesPerSnippet && a + hourInterval * b < dataPoints.Count; b++)
                     {
                         tempBgPoints.Add(dataPoints[a + hourInterval * b]);
                     }
@@ -985,13 +984,13 @@ namespace Pelnoro.Components.DataVis
         /// <summary>
         /// Renders a report chart off screen and returns its first painted frame. The view is
         /// pushed below the visible page by a top margin equal to the page height. The task
-        /// completes on the first PaintSurface of any view wired to OnPaintSurface.
+        /// completes on the first PaintSurface of that off-screen view.
         /// </summary>
         public Task<SKImage> GetImage(StackLayout sl, DateRange dateRange, IList<object> logSummary)
         {
+            var tcs = new TaskCompletionSource<SKImage>();
             try
             {
-                _tcs = new TaskCompletionSource<SKImage>();
                 Device.BeginInvokeOnMainThread(() =>
                 {
                     // Add a chartView
@@ -1000,6 +999,13 @@ namespace Pelnoro.Components.DataVis
                     {
                         Margin = 20
                     };
+                    EventHandler<SKPaintSurfaceEventArgs> onReportPaint = null;
+                    onReportPaint = (s, a) =>
+                    {
+                        newChartView.PaintSurface -= onReportPaint;
+                        tcs.TrySetResult(a.Surface.Snapshot());
+                    };
+                    newChartView.PaintSurface += onReportPaint;
                     newChartView.Chart = bgChart.CreateChart(dateRange, logSummary,
                         LogDataType.BLOOD_GLUCOSE, newChartView, true);
                     newChartView.HeightRequest = Application.Current.MainPage.Height / 4;
@@ -1012,12 +1018,12 @@ namespace Pelnoro.Components.DataVis
             }
             catch (Exception e)
             {
-                _tcs?.SetException(e);
+                tcs.TrySetException(e);
             }
 
             // Returned right away; the chart is built later on the main thread, so the caller must
             // await it.
-            return _tcs.Task;
+            return tcs.Task;
         }
 
         private void OnPaintSurface(object sender, SKPaintSurfaceEventArgs args)
