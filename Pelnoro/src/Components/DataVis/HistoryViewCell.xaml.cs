@@ -25,6 +25,7 @@ namespace Pelnoro.Components.DataVis
             if (BindingContext != null)
             {
                 LogInfo item = BindingContext as LogInfo;
+                dateLabel.IsVisible = true;
                 // The entry kinds are checked in order: a dose wins over a glucose reading, which
                 // wins over a step count; the dose colour depends on its medication.
                 if (item?.DoseEvent != null)
