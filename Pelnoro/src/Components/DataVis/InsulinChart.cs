@@ -75,7 +75,7 @@ namespace Pelnoro.Components.DataVis
 
             var doseLoggingService = IoCRegistry.Locate<IDoseLoggingService>();
             // Blocks the caller until the list is loaded. A null list stays null, and tooltip
-            // names then come out null.
+            // names then come out empty.
             Medications = Task.Run(() => doseLoggingService.GetMedicationList()).Result;
             if (Medications != null) Medications = Medications.OrderBy(o => o.TranslateName()).ToList();
 
@@ -531,7 +531,7 @@ namespace Pelnoro.Components.DataVis
                                 MedicationId = doseEvents[i].MedicationId,
                                 MedicationName =
                                     Medications?.FirstOrDefault(x => x.Id.Equals(doseEvents[i].MedicationId))
-                                        ?.TranslateName(),
+                                        ?.TranslateName() ?? string.Empty,
                                 Paint = GetInsulinBarColor(doseEvents[i].MedicationId)
                             });
                         }
@@ -762,9 +762,10 @@ namespace Pelnoro.Components.DataVis
         private void OnPaintSurface(object sender, SKPaintSurfaceEventArgs args)
         {
             // Completes a pending GetImage request with the first paint; TrySetResult ignores
-            // later paints. _tcs is static, so any view wired here can complete it. The snapshot
+            // later paints. Only the view built by GetImage completes it. The snapshot
             // is taken before the tooltip below is drawn, so it never contains the tooltip.
-            _tcs?.TrySetResult(args.Surface.Snapshot());
+            if (_imageChartView != null && ReferenceEquals(sender, _imageChartView))
+                _tcs?.TrySetResult(args.Surface.Snapshot());
 
             // The tooltip is drawn only after a touch landed on a bar with at least one
             // medication.
@@ -996,6 +997,7 @@ namespace Pelnoro.Components.DataVis
         #region RotationChangeImageGenerator
 
         private static TaskCompletionSource<SKImage> _tcs;
+        private static ChartView _imageChartView;
 
         /// <summary>
         /// Generates image for screenshot
@@ -1021,6 +1023,7 @@ namespace Pelnoro.Components.DataVis
                     {
                         Margin = 20
                     };
+                    _imageChartView = chartView;
                     // isPdr true applies the report styling.
                     chartView.Chart = chart.CreateChart(dateRange, logSummary, LogDataType.INSULIN, chartView, true);
 
