@@ -169,7 +169,7 @@ namespace Pelnoro.Components.DataVis
                         resolution = new TimeSpan(0, 1, 0, 0);
                         break;
                     case DateRange.DateRangeType.Custom24HoursPDR:
-                        resolution = new TimeSpan(1, 0, 0, 0);
+                        resolution = new TimeSpan(0, 1, 0, 0);
                         break;
                     case DateRange.DateRangeType.Custom4WeeksPDR:
                         resolution = new TimeSpan(7, 0, 0, 0);
@@ -243,11 +243,15 @@ namespace Pelnoro.Components.DataVis
 
                     this.PrimaryAxis.Title.Margin = 0;
                     this.PrimaryAxis.Title.TextColor = (Color)Application.Current.Resources["Gray8Color"];
-                    // Maximum is the largest single day's total across all medications, not the
-                    // largest bucket. For example, daily totals of 12 and 30 give a maximum of 30
-                    // with gridlines at 15 and 30. Max throws on an empty history, and the error
-                    // is caught and logged below.
-                    var max = Convert.ToDouble(insulinHistory.Max(x => x.DoseEvents.Sum(y => y.Dosage.Value)));
+                    // Maximum is the largest single bucket's total across all medications. For
+                    // example, bucket totals of 12 and 30 give a maximum of 30 with gridlines at
+                    // 15 and 30. Max throws on an empty history, and the error is caught and
+                    // logged below.
+                    var max = Convert.ToDouble(insulinHistory
+                        .SelectMany(x => x.DoseEvents)
+                        .Where(y => y.TimeStamp.HasValue)
+                        .GroupBy(y => Math.Max(0L, (long)Math.Ceiling((y.TimeStamp.Value - startTime).Ticks / (double)resolution.Ticks) - 1))
+                        .Max(g => g.Sum(y => y.Dosage.Value)));
                     ((NumericalAxis)this.SecondaryAxis).ShowMajorGridLines = true;
 
                     ((NumericalAxis)this.SecondaryAxis).Maximum = max;
