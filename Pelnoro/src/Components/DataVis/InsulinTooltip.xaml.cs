@@ -31,6 +31,7 @@ namespace Pelnoro.Components.DataVis
             // Clearing first stops a rebinding from piling new columns onto the ones from the
             // previous point.
             gridLayout.ColumnDefinitions.Clear();
+            gridLayout.Children.Clear();
             var textSizeService = IoCRegistry.Locate<ITextSizeService>();
             // Fixed width outside the names: the horizontal padding, the spacing between columns,
             // and 4 units per entry.
