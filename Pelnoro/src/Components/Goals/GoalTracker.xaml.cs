@@ -328,7 +328,7 @@ namespace Pelnoro.Components.Goals
             propertyName: "GoalProgressColor",
             returnType: typeof(Color),
             declaringType: typeof(GoalTracker),
-            defaultValue: (Color)Application.Current.Resources["Primary1Color"],
+            defaultValue: DefaultProgressColor,
             propertyChanged: (bindable, oldV, newV) =>
             {
                 ((GoalTracker)bindable).UpdateGoalProgressColor((Color)oldV, (Color)newV);
@@ -424,9 +424,11 @@ namespace Pelnoro.Components.Goals
 
                     var matrix = SKMatrix.MakeScale(scaleDiff, scaleDiff);
 
-                    new SKPaint { Color = SvgTintColor.ToSKColor() };
+                    var tintPaint = SvgTintColor.A > 0
+                        ? new SKPaint { ColorFilter = SKColorFilter.CreateBlendMode(SvgTintColor.ToSKColor(), SKBlendMode.SrcIn) }
+                        : null;
 
-                    canvas.DrawPicture(svg.Picture, ref matrix);
+                    canvas.DrawPicture(svg.Picture, ref matrix, tintPaint);
 
                     // Undo the centring shift so the small-icon drawing below starts from the
                     // unshifted origin.
@@ -539,7 +541,7 @@ namespace Pelnoro.Components.Goals
                 SKPaint paint = new SKPaint
                 {
                     Style = SKPaintStyle.Stroke,
-                    Color = DefaultProgressColor.ToSKColor(),
+                    Color = GoalProgressColor.ToSKColor(),
                     IsAntialias = true,
                     StrokeCap = SKStrokeCap.Round,
                     StrokeWidth = StrokeWidth
@@ -628,6 +630,10 @@ namespace Pelnoro.Components.Goals
                 if (!PercentComplete.EqualsWithinTolerance(nextTarget.Item1, .1))
                 {
                     AnimateHelper(nextTarget.Item1, nextTarget.Item2);
+                }
+                else
+                {
+                    HandleAnimateComplete();
                 }
             }
         }
