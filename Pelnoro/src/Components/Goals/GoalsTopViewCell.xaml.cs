@@ -116,7 +116,7 @@ namespace Pelnoro.Components.Goals
             // Starting at 1 keeps the ratio below from dividing by zero when there are no dailies;
             // it then animates to 0 and the subheader shows 1.
             int totalDays = 1;
-            if (dailies != null)
+            if (dailies != null && dailies.Count > 0)
             {
                 successfulDays = viewModel.CurrentGoalHistoryItem.CountSuccessDays(dailies);
                 totalDays = dailies.Count;
