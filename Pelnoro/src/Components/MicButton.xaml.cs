@@ -62,6 +62,7 @@ namespace Pelnoro.Components {
             }
 
             isSpinnerOn = true;
+            shouldUpdateUI = true;
 
             // The same UpdateUI tick that drives the pulse also redraws the spinner every 20 ms.
             Device.StartTimer(TimeSpan.FromMilliseconds(20), UpdateUI);
@@ -79,6 +80,12 @@ namespace Pelnoro.Components {
         /// </summary>
         public void CleanUp() {
             shouldUpdateUI = false;
+            shouldAnimatePulse = false;
+            cleanUpPulse = false;
+            if (ViewModel != null) {
+                ViewModel.PropertyChanged -= ViewModel_PropertyChanged;
+            }
+            mainCanvas.PaintSurface -= OnMainCanvasViewPaintSurface;
             ViewModel = null;
         }
         
@@ -135,7 +142,7 @@ namespace Pelnoro.Components {
         protected void StopPulseAnimation() {
             cleanUpPulse = true;
             shouldAnimatePulse = false;
-            shouldUpdateUI = false;
+            shouldUpdateUI = isSpinnerOn;
         }
 
         protected void SetupPulse()
@@ -348,6 +355,9 @@ namespace Pelnoro.Components {
         private void ViewModel_PropertyChanged(object sender, PropertyChangedEventArgs e) {
          
             Device.BeginInvokeOnMainThread(() => {
+                if (ViewModel == null) {
+                    return;
+                }
                 switch(e.PropertyName) {
                     case nameof(MicrophoneViewModel.IsRunning): {
                         //Stop or start the pulse
