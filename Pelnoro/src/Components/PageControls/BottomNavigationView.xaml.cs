@@ -66,6 +66,7 @@ namespace Pelnoro.Components.PageControls
                 WidthRequest = (double)Application.Current.Resources["NavIconDimension"],
                 HeightRequest = (double)Application.Current.Resources["NavIconDimension"],
                 Label = label,
+                ActiveImageLabel = label,
                 TintColor = (Color)Application.Current.Resources["Gray1Color"],
                 LabelStyle = (Style)Application.Current.Resources["BottomNavLabel"],
                 AutomationId = string.IsNullOrEmpty(automationID) ? label : automationID
@@ -131,7 +132,9 @@ namespace Pelnoro.Components.PageControls
                     }
                     else
                     {
-                        childIcon.LabelFontAttributes = FontAttributes.Bold;
+                        childIcon.IsActive = false;
+                        childIcon.Source = childIcon.InactiveImageSrc;
+                        childIcon.LabelFontAttributes = FontAttributes.None;
                         childIcon.TintColor = (Color)Application.Current.Resources["Gray1Color"];
                         childIcon.TextColor = (Color)Application.Current.Resources["Gray1Color"];
                     }
