@@ -54,8 +54,12 @@ namespace Pelnoro.Components.PageControls
 
             if (bDNavigation != BDNavigationEnum.NONE)
             {
-                // The command always receives a null parameter.
-                ActionCommand?.Execute(null);
+                // The command always receives a null parameter. It runs here only when the button
+                // does not already run it through its ClickedCommand.
+                if (ActionButton.ClickedCommand != ActionCommand)
+                {
+                    ActionCommand?.Execute(null);
+                }
             }
         }
 
