@@ -49,7 +49,7 @@ namespace Pelnoro.Components
                 // value.
                 SetToggled(!Toggled);
 
-                UpdateOnPressedUI();
+                ResetButtonUI();
 
                 if (PressedCommand != null)
                 {
@@ -101,7 +101,7 @@ namespace Pelnoro.Components
             if (this._toggled)
                 LastToggled = DateTimeOffset.Now;
 
-            UpdateOnPressedUI();
+            ResetButtonUI();
             UpdateEnabledLook(IsEnabled);
         }
 
