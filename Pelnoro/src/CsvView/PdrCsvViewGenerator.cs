@@ -110,15 +110,15 @@ namespace Pelnoro.CsvView
                         // Dosage and TimeStamp are read through Value, so a dose without either
                         // throws and aborts the report.
                         var dosage = insulinEntry.Dosage.Value;
-                        // When no medication matches the dose, med is null and the name lookup
-                        // below fails, which sends the whole report to the catch block.
+                        // When no medication matches the dose, med is null and the name column
+                        // is left empty.
                         var med = data.MedicationsData?.FirstOrDefault(med => med.Id == insulinEntry.MedicationId);
                         //mapped to csvFIle
                         list.Add(new PdrCsvColumnLayout() 
                         {
                             Date = BundleResourceManager.TranslateDate(insulinEntry.TimeStamp.Value.DateTime),
                             Time = BundleResourceManager.TranslateTime24Hour(insulinEntry.TimeStamp.Value.DateTime),
-                            InsulinInjectionName = med.TranslateName(),
+                            InsulinInjectionName = med?.TranslateName(),
                             InsulinInjectionSite = BundleResourceManager.Translate("SiteRotation" + insulinEntry.Site),
                             InsulinInjectionUnits = dosage.ToString()
                         });
