@@ -970,7 +970,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel
                     DoseEvent = doseEvent,
                     Type = LogDataType.INSULIN,
                     Units = AppResources.LogDataInsulinUnit,
-                    LogType = Medications.FirstOrDefault(x => x.Id.Equals(doseEvent.MedicationId)).TranslateName()
+                    LogType = Medications.FirstOrDefault(x => x.Id.Equals(doseEvent.MedicationId))?.TranslateName()
                 });
             }
 

@@ -102,8 +102,8 @@ namespace Pelnoro.Pages
             if (ViewModel.RecentInsulinData != null)
             {
                 // If no medication matches MedicationId, FirstOrDefault yields null and
-                // TranslateName is called on it.
-                recentInsulinCount.Text = $"{ViewModel.RecentInsulinData?.Dosage?.Value} {AppResources.InsulinUnitsOfLbl} {ViewModel.Medications?.FirstOrDefault(x => x.Id.Equals(ViewModel.RecentInsulinData?.MedicationId)).TranslateName()}";
+                // the medication name is left empty.
+                recentInsulinCount.Text = $"{ViewModel.RecentInsulinData?.Dosage?.Value} {AppResources.InsulinUnitsOfLbl} {ViewModel.Medications?.FirstOrDefault(x => x.Id.Equals(ViewModel.RecentInsulinData?.MedicationId))?.TranslateName()}";
                 // A missing timestamp falls back to the default DateTime rather than being left
                 // blank.
                 recentInsulinTime.Text = $"{BundleResourceManager.TranslateDate((ViewModel.RecentInsulinData.TimeStamp.GetValueOrDefault()))}, {BundleResourceManager.TranslateTime(ViewModel.RecentInsulinData.TimeStamp.GetValueOrDefault())}";
