@@ -40,11 +40,18 @@ namespace Pelnoro.Pages
 
 
         }
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            SearchButton.Clicked -= SearchClickedHandler;
+            SearchButton.Clicked += SearchClickedHandler;
+        }
+
         protected override void OnDisappearing()
         {
             base.OnDisappearing();
-            // The handler is detached whenever the page disappears and is not attached again when
-            // it reappears, so Find stops working after the page is hidden once.
+            // The handler is detached whenever the page disappears and is attached again when
+            // it reappears.
             SearchButton.Clicked -= SearchClickedHandler;
         }
 
