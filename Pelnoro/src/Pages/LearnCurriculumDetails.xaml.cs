@@ -82,7 +82,8 @@ namespace Pelnoro.Pages
 						        TopicPlanSummaryTile summaryTile = pair.Key;
 						        StackLayout articleLayout = pair.Value;
 
-						        RenderArticles(articleLayout, summaryTile.TopicPlanMetadata.Articles);
+						        if (summaryTile.TopicPlanMetadata.Articles != null)
+							        RenderArticles(articleLayout, summaryTile.TopicPlanMetadata.Articles);
 					        }
 				        }
 				        break;
