@@ -35,6 +35,9 @@ namespace Pelnoro.Pages {
             base.OnAppearing ();
             // Covers a view model that was already ready before this page appeared, so the spinner
             // is not left on.
+            if (ViewModel.IsReady) {
+                Render ();
+            }
             IsSpinnerShowing = !ViewModel.IsReady;
         }
 
