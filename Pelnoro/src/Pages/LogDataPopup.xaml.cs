@@ -280,8 +280,7 @@ namespace Pelnoro.Pages
                         }
 
                         // This is added after the insulin entries. AddInsulinEntry inserts before
-                        // it using IndexOf, which returns -1 if it is absent and would make Insert
-                        // throw.
+                        // it using IndexOf, and appends at the end when it is absent.
                         AddMedicationEntry();
 
                         if (ViewModel.AreStepsEnabled && ViewModel.IsStepsAvailable)
@@ -369,9 +368,10 @@ namespace Pelnoro.Pages
             insulinEntry.SetDataUnitLabelAutomationId("InsulinDataUnitLabel");
 
             // New insulin rows go just above the add-medication row. On the initial render this
-            // entry does not exist yet, so IndexOf is -1. That is harmless only because Insert is
-            // skipped unless IsInsulinLogEnabled, which is the same condition the caller checks.
+            // entry is not in the container yet, so IndexOf is -1 and the row is appended instead.
             var insertionIndex = LogEntriesContainer.Children.IndexOf(addMedicationEntry);
+            if (insertionIndex < 0)
+                insertionIndex = LogEntriesContainer.Children.Count;
 
             if (ViewModel.IsInsulinLogEnabled)
             {
