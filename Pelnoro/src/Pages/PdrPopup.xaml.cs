@@ -81,6 +81,7 @@ namespace Pelnoro.Pages {
             } catch (Exception ex) {
                 ViewModel.LogError("Error generating PDF PDR", ex, null);
                 pdrBusy = false;
+                MainScrollView.IsEnabled = true;
             }
         }
 
@@ -91,6 +92,7 @@ namespace Pelnoro.Pages {
         /// </summary>
         private void OnReportComplete(Task<MemoryStream> arg) {
             pdrBusy = false;
+            Device.BeginInvokeOnMainThread(() => MainScrollView.IsEnabled = true);
             ViewModel.IsReady = true;
             if (arg.Exception != null) {
                 ViewModel.LogError("Exception occured generating report", arg.Exception, null);
