@@ -444,8 +444,8 @@ namespace LANBEREX.BLE.Mobile.Core
         #region Callbacks
 
         /// <summary>
-        /// async void: exceptions thrown by OnReconnected here are not observed by whoever raised
-        /// the event.
+        /// async void: a BLE failure of OnReconnected is caught here and reported through
+        /// OnBleManagerErrorEvent, as whoever raised the event does not observe it.
         /// </summary>
         public virtual async void OnConnectionStateChanged(object sender, OnConnectionStateChangedEventArgs e)
         {
@@ -456,7 +456,15 @@ namespace LANBEREX.BLE.Mobile.Core
             }
             else if (BleDevice.Peripheral.CurrentStatus == PeripheralStatus.Connected && IsReconnecting == true && !BleDevice.ConnectionRetryInProgress)
             {
-                await OnReconnected();
+                try
+                {
+                    await OnReconnected();
+                }
+                catch (BLEException ex)
+                {
+                    BleLogger.Debug($"{this}: OnConnectionStateChanged: {ex.Message}");
+                    OnBleManagerErrorEvent?.Invoke(this, ex);
+                }
             }
         }
 
@@ -467,7 +475,15 @@ namespace LANBEREX.BLE.Mobile.Core
 
         public virtual async void OnPeripheralReconnected(object sender, BluetoothPeripheralReconnectedEventArgs e)
         {
-            await OnReconnected();
+            try
+            {
+                await OnReconnected();
+            }
+            catch (BLEException ex)
+            {
+                BleLogger.Debug($"{this}: OnPeripheralReconnected: {ex.Message}");
+                OnBleManagerErrorEvent?.Invoke(this, ex);
+            }
         }
 
         public virtual void OnBluetoothEnabledStateChangedEvent(object sender, BluetoothEnabledStateArgs e)

@@ -77,6 +77,20 @@ namespace Pelnoro.Tests.BLE
         }
 
         [Fact]
+        public void AMeterLostAgainWhileReconnectingIsReportedAsAnError()
+        {
+            var peripheral = new FakePeripheral { CurrentStatus = PeripheralStatus.Disconnected };
+            var manager = new BGMDeviceManager(new FakeBluetoothManager(), null, null,
+                new BGMDevice(peripheral, new BLEAdvertisementData(), new BGMDeviceDocument(), null));
+            var errors = new List<BLEException>();
+            manager.OnBleManagerErrorEvent += (s, e) => errors.Add(e);
+
+            manager.OnPeripheralReconnected(this, new BluetoothPeripheralReconnectedEventArgs { Peripheral = peripheral });
+
+            Assert.Equal(BleStatus.PairingFailed, errors.Single().Type);
+        }
+
+        [Fact]
         public void AConnectedDeviceLeavesTheOfferUnlessItTakesMoreConnections()
         {
             var manager = new DeviceManager();
