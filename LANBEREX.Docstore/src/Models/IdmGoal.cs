@@ -192,7 +192,7 @@ namespace LANBEREX.Docstore.Models
 
         /// <summary>
         /// Takes the date part of whatever parses from the element's text; a Target entry whose own
-        /// text fails falls back to its Detail.
+        /// text fails falls back to its Due, then to its Detail.
         /// </summary>
         private DateTimeOffset? DateTimeOffsetFromElement(object element)
         {
@@ -207,9 +207,16 @@ namespace LANBEREX.Docstore.Models
 
             if(date == null && (element is Goal.TargetComponent target))
             {
-                DateTimeOffset.TryParse(target.Detail?.ToString(), out var detailDate);
-                // A Detail that does not parse leaves detailDate at DateTimeOffset.MinValue, not null.
-                date = detailDate;
+                if (DateTimeOffset.TryParse(target.Due?.ToString(), out var dueDate))
+                {
+                    date = dueDate.DateTime.Date;
+                }
+                else
+                {
+                    DateTimeOffset.TryParse(target.Detail?.ToString(), out var detailDate);
+                    // A Detail that does not parse leaves detailDate at DateTimeOffset.MinValue, not null.
+                    date = detailDate;
+                }
             }
 
             return date;
