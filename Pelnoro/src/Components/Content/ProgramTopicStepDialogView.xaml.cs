@@ -29,6 +29,9 @@ namespace Pelnoro.Components.Content
                 typeof(ProgramTopicStepDialogView),
                 null);
         
+        private static readonly BindableProperty TopicDocProperty =
+            BindableProperty.Create("TopicDoc", typeof(object), typeof(ProgramTopicStepDialogView), null);
+
         protected Dictionary<StackLayout, string> dialogLookup;
 
         public System.Windows.Input.ICommand ItemTappedCommand
@@ -49,8 +52,8 @@ namespace Pelnoro.Components.Content
         }
         public dynamic TopicDoc
         {
-            get { return GetValue(TopicDoc); }
-            set{ SetValue(TopicDoc, value); }
+            get { return GetValue(TopicDocProperty); }
+            set{ SetValue(TopicDocProperty, (object) value); }
         }
 
         private void UpdateTopicView(ProgramTopicItem oldProgramTopic, ProgramTopicItem newProgramTopic)
@@ -122,7 +125,7 @@ namespace Pelnoro.Components.Content
                 }
             }
 
-            TitleField.Text = newProgramTopic.Label;
+            TitleField.Text = newProgramTopic?.Label;
         }
 
         private void TouchDialogQuestionHandler(object sender, TouchActionEventArgs args)
