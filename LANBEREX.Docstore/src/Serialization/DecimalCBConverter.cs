@@ -71,10 +71,7 @@ namespace LANBEREX.Docstore.Serialization
             decimal dValue = (decimal)o;
             // Decimals are stored as strings, which keeps full precision; the invariant culture
             // writes the same separator that ConvertToDecimal reads back.
-            var culture = CultureInfo.InvariantCulture;
-            if(culture != null)
-                return dValue.ToString(culture);
-            else return dValue.ToString();
+            return dValue.ToString(CultureInfo.InvariantCulture);
         }
     }
 }

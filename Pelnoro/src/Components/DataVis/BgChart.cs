@@ -60,12 +60,6 @@ namespace Pelnoro.Components.DataVis
         private static BDQuantity GraphicalBgMax { get; set; }
 
         /// <summary>
-        /// Not assigned by GetImage, which completes a task of its own per call from the paint of
-        /// the off-screen chart view it creates.
-        /// </summary>
-        static TaskCompletionSource<SKImage> _tcs = null;
-
-        /// <summary>
         /// Builds the chart and wires touch and paint handlers onto the given view. isPdr selects
         /// the report layout: three y-axis ticks, y-axis lines, a grey background and per-period
         /// target range bands.
@@ -999,6 +993,8 @@ namespace Pelnoro.Components.DataVis
                     {
                         Margin = 20
                     };
+                    // Attached before CreateChart wires OnPaintSurface, so the snapshot is taken
+                    // before any tooltip is drawn.
                     EventHandler<SKPaintSurfaceEventArgs> onReportPaint = null;
                     onReportPaint = (s, a) =>
                     {
@@ -1028,9 +1024,6 @@ namespace Pelnoro.Components.DataVis
 
         private void OnPaintSurface(object sender, SKPaintSurfaceEventArgs args)
         {
-            // The snapshot is taken before the tooltip check so the report image never includes a
-            // tooltip; TrySetResult makes later paints do nothing to a completed task.
-            _tcs?.TrySetResult(args.Surface.Snapshot());
             // The tooltip is drawn only after a touch has hit a bar with a non-zero value.
             if (!_isGraphDrawn || _bar == null || _bar.Value == 0f || !(sender is ChartView)) return;
             var canvas = args.Surface.Canvas;
