@@ -500,6 +500,11 @@ namespace LANBEREX.Docstore.Models
             }
         }
 
+        /// <summary>
+        /// The first name of each use, in priority order, that has the part asked for. A name whose
+        /// period has already ended is skipped, and the next use in priority is tried. The end is
+        /// read as a DateTimeOffset and its DateTime part is compared with UtcNow.
+        /// </summary>
         private HumanName InformalEntry(Func<HumanName, bool> hasPart)
         {
             foreach (var use in InformalNameUsePriority)
@@ -513,53 +518,11 @@ namespace LANBEREX.Docstore.Models
             return null;
         }
 
-        protected List<string> GetInformalGivenName()
-        {
-            foreach (var use in InformalNameUsePriority)
-            {
-                var firstNames = NamesByUse(FhirResource.Name, use);
-                if (firstNames != null && firstNames.Count > 0)
-                {
-                    var hName = firstNames[0];
-                    if (hName != null && hName.Given != null && hName.Given.Any())
-                    {
-                        // A name whose period has already ended is skipped, and the next use in
-                        // priority is tried. The end is read as a DateTimeOffset and its DateTime
-                        // part is compared with UtcNow.
-                        if (hName.Period != null && hName.Period.EndElement != null &&
-                            hName.Period.EndElement.ToDateTimeOffset(TimeSpan.Zero).DateTime < DateTime.UtcNow)
-                        {
-                            continue; // this name has been used and now expired. Let's move to the next
-                        }
-                        return firstNames[0].Given.ToList();
-                    }
-                }
-            }
-            return null;
-        }
-        protected string GetInformalFamilyName()
-        {
-            foreach (var use in InformalNameUsePriority)
-            {
-                var firstNames = NamesByUse(FhirResource.Name, use);
-                if (firstNames != null && firstNames.Count > 0)
-                {
-                    var hName = firstNames[0];
-                    if (hName != null && hName.Family != null && hName.Family.Any())
-                    {
-                        // The expiry rule is the same as for the given name, so the family part
-                        // also skips ended names.
-                        if (hName.Period != null && hName.Period.EndElement != null &&
-                            hName.Period.EndElement.ToDateTimeOffset(TimeSpan.Zero).DateTime < DateTime.UtcNow)
-                        {
-                            continue; // this name has been used and now expired. Let's move to the next
-                        }
-                        return firstNames[0].Family;
-                    }
-                }
-            }
-            return null;
-        }
+        protected List<string> GetInformalGivenName() =>
+            InformalEntry(n => n.Given != null && n.Given.Any())?.Given.ToList();
+
+        protected string GetInformalFamilyName() =>
+            InformalEntry(n => n.Family != null && n.Family.Any())?.Family;
 
         protected List<HumanName> NamesByUse(List<HumanName> names, HumanName.NameUse? use)
         {
