@@ -140,7 +140,6 @@ namespace LANBEREX.IDM.Mobile.Services.Net
         private async Task<T> DoHttp<T>(HttpMethod method, string url, bool isForm, Dictionary<string, string> headers, object data = null, int retry = 1, RestOptions option = RestOptions.IgnoreFailure, TimeSpan? timeout = default)
         {
             var shouldRetry = false;
-            Exception retryException = null;
             var retryCount = 0; // for reporting to our error-logging service
 
             // The connectivity check happens before any request is built, so offline calls never
@@ -426,12 +425,11 @@ namespace LANBEREX.IDM.Mobile.Services.Net
             catch (Exception e)
             {
                 // Platform I/O and SSL failures are recognised by type name, since those types are
-                // not referenced here. The request is retried below, and the failure is reported
-                // once no retries are left.
-                if (e.GetType().FullName.Contains("Java.IO") || e.GetType().FullName.Contains("SSLException"))
+                // not referenced here. The request is retried below while retries are left; the
+                // last failure is handled like any other network failure.
+                if ((e.GetType().FullName.Contains("Java.IO") || e.GetType().FullName.Contains("SSLException")) && retry > 0)
                 {
                     shouldRetry = true;
-                    retryException = e;
                 }
                 else
                 {
@@ -472,14 +470,6 @@ namespace LANBEREX.IDM.Mobile.Services.Net
             }
             else
             {
-                if (shouldRetry && !IsIgnoredService(url) && !option.HasFlag(RestOptions.IgnoreFailure))
-                {
-                    if (!option.HasFlag(RestOptions.DoNotHandleExceptions))
-                    {
-                        OnServiceRequestFailure(method.Method, url, typeof(T), retryException, retryCount, request, response);
-                    }
-                    throw new HttpRequestException($"Unsuccessful {method.Method} against {url}", retryException);
-                }
                 return default(T);
             }
         }
