@@ -111,7 +111,7 @@ namespace LANBEREX.IDM.Mobile.Resources
             var timeString = string.Empty;
             // An "H" in the long time pattern marks a 24-hour culture, which gets "14:05". Others
             // get the culture's short time pattern.
-            if ((CI ?? CultureInfo.CurrentCulture).DateTimeFormat.LongTimePattern.Contains("H"))
+            if (GetLongTimePattern().Contains("H"))
             {
                 timeString = inputDate.ToString("H:mm", CI);
             }
@@ -140,7 +140,7 @@ namespace LANBEREX.IDM.Mobile.Resources
 
 		public static string GetCurrentCultureTimeFormat()
 		{
-			if ((CI ?? CultureInfo.CurrentCulture).DateTimeFormat.LongTimePattern.Contains("H"))
+			if (GetLongTimePattern().Contains("H"))
 			{
 				return "H:mm";
 			}
