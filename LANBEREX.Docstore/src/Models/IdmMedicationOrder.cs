@@ -135,8 +135,8 @@ namespace LANBEREX.Docstore.Models
 
 
         /// <summary>
-        /// Returns null unless PeriodUnit and the given period value are both set; year and month units throw, as
-        /// their length varies.
+        /// Returns null unless PeriodUnit and the given period value are both set; year and month
+        /// units throw, as their length varies.
         /// </summary>
         private static TimeSpan? GetPeriodAsTimeSpan(Timing.RepeatComponent repeat, decimal? periodValue)
         {

@@ -71,7 +71,7 @@ namespace LANBEREX.IDM.Mobile.Services.Workflow
             List<Token> tokens = new List<Token>();
             
             // With a null dictionary, GetProperty returns that null dictionary, so the replacement
-            // is null. So choices only resolve when data is a DocBaseModel.
+            // is null and choices only resolve when data is a DocBaseModel.
             if (dialog.Choices != null && dialog.Choices.Count > 0)
             {
                 // Not read in the base implementation.

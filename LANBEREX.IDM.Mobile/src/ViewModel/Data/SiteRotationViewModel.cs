@@ -687,8 +687,8 @@ namespace LANBEREX.IDM.Mobile.ViewModel.Data
 
         /// <summary>
         /// Replaces Groups with a fresh list holding the front and back bodies, so a reload never
-        /// shows a body twice. Each fine
-        /// site's timeframe is fixed here from the map passed in and is not recomputed later.
+        /// shows a body twice. Each fine site's timeframe is fixed here from the map passed in and
+        /// is not recomputed later.
         /// </summary>
         public void InitializeInjectionSites(Dictionary<InjectionSites, IDoseEvent> lastInjectionTimes)
         {

@@ -37,8 +37,8 @@ namespace LANBEREX.BLE.Mobile.Core.Dispatch.ReportBuilders
                 var reqCode = _serviceUtil.DecodeResponseCode(controlPointData.Operand)?.Value;
                 if (reqCode == (int)ControlPointResponseCode.NoActiveBolusForBolusId)
                 {
-                    // This branch is given just the operand, so
-                    // the response parses the operand only.
+                    // This branch is given just the operand, so the response parses the operand
+                    // only.
                     report = new IddActiveBolusDeliveryReport(new ActiveBolusDeliveryResponse(controlPointData.Operand), requestReport.OperationStatus);
                 }
                 else if (requestReport.OperationStatus == IddOperationStatus.OperationComplete)

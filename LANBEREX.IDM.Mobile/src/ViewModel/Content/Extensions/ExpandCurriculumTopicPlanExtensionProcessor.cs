@@ -52,8 +52,9 @@ namespace LANBEREX.IDM.Mobile.ViewModel.Content.Extensions
 
             if (state.ContextData != null)
             {
-                // Only the first TopicPlanGroup with topic plans in the context data is queued; the break below
-                // stops the scan once one is found, so later groups in the same state are ignored.
+                // Only the first TopicPlanGroup with topic plans in the context data is queued; the
+                // break below stops the scan once one is found, so later groups in the same state
+                // are ignored.
                 foreach (var contextObj in state.ContextData)
                 {
                     if (contextObj is TopicPlanGroup group)
