@@ -50,6 +50,7 @@ namespace Pelnoro.Tests.Host
             finally
             {
                 await app.StopAsync();
+                await app.DisposeAsync();
                 Directory.Delete(sync, true);
             }
         }

@@ -34,6 +34,7 @@ namespace Pelnoro.Tests.IDM
             finally
             {
                 await server.StopAsync();
+                await server.DisposeAsync();
             }
         }
     }

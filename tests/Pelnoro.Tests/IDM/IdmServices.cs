@@ -5,6 +5,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using System.Threading.Tasks;
 using CommonServiceLocator;
 using GalaSoft.MvvmLight.Ioc;
@@ -145,13 +146,18 @@ namespace Pelnoro.Tests.IDM
         /// profile service looks the repository up in the container when it is finalized, which an
         /// emptied one cannot answer, so the one created is not finalized. A reminders manager
         /// loads its settings in the background (an async void, whose failure ends the process),
-        /// so that load ends first, while the container can answer it.
+        /// so that load ends first, while the container can answer it. A load has ended when it
+        /// sets _initComplete (new settings are saved after GetUserReminderSettings can answer
+        /// them); a second load begun beside it, such as CheckForRemindersOnLogin's, ends within
+        /// milliseconds of the first.
         /// </summary>
         public static void ResetContainer()
         {
             foreach (var reminders in SimpleIoc.Default.GetAllCreatedInstances<IRemindersManager>())
             {
-                Task.Run(reminders.GetUserReminderSettings).Wait(TimeSpan.FromSeconds(5));
+                var initComplete = reminders.GetType().GetProperty("_initComplete", BindingFlags.NonPublic | BindingFlags.Instance);
+                SpinWait.SpinUntil(() => (bool?)initComplete?.GetValue(reminders) != false, TimeSpan.FromSeconds(10));
+                Thread.Sleep(200);
             }
 
             foreach (var profile in SimpleIoc.Default.GetAllCreatedInstances<IIdmUserProfileService>())

@@ -37,6 +37,7 @@ namespace Pelnoro.Tests.IDM
             finally
             {
                 await server.StopAsync();
+                await server.DisposeAsync();
             }
         }
 

@@ -51,6 +51,7 @@ namespace Pelnoro.Tests.Servers
                 flags.Instance?.Dispose();
                 File.Delete(flagsFile);
                 await app.StopAsync();
+                await app.DisposeAsync();
             }
         }
 

@@ -154,6 +154,7 @@ namespace Pelnoro.Tests.App.Pages
                 IdmServices.ResetContainer();
             });
             await servers.StopAsync();
+            await servers.DisposeAsync();
             await DeleteFolder(Folder);
         }
 

@@ -271,6 +271,7 @@ namespace Pelnoro.Tests.IDM.ViewModels
             finally
             {
                 await servers.StopAsync();
+                await servers.DisposeAsync();
                 IdmServices.ResetContainer();
                 await AppStart.DeleteFolder(Folder);
             }
