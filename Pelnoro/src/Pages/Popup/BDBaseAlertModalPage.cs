@@ -20,7 +20,7 @@ namespace Pelnoro.Pages.Popup
         protected virtual void ConfigureTemplate(bool useDefaultAnimation = true)
         {
             this.BackgroundColor = Color.FromHex("#80000000");
-            this.Opacity = 0.5;
+            this.Opacity = 1;
 
             // The template has to be assigned before any Set call, and OnViewModelPropertyChanged
             // uses this field.

@@ -20,9 +20,9 @@ namespace Pelnoro.Pages.Popup
         /// </summary>
         protected virtual void ConfigureTemplate(bool useDefaultAnimation = true)
         {
-            // Semi-transparent black backdrop; combined with Opacity 0.5 the whole page is dimmed.
+            // Semi-transparent black backdrop; the page content itself stays fully opaque.
             BackgroundColor = Color.FromHex("#80000000");
-            Opacity = 0.5;
+            Opacity = 1;
             controlTemplate = Templates.NativePopUpTemplate.SetTemplate(this, useDefaultAnimation);
             controlTemplate.SetTitle(this, ViewModel.Title);
             controlTemplate.SetMessages(this, ViewModel.Messages);
