@@ -11,6 +11,8 @@ namespace Pelnoro.Pages
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class QnADiabetesListPage : BDContentPage<QnADiabetesListViewModel>
     {
+        private bool _qnaListQueued;
+
         public QnADiabetesListPage()
         {
             InitializeComponent();
@@ -42,10 +44,11 @@ namespace Pelnoro.Pages
         {
             // Controls are built only once, so a later QnAList change never adds a second set, and
             // nothing is built until the list exists.
-            if (MainContainer.Children.Count > 0 || ViewModel.QnAList == null)
+            if (_qnaListQueued || MainContainer.Children.Count > 0 || ViewModel.QnAList == null)
             {
                 return;
             }
+            _qnaListQueued = true;
             Device.BeginInvokeOnMainThread(() =>
             {
                 foreach (var data in ViewModel.QnAList)
