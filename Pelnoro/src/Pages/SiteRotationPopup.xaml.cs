@@ -274,10 +274,14 @@ namespace Pelnoro.Pages
                 }
                 else
                 {
-                    lastInjectionLabel.Text = string.Format(AppResources.SiteRotationLastInjectionInfo, await ViewModel.GetMedicationName(dose.MedicationId), dose.Dosage.Value, AppResources.LogDataInsulinUnit, dose.TimeStamp.Value.TranslateDate(), dose.TimeStamp.Value.TranslateTime().ToLower());
+                    var selectedSite = ViewModel.SelectedSite;
+                    var medicationName = await ViewModel.GetMedicationName(dose.MedicationId);
+                    if (ViewModel.SelectedSite != selectedSite)
+                        return;
+                    lastInjectionLabel.Text = string.Format(AppResources.SiteRotationLastInjectionInfo, medicationName, dose.Dosage.Value, AppResources.LogDataInsulinUnit, dose.TimeStamp.Value.TranslateDate(), dose.TimeStamp.Value.TranslateTime().ToLower());
                     // The location text is set again after the await, together with the injection
                     // info.
-                    siteLocationLabel.Text = AppResources.ResourceManager.GetString($"SiteRotation{ViewModel.SelectedSite.Site.ToString()}", AppResources.Culture);
+                    siteLocationLabel.Text = AppResources.ResourceManager.GetString($"SiteRotation{selectedSite.Site.ToString()}", AppResources.Culture);
                 }
             }
         }
