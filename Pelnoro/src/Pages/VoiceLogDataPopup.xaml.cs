@@ -319,7 +319,7 @@ namespace Pelnoro.Pages
                             if (dup.DateTime.Hour == bg.DateTime.Hour && dup.DateTime.Minute == bg.DateTime.Minute)
                             {
 
-                                dup.IsValid = bg.IsValid = false;
+                                dup.IsValid = bg.IsValid = allValid = false;
                                 dup.ShowError(AppResources.LogDataDuplicateBGError);
                                 bg.ShowError(AppResources.LogDataDuplicateBGError);
                             }
@@ -335,8 +335,8 @@ namespace Pelnoro.Pages
 
             Device.BeginInvokeOnMainThread(() =>
             {
-                // allValid reflects the validity scan before duplicate flagging, so marking
-                // duplicates does not change the value set here.
+                // allValid reflects the validity scan and duplicate flagging, so marking
+                // duplicates disables Save here.
                 SaveButton.IsEnabled = allValid;
             });
 

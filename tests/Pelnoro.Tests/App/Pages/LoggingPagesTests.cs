@@ -98,15 +98,7 @@ namespace Pelnoro.Tests.App.Pages
             VoiceLogDataPopup popup = null;
             await AppStart.Until(() => (popup = PopupNavigation.Instance.PopupStack.LastOrDefault() as VoiceLogDataPopup)?.FindByName<StackLayout>("AvailableItemsContainer").Children.Count == 2);
 
-            await MainLoop.Run(() =>
-            {
-                // The finger lands on the first choice.
-                LaidOut(popup);
-                var bloodGlucose = (ItemToLogView)popup.FindByName<StackLayout>("AvailableItemsContainer").Children[0];
-                var touch = bloodGlucose.TouchableLayout.Effects.OfType<TouchEffect>().Single();
-                touch.OnTouchAction(bloodGlucose.TouchableLayout, new TouchActionEventArgs(0, TouchActionType.Pressed, new Point(10, 10), true));
-                touch.OnTouchAction(bloodGlucose.TouchableLayout, new TouchActionEventArgs(0, TouchActionType.Released, new Point(10, 10), false));
-            });
+            await MainLoop.Run(() => TapBloodGlucose(popup));
             await AppStart.Until(() => popup.FindByName<Button>("DoneButton").IsVisible);
             await MainLoop.Run(() => popup.FindByName<Button>("DoneButton").SendClicked());
             await MainLoop.Run(() => popup.FindByName<Button>("SaveButton").SendClicked());
@@ -114,6 +106,47 @@ namespace Pelnoro.Tests.App.Pages
             await AppStart.Until(() => PopupNavigation.Instance.PopupStack.Count == 0);
             var reading = await IoCRegistry.Locate<IBGEventDataService>().GetLastAsync(true);
             Assert.Equal(120m, reading.Quantity.ConvertTo(UnitOfMeasure.MilligramsPerDeciliter).Value);
+        }
+
+        /// <summary>
+        /// Two readings said a minute apart and then set to the same minute are both marked as
+        /// duplicates once one of them is changed, and Save is then off.
+        /// </summary>
+        [Fact]
+        public async Task TwoReadingsSetToTheSameMinuteLeaveSaveOff()
+        {
+            await using var start = await AppStart.Run();
+            await AppStart.Until(() => start.CurrentPage is WelcomePage, 30);
+            await start.SignIn();
+            await MainLoop.Run(() => IoCRegistry.Locate<IAppPreferencesService>().EnableSteps(true));
+            await MainLoop.Run(() => IoCRegistry.Locate<IBDNavigationService>().NavigateTo<VoiceLogDataViewModel>());
+            VoiceLogDataPopup popup = null;
+            await AppStart.Until(() => (popup = PopupNavigation.Instance.PopupStack.LastOrDefault() as VoiceLogDataPopup)?.FindByName<StackLayout>("AvailableItemsContainer").Children.Count == 2);
+            List<DataLogEntry> Entries() => popup.FindByName<StackLayout>("LoggedItemsCointainer").Children.OfType<DataLogEntry>().ToList();
+            foreach (var said in new[] { "120", "130" })
+            {
+                var count = Entries().Count;
+                // The reading before was said a minute earlier.
+                if (count > 0)
+                    await MainLoop.Run(() => popup.ViewModel.LogProperties[0].DateTime = popup.ViewModel.LogProperties[0].DateTime.AddMinutes(-1));
+                SpeechRecognizer.Utterances.Enqueue(said);
+                await MainLoop.Run(() => TapBloodGlucose(popup));
+                await AppStart.Until(() => Entries().Count == count + 1 && popup.FindByName<Button>("DoneButton").IsVisible);
+            }
+            await MainLoop.Run(() => popup.FindByName<Button>("DoneButton").SendClicked());
+
+            var save = popup.FindByName<Button>("SaveButton");
+            await AppStart.Until(() => save.IsEnabled);
+            await MainLoop.Run(() =>
+            {
+                var entries = Entries();
+                entries[1].DateTime = entries[0].DateTime;
+                entries[0].Value = "125";
+            });
+            await Task.Delay(500);
+            Assert.False(await AppStart.OnMainLoop(() => save.IsEnabled));
+            Assert.All(Entries(), entry => Assert.False(entry.IsValid));
+            await MainLoop.Run(() => PopupNavigation.Instance.PopAllAsync(false));
         }
 
         /// <summary>The Dashboard's injection shortcut names each body area once, also on coming back to it.</summary>
@@ -133,6 +166,16 @@ namespace Pelnoro.Tests.App.Pages
             await Task.Delay(500);
 
             Assert.Equal(new[] { "Thigh", "Stomach", "Buttock", "Arm" }, await AppStart.OnMainLoop(() => Areas(start)));
+        }
+
+        /// <summary>The finger lands on the voice page's first choice, blood glucose.</summary>
+        static void TapBloodGlucose(VoiceLogDataPopup popup)
+        {
+            LaidOut(popup);
+            var bloodGlucose = (ItemToLogView)popup.FindByName<StackLayout>("AvailableItemsContainer").Children[0];
+            var touch = bloodGlucose.TouchableLayout.Effects.OfType<TouchEffect>().Single();
+            touch.OnTouchAction(bloodGlucose.TouchableLayout, new TouchActionEventArgs(0, TouchActionType.Pressed, new Point(10, 10), true));
+            touch.OnTouchAction(bloodGlucose.TouchableLayout, new TouchActionEventArgs(0, TouchActionType.Released, new Point(10, 10), false));
         }
 
         /// <summary>A page shown: Android lays it out on the screen.</summary>
