@@ -59,9 +59,8 @@ namespace Pelnoro.Pages
                         Quiz.UpdateWorkflow(ViewModel.WorkflowDisplayQuiz);
                         break;
                     case nameof(ViewModel.CanGoBack):
-                        // CanEverGoBack is not applied here, so a CanGoBack change can show the
-                        // arrow even when OnAppearing would hide it.
-                        BackIcon.IsVisible = ViewModel.CanGoBack || (Quiz.GetCurrentIndex() > 0);
+                        // CanEverGoBack is applied here as in OnAppearing, so it can veto the arrow.
+                        BackIcon.IsVisible = (ViewModel.CanGoBack || (Quiz.GetCurrentIndex() > 0)) && ViewModel.CanEverGoBack;
                         break;
                     case nameof(ViewModel.ShowLogo):
                         Quiz.ShowIxvinorLogo = ViewModel.ShowLogo;
