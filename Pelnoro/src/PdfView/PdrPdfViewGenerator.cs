@@ -379,10 +379,10 @@ namespace Pelnoro.PdfView
                         string dateKey = dose.TimeStamp.Value.DateTime.ToString("yyyy-MM-dd");
                         IdmMedication medication = data.MedicationsData?.FirstOrDefault(med => med.Id == dose.MedicationId);
 
-                        // medication can be null if no matching Id is found, and TranslateName is
-                        // then called on it unguarded. Site names are looked up as "SiteRotation"
+                        // medication can be null if no matching Id is found, and the name is
+                        // then left empty. Site names are looked up as "SiteRotation"
                         // + site in the resources.
-                        string insulinText = "i " + BundleResourceManager.TranslateTime(dose.TimeStamp.Value.DateTime) + " - " + dosage.ToString() + " " + AppResources.InsulinUnitsOfLbl + " " + medication.TranslateName() + " " + AppResources.ResourceManager.GetString("SiteRotation" + dose.Site.ToString(), culture);
+                        string insulinText = "i " + BundleResourceManager.TranslateTime(dose.TimeStamp.Value.DateTime) + " - " + dosage.ToString() + " " + AppResources.InsulinUnitsOfLbl + " " + medication?.TranslateName() + " " + AppResources.ResourceManager.GetString("SiteRotation" + dose.Site.ToString(), culture);
                         KeyValuePair<DateTimeOffset, string> insulinKeyValPair = new KeyValuePair<DateTimeOffset, string>(dose.TimeStamp.Value, insulinText);
                         if (!groupedLoggedItems.ContainsKey(dateKey))
                         {
@@ -775,7 +775,7 @@ namespace Pelnoro.PdfView
             {
                 // Moves the section down by twice the height of the first medication name, to
                 // leave room above the header.
-                yOffset += GetTextBounds(data.InsulinDoseData[0].Medication.TranslateName(), primaryColorBrushFontBold15).Height * 2;
+                yOffset += GetTextBounds(data.InsulinDoseData[0].Medication?.TranslateName(), primaryColorBrushFontBold15).Height * 2;
             }
 
             GraphHeader(ref yOffset, canvas, AppResources.LogDataInsulin.ToUpper(culture));

@@ -215,7 +215,7 @@ namespace Pelnoro.Components.DataVis
                         // given, shown with two decimals. For example, a total of 45 units over 3
                         // dosing days gives "15.00".
                         var insulinItem = new OverviewInsulinItem {
-                            InsulinName = d.Medication.TranslateName(), // FHIR Name Translation
+                            InsulinName = d.Medication?.TranslateName(), // FHIR Name Translation
                             AverageUnits = (d.TotalDoseAmount/ d.NbrOfDaysDoseGiven).ToString("F2"),
                             TotalDoses = d.TotalDoses.ToString(),
                             InsulinDotTintColor = color.A > 0 ? color : new Color()
