@@ -444,7 +444,7 @@ namespace Pelnoro.Services
                                 (_mainPage.CurrentPage as BDContentPage).ViewModel.DisplayToastCommand.Execute(message);
                             }
                         }
-                    });
+                    }, TaskScheduler.FromCurrentSynchronizationContext());
                 }
                 catch (Exception ex)
                 {
