@@ -45,7 +45,7 @@ namespace Pelnoro.Services
             {
                 // The first character of Version is dropped as a prefix. For example, "v2" sorts
                 // as 2, while a version that is not numeric, or is empty, sorts as -1, last.
-                var version = dls?.Version?.Substring(1);
+                var version = dls?.Version?.Length > 0 ? dls.Version.Substring(1) : null;
                 if (version != null)
                 {
                     if (long.TryParse(version, out var ver))
@@ -144,8 +144,7 @@ namespace Pelnoro.Services
                     return;
                 }
 
-                // The match test includes the host, but the removal below does not. With a host,
-                // the leftover path still starts with the host.
+                // The match test includes the host, and so does the removal below.
                 matchingScheme = schemes?.FirstOrDefault(s =>
                 {
                     string searchString = s.AppScheme + "://";
@@ -159,7 +158,7 @@ namespace Pelnoro.Services
 
                 if (matchingScheme != null)
                 {
-                    var uriWithoutScheme = Remove(url, matchingScheme.AppScheme + "://" + matchingScheme.Version, comparisonType)
+                    var uriWithoutScheme = Remove(url, matchingScheme.AppScheme + "://" + (string.IsNullOrEmpty(matchingScheme.Host) ? "" : matchingScheme.Host + "/") + matchingScheme.Version, comparisonType)
                         .TrimStart('/');
 
                     // Is there a 'Filter', e.g. an argument passed as part of the string
