@@ -207,8 +207,9 @@ namespace Pelnoro.Speech.text
 
             foreach (string t in atags)
             {
-                string tag = t.ToLower().Trim();
-                if (tag != "" && _tags.Contains(tag)) ltags.Add((ushort)_tags.IndexOf(tag));
+                string tag = t.Trim();
+                int idx = _tags.FindIndex(x => string.Equals(x, tag, StringComparison.OrdinalIgnoreCase));
+                if (tag != "" && idx >= 0) ltags.Add((ushort)idx);
             }
 
             if (ltags.Count > 0) return getText(CategoryId, ltags.ToArray());
@@ -227,8 +228,9 @@ namespace Pelnoro.Speech.text
 
             foreach (string t in atags)
             {
-                string tag = t.ToLower().Trim();
-                if (tag != "" && _tags.Contains(tag)) ltags.Add((ushort)_tags.IndexOf(tag));
+                string tag = t.Trim();
+                int idx = _tags.FindIndex(x => string.Equals(x, tag, StringComparison.OrdinalIgnoreCase));
+                if (tag != "" && idx >= 0) ltags.Add((ushort)idx);
             }
 
             if (ltags.Count > 0) return getText(Category, ltags.ToArray());
