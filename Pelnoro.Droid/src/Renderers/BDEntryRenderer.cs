@@ -29,7 +29,10 @@ namespace Pelnoro.Droid.Renderers
             }
 
             // Same cursor drawable id as BorderlessEntryRenderer; keep the two in step.
-            Control.SetTextCursorDrawable(2131165333);
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Q)
+            {
+                Control.SetTextCursorDrawable(2131165333);
+            }
 
             // BackgroundTintList needs API 21. Older versions tint the background drawable with a
             // colour filter, which gives the same RGB(191, 184, 179).

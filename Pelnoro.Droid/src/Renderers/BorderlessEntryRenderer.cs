@@ -54,7 +54,10 @@ namespace Pelnoro.Droid.Renderers
 
                     EditText native = Control;
 
-                    native.SetTextCursorDrawable(2131165333);
+                    if (Build.VERSION.SdkInt >= BuildVersionCodes.Q)
+                    {
+                        native.SetTextCursorDrawable(2131165333);
+                    }
 
                     if (newEntry.Keyboard == Keyboard.Numeric)
                     {

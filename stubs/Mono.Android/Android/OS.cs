@@ -15,6 +15,7 @@ namespace Android.OS
         Lollipop = 21,
         M = 23,
         P = 28,
+        Q = 29,
         Tiramisu = 33
     }
 
