@@ -48,7 +48,7 @@ namespace Pelnoro.Droid.Renderers
                 SetTextAlignment(button);
 
                 // font autoscale fix for emulator and device
-                if(Resources.System.Configuration.FontScale > 1.3 && (e.NewElement as BDNativeButton).AutoAdjustFont)
+                if(Resources.System.Configuration.FontScale > 1.3 && button != null && button.AutoAdjustFont)
                 {
                     // Applies only above 1.3 font scale. API 28 and later auto-size the text
                     // uniformly to fit the view; older versions use the app resource
