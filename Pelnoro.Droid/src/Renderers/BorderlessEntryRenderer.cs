@@ -213,6 +213,10 @@ namespace Pelnoro.Droid.Renderers
         public DecimalInputFilter(System.Globalization.CultureInfo culture)
         {
             var validCharList = IoCRegistry.Locate<ILocalize>(true)?.GetValidNumericChars(culture);
+            if (validCharList == null)
+            {
+                return;
+            }
 
             this.validChars = new List<char>();
             foreach (var char_list in validCharList)
@@ -231,7 +235,7 @@ namespace Pelnoro.Droid.Renderers
         /// </summary>
         public Java.Lang.ICharSequence FilterFormatted(Java.Lang.ICharSequence source, int start, int end, ISpanned dest, int dstart, int dend)
         {
-            if (source == null)
+            if (source == null || validChars == null)
             {
                 return null;
             }
