@@ -55,6 +55,7 @@ namespace Pelnoro.Droid.Renderers
                 // the element.
                 checkBox.SetOnCheckedChangeListener(null);
             }
+            base.Dispose(disposing);
         }
 
         /// <summary>
