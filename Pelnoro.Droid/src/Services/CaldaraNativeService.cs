@@ -51,6 +51,7 @@ namespace Pelnoro.Droid.Services
         private bool _IsDataQueueStart;
         private const int _DataQueueWaitMS = 10_000;
         private List<(BDQuantity, DateTimeOffset)> _readings;
+        private readonly object _readingsLock = new object();
 
         private const int MaxPairingRetries = 5;
 
@@ -406,7 +407,7 @@ namespace Pelnoro.Droid.Services
 
                 var ids = deviceIds.ToHashSet();
 
-                var peripherals = PassiveBluetoothManager.Instance.PassivePeripherals.ToHashSet();
+                var peripherals = PassiveBluetoothManager.Instance.PassivePeripherals?.ToHashSet();
 
                 peripherals = ids.Select(id => BluetoothPeripheral.GetPeripheralForID(id)).ToHashSet();
 
@@ -511,13 +512,18 @@ namespace Pelnoro.Droid.Services
             // The flag is cleared before the list is handed on, so a record arriving after this
             // point opens a new window with a fresh list rather than adding to the batch being
             // delivered.
-            _IsDataQueueStart = false;
+            List<(BDQuantity, DateTimeOffset)> readings;
+            lock (_readingsLock)
+            {
+                _IsDataQueueStart = false;
+                readings = _readings;
+            }
 
             // A window can end empty when every record in it was skipped as out of range;
             // subscribers are then not called at all.
-            if (_readings.Any())
+            if (readings.Any())
             {
-                InvokeReadingsParsedEvent(_readings);
+                InvokeReadingsParsedEvent(readings);
             }
             else
             {
@@ -540,30 +546,33 @@ namespace Pelnoro.Droid.Services
             {
                 Android.Util.Log.Debug(LogSinkDroid.TAG, $"In ParseRecords(), about to parse readings");
 
-                // Only the first record of a window creates the list and starts the timer. Later
-                // records append to the same list until InvokeReadingsWait clears the flag.
-                if (!_IsDataQueueStart)
+                lock (_readingsLock)
                 {
-                    _IsDataQueueStart = true;
-                    _readings = new List<(BDQuantity, DateTimeOffset)>();
-                    Task.Run(() => InvokeReadingsWait());
-                }
-
-                foreach (var record in records)
-                {
-                    // If parsing fails, parsedGlucoseMgdl stays 0, so the record is skipped only
-                    // when 0 is below _bgInputRangeMgdl.Min.
-                    _ = double.TryParse(((Diabetes)record).GetBloodGlucoseWithUnit(Unit.Glucose.Mgdl)?.ToString().TranslateDotSeperatedDecimalString(CultureInfo.CurrentCulture), NumberStyles.AllowDecimalPoint, CultureInfo.CurrentCulture, out double parsedGlucoseMgdl);
-                    // Values outside the configured mg/dL range are dropped here rather than
-                    // stored. Because of this check, the clamping in ParseReading only ever sees
-                    // values already inside the range.
-                    if (parsedGlucoseMgdl < _bgInputRangeMgdl.Min || parsedGlucoseMgdl > _bgInputRangeMgdl.Max)
+                    // Only the first record of a window creates the list and starts the timer. Later
+                    // records append to the same list until InvokeReadingsWait clears the flag.
+                    if (!_IsDataQueueStart)
                     {
-                        Logger?.LogInfo(this, $"Out of range value detected: {parsedGlucoseMgdl}. Skipping.");
-                        continue;
+                        _IsDataQueueStart = true;
+                        _readings = new List<(BDQuantity, DateTimeOffset)>();
+                        Task.Run(() => InvokeReadingsWait());
                     }
-                    (BDQuantity reading, DateTimeOffset timeUtc) = ParseReading(record as Diabetes);
-                    _readings.Add((reading, timeUtc));
+
+                    foreach (var record in records)
+                    {
+                        // If parsing fails, parsedGlucoseMgdl stays 0, so the record is skipped only
+                        // when 0 is below _bgInputRangeMgdl.Min.
+                        _ = double.TryParse(((Diabetes)record).GetBloodGlucoseWithUnit(Unit.Glucose.Mgdl)?.ToString().TranslateDotSeperatedDecimalString(CultureInfo.CurrentCulture), NumberStyles.AllowDecimalPoint, CultureInfo.CurrentCulture, out double parsedGlucoseMgdl);
+                        // Values outside the configured mg/dL range are dropped here rather than
+                        // stored. Because of this check, the clamping in ParseReading only ever sees
+                        // values already inside the range.
+                        if (parsedGlucoseMgdl < _bgInputRangeMgdl.Min || parsedGlucoseMgdl > _bgInputRangeMgdl.Max)
+                        {
+                            Logger?.LogInfo(this, $"Out of range value detected: {parsedGlucoseMgdl}. Skipping.");
+                            continue;
+                        }
+                        (BDQuantity reading, DateTimeOffset timeUtc) = ParseReading(record as Diabetes);
+                        _readings.Add((reading, timeUtc));
+                    }
                 }
 
             }
