@@ -10,9 +10,9 @@ namespace Pelnoro.Droid.Services
     {
         public void SetTransparentStatusBar()
         {
-            // SetStatusBarColor takes effect only from API 21; earlier versions pass this check
-            // but do not colour the bar.
-            if (Build.VERSION.SdkInt >= BuildVersionCodes.Kitkat)
+            // SetStatusBarColor exists only from API 21; earlier versions fail this check and
+            // leave the bar uncoloured.
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
             {
                 Window window = Platform.CurrentActivity.Window;
                 window.SetStatusBarColor(Color.Transparent);
@@ -21,7 +21,7 @@ namespace Pelnoro.Droid.Services
 
         public void SetStatusBarColorForPopup()
         {
-            if (Build.VERSION.SdkInt >= BuildVersionCodes.Kitkat)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
             {
                 Window window = Platform.CurrentActivity.Window;
                 // Half-opaque black, so the status bar is dimmed along with a popup overlay.
