@@ -366,12 +366,17 @@ namespace Couchbase.Lite.P2P
             var result = signature.ToByteArray();
 
             // ToByteArray can add a sign byte or return fewer bytes than the key length; a shorter
-            // result is returned without left-padding.
+            // result is left-padded with zero bytes.
             if (result.Length == paddedData.Length + 1) {
                 // There is an extra 0 byte, remove it
                 result = result.Take(paddedData.Length).Reverse().ToArray();
             } else {
                 Array.Reverse(result);
+                if (result.Length < paddedData.Length) {
+                    var padded = new byte[paddedData.Length];
+                    Array.Copy(result, 0, padded, padded.Length - result.Length, result.Length);
+                    result = padded;
+                }
             }
 
             return result;
