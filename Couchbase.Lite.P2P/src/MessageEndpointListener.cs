@@ -57,9 +57,9 @@ namespace Couchbase.Lite.P2P
         {
             get
             {
-                // Returns the live Values collection of the dictionary rather than a copy, so the
-                // lock only covers reading the reference, not later enumeration by the caller.
-                return _threadSafety.DoLocked(() => _replicators.Values);
+                // Returns a copy of the dictionary's values taken under the lock, so the caller
+                // can enumerate it while replicators start or stop.
+                return _threadSafety.DoLocked(() => _replicators.Values.ToList());
             }
         }
 
