@@ -74,20 +74,21 @@ namespace TalreDex.Android.Record
 			// building its managed peer. Creating a second Java instance at that point would leave
 			// the first one without a peer. StartCreateInstance is given GetType() so that a
 			// managed subclass gets its own Java class instead of this one.
-			if (Handle == IntPtr.Zero)
+			if (Handle == IntPtr.Zero) {
 				SetHandle (
 						_members.InstanceMethods.StartCreateInstance ("()V", GetType (), null).Handle,
 						JniHandleOwnership.TransferLocalRef);
-			// Runs the Java no-argument constructor on the instance allocated above. The signature
-			// string must match the one given to StartCreateInstance.
-			_members.InstanceMethods.FinishCreateInstance ("()V", this, null);
+				// Runs the Java no-argument constructor on the instance allocated above. The signature
+				// string must match the one given to StartCreateInstance.
+				_members.InstanceMethods.FinishCreateInstance ("()V", this, null);
+			}
 		}
 
 		// Metadata.xml XPath constructor reference: path="/api/package[@name='com.caldara.mobile.record']/class[@name='Diabetes']/constructor[@name='Diabetes' and count(parameter)=1 and parameter[1][@type='com.caldara.mobile.Peripheral']]"
 		[Register (".ctor", "(Lcom/caldara/mobile/Peripheral;)V", "")]
 		public unsafe Diabetes (global::TalreDex.Android.Peripheral peripheral) : base (IntPtr.Zero, JniHandleOwnership.DoNotTransfer)
 		{
-			// Same check as the default constructor. Here, though, the constructor call and the
+			// Same check as the default constructor. Here, too, the constructor call and the
 			// KeepAlive run only when no Java object exists yet.
 			if (Handle == IntPtr.Zero) {
 				// The argument block lives on this stack frame and is valid only for the JNI calls
