@@ -23,12 +23,6 @@ namespace Pelnoro.Components.DataVis
     public class ActivityChart : BaseBarChart
     {
         /// <summary>
-        /// Shared by all instances: a second GetImage call replaces the pending source, and the
-        /// first caller's task is then never completed by a paint.
-        /// </summary>
-        private static TaskCompletionSource<SKImage> _tcs = null;
-        private static ChartView _imageChartView;
-        /// <summary>
         /// Bars is static, so every ActivityChart instance shares one hit-test list and the last
         /// chart drawn decides which rectangles a touch can match.
         /// </summary>
@@ -341,11 +335,6 @@ namespace Pelnoro.Components.DataVis
         }
         private void OnPaintSurface(object sender, SKPaintSurfaceEventArgs args)
         {
-            // The snapshot is taken before the early return, so the off-screen chart built by
-            // GetImage, and only that view, completes the pending task on its first paint;
-            // TrySetResult ignores later paints once the task is done.
-            if (_imageChartView != null && ReferenceEquals(sender, _imageChartView))
-                _tcs?.TrySetResult(args.Surface.Snapshot());
             if (!_isGraphDrawn || _bar == null || !(sender is ChartView))
                 return;
 
@@ -412,18 +401,19 @@ namespace Pelnoro.Components.DataVis
         }
         /// <summary>
         /// Renders the chart off-screen: the view is pushed below the page by a top margin equal to
-        /// the page height, and the returned task completes with the first painted snapshot.
+        /// the page height, and the returned task completes with that view's first painted
+        /// snapshot.
         /// </summary>
         public Task<SKImage> GetImage(StackLayout sl, DateRange dateRange, IList<object> logSummary)
         {
+            var tcs = new TaskCompletionSource<SKImage>();
             try
             {
-                _tcs = new TaskCompletionSource<SKImage>();
                 Device.BeginInvokeOnMainThread(() =>
                 {
                     var chart = new ActivityChart();
                     var chartView = new ChartView { Margin = 20 };
-                    _imageChartView = chartView;
+                    CompleteOnFirstPaint(chartView, tcs);
                     chartView.Chart = chart.CreateChart(dateRange, logSummary, LogDataType.STEPS, chartView, true);
                     // Size is taken from the current main page, so it must already be laid out or
                     // the image will have zero size.
@@ -436,9 +426,9 @@ namespace Pelnoro.Components.DataVis
             }
             catch (Exception e)
             {
-                _tcs?.SetException(e);
+                tcs.TrySetException(e);
             }
-            return _tcs.Task;
+            return tcs.Task;
         }
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Reflection;
+using System.Threading.Tasks;
 using LANBEREX.IDM.Mobile.Enums;
 using LANBEREX.IDM.Mobile.Model.DataVis;
 using LANBEREX.IDM.Mobile.Resources;
@@ -37,6 +38,21 @@ namespace Pelnoro.Components.DataVis
         /// The value of the bar that DrawBarArea was last called for.
         /// </summary>
         protected float CurrentValue { get; set; }
+
+        /// <summary>
+        /// Completes a report image request with the view's first painted frame. Attached before
+        /// CreateChart wires OnPaintSurface, so the snapshot is taken before any tooltip is drawn.
+        /// </summary>
+        protected static void CompleteOnFirstPaint(ChartView view, TaskCompletionSource<SKImage> tcs)
+        {
+            EventHandler<SKPaintSurfaceEventArgs> onFirstPaint = null;
+            onFirstPaint = (s, a) =>
+            {
+                view.PaintSurface -= onFirstPaint;
+                tcs.TrySetResult(a.Surface.Snapshot());
+            };
+            view.PaintSurface += onFirstPaint;
+        }
 
         /// <summary>
         /// The fill of a bar's tooltip.

@@ -993,15 +993,7 @@ namespace Pelnoro.Components.DataVis
                     {
                         Margin = 20
                     };
-                    // Attached before CreateChart wires OnPaintSurface, so the snapshot is taken
-                    // before any tooltip is drawn.
-                    EventHandler<SKPaintSurfaceEventArgs> onReportPaint = null;
-                    onReportPaint = (s, a) =>
-                    {
-                        newChartView.PaintSurface -= onReportPaint;
-                        tcs.TrySetResult(a.Surface.Snapshot());
-                    };
-                    newChartView.PaintSurface += onReportPaint;
+                    CompleteOnFirstPaint(newChartView, tcs);
                     newChartView.Chart = bgChart.CreateChart(dateRange, logSummary,
                         LogDataType.BLOOD_GLUCOSE, newChartView, true);
                     newChartView.HeightRequest = Application.Current.MainPage.Height / 4;

@@ -761,12 +761,6 @@ namespace Pelnoro.Components.DataVis
         /// <param name="args"></param>
         private void OnPaintSurface(object sender, SKPaintSurfaceEventArgs args)
         {
-            // Completes a pending GetImage request with the first paint; TrySetResult ignores
-            // later paints. Only the view built by GetImage completes it. The snapshot
-            // is taken before the tooltip below is drawn, so it never contains the tooltip.
-            if (_imageChartView != null && ReferenceEquals(sender, _imageChartView))
-                _tcs?.TrySetResult(args.Surface.Snapshot());
-
             // The tooltip is drawn only after a touch landed on a bar with at least one
             // medication.
             if (!(_isGraphDrawn && _bar != null && _bar.MedicationList != null && _bar.MedicationList.Count > 0 &&
@@ -996,9 +990,6 @@ namespace Pelnoro.Components.DataVis
         
         #region RotationChangeImageGenerator
 
-        private static TaskCompletionSource<SKImage> _tcs;
-        private static ChartView _imageChartView;
-
         /// <summary>
         /// Generates image for screenshot
         /// </summary>
@@ -1008,12 +999,11 @@ namespace Pelnoro.Components.DataVis
         /// <returns>image as SKImage</returns>
         public Task<SKImage> GetImage(StackLayout sl, DateRange dateRange, IList<object> logSummary)
         {
+            // A new source for each request. The new view's first paint completes it with a
+            // snapshot.
+            var tcs = new TaskCompletionSource<SKImage>();
             try
             {
-                // A new source for each request. The new view's OnPaintSurface completes it with a
-                // snapshot.
-                _tcs = new TaskCompletionSource<SKImage>();
-
                 // The lambda runs later on the main thread, outside this try, so the catch covers
                 // only the scheduling.
                 Device.BeginInvokeOnMainThread(() =>
@@ -1023,7 +1013,7 @@ namespace Pelnoro.Components.DataVis
                     {
                         Margin = 20
                     };
-                    _imageChartView = chartView;
+                    CompleteOnFirstPaint(chartView, tcs);
                     // isPdr true applies the report styling.
                     chartView.Chart = chart.CreateChart(dateRange, logSummary, LogDataType.INSULIN, chartView, true);
 
@@ -1044,10 +1034,10 @@ namespace Pelnoro.Components.DataVis
             }
             catch (Exception ex)
             {
-                _tcs?.SetException(ex);
+                tcs.TrySetException(ex);
             }
 
-            return _tcs.Task;
+            return tcs.Task;
         }
 
         #endregion
