@@ -268,24 +268,26 @@ namespace LANBEREX.IDM.Mobile.ViewModel
             if (!_hasDisappeared  && pairingResult.Status != DevicePairingResult.StatusCode.Success)
             {
                 if (!_isErrorShown)
-                switch (pairingResult.Status)
                 {
-                    case DevicePairingResult.StatusCode.CommunicationError:
-                        shouldRetry = await ShowBasicErrorRetryDialog(AppResources.BluetoothPairingCommunicationErrorAccuChek);
-                        break;
-                    case DevicePairingResult.StatusCode.PinFailure:
-                        shouldRetry = await ShowBasicErrorRetryDialog(AppResources.BluetoothPairingFailedPin);
-                        break;
-                    case DevicePairingResult.StatusCode.FailedToStart:
-                        shouldRetry = await ShowBasicErrorRetryDialog(AppResources.BluetoothPairingFailedCantStart);
-                        break;
-                    case DevicePairingResult.StatusCode.Timeout:
-                        shouldRetry = await ShowBasicErrorRetryDialog(AppResources.BluetoothPairingTimeout, AppResources.BluetoothPairingTimeoutTitle);
-                        break;
-                    case DevicePairingResult.StatusCode.UnknownError:
-                    default:
-                        shouldRetry = await ShowBasicErrorRetryDialog(AppResources.BluetoothPairingFailedUnknown);
-                        break;
+                    switch (pairingResult.Status)
+                    {
+                        case DevicePairingResult.StatusCode.CommunicationError:
+                            shouldRetry = await ShowBasicErrorRetryDialog(AppResources.BluetoothPairingCommunicationErrorAccuChek);
+                            break;
+                        case DevicePairingResult.StatusCode.PinFailure:
+                            shouldRetry = await ShowBasicErrorRetryDialog(AppResources.BluetoothPairingFailedPin);
+                            break;
+                        case DevicePairingResult.StatusCode.FailedToStart:
+                            shouldRetry = await ShowBasicErrorRetryDialog(AppResources.BluetoothPairingFailedCantStart);
+                            break;
+                        case DevicePairingResult.StatusCode.Timeout:
+                            shouldRetry = await ShowBasicErrorRetryDialog(AppResources.BluetoothPairingTimeout, AppResources.BluetoothPairingTimeoutTitle);
+                            break;
+                        case DevicePairingResult.StatusCode.UnknownError:
+                        default:
+                            shouldRetry = await ShowBasicErrorRetryDialog(AppResources.BluetoothPairingFailedUnknown);
+                            break;
+                    }
                 }
 
                 // Only true counts as a retry. A null result, meaning no dialog was shown, does
