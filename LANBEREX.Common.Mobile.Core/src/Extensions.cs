@@ -228,14 +228,14 @@ namespace LANBEREX.Common.Mobile.Core
         private readonly Dictionary<Key, Value> _map = new Dictionary<Key, Value>();
 
         /// <summary>
-        /// Returns the live ValueCollection, not a copy. Enumerating it after the lock is released
-        /// can throw if another thread modifies the map.
+        /// Returns a copy of the values taken under the lock, so enumerating it is safe while
+        /// another thread modifies the map.
         /// </summary>
         public ICollection<Value> Values
         {
             get
             {
-                lock (_map) { return _map.Values; }
+                lock (_map) { return _map.Values.ToList(); }
             }
         }
 

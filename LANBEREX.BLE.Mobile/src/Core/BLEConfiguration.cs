@@ -139,8 +139,9 @@ namespace LANBEREX.BLE.Mobile.Core
         void SavePairedDevices()
         {
             // The whole list is rewritten on every change, so storage always mirrors the in-memory
-            // list, including any addresses added directly to the list.
-            _userPreferences.SetString(_storedPreferenceKey, string.Join(",", KnownDeviceAddresses.ToArray()));
+            // list, including any addresses added directly to the list. A configuration built
+            // without preferences keeps its list in memory only.
+            _userPreferences?.SetString(_storedPreferenceKey, string.Join(",", KnownDeviceAddresses.ToArray()));
         }
 
         /// <summary>

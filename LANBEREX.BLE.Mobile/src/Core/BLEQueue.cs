@@ -127,7 +127,8 @@ namespace LANBEREX.BLE.Mobile.Core
 
             _itemAddedEvent.Set();
 
-            // The task finishes when the item runs; an item removed by DrainQueue never runs here.
+            // The task finishes when the item runs; an item removed by DrainQueue never runs here,
+            // and its task is cancelled.
             return item.WaitUntilExecuted();
         }
 
@@ -135,6 +136,7 @@ namespace LANBEREX.BLE.Mobile.Core
         {
             lock (_queue)
             {
+                _queue.ForEach(item => item.Cancel());
                 _queue.Clear();
             }
         }

@@ -82,6 +82,14 @@ namespace LANBEREX.BLE.Mobile.Core
         }
 
         /// <summary>
+        /// Cancels the waiter of an item that is dropped from the queue before it runs.
+        /// </summary>
+        public void Cancel()
+        {
+            _taskCompletionSource.TrySetCanceled();
+        }
+
+        /// <summary>
         /// Waits until the work task inside the BLE queue has completed.
         /// </summary>
         /// <returns>The task encapulating the completed task.</returns>

@@ -13,10 +13,10 @@ namespace LANBEREX.BLE.Mobile.Devices
     public class IDDBolusController : IDDController, IIDDBolusController
     {
         /// <summary>
-        /// Whole units of the requested bolus (the fraction is truncated); it is reported to the
-        /// dose record and used as the reservoir tracking target, and is zeroed on every reset.
+        /// Units of the requested bolus, fraction included; it is reported to the dose record and
+        /// used as the reservoir tracking target, and is zeroed on every reset.
         /// </summary>
-        ushort _activeBolusAmount = 0;
+        float _activeBolusAmount = 0;
 
         readonly string TAG = nameof(IDDBolusController);
 
@@ -106,9 +106,9 @@ namespace LANBEREX.BLE.Mobile.Devices
                 //we send units * 20 because of Resolution 0.05 units per increment
                 bool command = _iddDeviceFactory.CreateCommandControlPoint().WriteSetBolus((ushort)(amount * _multiplier));
 
-                // The stored amount is truncated to whole units, so 2.5 is kept as 2 while the
-                // device receives 50 increments.
-                _activeBolusAmount = (ushort)amount;
+                // The stored amount keeps its fraction, so 2.5 is kept as 2.5 while the device
+                // receives 50 increments.
+                _activeBolusAmount = amount;
 
                 // A failed write leaves the handler attached and no command set, and the call
                 // reports Busy.

@@ -181,11 +181,11 @@ namespace LANBEREX.BLE.Mobile.Devices
         bool ReservoirUpdatesEnabled = false;
 
         /// <summary>
-        /// unitsRemaining is in increments and totalToBeDelivered is in whole units. Example: a
+        /// unitsRemaining is in increments and totalToBeDelivered is in units. Example: a
         /// 2-unit bolus is 40 increments; a reservoir drop from 3000 to 2990 gives 10 delivered, 30
         /// left, and 10 in total.
         /// </summary>
-        protected void OnReservoirUpdate(ushort unitsRemaining, ushort totalToBeDelivered)
+        protected void OnReservoirUpdate(ushort unitsRemaining, double totalToBeDelivered)
         {
             BleLogger.Debug($"{TAG} OnReservoirUpdate: {unitsRemaining}");
 

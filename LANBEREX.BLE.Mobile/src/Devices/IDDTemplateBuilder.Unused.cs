@@ -119,9 +119,11 @@ namespace LANBEREX.BLE.Mobile.Devices
             {
                 // Numbering starts at 1: the first build yields template 1, the second template 2.
                 _templateNumber++;
-                // Gets the builder's own Blocks list as it stands, so a later add may be visible
-                // through the template.
+                // Gets the builder's Blocks list as it stands; the builder then starts a new list
+                // and a new day for the next template.
                 template = new IDDTemplate(_templateNumber, Blocks, externalIdentifier);
+                Blocks = new List<BasalTimeBlock>();
+                DurationRemaining = 1440;
             }
             return template;
         }

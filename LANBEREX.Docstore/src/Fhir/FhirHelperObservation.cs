@@ -64,9 +64,9 @@ namespace LANBEREX.Docstore.Fhir
                         break;
                 }
 
-                // The code is the C# member name, e.g. NotAsked, not the hyphenated form, so
-                // readers must match that spelling.
-                return new CodeableConcept("http://hl7.org/fhir/data-absent-reason", reason.ToString(), display);
+                // The code is the code system's lower-case form of the member name, e.g. not-asked
+                // for NotAsked and astext for Astext.
+                return new CodeableConcept("http://hl7.org/fhir/data-absent-reason", reason == DataAbsentReason.NotAsked ? "not-asked" : reason.ToString().ToLowerInvariant(), display);
             }
 
             public static class Glucose

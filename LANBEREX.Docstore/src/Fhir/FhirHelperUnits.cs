@@ -22,6 +22,7 @@ namespace LANBEREX.Docstore.Fhir
         public static UnitOfMeasure Count = new UnitOfMeasure("http://unitsofmeasure.org", string.Empty, "{total}");
 
         public static UnitOfMeasure GramsPerInsulinUnit = new UnitOfMeasure("http://unitsofmeasure.org", "g/U", "g/U");
+        public static UnitOfMeasure MilligramsPerDeciliterPerInsulinUnit = new UnitOfMeasure("http://unitsofmeasure.org", "mg/dL/U", "mg/dL/U");
         public static UnitOfMeasure InsulinUnit = new UnitOfMeasure("http://unitsofmeasure.org", "U", "U");
         public static UnitOfMeasure Grams = new UnitOfMeasure("http://unitsofmeasure.org", "g", "g");
     }

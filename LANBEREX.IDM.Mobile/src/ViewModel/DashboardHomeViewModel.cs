@@ -1358,17 +1358,6 @@ namespace LANBEREX.IDM.Mobile.ViewModel
             // Needs the user id for the per-user first-sync flag below. This is awaited before
             // checking whether migration is needed at all.
             var me = await UserProfileService?.GetUserDoc();
-            if (isFhirR4MigrationRequired)
-            {
-                // Announces that migration has started so the progress UI shows 0% before the
-                // preconditions below are checked.
-                IoCRegistry.Locate<IMessageQueue>()?.Send(new MigrationMessage()
-                {
-                    Status = MigrationStatusType.OnGoing,
-                    MigrationStatusInPercentage = 0,
-                    IsFhiMigrationInProgess = true,
-                });
-            }
           
             // Runs the R4 migration only after legacy BG cleanup is finished and at least one main
             // sync has completed, either in this session or in an earlier one recorded for this
@@ -1378,6 +1367,14 @@ namespace LANBEREX.IDM.Mobile.ViewModel
                 LocalPreferences.Get($"FirstMainSync{me.Id}", false)) &&
                 isFhirR4MigrationRequired)
             {
+                // Announces that migration has started so the progress UI shows 0%, only once the
+                // preconditions above hold.
+                IoCRegistry.Locate<IMessageQueue>()?.Send(new MigrationMessage()
+                {
+                    Status = MigrationStatusType.OnGoing,
+                    MigrationStatusInPercentage = 0,
+                    IsFhiMigrationInProgess = true,
+                });
                 // Hides all three tiles and pauses the listeners so partially migrated documents
                 // are neither shown nor trigger reloads. The explicit Resume calls below assume
                 // all four listeners exist, meaning SetupChangeListeners has already run.

@@ -122,5 +122,22 @@ namespace Pelnoro.Tests.BLE
             release.Set();
             Assert.Equal(2, order.First());
         }
+
+        [Fact]
+        public async Task AnItemStillWaitingWhenTheQueueIsDrainedIsCancelled()
+        {
+            using var queue = new BLEQueue(NullLogger.Instance);
+            using var started = new ManualResetEventSlim();
+            using var release = new ManualResetEventSlim();
+            var running = queue.Schedule(() => { started.Set(); release.Wait(); }, 5000);
+            started.Wait(5000);
+            var waiting = queue.Schedule(() => { }, 1000);
+
+            queue.DrainQueue();
+            release.Set();
+
+            await running;
+            await Assert.ThrowsAsync<TaskCanceledException>(() => waiting.WaitAsync(TimeSpan.FromSeconds(5)));
+        }
     }
 }

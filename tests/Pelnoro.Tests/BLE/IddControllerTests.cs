@@ -46,9 +46,9 @@ namespace Pelnoro.Tests.BLE
             var events = new List<IDDCommandState>();
             controller.IDDBolusEvent += (s, e) => events.Add(e.Action.State);
 
-            Assert.Equal(IDDControllerStatus.Success, controller.SetBolus(2f));
-            // Set Bolus 0x114B, 2 U in 1/20 U steps = 40
-            Assert.Equal(new byte[] { 0x4B, 0x11, 0x00, 0x33, 0x28, 0x00, 0x00, 0x00, 0x00, 0x00 }, peripheral.Writes.Single().Value);
+            Assert.Equal(IDDControllerStatus.Success, controller.SetBolus(2.5f));
+            // Set Bolus 0x114B, 2.5 U in 1/20 U steps = 50
+            Assert.Equal(new byte[] { 0x4B, 0x11, 0x00, 0x33, 0x32, 0x00, 0x00, 0x00, 0x00, 0x00 }, peripheral.Writes.Single().Value);
             Assert.Equal(IDDControllerStatus.Busy, controller.SetBolus(1f));
 
             var controlPoint = IDDCommandControlPoint.IDD_COMMAND_CONTROL_POINT;
@@ -61,6 +61,8 @@ namespace Pelnoro.Tests.BLE
             var dose = app.InsulinEvents.Single();
             Assert.StartsWith("5-", dose.BolusId);
             Assert.Equal(IDDBolusDoseStatus.CompleteStatus.Complete, dose.Status.DoseState);
+            Assert.Equal(2.5, dose.DosageAmount);
+            Assert.Equal(2.5, dose.Status.AmountDelivered);
             Assert.Equal(148, controllerDocument.UnitsRemainingInReservoir);
             Assert.Equal(IDDControllerStatus.Ready, controller.IsBolusReady);
         }

@@ -24,12 +24,13 @@ namespace Pelnoro.Tests.Common
             var platform = new RecordingPlatform();
             var service = new NotificationService(platform);
             var confirmed = 0;
-            var args = new AlertEventArgs { Title = "Sync", Message = "Retry?" };
+            var args = new AlertEventArgs { Title = "Sync", Message = "Retry?", TapOutsideToDismiss = true };
             args.Buttons.Add(new AlertButtonConfig(AlertButtonType.Confirm, "Retry", () => confirmed++));
             args.Buttons.Add(new AlertButtonConfig(AlertButtonType.Cancel, "Later", null));
 
             var answer = service.AlertAsync(args);
             Assert.Equal("Retry?", platform.Shown.Message);
+            Assert.True(platform.Shown.TapOutsideToDismiss);
             platform.Shown.Buttons[0].ButtonAction();
             platform.Shown.Buttons[0].ButtonAction();
             platform.Shown.Buttons[1].ButtonAction();

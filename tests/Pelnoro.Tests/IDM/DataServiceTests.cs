@@ -1,12 +1,16 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using LANBEREX.Docstore.Fhir;
 using LANBEREX.Docstore.Models;
+using LANBEREX.Common.Mobile.Core.Services.Net;
 using LANBEREX.IDM.Mobile.Services.Data;
 using LANBEREX.IDM.Mobile.Services.DoseCapture;
 using LANBEREX.IDM.Mobile.Services.ThirdParties.Common;
+using LANBEREX.IDM.Mobile.Services.Users;
+using LANBEREX.IDM.Mobile.Utils.MVVMLight;
 using Xunit;
 using static LANBEREX.Docstore.Models.InjectionSite;
 
@@ -88,6 +92,28 @@ namespace Pelnoro.Tests.IDM
             // The same reading again: nothing has changed, so nothing is deleted or saved.
             Assert.False(await platform.SaveThirdPartyReadings(readings, device));
             Assert.Equal(126m, (await services.Get<IBGEventDataService>().GetAsync(at.AddHours(-1), at.AddHours(1), device)).Single().Quantity.Value);
+        }
+
+        [Fact]
+        public async Task ALegacyReadingWhoseMonthCannotBeSavedEndsTheMigrationAndIsKept()
+        {
+            using var services = new IdmServices();
+            var legacy = new GlucoseEvent(services.User, T0);
+            legacy.FhirResource.Device = new Hl7.Fhir.Model.ResourceReference("Device/meter-1");
+            services.Repo.Save(legacy);
+            IoCRegistry.Register<IConnectivity>(() => Device.Make<IConnectivity>((name, a) => name == "get_IsConnected" ? true : null));
+            // The user's document can't be read while the month is written, so the save fails.
+            IoCRegistry.Register<IIdmUserProfileService>(() => Device.Make<IIdmUserProfileService>((name, a) => name switch
+            {
+                "GetUserDocUnsafe" => services.User,
+                "GetUserDoc" => Task.FromException<IdmUser>(new IOException("storage")),
+                _ => null
+            }));
+            var bg = services.Get<IBGEventDataService>();
+
+            await bg.ProcessLegacyRecordsAndFhirDocs(null).WaitAsync(TimeSpan.FromSeconds(10));
+
+            Assert.True(bg.DoWeHaveLegacyDocs());
         }
     }
 }

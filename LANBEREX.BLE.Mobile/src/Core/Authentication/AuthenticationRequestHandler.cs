@@ -207,8 +207,9 @@ namespace LANBEREX.BLE.Mobile.Core.Authentication
             
             var handshakeResult = await ReadAuthData();
             // The first reassembled byte is cast directly to SymmetricKeySharingState, so a value
-            // outside that enum passes through undefined.
-            return (SymmetricKeySharingState) handshakeResult[0];
+            // outside that enum passes through undefined. A failed or empty read reports the
+            // failure code.
+            return handshakeResult.Length > 0 ? (SymmetricKeySharingState) handshakeResult[0] : SymmetricKeySharingState.AppCertChallengeFailed;
         }
         
         /// <summary>

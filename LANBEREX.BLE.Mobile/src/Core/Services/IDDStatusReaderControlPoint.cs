@@ -28,11 +28,11 @@ namespace LANBEREX.BLE.Mobile.Core.Services
         }
 
         /// <summary>
-        /// Static, so every instance shares one value. It holds the last query written, and the
-        /// next reply gets tagged with it, so a second query sent before the first reply arrives
-        /// mislabels that reply.
+        /// Each instance keeps its own value. It holds the last query written, and the next reply
+        /// gets tagged with it, so a second query sent before the first reply arrives mislabels
+        /// that reply.
         /// </summary>
-        public static SRCPOpCode CurrentCommand { get; protected set; }
+        public SRCPOpCode CurrentCommand { get; protected set; }
 
         public bool IsRegisteredForIndicators { get; protected set; }
 

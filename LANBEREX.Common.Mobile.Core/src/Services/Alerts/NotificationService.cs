@@ -57,6 +57,7 @@ namespace LANBEREX.Common.Mobile.Core.Services.Alerts
                 Message = args.Message,
                 AlertType = args.AlertType,
                 ExtraViewData = args.ExtraViewData,
+                TapOutsideToDismiss = args.TapOutsideToDismiss,
                 Buttons = new List<AlertButtonConfig>()
             };
 

@@ -43,10 +43,10 @@ namespace LANBEREX.IDM.Mobile.Managers.Reminders
         }
 
         /// <summary>
-        /// Because this is async void, the rethrown exception cannot be caught by the caller; it is
-        /// logged first so the failure is still recorded.
+        /// The rethrown exception faults the returned task instead of the process; it is logged
+        /// first so the failure is still recorded, and waiting callers are let go.
         /// </summary>
-        public async void Init()
+        public async Task Init()
         {
             try
             {
@@ -55,6 +55,7 @@ namespace LANBEREX.IDM.Mobile.Managers.Reminders
             catch (Exception e)
             {
                 errorHandler.LogError(this, "Failure to initialized reminder manager", e, null);
+                _initComplete = true;
                 throw e;
             }
         }

@@ -1193,7 +1193,8 @@ namespace LANBEREX.IDM.Mobile.Services.Auth
             // timeout.
             AlertButtonConfig alertButtonConfig = (await Notifier.AlertAsync(notification));
 
-            if (alertButtonConfig.ButtonType == AlertButtonType.Confirm)
+            // A dismissed alert, which returns null, asks for no retry.
+            if (alertButtonConfig?.ButtonType == AlertButtonType.Confirm)
             {
                 return true;
             }

@@ -415,6 +415,9 @@ namespace LANBEREX.IDM.Mobile.Services.Data
                     }
 
                     int documentFetched = glucoseEvents.Count;
+                    // A batch whose readings could not be saved keeps its documents, so the loop
+                    // ends instead of fetching the same batch again.
+                    bool saveFailed = false;
 
                     // next, we work with each group of glucose events that occurred at the same time on the same device
                     // and convert them into an equivalent log, which we then save as a BGEvent
@@ -448,7 +451,7 @@ namespace LANBEREX.IDM.Mobile.Services.Data
                             }
 
                             // Legacy documents are deleted only after their readings were saved,
-                            // so a failed save leaves them for the next batch.
+                            // so a failed save leaves them for a later run.
                             if (await LogAsync(records, timestamp.Value, device))
                             {
                                 var tasks = new List<Task>();
@@ -459,6 +462,10 @@ namespace LANBEREX.IDM.Mobile.Services.Data
 
                                 await Task.WhenAll(tasks);
                             }
+                            else
+                            {
+                                saveFailed = true;
+                            }
                         }
                     }
                     docsProcessed += documentFetched;
@@ -467,6 +474,7 @@ namespace LANBEREX.IDM.Mobile.Services.Data
                     // 100. A count of 0 gives infinity or NaN, and those pass the cap unchanged.
                     BGMigrationProgress = ((double)docsProcessed / (double)_countDoc) * 100 > 100 ? 100 : ((docsProcessed / (double)_countDoc) * 100);
                     Progress?.Invoke(BGMigrationProgress);
+                    if (saveFailed) { break; }
                 }
 
                 // Marked complete only when no legacy document is left. An early break leaves the
@@ -514,6 +522,9 @@ namespace LANBEREX.IDM.Mobile.Services.Data
                     }
 
                     int documentFetched = glucoseEvents.Count;
+                    // A batch whose readings could not be saved keeps its documents, so the loop
+                    // ends instead of fetching the same batch again.
+                    bool saveFailed = false;
 
                     // next, we work with each group of glucose events that occurred at the same time on the same device
                     // and convert them into an equivalent log, which we then save as a BGEvent
@@ -556,12 +567,17 @@ namespace LANBEREX.IDM.Mobile.Services.Data
 
                                 await Task.WhenAll(tasks);
                             }
+                            else
+                            {
+                                saveFailed = true;
+                            }
                         }
                     }
                     docsProcessed += documentFetched;
                     LocalPreferences.Set($"DocProcessed{idmUser.Id}", docsProcessed);
                     BGMigrationProgress = ((double)docsProcessed / (double)_countDoc) * 100 > 100 ? 100 : ((docsProcessed / (double)_countDoc) * 100);
                     Progress?.Invoke(BGMigrationProgress);
+                    if (saveFailed) { break; }
                 }
 
                 if (!DoWeHaveLegacyDocs())

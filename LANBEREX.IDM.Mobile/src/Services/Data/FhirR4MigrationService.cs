@@ -27,19 +27,16 @@ namespace LANBEREX.IDM.Mobile.Services.Data
                 // The user document is needed for every per-user preference key below; if it is
                 // null the Id access throws and the catch just logs.
                 IdmUser user = await UserProfileService?.GetUserDoc();
-                if (isFhirR4MigrationRequired)
-                {
-                    // Progress starts at 0 here even when the guard below then skips migration, so
-                    // the UI can be left in the OnGoing state until a later run.
-                    MessageQueue?.Send(new MigrationMessage() { Status = MigrationStatusType.OnGoing,
-                                        MigrationStatusInPercentage = 0,
-                                        IsFhiMigrationInProgess = true });
-                }
                 // Need to make sure that all the which has the legacy version of data migrated before its migrated to fhirr4. & is main sync is completed
                 if(!BGEventDataService.DoWeHaveLegacyDocs() && 
                     (Docstore.DocstoreManager.IsFirstMainSyncCompleted || LocalPreferences.Get("FirstMainSync" + user.Id, false)) 
                     && isFhirR4MigrationRequired)
                 {
+                    // Progress starts at 0 only when the migration runs, so a skipped run leaves
+                    // the UI as it was.
+                    MessageQueue?.Send(new MigrationMessage() { Status = MigrationStatusType.OnGoing,
+                                        MigrationStatusInPercentage = 0,
+                                        IsFhiMigrationInProgess = true });
                     ServiceOptions serviceOptions = ConfigBuilder.GetAppConfiguration().GetJson("appconfiguration-service-options", (ServiceOptions)null);
                     string authKey = ConfigBuilder.GetAppConfiguration().GetString("management-auth-key", null);
                     // Counts are summed from the backend before any batch is saved, so the

@@ -21,8 +21,8 @@ namespace LANBEREX.BLE.Mobile.Core.Dispatch.ReportBuilders
                     config,
                     config.CharacteristicOptions.IddCommandControlPointId,
                     4654,
-                    0,
-                    115)
+                    (ushort)CCPOpCode.ActivateProfileTemplatesRsp,
+                    (ushort)CCPOpCode.ResponseCode)
         {
             BleLogger.Debug($"{this}: ActivateBasalCallBackReportBuilder");
         }

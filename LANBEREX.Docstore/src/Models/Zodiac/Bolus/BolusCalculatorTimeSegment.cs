@@ -75,13 +75,13 @@ namespace LANBEREX.Docstore.Models.Zodiac.Bolus
         public TimeSpan StartTime { get; set; }
         public TimeSpan EndTime { get; set; }
         /// <summary>
-        /// Integer value shown with the grams per insulin unit label.
+        /// Integer glucose drop per insulin unit, shown in mg/dL per insulin unit.
         /// </summary>
         public int CorrectionFactorValue { get; set; }
 
         public override string ToString()
         {
-            return $"{StartTime.ToFormattedDateString()} - {EndTime.ToFormattedDateString()} ({new BDQuantity(CorrectionFactorValue, UnitOfMeasure.GramsPerInsulinUnit)})";
+            return $"{StartTime.ToFormattedDateString()} - {EndTime.ToFormattedDateString()} ({new BDQuantity(CorrectionFactorValue, FhirHelperUnits.MilligramsPerDeciliterPerInsulinUnit)})";
         }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Threading.Tasks;
 using LANBEREX.Docstore.Fhir;
 using LANBEREX.Docstore.Models;
@@ -73,9 +74,9 @@ namespace LANBEREX.IDM.Mobile.ViewModel.Content.Extensions
             if (choice.LocalData != null && choice.LocalData.ContainsKey(DataFieldNames.BG_VALUE))
             {
                 var bg = new BGValue();
-                // int.Parse throws on a non-integer reading, such as "5.5". The DATETIME_VALUE key
-                // is read without a presence check, so a missing date throws too.
-                bg.Value = int.Parse(choice.LocalData[DataFieldNames.BG_VALUE].ToString());
+                // A reading keeps its decimal part, such as 5.5 mmol/L. The DATETIME_VALUE key is
+                // read without a presence check, so a missing date throws.
+                bg.Value = Convert.ToDecimal(choice.LocalData[DataFieldNames.BG_VALUE], CultureInfo.InvariantCulture);
                 bg.Date = DateTimeOffset.Parse(choice.LocalData[DataFieldNames.DATETIME_VALUE].ToString());
 
                 AddQueuedValue(bg);
@@ -145,6 +146,6 @@ namespace LANBEREX.IDM.Mobile.ViewModel.Content.Extensions
         /// <summary>
         /// The value.
         /// </summary>
-        public int Value;
+        public decimal Value;
     }
 }
