@@ -23,10 +23,10 @@ namespace Pelnoro.Components.DataVis
     public class ActivityChart : BaseBarChart
     {
         /// <summary>
-        /// Bars is static, so every ActivityChart instance shares one hit-test list and the last
-        /// chart drawn decides which rectangles a touch can match.
+        /// Each chart's hit-test list, rebuilt as it draws; a touch matches the rectangles of the
+        /// chart its view shows.
         /// </summary>
-        private static List<ActivityBar> Bars { get; set; } = new List<ActivityBar>();
+        private List<ActivityBar> Bars { get; set; } = new List<ActivityBar>();
         private bool _isGraphDrawn;
         private ActivityBar _bar;
         public override Chart CreateChart(DateRange dateRange, IList<object> logSummary, LogDataType chartType, ChartView chartView, bool isPdr = false)
@@ -389,7 +389,7 @@ namespace Pelnoro.Components.DataVis
             if (!(sender is ChartView))
                 return;
             (sender as ChartView).InvalidateSurface();
-            foreach (var bar in Bars)
+            foreach (var bar in ((ActivityChart) (sender as ChartView).Chart).Bars)
             {
                 var rect = bar.BarLayout;
                 if (rect.Contains((int)e.Location.X, (int)e.Location.Y))

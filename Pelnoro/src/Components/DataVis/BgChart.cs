@@ -30,16 +30,16 @@ namespace Pelnoro.Components.DataVis
     {
         /// <summary>
         /// Rebuilt empty on every DrawContent and filled by DrawBar in draw order; ChartView_Touch
-        /// hit-tests against it, so it only ever reflects the last drawn chart.
+        /// hit-tests against the list of the chart its view shows, as that chart last drew it.
         /// </summary>
-        private static List<BgBar> Bars { get; set; } = new List<BgBar>();
+        private List<BgBar> Bars { get; set; } = new List<BgBar>();
 
         /// <summary>
         /// One list of readings per chart slot, consumed by DrawBar in rotation: each DrawBar call
         /// reads the head and then moves it to the tail, so the queue order must match the order
-        /// Microcharts draws the bars.
+        /// Microcharts draws the bars. CreateChart hands it to the chart it returns.
         /// </summary>
-        private static Queue<List<BloodGlucoseLogEntry>> BgPoints { get; set; }
+        private Queue<List<BloodGlucoseLogEntry>> BgPoints { get; set; }
         private BgBar _bar;
         private bool _isGraphDrawn;
         private float _maxBgValue;
@@ -48,14 +48,14 @@ namespace Pelnoro.Components.DataVis
         /// DrawBarArea shades the target range only when it is zero, so the band is drawn once per
         /// pass rather than once per bar.
         /// </summary>
-        private static int _index = 0;
+        private int _index = 0;
         /// <summary>
         /// Cursor into TargetRanges shared between DrawBarArea and GetBarDrawingProperties; zero
         /// means the report band has not been drawn yet in this pass.
         /// </summary>
         private static int _bgRangeIndex = 0;
         public static List<BGTargetRange> TargetRanges { get; set; }
-        private static DateRange.DateRangeType DateRangeType { get; set; }
+        private DateRange.DateRangeType DateRangeType { get; set; }
         private static BDQuantity GraphicalBgMin { get; set; }
         private static BDQuantity GraphicalBgMax { get; set; }
 
@@ -119,6 +119,8 @@ namespace Pelnoro.Components.DataVis
                 Margin = 20f,
                 MaxValue = adjustedValue < (float) graphicalMax.Value ? (float) graphicalMax.Value : adjustedValue,
                 Series = entries,
+                BgPoints = BgPoints,
+                DateRangeType = DateRangeType,
                 Typeface = GetTypeface(FontRegularResource),
                 MinValue = bgMinValue,
                 IsAnimated = false
@@ -205,8 +207,8 @@ namespace Pelnoro.Components.DataVis
                 _maxBgValue = (float) bGSummary?.Max(x => x.Quantity.Value);
             }
 
-            // Stored statically because DrawBar and OnPaintSurface branch on it long after this
-            // call.
+            // Stored, and handed to the returned chart, because DrawBar and OnPaintSurface branch on
+            // it long after this call.
             DateRangeType = dateRange.SpecialDateRange;
             var bgSummaryList = bGSummary == null ? new List<object>() : new List<object>(bGSummary);
             // Any other range type yields an empty series list.
@@ -1035,7 +1037,7 @@ namespace Pelnoro.Components.DataVis
             // widths
             float widthOfDateTextContent = 0;
             float heightOfTextContent = 0;
-            var bgMaybe = (sender as ChartView).Chart;
+            var bgMaybe = (BgChart) (sender as ChartView).Chart;
 
             var maxValue = AppResources.DataVisualizationHighest;
             var minValue = AppResources.DataVisualizationLowest;
@@ -1047,8 +1049,8 @@ namespace Pelnoro.Components.DataVis
             var asd =  IoCRegistry.Locate<ILocalize>()?.GetCurrentCultureInfo();
             var date = _bar.DateTime.Value.ToString(asd.DateTimeFormat.ShortDatePattern);
             // Bounds of all hit boxes, used to keep the tooltip inside the plot horizontally.
-            var minXValue = (float) Bars.Min(x => x.BarLayout.X);
-            var maxXValue = (float) Bars.Max(x => x.BarLayout.X);
+            var minXValue = (float) bgMaybe.Bars.Min(x => x.BarLayout.X);
+            var maxXValue = (float) bgMaybe.Bars.Max(x => x.BarLayout.X);
             // Width of date String
             var minMaxLengthRefinement = 8;
             // Labels longer than 8 characters are measured truncated, with the margin digits
@@ -1241,7 +1243,7 @@ namespace Pelnoro.Components.DataVis
             _isGraphDrawn = true;
             if (!(sender is ChartView)) return;
             (sender as ChartView).InvalidateSurface();
-            foreach (var barPoint in Bars)
+            foreach (var barPoint in ((BgChart) (sender as ChartView).Chart).Bars)
             {
                 var bar = barPoint.BarLayout;
                 if (bar.Contains((int) e.Location.X, (int) e.Location.Y))

@@ -33,12 +33,13 @@ namespace Pelnoro.Components.DataVis
         /// </summary>
         private static List<int> _medicationColorIndexes;
         /// <summary>
-        /// These are static so the instance whose handlers CreateChart attaches and the chart
-        /// instance it returns share the bars, queued events and medication names.
+        /// Per chart: CreateChart hands the queued events and medication names to the chart it
+        /// returns, which draws the bars; the handlers it attaches read the bars of the chart their
+        /// view shows.
         /// </summary>
-        private static Queue<List<IDoseEvent>> DoseEventCollection { get; set; }
-        private static List<InsulinBar> Bars { get; set; }
-        private static List<IdmMedication> Medications { get; set; }
+        private Queue<List<IDoseEvent>> DoseEventCollection { get; set; }
+        private List<InsulinBar> Bars { get; set; }
+        private List<IdmMedication> Medications { get; set; }
 
         /// <summary>
         /// The bar hit by the last touch. It is cleared once its tooltip has been painted.
@@ -106,6 +107,8 @@ namespace Pelnoro.Components.DataVis
                 Margin = 20,
                 MinValue = 0,
                 Series = GenerateEntries(dateRange, logSummary),
+                DoseEventCollection = DoseEventCollection,
+                Medications = Medications,
                 Typeface = GetTypeface(FontRegularResource),
                 IsAnimated = false
             };
@@ -788,10 +791,10 @@ namespace Pelnoro.Components.DataVis
             float toolTipWidth = 0f;
             float toolTipHeight = 0f;
 
-            var chart = chartView.Chart;
+            var chart = (InsulinChart) chartView.Chart;
 
-            var minX = (float) Bars.Min(x => x.BarLayout.X);
-            var maxX = (float) Bars.Max(x => x.BarLayout.X);
+            var minX = (float) chart.Bars.Min(x => x.BarLayout.X);
+            var maxX = (float) chart.Bars.Max(x => x.BarLayout.X);
 
             float ys = 12f;
 
@@ -821,7 +824,7 @@ namespace Pelnoro.Components.DataVis
                 // an equal slice, with text cut to fit using "..".
                 breakout = true;
                 startPointX = minX;
-                var maxBar = Bars.OrderByDescending(x => x.BarLayout.X).FirstOrDefault();
+                var maxBar = chart.Bars.OrderByDescending(x => x.BarLayout.X).FirstOrDefault();
                 toolTipWidth = (float) (maxBar.BarLayout.X + maxBar.BarLayout.Width) - minX;
             }
             else
@@ -975,7 +978,7 @@ namespace Pelnoro.Components.DataVis
 
             // A touch outside every bar leaves _bar null, so the repaint shows no tooltip. Touch
             // coordinates are truncated to whole pixels.
-            foreach (var bar in Bars)
+            foreach (var bar in ((InsulinChart) (sender as ChartView).Chart).Bars)
             {
                 var rectLayout = bar.BarLayout;
                 if (rectLayout.Contains((int) e.Location.X, (int) e.Location.Y))

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using LANBEREX.Docstore.Fhir;
 using LANBEREX.Docstore.Models;
 using LANBEREX.IDM.Mobile.Enums;
 using LANBEREX.IDM.Mobile.Model.DataVis;
@@ -92,6 +93,52 @@ namespace Pelnoro.Tests.App.Components
             Assert.True(Math.Abs(narrow.Bottom - narrow.Top - 40 * perMgdl) <= 2);
             Assert.True(Math.Abs(narrow.Top - wide.Top - 40 * perMgdl) <= 2);
             Assert.True(Math.Abs(wide.Bottom - narrow.Bottom - 30 * perMgdl) <= 2);
+        }
+
+        /// <summary>
+        /// A second chart built and drawn while one is shown, as the report's GetImage does (its
+        /// report styling aside, a flag all charts share), leaves the shown chart drawing its own
+        /// doses and readings.
+        /// </summary>
+        [Fact]
+        public async Task AShownChartKeepsDrawingItsOwnDataWhenAnotherIsBuilt()
+        {
+            using var services = new IdmServices();
+            await FormsApp.Start();
+            BundleResourceManager.ResetCultureInfo();
+            var mgdl = GlucoseEvent.MilligramsPerDeciliter;
+            await services.Get<IAppPreferencesService>().UpdateBgRange(new BDQuantity(70, mgdl), new BDQuantity(180, mgdl));
+            var today = new DateRange(DateRange.DateRangeType.Today);
+            List<object> Doses(int hour, double units)
+            {
+                var dose = new DoseEvent(services.User, hour);
+                dose.SetSubcuInjection("d" + hour, units, today.Start.AddHours(hour), null, new IdmMedication("med1"), UnitOfMeasure.InsulinUnit, null);
+                return new List<object> { new DailyInsulinLoggingSummary { DateTime = today.Start, DoseEvents = new List<IDoseEvent> { dose } } };
+            }
+            List<object> Readings(int hour, int value) => new List<object> { new DailyLoggingSummary { DateTime = today.Start,
+                BloodGlucoseLoggingEntries = new[] { new BloodGlucoseLogEntry { DateTime = today.Start.AddHours(hour), Quantity = new BDQuantity(value, mgdl) } } } };
+            byte[] Draw(Chart chart)
+            {
+                using var bitmap = new SKBitmap(800, 600);
+                using (var canvas = new SKCanvas(bitmap))
+                {
+                    chart.Draw(canvas, 800, 600);
+                }
+                return bitmap.Bytes;
+            }
+            void AssertKeepsItsOwn(Func<BaseBarChart> creator, LogDataType type, List<object> own, List<object> other)
+            {
+                var shown = creator().CreateChart(today, own, type, new ChartView());
+                var before = Draw(shown);
+                Draw(creator().CreateChart(today, other, type, new ChartView()));
+                Assert.Equal(before, Draw(shown));
+            }
+
+            await MainLoop.Run(() =>
+            {
+                AssertKeepsItsOwn(() => new InsulinChart(), LogDataType.INSULIN, Doses(8, 4), Doses(14, 6));
+                AssertKeepsItsOwn(() => new BgChart(), LogDataType.BLOOD_GLUCOSE, Readings(8, 120), Readings(14, 90));
+            });
         }
     }
 }
