@@ -24,12 +24,34 @@ namespace Pelnoro.Tests.App.Components
     [Collection("LdClient")]
     public class DataChartTests
     {
+        /// <summary>
+        /// The app's services, with the Forms app started in the shipped culture.
+        /// </summary>
+        static async Task<IdmServices> Start()
+        {
+            var services = new IdmServices();
+            await FormsApp.Start();
+            BundleResourceManager.ResetCultureInfo();
+            return services;
+        }
+
+        /// <summary>
+        /// The chart drawn on an 800 x 600 bitmap.
+        /// </summary>
+        static SKBitmap Draw(Chart chart)
+        {
+            var bitmap = new SKBitmap(800, 600);
+            using (var canvas = new SKCanvas(bitmap))
+            {
+                chart.Draw(canvas, 800, 600);
+            }
+            return bitmap;
+        }
+
         [Fact]
         public async Task TodaysGlucoseChartSumsEachHoursReadingsIntoItsBar()
         {
-            using var services = new IdmServices();
-            await FormsApp.Start();
-            BundleResourceManager.ResetCultureInfo();
+            using var services = await Start();
             var mgdl = GlucoseEvent.MilligramsPerDeciliter;
             await services.Get<IAppPreferencesService>().UpdateBgRange(new BDQuantity(70, mgdl), new BDQuantity(180, mgdl));
             var today = new DateRange(DateRange.DateRangeType.Today);
@@ -63,9 +85,7 @@ namespace Pelnoro.Tests.App.Components
         [Fact]
         public async Task TheInRangeBandFollowsTheUsersTargetRange()
         {
-            using var services = new IdmServices();
-            await FormsApp.Start();
-            BundleResourceManager.ResetCultureInfo();
+            using var services = await Start();
             var mgdl = GlucoseEvent.MilligramsPerDeciliter;
             async Task<(int Top, int Bottom)> Band(int low, int high)
             {
@@ -74,11 +94,7 @@ namespace Pelnoro.Tests.App.Components
                 await MainLoop.Run(() =>
                 {
                     var chart = new BgChart().CreateChart(new DateRange(DateRange.DateRangeType.Today), new List<object>(), LogDataType.BLOOD_GLUCOSE, new ChartView());
-                    using var bitmap = new SKBitmap(800, 600);
-                    using (var canvas = new SKCanvas(bitmap))
-                    {
-                        chart.Draw(canvas, 800, 600);
-                    }
+                    using var bitmap = Draw(chart);
                     var band = ((Color)Application.Current.Resources["BgRangeColor"]).ToSKColor();
                     rows.AddRange(Enumerable.Range(0, 600).Where(y => bitmap.GetPixel(400, y) == band));
                 });
@@ -103,9 +119,7 @@ namespace Pelnoro.Tests.App.Components
         [Fact]
         public async Task AShownChartKeepsDrawingItsOwnDataWhenAnotherIsBuilt()
         {
-            using var services = new IdmServices();
-            await FormsApp.Start();
-            BundleResourceManager.ResetCultureInfo();
+            using var services = await Start();
             var mgdl = GlucoseEvent.MilligramsPerDeciliter;
             await services.Get<IAppPreferencesService>().UpdateBgRange(new BDQuantity(70, mgdl), new BDQuantity(180, mgdl));
             var today = new DateRange(DateRange.DateRangeType.Today);
@@ -117,21 +131,13 @@ namespace Pelnoro.Tests.App.Components
             }
             List<object> Readings(int hour, int value) => new List<object> { new DailyLoggingSummary { DateTime = today.Start,
                 BloodGlucoseLoggingEntries = new[] { new BloodGlucoseLogEntry { DateTime = today.Start.AddHours(hour), Quantity = new BDQuantity(value, mgdl) } } } };
-            byte[] Draw(Chart chart)
-            {
-                using var bitmap = new SKBitmap(800, 600);
-                using (var canvas = new SKCanvas(bitmap))
-                {
-                    chart.Draw(canvas, 800, 600);
-                }
-                return bitmap.Bytes;
-            }
             void AssertKeepsItsOwn(Func<BaseBarChart> creator, LogDataType type, List<object> own, List<object> other)
             {
                 var shown = creator().CreateChart(today, own, type, new ChartView());
-                var before = Draw(shown);
-                Draw(creator().CreateChart(today, other, type, new ChartView()));
-                Assert.Equal(before, Draw(shown));
+                using var before = Draw(shown);
+                Draw(creator().CreateChart(today, other, type, new ChartView())).Dispose();
+                using var after = Draw(shown);
+                Assert.Equal(before.Bytes, after.Bytes);
             }
 
             await MainLoop.Run(() =>
