@@ -538,9 +538,8 @@ namespace LANBEREX.BLE.Mobile.Core
                             }
                         }
 
-                        // Set only after every characteristic has gone through registration;
-                        // RegisterForNotifications swallows its own errors, so this flag does not
-                        // prove each one succeeded.
+                        // Set only after every characteristic has gone through registration; a
+                        // registration that throws or times out ends the loop before this.
                         RegisteredForAllUpdates = true;
                     }
                     else
@@ -593,8 +592,9 @@ namespace LANBEREX.BLE.Mobile.Core
                         }
                     }
                 }
-                catch (Exception)
+                catch (Exception e)
                 {
+                    throw new BLEException(BleStatus.NotifyIndicateEnableFailure, "RegisterForNotifications | " + e.Message);
                 }
             }
             else

@@ -252,9 +252,8 @@ namespace LANBEREX.BLE.Mobile.Devices
             Blocks = new List<BasalTimeBlock>();
             DurationRemaining = 1440;
             _templateNumber = 0;
-            // After a reset _isStarted is false, so every add returns InitError and BuildTemplate
-            // returns null until a new builder is made.
-            _isStarted = false;
+            // A reset builder is started again, as a new one is.
+            _isStarted = true;
         }
     }
 }

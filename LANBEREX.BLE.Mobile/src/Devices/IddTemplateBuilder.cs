@@ -165,9 +165,8 @@ namespace LANBEREX.BLE.Mobile.Devices
         {
             Blocks = new List<BasalTimeBlock>();
             DurationRemaining = 1440;
-            // After a reset the builder rejects every add with InitError and builds only null;
-            // only a new instance starts again.
-            _isStarted = false;
+            // A reset builder is started again, as a new one is.
+            _isStarted = true;
         }
     }
 }

@@ -63,12 +63,9 @@ namespace Pelnoro.Components
                 {
                     bookmarkPressed = true;
                 }
-                // The state flips before the service call, so if saving or unsaving throws,
-                // IsBookmarked stays flipped while the icon is not updated and OnBookmarkPressed
-                // is not raised.
-                IsBookmarked = !IsBookmarked;
-
-                if (IsBookmarked)
+                // The state flips only after the service call, so if saving or unsaving throws,
+                // IsBookmarked, the icon and the server all keep the old state.
+                if (!IsBookmarked)
                 {
                     await ServiceLocator.Current.GetInstance<IContentSelectorService>().SaveContentItem(new ContentItem(ContentId) { ContentType = ContentType });
                 }
@@ -76,6 +73,7 @@ namespace Pelnoro.Components
                 {
                     await ServiceLocator.Current.GetInstance<IContentSelectorService>().UnsaveContentItem(new ContentItem(ContentId) { ContentType = ContentType });
                 }
+                IsBookmarked = !IsBookmarked;
 
                 UpdateBookmarkIcon(IsBookmarked);
                 // OnBookmarkPressed is invoked without a null check; if no handler is set, the

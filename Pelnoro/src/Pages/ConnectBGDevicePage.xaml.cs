@@ -74,14 +74,13 @@ namespace Pelnoro.Pages
                         break;
 
                     case ConnectBGTutorialState.BluetoothOffView:
-                        // Button visibility is not set here, so it keeps whatever the previous
-                        // state left.
                         SetTutorialViews(false);
                         lblTutorialMessageDefault.IsVisible = false;
                         lblTutorialMessageEnterCode.IsVisible = false;
                         lblTutorialMessageFailed.IsVisible = false;
                         lblTutorialMessageSuccess.IsVisible = false;
                         pairingActionBtn.Text = AppResources.ConnectBGDeviceTryAgain;
+                        pairingActionBtn.IsVisible = true;
                         // The alert's task is not awaited, so the main-thread action finishes
                         // while the alert is still open.
                         DisplayAlert(AppResources.BlueToothOffMessageHeader, AppResources.BlueToothOffMessage, AppResources.OkPopupButton);

@@ -37,6 +37,17 @@ namespace Pelnoro.Tests.BLE
         }
 
         [Fact]
+        public async Task ANotificationRegistrationThatTimesOutFailsAndLeavesTheMeterUnregistered()
+        {
+            peripheral.RegistrationFailure = new TimeoutException();
+
+            var failure = await Assert.ThrowsAsync<BLEException>(() => meter.RegisterForAllNotifications());
+
+            Assert.Equal(BleStatus.NotifyIndicateEnableFailure, failure.Type);
+            Assert.False(meter.RegisteredForAllUpdates);
+        }
+
+        [Fact]
         public void StoredRecordsAreRequestedDecodedWithTheirContextAndSaved()
         {
             Assert.True(meter.ReadRecordsGreaterThanOrEqual(300));

@@ -37,7 +37,9 @@ namespace Pelnoro.Tests.BLE
         public List<IBLEService> GetServices() => new List<IBLEService>();
         public Task<IBleEvent> ReadCharacteristic(Guid characteristicUuid, int timeoutMs) => Task.FromResult<IBleEvent>(new BleReadEvent(BleStatus.Success));
         public Task<IBleEvent> ReadDescriptor(Guid descriptorUuid, int timeoutMs) => throw new NotSupportedException();
-        public Task<IBleEvent> RegisterForNotifications(Guid characteristicUuid, Guid descriptorUuid, bool requiresAck, int timeoutMs) => Task.FromResult<IBleEvent>(new BleEvent(BleStatus.Success));
+        public Exception RegistrationFailure;
+        public Task<IBleEvent> RegisterForNotifications(Guid characteristicUuid, Guid descriptorUuid, bool requiresAck, int timeoutMs) =>
+            RegistrationFailure != null ? Task.FromException<IBleEvent>(RegistrationFailure) : Task.FromResult<IBleEvent>(new BleEvent(BleStatus.Success));
         public Task<IBleEvent> DeregisterNotification(Guid characteristicUuid, Guid descriptorUuid, int timeoutMs) => Task.FromResult<IBleEvent>(new BleEvent(BleStatus.Success));
         public IBleEvent ReConnect() => new BleEvent(BleStatus.Success);
         public bool RequestConnectionPriority(ConnectionPriority connectionPriority) => true;

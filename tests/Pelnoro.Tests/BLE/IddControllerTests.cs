@@ -66,5 +66,17 @@ namespace Pelnoro.Tests.BLE
             Assert.Equal(148, controllerDocument.UnitsRemainingInReservoir);
             Assert.Equal(IDDControllerStatus.Ready, controller.IsBolusReady);
         }
+
+        [Fact]
+        public void AResetTemplateBuilderTakesBlocksForANewTemplate()
+        {
+            var builder = new IddTemplateBuilder(new IddConfiguration(), null);
+            Assert.Equal(IddBasalTemplateStatus.Success, builder.AddTimeBlock(new BasalTimeBlock(1440, 20m)));
+
+            builder.ResetBuilder();
+
+            Assert.Equal(IddBasalTemplateStatus.Success, builder.AddTimeBlock(new BasalTimeBlock(600, 30m)));
+            Assert.Equal(600, builder.BuildTemplate().Blocks.Single().Duration);
+        }
     }
 }

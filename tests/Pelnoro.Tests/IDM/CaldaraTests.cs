@@ -1,6 +1,13 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using LANBEREX.BLE.Mobile.Integration.Devices;
+using LANBEREX.Common.Mobile.Core.Services.SystemService;
+using LANBEREX.Docstore.Fhir;
+using LANBEREX.Docstore.Models;
+using LANBEREX.Docstore.Models.ThirdParties;
+using LANBEREX.IDM.Mobile.Services.Data;
 using LANBEREX.IDM.Mobile.Services.ThirdParties;
 using LANBEREX.IDM.Mobile.Utils.MVVMLight;
 using Pelnoro.Servers;
@@ -36,6 +43,30 @@ namespace Pelnoro.Tests.IDM
                 await server.StopAsync();
                 await server.DisposeAsync();
             }
+        }
+
+        [Fact]
+        public async Task AMeterReadingSentAgainIsStoredOnceAndAnEarlierOneOfTheDayIsAdded()
+        {
+            using var services = new IdmServices();
+            Func<List<(BDQuantity, DateTimeOffset)>, Task> parsed = null;
+            IoCRegistry.Register<ICaldaraNativeService>(() => Device.Make<ICaldaraNativeService>((name, a) => name == "add_OnReadingsParsed" ? parsed = (Func<List<(BDQuantity, DateTimeOffset)>, Task>)a[0] : null));
+            IoCRegistry.Register<IDeviceManager>(() => Device.Make<IDeviceManager>((name, a) => null));
+            IoCRegistry.Register<ICaldaraService>(() => Device.Make<ICaldaraService>((name, a) => null));
+            IoCRegistry.Register<IThreadService>(() => Device.Make<IThreadService>((name, a) => null));
+            IoCRegistry.Register<CaldaraDeviceService>();
+            services.Repo.Save(new ThirdPartyDeviceAppSet(services.User) { DevicesAndApps = new List<ThirdPartyDeviceApp> { ThirdPartyDevicesAndAppsFactory.CreateBGDevice("Guide", "Meter") } });
+            services.Get<CaldaraDeviceService>();
+            var day = new DateTimeOffset(new DateTime(2024, 5, 14));
+            List<(BDQuantity, DateTimeOffset)> At(params int[] hours) => hours.Select(h => (new BDQuantity(100, UnitOfMeasure.MilligramsPerDeciliter), day.AddHours(h))).ToList();
+
+            // 12:00 comes again while 18:00 of that day is stored; 8:00 is new.
+            await parsed(At(12, 18));
+            await parsed(At(12));
+            await parsed(At(8));
+
+            var stored = await services.Get<IBGEventDataService>().GetAsync(day, day.AddDays(1), null);
+            Assert.Equal(new[] { 8, 12, 18 }, stored.Select(e => e.DateTime.Hour).OrderBy(h => h));
         }
     }
 }

@@ -102,6 +102,9 @@ namespace Pelnoro.Tests.IDM
             legacy.FhirResource.Device = new Hl7.Fhir.Model.ResourceReference("Device/meter-1");
             services.Repo.Save(legacy);
             IoCRegistry.Register<IConnectivity>(() => Device.Make<IConnectivity>((name, a) => name == "get_IsConnected" ? true : null));
+            // The profile service replaced below leaves the container before ResetContainer sees it,
+            // so it is not finalized, as ResetContainer does for the ones it finds.
+            GC.SuppressFinalize(services.Get<IIdmUserProfileService>());
             // The user's document can't be read while the month is written, so the save fails.
             IoCRegistry.Register<IIdmUserProfileService>(() => Device.Make<IIdmUserProfileService>((name, a) => name switch
             {

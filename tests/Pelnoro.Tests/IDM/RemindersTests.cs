@@ -46,7 +46,7 @@ namespace Pelnoro.Tests.IDM
         }
 
         [Fact]
-        public async Task WithRemindersSwitchedOffNewRemindersAreStoredDisabled()
+        public async Task WithRemindersSwitchedOffNewRemindersAreStoredDisabledAndNotScheduled()
         {
             using var services = new IdmServices(flags => flags.Replace("\"reminders-enabled\": true", "\"reminders-enabled\": false"));
             var reminders = services.Get<IRemindersManager>();
@@ -55,6 +55,7 @@ namespace Pelnoro.Tests.IDM
             await reminders.CreateRemindersAsync(new List<Reminder> { TwiceOnTwoDays(await reminders.IncrementAndGetReminderIdAsync()) });
 
             Assert.Contains("\"IsEnabled\":false", services.Files["userReminderSettingsFile.json"]);
+            Assert.DoesNotContain(services.Notifications, n => n.Action == NotificationEventAction.CreateNew);
         }
     }
 }

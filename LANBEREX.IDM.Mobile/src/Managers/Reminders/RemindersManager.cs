@@ -74,14 +74,14 @@ namespace LANBEREX.IDM.Mobile.Managers.Reminders
             }
             await UpdateReminderSettingAsync();
             // This may disable and unschedule every reminder, including the new ones, when the
-            // reminder feature is switched off.
+            // reminder feature is switched off; only those still enabled are then scheduled.
             await VerifyRemindersAvailability();
             
 
             newReminders.ForEach((Reminder reminder) =>
             {
                 TrackReminderCreated(reminder);
-                ScheduleReminder(reminder);
+                if (reminder.IsEnabled) ScheduleReminder(reminder);
             });
 
         }

@@ -8,6 +8,7 @@ using LANBEREX.Common.Mobile.Core.Services.Auth;
 using LANBEREX.Common.Mobile.Core.Services.SystemService;
 using LANBEREX.Docstore;
 using LANBEREX.Docstore.Auth;
+using LANBEREX.Docstore.Mobile;
 using LANBEREX.Docstore.Models;
 using LANBEREX.IDM.Mobile.Exceptions;
 using LANBEREX.IDM.Mobile.Managers.Reminders;
@@ -860,8 +861,9 @@ namespace LANBEREX.IDM.Mobile.Services.Auth
                 response = AnalyticsService.Stop();
             }
 
-            // The session is not revoked until the repository reports sync completed, checked
-            // every 100 ms with no upper bound.
+            // The session is not revoked until a running sync reports completed, checked every
+            // 100 ms; a sync never started, stopped or offline makes no more progress and is not
+            // waited for.
             await DoWithRetryAsync();
             // The sync gateway session is revoked only when analytics was stopped and Stop
             // returned true.
@@ -882,7 +884,9 @@ namespace LANBEREX.IDM.Mobile.Services.Auth
 
         public async Task DoWithRetryAsync()
         {
-            while (Repo.GetSyncStatus().IsSyncCompleted() == false)
+            while (Repo.GetSyncStatus().DirectionalStatus is DirectionalRepoSyncStatus status
+                   && status.State != DirectionalSyncState.Stopped && status.State != DirectionalSyncState.Offline
+                   && status.IsSyncCompleted() == false)
                 await Task.Delay(100);
 
         }

@@ -275,7 +275,7 @@ namespace LANBEREX.IDM.Mobile.Services.ThirdParties
             {
                 foreach (var log in entry.BloodGlucoseLoggingEntries)
                 {
-                    if (!incomingReadingsDict.ContainsKey(log.DateTime))
+                    if (log.DateTime >= minDate && log.DateTime <= maxDate && !incomingReadingsDict.ContainsKey(log.DateTime))
                     {
                         somethingDeleted = true;
                     }
@@ -322,9 +322,9 @@ namespace LANBEREX.IDM.Mobile.Services.ThirdParties
         }
 
         /// <summary>
-        /// Returns true when the batch has more distinct timestamps than stored readings, or when a
-        /// stored reading's value differs at the same timestamp. Example: 5 incoming against 4
-        /// stored means new data.
+        /// Returns true when the batch has more distinct timestamps than stored readings in its
+        /// min..max span, or when a stored reading's value differs at the same timestamp. Example: 5
+        /// incoming against 4 stored means new data.
         /// </summary>
         private async Task<bool> IsNewOrUpdatedBGData(List<ThirdPartyDataModel> incomingReadings, FhirEventDevice source)
         {
@@ -343,7 +343,7 @@ namespace LANBEREX.IDM.Mobile.Services.ThirdParties
                 var bgEntries = entry.BloodGlucoseLoggingEntries;
                 if(bgEntries == null)
                     continue;
-                foreach (var log in bgEntries)
+                foreach (var log in bgEntries.Where((bg) => bg.DateTime >= startTime && bg.DateTime <= endTime))
                 {
                     savedReadings.Add(log);
                 }

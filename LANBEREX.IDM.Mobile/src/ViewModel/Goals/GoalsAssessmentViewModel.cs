@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using LANBEREX.Common.Mobile.Core;
 using LANBEREX.IDM.Mobile.Model.Content;
 using LANBEREX.IDM.Mobile.Resources.Bundles;
 using LANBEREX.IDM.Mobile.Services.Content;
@@ -78,7 +79,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel.Goals
 			workflowTasks.Add(ContentService.GetDisplayedQuiz(ConfigBuilder.GetAppConfiguration().GetString("reserved-content-ids-goal-assement-complete")));
 
 			// The continuation runs even if a load faults; reading Result on a faulted task then
-			// throws inside the continuation, and navigation does not happen.
+			// throws inside the continuation, navigation does not happen and the failure is logged.
 			Task.WhenAll(workflowTasks).ContinueWith((task) => {
 
 				var navigationParameters = new Dictionary<WorkflowNavigationParameters, object>();
@@ -102,7 +103,7 @@ namespace LANBEREX.IDM.Mobile.ViewModel.Goals
                 navigationParameters[WorkflowNavigationParameters.ShowCloseButton] = true;
                 navigationService.NavigateTo<WorkflowPageViewModel>(navigationParameters, true, false);
                 hasSeenAssessment = true;
-            });
+            }).ContinueWithExceptionLogging("Error loading goals assessment questionnaires");
 		}
 	}
 

@@ -9,7 +9,9 @@ using LANBEREX.Docstore.Mobile;
 using LANBEREX.Docstore.Models;
 using LANBEREX.IDM.Mobile.Services;
 using LANBEREX.IDM.Mobile.Services.Users;
+using LANBEREX.IDM.Mobile.Resources.Bundles;
 using LANBEREX.IDM.Mobile.Utils.MVVMLight;
+using LANBEREX.IDM.Mobile.ViewModel;
 using LANBEREX.IDM.Mobile.ViewModel.Goals;
 using Pelnoro.Pages;
 using Pelnoro.Services;
@@ -124,6 +126,24 @@ namespace Pelnoro.Tests.App.Pages
             await MainLoop.Run(() => new[] { DialogButtonType.Positive, DialogButtonType.Negative, DialogButtonType.Neutral }
                 .Select(b => Android.App.AlertDialog.Showing.Last().GetButton((int)b)).Single(b => b?.Text == "Yes").PerformClick());
             await AppStart.Until(() => start.CurrentPage is GoalsHome && start.Find<ListView>("AvailableGoalsListView").IsVisible, 20);
+        }
+
+        [Fact]
+        public async Task BluetoothTurnedOffWhileTheMeterIsSearchedForShowsTryAgain()
+        {
+            await using var start = await AppStart.Run();
+            await AppStart.Until(() => start.CurrentPage is WelcomePage, 30);
+            await start.SignIn();
+            await MainLoop.Run(() => IoCRegistry.Locate<IBDNavigationService>().NavigateTo<ConnectBGDeviceViewModel>());
+            ConnectBGDevicePage connect = null;
+            await AppStart.Until(() => (connect = PopupNavigation.Instance.PopupStack.LastOrDefault() as ConnectBGDevicePage) != null);
+            var action = connect.FindByName<Button>("pairingActionBtn");
+
+            await MainLoop.Run(() => connect.ViewModel.TutorialState = ConnectBGTutorialState.Searching);
+            await AppStart.Until(() => !action.IsVisible);
+            await MainLoop.Run(() => connect.ViewModel.TutorialState = ConnectBGTutorialState.BluetoothOffView);
+            await AppStart.Until(() => action.IsVisible && action.Text == AppResources.ConnectBGDeviceTryAgain, 5);
+            await MainLoop.Run(() => PopupNavigation.Instance.PopAllAsync(false));
         }
     }
 }

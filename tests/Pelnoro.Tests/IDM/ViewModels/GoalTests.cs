@@ -2,10 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using LANBEREX.Common.Mobile.Core;
 using LANBEREX.Docstore.Content;
 using LANBEREX.Docstore.Mobile;
 using LANBEREX.Docstore.Models;
+using LANBEREX.IDM.Mobile.Model.Content;
+using LANBEREX.IDM.Mobile.Services.Content;
 using LANBEREX.IDM.Mobile.Services.Goals;
+using LANBEREX.IDM.Mobile.Utils.MVVMLight;
 using LANBEREX.IDM.Mobile.ViewModel.Goals;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -70,6 +74,22 @@ namespace Pelnoro.Tests.IDM.ViewModels
             history.OnNavigationStarted(new List<GoalHistoryHeader> { food });
             await AppHost.Until(() => history.GoalHistory.Contains(food));
             Assert.Equal(new object[] { food }, history.GoalHistory);
+        }
+
+        /// <summary>A questionnaire of the assessment that fails to load is logged, not lost.</summary>
+        [Fact]
+        public async Task AnAssessmentQuestionnaireThatFailsToLoadIsLogged()
+        {
+            await using var app = await AppHost.Start();
+            await app.SignedIn();
+            // The app has read the user by the time the goals tab is open.
+            await AppHost.Locate<LANBEREX.IDM.Mobile.Services.Users.IIdmUserProfileService>().GetUserDoc();
+            Fake<IContentSelectorService>.Create(out var content).Handlers["GetDisplayedQuiz"] = a => Task.FromException<DisplayedQuiz>(new InvalidOperationException("load failed"));
+            IoCRegistry.Register(() => content);
+            var assessment = AppHost.Open<GoalsAssessmentViewModel>();
+
+            assessment.GoToWorkflowCommand.Execute(null);
+            await AppHost.Until(() => Logger.GetLastMessages().Any(e => e.Message == "Error loading goals assessment questionnaires"));
         }
 
         static LANBEREX.Content.Models.Contentful Entry(string id, string type, string fields, params ContentTag[] tags) => new LANBEREX.Content.Models.Contentful

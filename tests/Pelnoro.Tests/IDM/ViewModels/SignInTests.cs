@@ -130,6 +130,21 @@ namespace Pelnoro.Tests.IDM.ViewModels
             Assert.False(AppHost.Locate<LANBEREX.IDM.Mobile.Services.Docstore.IDocstoreManager>().IsLoggedIn());
         }
 
+        /// <summary>
+        /// A sync started before a region is chosen clears the session, with no sync ever started
+        /// to wait for, and reports the missing region.
+        /// </summary>
+        [Fact]
+        public async Task ASyncStartedBeforeARegionIsChosenEndsWithNoRegion()
+        {
+            await using var app = await AppHost.Start();
+
+            var start = AppHost.Locate<IAuthService>().StartSync();
+
+            Assert.Same(start, await Task.WhenAny(start, Task.Delay(10000)));
+            Assert.Equal(StartSyncResult.StartSyncErrorType.NoRegion, start.Result.Error);
+        }
+
         /// <summary>The user's account on the sync server: its documents pushed there by a store of the server's own.</summary>
         internal static async Task ServerAccount(AppHost app, params DocBaseModel[] documents)
         {
